@@ -1,0 +1,17 @@
+using Microsoft.Win32;
+
+using Dorsavia.Exceptions;
+
+namespace Dorsavia.Installation
+{
+    /// <summary>
+    /// Microsoft products whose installation information can be read.
+    /// </summary>
+    public enum MicrosoftProduct
+    {
+        /// <summary>
+        /// Windows operating system.
+        /// </summary>
+        Windows = 0
+    }
+}

@@ -1,0 +1,6 @@
+using Dorsavia.Types;
+using Dorsavia.Patterns;
+
+namespace Dorsavia.ServerInterface.Command
+{
+}

@@ -1,0 +1,11 @@
+namespace Tekla.Reviewer.Services
+{
+    /// <summary>
+    /// Camera projection mode.
+    /// </summary>
+    public enum ViewProjectionType
+    {
+        Orthogonal,
+        Perspective
+    }
+}

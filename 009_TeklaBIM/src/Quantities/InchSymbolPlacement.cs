@@ -1,0 +1,9 @@
+namespace Tekla.BIM.Quantities {
+	/// <summary>
+	/// Members are numbered from zero in order, so reordering changes their values.
+	/// </summary>
+	public enum InchSymbolPlacement {
+		AfterInches,
+		AfterFractions,
+	}
+}

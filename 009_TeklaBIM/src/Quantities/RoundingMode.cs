@@ -1,0 +1,10 @@
+namespace Tekla.BIM.Quantities {
+	/// <summary>
+	/// Members are numbered from zero in order, so reordering changes their values.
+	/// </summary>
+	public enum RoundingMode {
+		Nearest,
+		Up,
+		Down,
+	}
+}

@@ -1,0 +1,54 @@
+using Tekla.Common.Geometry;
+using Tekla.ModelSharingFoundation.Data.Primitives;
+
+namespace Tekla.ModelSharingFoundation.Data.Interop
+{
+    internal unsafe struct ProductConverter
+    {
+        // ----------------------------------------------------------------------
+        private static Ifc2X3OwnerHistoryState FromNative(
+                ImportCommon.IFC2X3_OwnerHistoryState_s ownerHistoryState
+        )
+        {
+            // Native states with no counterpart map to NoState, which is distinct from None, so
+            // None keeps meaning the native "none" state.
+            switch (ownerHistoryState)
+            {
+                case ImportCommon.IFC2X3_OwnerHistoryState_s.eOWNER_HISTORY_STATE_ADDED:
+                    return Ifc2X3OwnerHistoryState.Added;
+                case ImportCommon.IFC2X3_OwnerHistoryState_s.eOWNER_HISTORY_STATE_DELETED:
+                    return Ifc2X3OwnerHistoryState.Deleted;
+                case ImportCommon.IFC2X3_OwnerHistoryState_s.eOWNER_HISTORY_STATE_MODIFIED:
+                    return Ifc2X3OwnerHistoryState.Modified;
+                case ImportCommon.IFC2X3_OwnerHistoryState_s.eOWNER_HISTORY_STATE_NONE:
+                    return Ifc2X3OwnerHistoryState.None;
+                case ImportCommon.IFC2X3_OwnerHistoryState_s.eOWNER_HISTORY_STATE_NOT_MODIFIED:
+                    return Ifc2X3OwnerHistoryState.NotModified;
+                default:
+                    return Ifc2X3OwnerHistoryState.NoState;
+            }
+        }
+
+        // ----------------------------------------------------------------------
+        private static Ifc2X3OwnerHistoryChangeAction FromNative(
+                ImportCommon.IFC2X3_OwnerHistoryChangeAction_s changeAction
+        )
+        {
+            // Unknown native actions map to NoAction rather than None, so a caller can tell an
+            // unmapped action from an explicit "none" action.
+            switch (changeAction)
+            {
+                case ImportCommon.IFC2X3_OwnerHistoryChangeAction_s.eOWNER_HISTORY_CHANGE_ACTION_ADDED:
+                    return Ifc2X3OwnerHistoryChangeAction.Added;
+                case ImportCommon.IFC2X3_OwnerHistoryChangeAction_s.eOWNER_HISTORY_CHANGE_ACTION_DELETED:
+                    return Ifc2X3OwnerHistoryChangeAction.Deleted;
+                case ImportCommon.IFC2X3_OwnerHistoryChangeAction_s.eOWNER_HISTORY_CHANGE_ACTION_MODIFIED:
+                    return Ifc2X3OwnerHistoryChangeAction.Modified;
+                case ImportCommon.IFC2X3_OwnerHistoryChangeAction_s.eOWNER_HISTORY_CHANGE_ACTION_NONE:
+                    return Ifc2X3OwnerHistoryChangeAction.None;
+                default:
+                    return Ifc2X3OwnerHistoryChangeAction.NoAction;
+            }
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.ComponentModel.Composition;
+using System.Globalization;
+using System.Windows.Data;
+
+namespace Tekla.Reviewer.UserInterface.Converters
+{
+    [Export(typeof(BoolToOppositeBoolConverter))]
+    public class BoolToOppositeBoolConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // Only a bool? target passes, so even a plain bool target throws. A null or non-bool
+            // value fails the cast.
+            if (targetType != typeof(bool?))
+            {
+                throw new InvalidOperationException("The target must be a boolean");
+            }
+
+            return !(bool)value;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // One-way only.
+            throw new NotSupportedException();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Tekla.ModelSharingFoundation.Data
+{
+    /// <summary>
+    /// Empty and internal; it adds no behaviour.
+    /// </summary>
+    class NamespaceDoc
+    {
+    }
+}

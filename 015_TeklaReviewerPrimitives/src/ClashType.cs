@@ -1,0 +1,18 @@
+namespace Tekla.Reviewer.Primitives
+{
+    public enum ClashType
+    {
+        /// <summary>
+        /// None is zero, the default for an unset clash kind.
+        /// </summary>
+        None,
+        Clash,
+        Complex,
+        CutThrough,
+        ExactMatch,
+        FailedSolid,
+        FailedTest,
+        IsInside,
+        MinimumDistance
+    }
+}

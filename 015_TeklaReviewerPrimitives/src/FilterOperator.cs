@@ -1,0 +1,19 @@
+namespace Tekla.Reviewer.Primitives
+{
+    public enum FilterOperator
+    {
+        /// <summary>
+        /// Numeric values follow declaration order; reordering changes stored operators.
+        /// </summary>
+        Contains = 0,
+        EndsWith,
+        IsContainedIn,
+        IsEqualTo,
+        IsGreaterThan,
+        IsGreaterThanOrEqualTo,
+        IsLessThan,
+        IsLessThanOrEqualTo,
+        IsNotEqualTo,
+        StartsWith
+    }
+}

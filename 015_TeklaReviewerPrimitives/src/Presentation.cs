@@ -1,0 +1,32 @@
+namespace Tekla.Reviewer.Primitives
+{
+	/// <summary>
+	/// Describes basic information about a presentation.
+	/// </summary>
+	public sealed class Presentation : NamedPrimitive
+	{
+		/// <summary>
+		/// Library name of this primitive.
+		/// </summary>
+		public static readonly string LibraryName = "presentations";
+
+		Snapshot[] snapshots = new Snapshot[0];
+
+
+		public Presentation() : base(Primitive.CreateIdentifier(LibraryName))
+		{
+		}
+
+
+		public Snapshot[] Snapshots
+		{
+			get { return snapshots; }
+			set
+			{
+				snapshots = value; 
+
+				RaisePropertyChanged("Snapshots");
+			}
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace
+{
+    /// <summary>
+    /// In orthogonal projection the camera's ViewScale applies; in perspective, its ViewAngle
+    /// applies.
+    /// </summary>
+    public enum ProjectionType
+    {
+        Orthogonal,
+        Perspective
+    }
+}

@@ -251,7 +251,7 @@ namespace Gardenor.Client.Reviewer
                         using (Bitmap bitmap = new Bitmap(containerControl.Width, containerControl.Height))
                         {
                             containerControl.DrawToBitmap(bitmap, new Rectangle(Point.Empty, containerControl.Size));
-                            bitmap.Save(Path.Combine(convertParameter.DestinationDirectory, string.Format("{0}.bmp", Path.GetFileNameWithoutExtension(convertParameter.SourceFilenames[FileIndex]))));
+                            bitmap.Save(Path.Combine(convertParameter.DestinationDirectory, string.Format("{0}.bmp", Path.GetFileNameWithoutExtension(convertParameter.SourceFilenames[FileIndex]))), System.Drawing.Imaging.ImageFormat.Bmp);
                         }
                     }
                     catch (Exception ex)
@@ -260,7 +260,7 @@ namespace Gardenor.Client.Reviewer
                     }
                     // Progress is reported after each file, as a count of files done out of the
                     // total.
-                    SetProgress(FileIndex, convertParameter.SourceFilenames.Length);
+                    SetProgress(FileIndex + 1, convertParameter.SourceFilenames.Length);
                 }
 
                 ShowMessage(stringProvider.ConvertDone);

@@ -13,7 +13,10 @@ namespace Tekla.FileAssociations
             Tekla,
             Ifc,
             Other,
-            All
+            All,
+            TeklaAssociations = Tekla,
+            IFC = Ifc,
+            DwgDgn = Other
         }
 
         /// <summary>

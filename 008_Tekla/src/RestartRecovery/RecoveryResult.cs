@@ -20,5 +20,9 @@ namespace Tekla.RestartRecovery
         /// Specifies that the recovery operation was cancelled.
         /// </summary>
         Cancelled,
+
+        RecoveryDone = Success,
+
+        RecoveryNotCalled = Cancelled,
     }
 }

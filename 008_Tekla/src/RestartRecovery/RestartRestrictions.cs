@@ -33,6 +33,10 @@ namespace Tekla.RestartRecovery
         /// <summary>
         /// The application should not be restarted when the system reboots.
         /// </summary>
-        NotOnReboot = 0x08
+        NotOnReboot = 0x08,
+
+        NoReboot = NotOnReboot,
+
+        NotOnInstallation = NotOnPatch
     }
 }

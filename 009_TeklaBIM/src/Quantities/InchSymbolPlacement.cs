@@ -5,5 +5,6 @@ namespace Tekla.BIM.Quantities {
 	public enum InchSymbolPlacement {
 		AfterInches,
 		AfterFractions,
+		BeforeFractions,
 	}
 }

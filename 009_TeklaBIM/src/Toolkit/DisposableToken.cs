@@ -1,4 +1,4 @@
-namespace Tekla.BIM.Toolkit {
+namespace Tekla {
 	using System;
 
 	/// <summary>

@@ -50,19 +50,6 @@ namespace Tekla.BIM.Toolkit
         /// </summary>
         private static readonly ConcurrentDictionary<Type, XmlSerializer> Serializers = new ConcurrentDictionary<Type, XmlSerializer>();
 
-        /// <summary>
-        /// This single Reset args instance is shared by every collection-changed raise.
-        /// </summary>
-        private static readonly NotifyCollectionChangedEventArgs Reset =
-            new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset);
-
-        /// <summary>
-        /// This is the per-name cache of change event args. It grows by one entry for each distinct
-        /// property name that is raised.
-        /// </summary>
-        private static readonly ConcurrentDictionary<string, PropertyChangedEventArgs> PropertyChangedEventArgs =
-            new ConcurrentDictionary<string, PropertyChangedEventArgs>();
-
         #endregion
 
         #region Structs
@@ -952,26 +939,6 @@ namespace Tekla.BIM.Toolkit
             // The value is read before removal so that it can be returned. If the key is absent,
             // removedValue is the default value and Remove is not attempted.
             return dictionary.TryGetValue(key, out removedValue) && dictionary.Remove(key);
-        }
-
-        /// <summary>
-        /// Removes the specified number of elements from the
-        /// <see cref="Stack{T}">stack</see>.
-        /// </summary>
-        /// <typeparam name="T">
-        /// The type of elements in the <see cref="Stack{T}"/>.
-        /// </typeparam>
-        /// <param name="stack">The <see cref="Stack{T}"/> to remove elements from.</param>
-        /// <param name="count">The number of elements to remove from the <see cref="Stack{T}"/>.</param>
-        public static void Discard<T>(this Stack<T> stack, int count)
-        {
-            // Discarding more elements than the stack holds just empties it. A count of zero or
-            // less removes nothing.
-            while (count > 0 && stack.Count > 0)
-            {
-                stack.Pop();
-                --count;
-            }
         }
 
         /// <summary>
@@ -2055,51 +2022,7 @@ namespace Tekla.BIM.Toolkit
         /// </param>
         public static void Raise(this EventHandler eventHandler, object sender)
         {
-            Raise(eventHandler, sender, EventArgs.Empty);
-        }
-
-        /// <summary>
-        /// Raises the delegate from sender with specified event arguments.
-        /// </summary>
-        /// <param name="eventHandler">
-        /// The delegate to raise.
-        /// </param>
-        /// <param name="sender">
-        /// The sender of the event.
-        /// </param>
-        /// <param name="eventArgs">
-        /// The event data.
-        /// </param>
-        public static void Raise(this EventHandler eventHandler, object sender, EventArgs eventArgs)
-        {
-            // No handler attached means nothing happens, so callers need no null check.
-            if (eventHandler != null)
-            {
-                eventHandler(sender, eventArgs);
-            }
-        }
-
-        /// <summary>
-        /// Raises the delegate from sender with specified event arguments.
-        /// </summary>
-        /// <typeparam name="TEventArgs">
-        /// The event arguments type.
-        /// </typeparam>
-        /// <param name="eventHandler">
-        /// The delegate to raise.
-        /// </param>
-        /// <param name="sender">
-        /// The sender of the event.
-        /// </param>
-        /// <param name="eventArgs">
-        /// The event data.
-        /// </param>
-        public static void Raise<TEventArgs>(this EventHandler<TEventArgs> eventHandler, object sender, TEventArgs eventArgs) where TEventArgs : EventArgs
-        {
-            if (eventHandler != null)
-            {
-                eventHandler(sender, eventArgs);
-            }
+            RaiseExtensions.Raise(eventHandler, sender, EventArgs.Empty);
         }
 
         /// <summary>
@@ -2131,59 +2054,6 @@ namespace Tekla.BIM.Toolkit
                 eventHandler(sender, eventArgsFactory());
             }
         }
-        #endregion
-
-        #region Methods - PropertyChangedEventHandler specific
-
-        /// <summary>
-        /// Raises the specified event handler for property change.
-        /// </summary>
-        /// <param name="eventHandler">
-        /// The event handler to raise.
-        /// </param>
-        /// <param name="sender">
-        /// The sender of the event.
-        /// </param>
-        /// <param name="propertyName">
-        /// The name of the changed property.
-        /// </param>
-        /// <exception cref="ArgumentNullException">
-        /// <paramref name="propertyName"/> is <c>null</c>.
-        /// </exception>
-        public static void Raise(this PropertyChangedEventHandler eventHandler, object sender, string propertyName)
-        {
-            if (propertyName == null)
-            {
-                throw new ArgumentNullException("propertyName");
-            }
-
-            if (eventHandler != null)
-            {
-                // One PropertyChangedEventArgs is cached per property name and shared across all
-                // raises and senders, so handlers must not rely on getting a fresh instance.
-                eventHandler(sender, PropertyChangedEventArgs.GetOrAdd(propertyName, name => new PropertyChangedEventArgs(name)));
-            }
-        }
-
-        /// <summary>
-        /// Raises the specified event handler for collection change.
-        /// </summary>
-        /// <param name="eventHandler">
-        /// The event handler to raise.
-        /// </param>
-        /// <param name="sender">
-        /// The sender of the event.
-        /// </param>
-        public static void Raise(this NotifyCollectionChangedEventHandler eventHandler, object sender)
-        {
-            if (eventHandler != null)
-            {
-                // Every raise reports a Reset, so handlers must reread the whole collection rather
-                // than expect item details.
-                eventHandler(sender, Reset);
-            }
-        }
-
         #endregion
 
         #region Methods - Read only interface conversion methods

@@ -35,7 +35,7 @@ namespace Tekla.BIM.Toolkit {
 							if (reader.IsEmptyElement) {
 								// A self-closing entry reads back as a null value, and WriteXml
 								// writes null values that way.
-								this.TryAdd(key, null);
+								this.TryAdd(key, (string)null);
 							} else {
 								this.TryAdd(key, reader.ReadString());
 								reader.ReadEndElement();

@@ -78,7 +78,7 @@ namespace Tekla
         {
             if (eventHandler != null)
             {
-                eventHandler(sender, e);
+                eventHandler.Invoke(sender, e);
             }
         }
 
@@ -90,7 +90,7 @@ namespace Tekla
         {
             if (eventHandler != null)
             {
-                eventHandler(sender, e);
+                eventHandler.Invoke(sender, e);
             }
         }
 

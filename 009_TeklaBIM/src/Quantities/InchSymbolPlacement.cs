@@ -5,6 +5,6 @@ namespace Tekla.BIM.Quantities {
 	public enum InchSymbolPlacement {
 		AfterInches,
 		AfterFractions,
-		BeforeFractions,
+		BeforeFractions = AfterInches,
 	}
 }

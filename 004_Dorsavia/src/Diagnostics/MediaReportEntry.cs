@@ -1,6 +1,4 @@
 using System;
-using Dorsavia.ObjectModel.Client.Internal;
-using Dorsavia.ObjectModel.Internal;
 using Dorsavia.Types;
 
 namespace Dorsavia.Diagnostics

@@ -1,5 +1,3 @@
-using Dorsavia.ObjectModel.Client.Internal;
-using Dorsavia.ObjectModel.Internal;
 using Dorsavia.Types;
 
 namespace Dorsavia.Diagnostics

@@ -1,6 +1,5 @@
 using Microsoft.Win32;
 
-using Dorsavia.Exceptions;
 
 namespace Dorsavia.Installation
 {

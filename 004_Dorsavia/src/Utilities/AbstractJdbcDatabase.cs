@@ -1,4 +1,3 @@
-using Dorsavia.Exceptions;
 using Dorsavia.Patterns;
 using Dorsavia.Patterns.DataProvider;
 using Dorsavia.Types;

@@ -5,7 +5,6 @@ using System.Text;
 using System.Threading;
 using Dorsavia.Diagnostics;
 using Dorsavia.Commands;
-using Dorsavia.ServerInterface.Types;
 using Dorsavia.Utilities;
 
 namespace Dorsavia.ServerInterface.Command

@@ -1,7 +1,6 @@
 namespace Tekla.ArrowheadOnline.Client.Commands
 {
 	using Dorsavia.ObjectModel;
-	using Dorsavia.Patterns.ProgressMonitor;
 	using Dorsavia.Patterns;
 	using Dorsavia.ServerInterface.Command;
 	using Dorsavia.Types;

@@ -35,8 +35,7 @@ namespace Tekla.Network.Services
 
         public string CheckForUpdate()
         {
-            // A missing network endpoint yields a response with no matching result, so this then
-            // returns null, not an exception.
+            // A result of another type (or none) gives null, not an exception.
             Response response = Call(Installation.FetchLatestAvailableClientVersion);
 
             var result =

@@ -34,8 +34,6 @@ namespace Tekla.Network.Services
 
             Call(() => User.Login(username, password, storeCredentials));
 
-            // Call swallows a missing endpoint and returns without an exception. In that case this
-            // can still be null.
             return User.LoggedInProfile;
         }
 

@@ -13,18 +13,17 @@ namespace Tekla.Network.Services
         public int NumberOfStartUps { get; set; }
 
         /// <summary>
-        /// Shared instance. Calling ConsumeStartUp on it changes the shared state for every later
-        /// user of it.
+        /// A new instance on each read, so consuming a start-up on it changes no other user's count.
         /// </summary>
-        public static readonly EvaluationStatus FreshInstallation = new EvaluationStatus
+        public static EvaluationStatus FreshInstallation => new EvaluationStatus
         {
             NumberOfStartUps = 0
         };
 
         /// <summary>
-        /// Shared instance with a count of 11, one past the allowed limit.
+        /// A new instance with a count of 11, one past the allowed limit.
         /// </summary>
-        public static readonly EvaluationStatus ExpiredEvaluation = new EvaluationStatus
+        public static EvaluationStatus ExpiredEvaluation => new EvaluationStatus
         {
             NumberOfStartUps = AllowedStartUps + 1
         };

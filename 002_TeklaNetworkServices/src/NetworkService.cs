@@ -48,7 +48,7 @@ namespace Tekla.Network.Services
             {
                 DebugOutput.WriteLine(this, "No network connectivity: {0}", ex.Message);
 
-                return new Response("InternalServerError");
+                throw new NetworkServiceException(ex.Message, null, Response.StatusCodeServerErrorInternalServerError, ex);
             }
             catch (Exception ex)
             {

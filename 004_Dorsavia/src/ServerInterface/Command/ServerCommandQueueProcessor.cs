@@ -83,7 +83,7 @@ namespace Dorsavia.ServerInterface.Command
         {
             String retval = null;
             Object value = ReflectionUtilities.GetEntryAssemblyAttribute(typeof(AssemblyCompanyAttribute));
-            retval = (value != null) ? value.ToString() : null;
+            retval = (value != null) ? ((AssemblyCompanyAttribute)value).Company : null;
             return retval;
         }
 
@@ -99,7 +99,7 @@ namespace Dorsavia.ServerInterface.Command
         {
             String retval = null;
             Object value = ReflectionUtilities.GetEntryAssemblyAttribute(typeof(AssemblyProductAttribute));
-            retval = (value != null) ? value.ToString() : null;
+            retval = (value != null) ? ((AssemblyProductAttribute)value).Product : null;
             return retval;
         }
 

@@ -5,7 +5,6 @@ using System.Text;
 using System.Threading;
 using Dorsavia.Diagnostics;
 using Dorsavia.Commands;
-using Dorsavia.ServerInterface.Types;
 using Dorsavia.Utilities;
 
 namespace Dorsavia.ServerInterface.Command
@@ -84,7 +83,7 @@ namespace Dorsavia.ServerInterface.Command
         {
             String retval = null;
             Object value = ReflectionUtilities.GetEntryAssemblyAttribute(typeof(AssemblyCompanyAttribute));
-            retval = (value != null) ? value.ToString() : null;
+            retval = (value != null) ? ((AssemblyCompanyAttribute)value).Company : null;
             return retval;
         }
 
@@ -100,7 +99,7 @@ namespace Dorsavia.ServerInterface.Command
         {
             String retval = null;
             Object value = ReflectionUtilities.GetEntryAssemblyAttribute(typeof(AssemblyProductAttribute));
-            retval = (value != null) ? value.ToString() : null;
+            retval = (value != null) ? ((AssemblyProductAttribute)value).Product : null;
             return retval;
         }
 

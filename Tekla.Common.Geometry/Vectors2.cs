@@ -148,6 +148,11 @@ namespace Tekla.Common.Geometry
             get { return y; }
         }
 
+        public double Dot(Vector2 other)
+        {
+            return (x * other.X) + (y * other.Y);
+        }
+
         /// <summary>The direction turned a quarter counterclockwise.</summary>
         public UnitVector2 Perpendicular()
         {

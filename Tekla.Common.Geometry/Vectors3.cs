@@ -61,6 +61,12 @@ namespace Tekla.Common.Geometry
             return new Vector3((Y * other.Z) - (Z * other.Y), (Z * other.X) - (X * other.Z), (X * other.Y) - (Y * other.X));
         }
 
+        /// <summary>The normalized cross product; throws for parallel vectors.</summary>
+        public UnitVector3 UnitCross(Vector3 other)
+        {
+            return Cross(other).GetNormalized();
+        }
+
         /// <summary>Returns the direction of this vector; a zero or non-finite vector has none and throws.</summary>
         public UnitVector3 GetNormalized()
         {

@@ -329,14 +329,14 @@ namespace Tekla.Reviewer.Services
                     // on the next tick.
                     switch (referenceFile.ProgressStatus)
                     {
-                        case ProgressStatus.Downloading:
+                        case ProgressStatus.Caching:
                         case ProgressStatus.Loading:
                             {
                                 this.LoadingProgress.Raise(this, new ReferenceFileModelFileEventArgs(referenceFile, modelFile));
 
                                 break;
                             }
-                        case ProgressStatus.Ready:
+                        case ProgressStatus.Loaded:
                             {
                                 // The reference file stays mapped so Remove or Clear can unload it
                                 // later.
@@ -347,7 +347,7 @@ namespace Tekla.Reviewer.Services
 
                                 break;
                             }
-                        case ProgressStatus.LoadingFailed:
+                        case ProgressStatus.Failed:
                             {
                                 try
                                 {
@@ -367,7 +367,7 @@ namespace Tekla.Reviewer.Services
 
                                 break;
                             }
-                        case ProgressStatus.Cancelled:
+                        case ProgressStatus.Canceled:
                             {
                                 try
                                 {

@@ -106,9 +106,9 @@ namespace Tekla.Reviewer.Services.Importers
             throw new ImportException(new ActiveProjectException(Projects.ActiveProject, originProject));
 
 			foreach (var bcfTopic in topics)
-				ImportBcfTopicToProject(bcfTopic, project);
+				ImportBcfTopicToProject(bcfTopic, originProject);
 
-			return project;
+			return originProject;
 		}
 
         private Project OriginatingProject(IEnumerable<BcfTopic> topics)
@@ -353,7 +353,7 @@ namespace Tekla.Reviewer.Services.Importers
 				   select new ClipPlane
 				   {
 					   Direction = ToUnitVector( plane.Direction ),
-					   Location = ToVector3( plane.Location )
+					   Position = ToVector3( plane.Location )
 				   };
 		}
 
@@ -378,7 +378,7 @@ namespace Tekla.Reviewer.Services.Importers
 			{
 				ProjectionType = projectionType,
 				Location = location,
-				Up = up,
+				VectorUp = up,
 				Direction = direction,
 				ViewScale = viewScale
 			};

@@ -10,7 +10,7 @@ namespace Tekla.Reviewer.MeasurementGraphics
     /// </summary>
     public interface IMeasurementGraphicsFactory
     {
-        MarkupEntity CreateGraphics(PickResult startPick, PickResult endPick, MeasurementGraphicsState state, LengthUnit unitType, string format);
+        MarkupEntity CreateGraphics(PickResult startPick, PickResult endPick, MeasurementGraphicsState state, LengthUnit unitType, string format = null);
         /// <summary>
         /// Returns false when no measurement can be derived for the picks.
         /// </summary>

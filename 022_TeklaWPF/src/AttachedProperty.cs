@@ -16,15 +16,15 @@ namespace Tekla.WPF
         /// <param name="name">Specifies the name of the dependency property.</param>
         /// <param name="ownerType">Specifies the owner type that is registering the dependency property.</param>
         /// <param name="defaultValue">Specifies the starting value of the dependency property.</param>
-        /// <param name="valueChangedCallback">Specifies a delegate that is to be called when the value of the dependency property changes.</param>
+        /// <param name="action">Specifies a delegate that is to be called when the value of the dependency property changes.</param>
         /// <returns>Returns an identifier used to set or get the value of the dependency property.</returns>
         public static DependencyProperty Register<TElement, TPropertyValue>(
-            string name, Type ownerType, TPropertyValue defaultValue, Action<TElement, TPropertyValue> valueChangedCallback = null)
+            string name, Type ownerType, TPropertyValue defaultValue = default(TPropertyValue), Action<TElement, TPropertyValue> action = null)
             where TElement : DependencyObject
         {
             // With no callback, plain metadata is used; otherwise the callback is wrapped so it
             // sees typed values.
-            var metadata = valueChangedCallback is null
+            var metadata = action is null
                 ? new UIPropertyMetadata(defaultValue)
                 : new UIPropertyMetadata(defaultValue, (d, e) =>
                 {
@@ -32,7 +32,7 @@ namespace Tekla.WPF
                     // value is null or of another type. Clearing a property therefore never calls
                     // back, and handlers attached earlier stay attached.
                     if (d is TElement && e.NewValue is TPropertyValue)
-                        valueChangedCallback((TElement)d, (TPropertyValue)e.NewValue);
+                        action((TElement)d, (TPropertyValue)e.NewValue);
                 });
             // The property value type comes from TPropertyValue and never from the default value.
             return DependencyProperty.RegisterAttached(name, typeof(TPropertyValue), ownerType, metadata);

@@ -326,6 +326,19 @@ namespace Tekla.WPF
             }
         }
 
+        /// <summary>
+        /// Raises PropertyChanged for the property named by a lambda such as <c>() => Count</c>;
+        /// the object the property is read from is the sender.
+        /// </summary>
+        public static void Raise<T>(this PropertyChangedEventHandler eventHandler, System.Linq.Expressions.Expression<Func<T>> property)
+        {
+            var member = (System.Linq.Expressions.MemberExpression)property.Body;
+            if (eventHandler != null)
+            {
+                eventHandler(((System.Linq.Expressions.ConstantExpression)member.Expression).Value, new PropertyChangedEventArgs(member.Member.Name));
+            }
+        }
+
         public static void RaiseReset(this NotifyCollectionChangedEventHandler eventHandler, object sender)
         {
             if (eventHandler != null)

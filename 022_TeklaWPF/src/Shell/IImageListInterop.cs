@@ -4,7 +4,6 @@ namespace Tekla.WPF.Shell
     using System.Text;
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
-    using Shell;
 
     #region interop defines
 

@@ -8,7 +8,6 @@ namespace Tekla.WPF.Shell
    using System.Linq;
    using System.Runtime.InteropServices;
    using System.Text;
-   using Shell;
    using Tekla.Core;
 
    /// <summary>

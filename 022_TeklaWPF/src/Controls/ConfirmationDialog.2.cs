@@ -24,6 +24,12 @@ namespace Tekla.WPF.Controls
         /// Yes, YesToAll, No, NoToAll and Cancel
         /// </summary>
         YesNoAllCancel,
+
+        /// <summary>
+        /// Same as <see cref="Ok"/> and <see cref="OkCancel"/>
+        /// </summary>
+        OK = Ok,
+        OKCancel = OkCancel,
     }
 
     /// <summary>
@@ -59,6 +65,11 @@ namespace Tekla.WPF.Controls
         /// <summary>
         /// No to all return value
         /// </summary>
-        NoToAll
+        NoToAll,
+
+        /// <summary>
+        /// The OK button's result, which is <see cref="Yes"/>
+        /// </summary>
+        OK = Yes
     }
 }

@@ -158,7 +158,7 @@ namespace Tekla.WPF.Controls
                         SetStyle( "ConfirmationDialogYesNoStyle", "/Tekla.WPF;component/Themes/Generic/ConfirmationDialogYesNo.xaml" );
                         break;
                     case ConfirmationDialogButtons.YesNoAllCancel:
-                        SetStyle( "ConfirmationDialogYesNoAllStyle", "Tekla.WPF;component/Themes/Generic/ConfirmationDialogYesNoAll.xaml" );
+                        SetStyle( "ConfirmationDialogYesNoAllStyle", "/Tekla.WPF;component/Themes/Generic/ConfirmationDialogYesNoAll.xaml" );
                         break;
                     // Covers OkCancel and any value not listed above.
                     default:

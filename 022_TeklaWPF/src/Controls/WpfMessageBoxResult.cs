@@ -38,6 +38,11 @@ namespace Tekla.WPF.Controls
         /// <summary>
         /// No to all value
         /// </summary>
-        NoToAll
+        NoToAll,
+
+        /// <summary>
+        /// Same as <see cref="Ok"/>
+        /// </summary>
+        OK = Ok
     }
 }

@@ -62,8 +62,14 @@ namespace Tekla.WPF.Composition
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = false, Inherited = false)]
     public class StartupMethodAttribute : ExportAttribute
     {
+        /// <summary>
+        /// MEF names a delegate contract by its signature, which startup and shutdown methods
+        /// share, so each gets a name of its own.
+        /// </summary>
+        public const string ContractName = "Tekla.WPF.Composition.StartupMethod";
+
         public StartupMethodAttribute()
-            : base(typeof(StartupMethod))
+            : base(ContractName, typeof(StartupMethod))
         {
         }
     }
@@ -74,8 +80,10 @@ namespace Tekla.WPF.Composition
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = false, Inherited = false)]
     public class ShutdownMethodAttribute : ExportAttribute
     {
+        public const string ContractName = "Tekla.WPF.Composition.ShutdownMethod";
+
         public ShutdownMethodAttribute()
-            : base(typeof(ShutdownMethod))
+            : base(ContractName, typeof(ShutdownMethod))
         {
         }
     }
@@ -87,7 +95,7 @@ namespace Tekla.WPF.Composition
     public class ImportStartupMethodsAttribute : ImportManyAttribute
     {
         public ImportStartupMethodsAttribute()
-            : base(typeof(StartupMethod))
+            : base(StartupMethodAttribute.ContractName, typeof(StartupMethod))
         {
         }
     }
@@ -99,7 +107,7 @@ namespace Tekla.WPF.Composition
     public class ImportShutdownMethodsAttribute : ImportManyAttribute
     {
         public ImportShutdownMethodsAttribute()
-            : base(typeof(ShutdownMethod))
+            : base(ShutdownMethodAttribute.ContractName, typeof(ShutdownMethod))
         {
         }
     }

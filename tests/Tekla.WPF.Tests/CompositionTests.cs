@@ -16,7 +16,10 @@ namespace Tekla.WPF.Tests
     [Export]
     public class Handlers
     {
+        public static int Created;
         public readonly List<string> Calls = new List<string>();
+
+        public Handlers() { Created++; }
 
         [CommandHandler("Remove")]
         public void RemoveSelected() { Calls.Add("none"); }
@@ -109,6 +112,9 @@ namespace Tekla.WPF.Tests
         [Fact]
         public void MissingHandlerIsReportedAndHandlerErrorsReachTheCaller()
         {
+            var created = Handlers.Created;
+            Assert.True(CommandRouter.CanExecute(container, "Remove", null, new Item()));
+            Assert.Equal(created, Handlers.Created);
             Assert.False(CommandRouter.CanExecute(container, "Remove", typeof(string), "x"));
             Assert.False(CommandRouter.Execute(container, "Unknown", null, null));
             Assert.Equal("missing Unknown", container.GetExportedValue<Observer>().Log.Last());

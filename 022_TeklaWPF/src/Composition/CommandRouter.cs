@@ -24,35 +24,22 @@ namespace Tekla.WPF.Composition
         /// </summary>
         public static Delegate FindHandler(ExportProvider container, string name, Type parameterType, object parameter)
         {
-            if (container == null || string.IsNullOrEmpty(name))
+            Type handlerType;
+            var export = FindExport(container, name, parameterType, parameter, out handlerType);
+            if (export == null)
                 return null;
 
-            var exports = container.GetExports(new ContractBasedImportDefinition(
-                name, null, null, ImportCardinality.ZeroOrMore, false, false, CreationPolicy.Any)).ToList();
-
-            foreach (var type in GetCandidateTypes(parameterType, parameter))
-            {
-                var handlerType = CommandHandlerAttribute.GetHandlerType(type);
-                var identity = AttributedModelServices.GetTypeIdentity(handlerType);
-                var export = exports.FirstOrDefault(e =>
-                {
-                    object exportIdentity;
-                    return e.Metadata.TryGetValue(CompositionConstants.ExportTypeIdentityMetadataName, out exportIdentity) && identity.Equals(exportIdentity);
-                });
-
-                if (export != null)
-                {
-                    var exportedDelegate = export.Value as ExportedDelegate;
-                    return exportedDelegate != null ? exportedDelegate.CreateDelegate(handlerType) : export.Value as Delegate;
-                }
-            }
-
-            return null;
+            var exportedDelegate = export.Value as ExportedDelegate;
+            return exportedDelegate != null ? exportedDelegate.CreateDelegate(handlerType) : export.Value as Delegate;
         }
 
+        /// <summary>
+        /// True when a handler exists; its part is not created for this.
+        /// </summary>
         public static bool CanExecute(ExportProvider container, string name, Type parameterType, object parameter)
         {
-            return FindHandler(container, name, parameterType, parameter) != null;
+            Type handlerType;
+            return FindExport(container, name, parameterType, parameter, out handlerType) != null;
         }
 
         /// <summary>
@@ -94,6 +81,32 @@ namespace Tekla.WPF.Composition
 
             observers.ForEach(o => o.Executed(name, parameterType, parameter));
             return true;
+        }
+
+        private static Export FindExport(ExportProvider container, string name, Type parameterType, object parameter, out Type handlerType)
+        {
+            handlerType = null;
+            if (container == null || string.IsNullOrEmpty(name))
+                return null;
+
+            var exports = container.GetExports(new ContractBasedImportDefinition(
+                name, null, null, ImportCardinality.ZeroOrMore, false, false, CreationPolicy.Any)).ToList();
+
+            foreach (var type in GetCandidateTypes(parameterType, parameter))
+            {
+                handlerType = CommandHandlerAttribute.GetHandlerType(type);
+                var identity = AttributedModelServices.GetTypeIdentity(handlerType);
+                var export = exports.FirstOrDefault(e =>
+                {
+                    object exportIdentity;
+                    return e.Metadata.TryGetValue(CompositionConstants.ExportTypeIdentityMetadataName, out exportIdentity) && identity.Equals(exportIdentity);
+                });
+
+                if (export != null)
+                    return export;
+            }
+
+            return null;
         }
 
         private static IEnumerable<Type> GetCandidateTypes(Type parameterType, object parameter)

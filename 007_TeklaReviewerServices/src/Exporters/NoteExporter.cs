@@ -245,9 +245,9 @@ namespace Tekla.Reviewer.Services.Exporters
       return comments;
     }
 
-    private static void UpdateTopicVisualizationInfo(Camera camera, VisualizationInfo topicVisualizationInfo)
+    private static void UpdateTopicVisualizationInfo(ICamera camera, VisualizationInfo topicVisualizationInfo)
     {
-      if (camera.ProjectionType == ProjectionType.Orthogonal)
+      if (camera.ProjectionType == ProjectionType.Orthographic)
       {
         topicVisualizationInfo.OrthogonalCamera = new OrthogonalCamera
         {
@@ -257,7 +257,7 @@ namespace Tekla.Reviewer.Services.Exporters
         };
 
         CopyUnitVector3ToDirection(topicVisualizationInfo.OrthogonalCamera.CameraDirection, camera.Direction);
-        CopyUnitVector3ToDirection(topicVisualizationInfo.OrthogonalCamera.CameraUpVector, camera.VectorUp);
+        CopyUnitVector3ToDirection(topicVisualizationInfo.OrthogonalCamera.CameraUpVector, camera.Up);
         CopyVector3ToPoint(topicVisualizationInfo.OrthogonalCamera.CameraViewPoint, camera.Location);
         topicVisualizationInfo.OrthogonalCamera.ViewToWorldScale = camera.ViewScale;
       }
@@ -271,7 +271,7 @@ namespace Tekla.Reviewer.Services.Exporters
         };
 
         CopyUnitVector3ToDirection(topicVisualizationInfo.PerspectiveCamera.CameraDirection, camera.Direction);
-        CopyUnitVector3ToDirection(topicVisualizationInfo.PerspectiveCamera.CameraUpVector, camera.VectorUp);
+        CopyUnitVector3ToDirection(topicVisualizationInfo.PerspectiveCamera.CameraUpVector, camera.Up);
         CopyVector3ToPoint(topicVisualizationInfo.PerspectiveCamera.CameraViewPoint, camera.Location);
         topicVisualizationInfo.PerspectiveCamera.FieldOfView = camera.ViewAngle;
       }
@@ -296,7 +296,7 @@ namespace Tekla.Reviewer.Services.Exporters
         var clippingPlane = new ClippingPlane { Direction = new Direction(), Location = new Point() };
 
         CopyUnitVector3ToDirection(clippingPlane.Direction, clipPlane.Direction);
-        CopyVector3ToPoint(clippingPlane.Location, clipPlane.Position);
+        CopyVector3ToPoint(clippingPlane.Location, clipPlane.Location);
 
         clippingPlanes.Add(clippingPlane);
       }

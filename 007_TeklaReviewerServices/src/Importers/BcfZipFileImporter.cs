@@ -353,7 +353,7 @@ namespace Tekla.Reviewer.Services.Importers
 				   select new ClipPlane
 				   {
 					   Direction = ToUnitVector( plane.Direction ),
-					   Position = ToVector3( plane.Location )
+					   Location = ToVector3( plane.Location )
 				   };
 		}
 
@@ -378,7 +378,7 @@ namespace Tekla.Reviewer.Services.Importers
 			{
 				ProjectionType = projectionType,
 				Location = location,
-				VectorUp = up,
+				Up = up,
 				Direction = direction,
 				ViewScale = viewScale
 			};

@@ -13,14 +13,14 @@ namespace Tekla.Reviewer.Services.MeasurementGraphics.Providers
     internal sealed class MeasurementGraphicsEdgeEdge : MeasurementGraphicsProvider
     {
         public MeasurementGraphicsEdgeEdge()
-            : base(PickTypes.LineSegment, PickTypes.LineSegment)
+            : base(PickTypes.LineSegments, PickTypes.LineSegments)
         {
         }
 
         public override bool CanCreateGraphics(PickResult startPick, PickResult endPick)
         {
             // Both picks must carry the Edge flag, so LineSegment.Value can be read below.
-            return base.CanCreateGraphics(startPick, endPick) && startPick.Type.HasFlag(PickResultTypes.Edge) && endPick.Type.HasFlag(PickResultTypes.Edge);
+            return base.CanCreateGraphics(startPick, endPick) && startPick.Type.HasFlag(PickResultTypes.LineSegment) && endPick.Type.HasFlag(PickResultTypes.LineSegment);
         }
 
         public override bool GetMeasurementPoints(PickResult startPick, PickResult endPick, out Vector3 measureStart, out Vector3 measureEnd)

@@ -13,13 +13,13 @@ namespace Tekla.Reviewer.Services.MeasurementGraphics.Providers
     internal sealed class MeasurementGraphicsEdgeFace : MeasurementGraphicsProvider
     {
         public MeasurementGraphicsEdgeFace()
-            : base(PickTypes.LineSegment, PickTypes.Plane)
+            : base(PickTypes.LineSegments, PickTypes.Planes)
         {
         }
 
         public override bool CanCreateGraphics(PickResult startPick, PickResult endPick)
         {
-            return base.CanCreateGraphics(startPick, endPick) && startPick.Type.HasFlag(PickResultTypes.Edge) && endPick.Type.HasFlag(PickResultTypes.Face);
+            return base.CanCreateGraphics(startPick, endPick) && startPick.Type.HasFlag(PickResultTypes.LineSegment) && endPick.Type.HasFlag(PickResultTypes.Plane);
         }
 
         public override bool GetMeasurementPoints(PickResult startPick, PickResult endPick, out Vector3 measureStart, out Vector3 measureEnd)

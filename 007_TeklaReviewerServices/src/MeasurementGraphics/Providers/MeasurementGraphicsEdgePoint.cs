@@ -14,19 +14,19 @@ namespace Tekla.Reviewer.Services.MeasurementGraphics.Providers
     internal sealed class MeasurementGraphicsEdgePoint : MeasurementGraphicsProvider
     {
         public MeasurementGraphicsEdgePoint()
-            : base(PickTypes.EDGE, PickTypes.PROJECTED_POINT | PickTypes.POINT | PickTypes.EDGE_POINT | PickTypes.SURFACE_POINT)
+            : base(PickTypes.Edges, PickTypes.Points)
         { }
 
         /// <summary>
         /// The end pick must carry a point but not a plane, and a projected point is refused even
-        /// though the constructor lists PROJECTED_POINT.
+        /// though the constructor lists mouse points.
         /// </summary>
         public override bool CanCreateGraphics(PickResult startPick, PickResult endPick)
         {
             return base.CanCreateGraphics(startPick, endPick)
                 && startPick.Type.HasFlag(PickResultTypes.LineSegment)
                 && endPick.Type.HasFlag(PickResultTypes.Point)
-                && !endPick.PointType.HasFlag(PickResultPointType.Projected)
+                && !endPick.PointType.HasFlag(PickResultPointType.MousePoint)
                 && !endPick.Type.HasFlag(PickResultTypes.Plane);
         }
 

@@ -14,7 +14,7 @@ namespace Tekla.Reviewer.Services.MeasurementGraphics.Providers
     internal sealed class MeasurementGraphicsFaceEdge : MeasurementGraphicsProvider
     {
         public MeasurementGraphicsFaceEdge()
-            : base(PickTypes.SURFACE, PickTypes.EDGE)
+            : base(PickTypes.Faces, PickTypes.Edges)
         { }
 
         public override bool CanCreateGraphics(PickResult startPick, PickResult endPick)

@@ -14,7 +14,7 @@ namespace Tekla.Reviewer.Services.MeasurementGraphics.Providers
     internal sealed class MeasurementGraphicsFaceFace : MeasurementGraphicsProvider
     {
         public MeasurementGraphicsFaceFace()
-            : base(PickTypes.SURFACE, PickTypes.SURFACE)
+            : base(PickTypes.Faces, PickTypes.Faces)
         { }
 
         public override bool CanCreateGraphics(PickResult startPick, PickResult endPick)

@@ -14,7 +14,7 @@ namespace Tekla.Reviewer.Services.MeasurementGraphics.Providers
     internal sealed class MeasurementGraphicsFacePoint : MeasurementGraphicsProvider
     {
         public MeasurementGraphicsFacePoint()
-            : base(PickTypes.SURFACE, (PickTypes.PROJECTED_POINT | PickTypes.POINT | PickTypes.EDGE_POINT | PickTypes.SURFACE_POINT))
+            : base(PickTypes.Faces, PickTypes.Points)
         { }
 
         public override bool CanCreateGraphics(PickResult startPick, PickResult endPick)

@@ -14,7 +14,7 @@ namespace Tekla.Reviewer.Services.MeasurementGraphics.Providers
     internal sealed class MeasurementGraphicsPointEdge : MeasurementGraphicsProvider
     {
         public MeasurementGraphicsPointEdge()
-            : base((PickTypes.POINT | PickTypes.EDGE_POINT | PickTypes.SURFACE_POINT), PickTypes.EDGE)
+            : base(PickTypes.GeometryPoints, PickTypes.Edges)
         { }
 
         public override bool CanCreateGraphics(PickResult startPick, PickResult endPick)

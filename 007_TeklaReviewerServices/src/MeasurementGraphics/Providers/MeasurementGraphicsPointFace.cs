@@ -14,7 +14,7 @@ namespace Tekla.Reviewer.Services.MeasurementGraphics.Providers
     internal sealed class MeasurementGraphicsPointFace : MeasurementGraphicsProvider
     {
         public MeasurementGraphicsPointFace()
-            : base(PickTypes.POINT | PickTypes.EDGE_POINT | PickTypes.SURFACE_POINT, PickTypes.SURFACE)
+            : base(PickTypes.GeometryPoints, PickTypes.Faces)
         { }
 
         public override bool CanCreateGraphics(PickResult startPick, PickResult endPick)

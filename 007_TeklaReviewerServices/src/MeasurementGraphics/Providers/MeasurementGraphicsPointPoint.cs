@@ -16,7 +16,7 @@ namespace Tekla.Reviewer.Services.MeasurementGraphics.Providers
         /// Only the end pick may be a projected point.
         /// </summary>
         public MeasurementGraphicsPointPoint()
-            : base((PickTypes.POINT | PickTypes.EDGE_POINT | PickTypes.SURFACE_POINT), (PickTypes.PROJECTED_POINT | PickTypes.POINT | PickTypes.EDGE_POINT | PickTypes.SURFACE_POINT))
+            : base(PickTypes.GeometryPoints, PickTypes.Points)
         { }
 
         public override bool CanCreateGraphics(PickResult startPick, PickResult endPick)

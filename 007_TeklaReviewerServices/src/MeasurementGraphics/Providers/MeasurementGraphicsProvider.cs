@@ -75,7 +75,7 @@ namespace Tekla.Reviewer.Services.MeasurementGraphics.Providers
                 var brickGraphics2D = new List<Segment2>(Get2DGraphics(measureStart, measureEnd, state, unitType, format));
                 var brickGraphics3D = new List<Segment3>(Get3DGraphics(measureStart, measureEnd, startPick, endPick, state));
 
-                graphics = new MarkupEntityMultiMaterial();
+                graphics = new MarkupEntityMultiMaterial(null);
 
                 if (brickGraphics2D.Count > 0)
                 {
@@ -101,7 +101,7 @@ namespace Tekla.Reviewer.Services.MeasurementGraphics.Providers
 
                 if (brickGraphics3D.Count > 0)
                 {
-                    graphics = new MarkupEntityMultiMaterial();
+                    graphics = new MarkupEntityMultiMaterial(null);
                     graphics.AddSegments3(brickGraphics3D);
                 }
             }

@@ -76,29 +76,27 @@ namespace Tekla.ModelSharingFoundation.Data
     public ProgressStatus ProgressStatus { 
       get
       {
-        // Failed is the fallback. An interop status that has no case below is reported as Failed
-        // rather than throwing.
+        // Failed is the fallback. A status that has no case below is reported as Failed rather
+        // than throwing.
         ProgressStatus progressStatus =  ProgressStatus.Failed;
-        // The interop enum is mapped by name rather than cast. The public enum's numeric order is
-        // its own, so a numeric cast could give the wrong status.
         switch(InteropReferenceFile.ProgressStatus)
         {
-          case Interop.ProgressStatus.Caching:
+          case ProgressStatus.Caching:
             progressStatus = ProgressStatus.Caching;
             break;
-          case Interop.ProgressStatus.Canceled:
+          case ProgressStatus.Canceled:
             progressStatus = ProgressStatus.Canceled;
             break;
-          case Interop.ProgressStatus.Failed:
+          case ProgressStatus.Failed:
             progressStatus = ProgressStatus.Failed;
             break;
-          case Interop.ProgressStatus.Loaded:
+          case ProgressStatus.Loaded:
             progressStatus = ProgressStatus.Loaded;
             break;
-          case Interop.ProgressStatus.Loading:
+          case ProgressStatus.Loading:
             progressStatus = ProgressStatus.Loading;
             break;
-          case Interop.ProgressStatus.Wait:
+          case ProgressStatus.Wait:
             progressStatus = ProgressStatus.Wait;
             break;
         }
@@ -268,9 +266,9 @@ namespace Tekla.ModelSharingFoundation.Data
     /// Provides mappings between managed ReferenceObject and unmanaged Interopt.ReferenceObjectId. Calls internally
     /// GetReferenceObjects(1). Throws exception if id is not found.
     /// </summary>
-    /// <param name="referenceObjectId">Class Interop.ReferenceObjectId</param>
+    /// <param name="referenceObjectId">Class ReferenceObjectId</param>
     /// <returns>Class ReferenceObject</returns>
-    public ReferenceObject GetReferenceObjectById(Interop.ReferenceObjectId referenceObjectId)
+    public ReferenceObject GetReferenceObjectById(ReferenceObjectId referenceObjectId)
     {
       // Delegates to the interop lookup. An unknown id throws, so use the Try form when the id may
       // be absent.
@@ -282,10 +280,10 @@ namespace Tekla.ModelSharingFoundation.Data
     /// GetReferenceObjectIds(1). If reference object does not 'know' its id, returns empty reference object id. 
     /// </summary>
     /// <param name="referenceObject">Class ReferenceObject</param>
-    /// <returns>Interop.ReferenceObjectId</returns>
-    public Interop.ReferenceObjectId GetReferenceObjectId(ReferenceObject referenceObject)
+    /// <returns>ReferenceObjectId</returns>
+    public ReferenceObjectId GetReferenceObjectId(ReferenceObject referenceObject)
     {
-      // An object without a known id gives Interop.ReferenceObjectId.Empty, not an exception.
+      // An object without a known id gives ReferenceObjectId.Invalid, not an exception.
       return InteropReferenceFile.GetReferenceObjectId(referenceObject);
     }
 
@@ -295,7 +293,7 @@ namespace Tekla.ModelSharingFoundation.Data
     /// </summary>
     /// <param name="referenceObjects">Collection of Class ReferenceObject</param>
     /// <returns>collection of Class ReferenceObject</returns>
-    public IEnumerable<Interop.ReferenceObjectId> GetReferenceObjectIds(IEnumerable<ReferenceObject> referenceObjects)
+    public IEnumerable<ReferenceObjectId> GetReferenceObjectIds(IEnumerable<ReferenceObject> referenceObjects)
     {
       return InteropReferenceFile.GetReferenceObjectIds(referenceObjects);
     }
@@ -306,7 +304,7 @@ namespace Tekla.ModelSharingFoundation.Data
     /// </summary>
     /// <param name="referenceObjectIds">Collection of Class oReferenceObjectId</param>
     /// <returns>collection of Class ReferenceObject</returns>
-    public IEnumerable<ReferenceObject> GetReferenceObjects(IEnumerable<Interop.ReferenceObjectId> referenceObjectIds)
+    public IEnumerable<ReferenceObject> GetReferenceObjects(IEnumerable<ReferenceObjectId> referenceObjectIds)
     {
       return InteropReferenceFile.GetReferenceObjects(referenceObjectIds);
     }
@@ -316,15 +314,14 @@ namespace Tekla.ModelSharingFoundation.Data
     /// GetReferenceObjectIds(1).
     /// </summary>
     /// <param name="referenceObject">Class ReferenceObject</param>
-    /// <param name="referenceObjectId">Out parameter. Class Interop.ReferenceObjectId</param>
+    /// <param name="referenceObjectId">Out parameter. Class ReferenceObjectId</param>
     /// <returns>Bool</returns>
-    public bool TryGetReferenceObjectId(ReferenceObject referenceObject, out Interop.ReferenceObjectId referenceObjectId)
+    public bool TryGetReferenceObjectId(ReferenceObject referenceObject, out ReferenceObjectId referenceObjectId)
     {
-      // Empty is the sentinel for "not found". Because of this, a real id equal to Empty could not
-      // be told apart from a miss.
+      // Invalid is the sentinel for "not found"; no object of a file has the Invalid id.
       referenceObjectId = InteropReferenceFile.TryGetReferenceObjectId(referenceObject);
-      // The out parameter is assigned even on failure, where it holds Empty.
-      return (referenceObjectId == Interop.ReferenceObjectId.Empty ? false : true);
+      // The out parameter is assigned even on failure, where it holds Invalid.
+      return (referenceObjectId == ReferenceObjectId.Invalid ? false : true);
     }
   }
 }

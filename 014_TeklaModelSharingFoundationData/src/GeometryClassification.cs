@@ -256,10 +256,8 @@ namespace Tekla.ModelSharingFoundation.Data
         /// </returns>
         public override int GetHashCode()
         {
-            return this.Volume.GetHashCode()
-                ^ this.BoundingBoxSize.GetHashCode()
-                ^ this.Distances.GetHashCode()
-                ^ this.Centeroid.GetHashCode();
+            // Only the box takes part: it is the one value every non-Invalid Equals compares.
+            return this.BoundingBoxSize.GetHashCode();
         }
 
         /// <summary>

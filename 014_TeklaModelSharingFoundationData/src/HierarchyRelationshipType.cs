@@ -57,6 +57,15 @@ namespace Tekla.ModelSharingFoundation.Data {
 		/// Several kinds of zones are supported, from safety zones over
 		/// construction zones to work zones.
 		/// </summary>
-		IfcZone = 7
+		IfcZone = 7,
+		Undefined = Unknown,
+		ReferenceTo = 8,
+		InstanceOf = 9,
+		InstancePartial = 10,
+		MeshContains = 11,
+		AttachedToAdded = 12,
+		AttachedToRemoved = 13,
+		InstanceGroupToRepresentationInstance = 14,
+		Assembly = IfcElementAssembly
 	}
 }

@@ -14,6 +14,10 @@ namespace Tekla.ModelSharingFoundation.Data {
 		/// <summary>
 		/// Indicates the W direction.
 		/// </summary>
-		W = 2
+		W = 2,
+		Inner = U,
+		Outer = V,
+		Secondary = W,
+		NoAxisType = 3
 	}
 }

@@ -18,6 +18,8 @@ namespace Tekla.ModelSharingFoundation.Data {
 		/// <summary>
 		/// Deleted.
 		/// </summary>
-		Deleted
+		Deleted,
+		None = NoChange,
+		NoAction = 4
 	}
 }

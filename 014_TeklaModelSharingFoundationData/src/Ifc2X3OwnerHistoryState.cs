@@ -26,6 +26,12 @@ namespace Tekla.ModelSharingFoundation.Data {
 		/// <summary>
 		/// Read only, locked.
 		/// </summary>
-		ReadOnlyLocked
+		ReadOnlyLocked,
+		Added = 6,
+		Deleted = 7,
+		Modified = 8,
+		None = 9,
+		NotModified = 10,
+		NoState = Undefined
 	}
 }

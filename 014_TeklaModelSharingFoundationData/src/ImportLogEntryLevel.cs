@@ -22,6 +22,8 @@ namespace Tekla.ModelSharingFoundation.Data {
 		/// <summary>
 		/// Conformance tag.
 		/// </summary>
-		ConformanceTag = 4
+		ConformanceTag = 4,
+		Undefined = 5,
+		Unsupported = 6
 	}
 }

@@ -84,6 +84,26 @@ namespace Tekla.ModelSharingFoundation.Data {
 		/// <summary>
 		/// No error.
 		/// </summary>
-		NoError = 19
+		NoError = 19,
+		BadStreamClass = 20,
+		BadStreamVersion = 21,
+		StreamTooOld = 22,
+		StreamTooNew = 23,
+		InvalidPointer = 24,
+		InvalidColor = 25,
+		InvalidTransparency = 26,
+		InvalidNormal = 27,
+		InvalidLocation = 28,
+		InvalidOrientation = 29,
+		InvalidMaterial = 30,
+		InvalidTexture = 31,
+		InvalidWireNode = 32,
+		InvalidNumber = 33,
+		TrimmedString = 34,
+		IncompleteCache = 35,
+		FacetCacheAbused = 36,
+		InvalidSessionId = 37,
+		InvalidData = 38,
+		Undefined = 39
 	}
 }

@@ -7,8 +7,9 @@ namespace Tekla.ModelSharingFoundation.Data
     /// </summary>
     public sealed class ReferenceObject
     {
-        public ReferenceObject(ReferenceObjectClass referenceObjectClass, AxisAlignedBox3 boundingBox, Box3? orientedBoundingBox, ReferenceObjectGuid referenceObjectGuid, GeometryClassification geometryClassification)
+        public ReferenceObject(ReferenceObjectId referenceObjectId, ReferenceObjectClass referenceObjectClass, AxisAlignedBox3 boundingBox, Box3? orientedBoundingBox, ReferenceObjectGuid referenceObjectGuid, GeometryClassification geometryClassification)
         {
+            ReferenceObjectId = referenceObjectId;
             ReferenceObjectClass = referenceObjectClass;
             BoundingBox = boundingBox;
             OrientedBoundingBox = orientedBoundingBox;
@@ -21,6 +22,11 @@ namespace Tekla.ModelSharingFoundation.Data
         /// equality and dictionary keys.
         /// </summary>
         public ReferenceObjectClass ReferenceObjectClass { get; private set; }
+
+        /// <summary>
+        /// The id of the object in its loaded reference file.
+        /// </summary>
+        public ReferenceObjectId ReferenceObjectId { get; private set; }
 
         public AxisAlignedBox3 BoundingBox { get; private set; }
 

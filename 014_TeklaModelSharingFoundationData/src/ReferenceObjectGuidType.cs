@@ -18,6 +18,17 @@ namespace Tekla.ModelSharingFoundation.Data {
 		/// <summary>
 		/// The DWG GUIDs are created by hashing points in space
 		/// </summary>
-		SpatialHash
+		SpatialHash,
+		/// <summary>
+		/// A plain UUID.
+		/// </summary>
+		UuidGuid,
+		/// <summary>
+		/// IFC GUIDs, written in the compact 22-character form.
+		/// </summary>
+		IfcGuid = MicrosoftGuid,
+		Ifc = MicrosoftGuid,
+		CompactUuid = MicrosoftGuid,
+		Cadmatic = CadmaticId
 	}
 }

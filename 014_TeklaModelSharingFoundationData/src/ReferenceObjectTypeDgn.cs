@@ -51,6 +51,18 @@ namespace Tekla.ModelSharingFoundation.Data {
 		/// <summary>
 		/// A mesh.
 		/// </summary>
-		Mesh = 11
+		Mesh = 11,
+		Auto = 12,
+		Group = 13,
+		Polygon = 14,
+		LineString = 15,
+		Text = 16,
+		Line = 17,
+		Arc = 18,
+		Dimension = 19,
+		SharedCellDef = 20,
+		SharedCellRef = 21,
+		BsplineSurface = 22,
+		PointString = 23
 	}
 }

@@ -93,6 +93,17 @@ namespace b
     }
 
     /// <summary>
+    /// Progress states the module's pinned progress statics hold.
+    /// </summary>
+    internal static class Progress
+    {
+        internal enum State
+        {
+            Uninitialized, Initializing, Initialized
+        }
+    }
+
+    /// <summary>
     /// The serialization constructor lets the exception cross application domain boundaries.
     /// </summary>
     [Serializable]
@@ -318,6 +329,11 @@ internal struct Camera_s
 internal struct ClashCheckEntity
 {
     private long data;
+
+    internal enum Type_t
+    {
+        None, Clash, ComplexClash, CutThrough, ExactMatch, FailedSolid, FailedTest, IsInside, MinimumDistance
+    }
 }
 [StructLayout(LayoutKind.Sequential, Size = 80)]
 [NativeCppClass]

@@ -17,8 +17,8 @@ namespace Tekla.ModelSharingFoundation.Data.Analysis {
 		public Segment3 MinimumSegmentBetweenObject { get; private set; }
 		public override string ToString() {
 			// Placeholder {4}, the length, comes first in the text. The ends are wrapped in
-			// PositionVector and the extent in LengthMeasure to format them.
-			return string.Format("Minimum distance is {4} between {0} and {1} is from {2} to {3}", FirstEntity, SecondEntity, new PositionVector(MinimumSegmentBetweenObject.NegativeEnd), new PositionVector(MinimumSegmentBetweenObject.PositiveEnd), new LengthMeasure(MinimumSegmentBetweenObject.Extent));
+			// PositionVector and the length (twice the half-length Extent) in LengthMeasure.
+			return string.Format("Minimum distance is {4} between {0} and {1} is from {2} to {3}", FirstEntity, SecondEntity, new PositionVector(MinimumSegmentBetweenObject.NegativeEnd), new PositionVector(MinimumSegmentBetweenObject.PositiveEnd), new LengthMeasure(MinimumSegmentBetweenObject.Extent * 2));
 		}
 	}
 }

@@ -147,24 +147,69 @@ namespace Tekla.ModelSharingFoundation.Data.Interop
                 for (int x = 0; x < width; x++)
                 {
                     int color = Module1.ras_getpixel( rasImage, x, y );
-                    // Bytes go in R, G, B, A order; Format32bppArgb reads little-endian memory as
-                    // B, G, R, A, so red and blue land in swapped channels.
-                    bitmapBuffer[ index++ ] = (byte)(color >> 16); // red
-                    bitmapBuffer[ index++ ] = (byte)(color >>  8); // green
+                    // Format32bppArgb reads little-endian memory as B, G, R, A.
                     bitmapBuffer[ index++ ] = (byte)(color >>  0); // blue
+                    bitmapBuffer[ index++ ] = (byte)(color >>  8); // green
+                    bitmapBuffer[ index++ ] = (byte)(color >> 16); // red
                     // Alpha is always fully opaque; any alpha in the source pixel is ignored.
                     bitmapBuffer[ index++ ] = 0xff; // alpha
                 }
             }
 
-            // The bitmap wraps this unmanaged buffer rather than copying it, so the buffer must
-            // outlive the bitmap; nothing here frees it.
-            IntPtr bitmapData = Marshal.AllocHGlobal( size );
-            Marshal.Copy( bitmapBuffer, 0, bitmapData, size );
-
-            Bitmap newImage = new Bitmap( width, height, stride, System.Drawing.Imaging.PixelFormat.Format32bppArgb, bitmapData );
+            // The pixels are copied into the bitmap's own memory, so no buffer outlives this call.
+            Bitmap newImage = new Bitmap( width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb );
+            BitmapData bitmapData = newImage.LockBits( new Rectangle( 0, 0, width, height ), ImageLockMode.WriteOnly, newImage.PixelFormat );
+            Marshal.Copy( bitmapBuffer, 0, bitmapData.Scan0, size );
+            newImage.UnlockBits( bitmapData );
 
             return newImage;
+        }
+
+        #endregion
+
+        #region Rendering
+
+        /// <summary>
+        /// Renders the model seen from location along direction, scale world units to a pixel. Null
+        /// when the renderer makes no image.
+        /// </summary>
+        public unsafe Bitmap RenderToOrthogonal( Tekla.Common.Geometry.Vector3 location, Tekla.Common.Geometry.UnitVector3 direction, Tekla.Common.Geometry.UnitVector3 upVector, int width, int height, double viewScale )
+        {
+            dz_vector_t nativeLocation = new dz_vector_t { x = location.X, y = location.Y, z = location.Z };
+            dz_vector_t nativeDirection = new dz_vector_t { x = direction.X, y = direction.Y, z = direction.Z };
+            dz_vector_t nativeUpVector = new dz_vector_t { x = upVector.X, y = upVector.Y, z = upVector.Z };
+            ras_image_s* image = null;
+            if (!Module1.RenderBitmapToImage( m_pZkitBitmapRenderer, &nativeLocation, &nativeDirection, &nativeUpVector, viewScale, width, height, &image ))
+                return null;
+            try
+            {
+                return CreateBitmap( image );
+            }
+            finally
+            {
+                Module1.ras_destroy( image );
+            }
+        }
+
+        /// <summary>
+        /// Renders the model in perspective with the view angle in degrees.
+        /// </summary>
+        public unsafe Bitmap RenderToPerspective( Tekla.Common.Geometry.Vector3 location, Tekla.Common.Geometry.UnitVector3 direction, Tekla.Common.Geometry.UnitVector3 upVector, int width, int height, double viewAngle )
+        {
+            dz_vector_t nativeLocation = new dz_vector_t { x = location.X, y = location.Y, z = location.Z };
+            dz_vector_t nativeDirection = new dz_vector_t { x = direction.X, y = direction.Y, z = direction.Z };
+            dz_vector_t nativeUpVector = new dz_vector_t { x = upVector.X, y = upVector.Y, z = upVector.Z };
+            ras_image_s* image = null;
+            if (!Module1.RenderBitmapPreview( m_pZkitBitmapRenderer, &nativeLocation, &nativeDirection, &nativeUpVector, viewAngle, width, height, &image ))
+                return null;
+            try
+            {
+                return CreateBitmap( image );
+            }
+            finally
+            {
+                Module1.ras_destroy( image );
+            }
         }
 
         #endregion

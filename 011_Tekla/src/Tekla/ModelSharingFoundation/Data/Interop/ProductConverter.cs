@@ -6,6 +6,16 @@ namespace Tekla.ModelSharingFoundation.Data.Interop
     internal unsafe struct ProductConverter
     {
         // ----------------------------------------------------------------------
+        public static Ifc2X3Product FromNative( ImportCommon.IFC2X3_Product_s* product )
+        {
+            // The native product carries no owner history here, so OwnerHistory is null.
+            return new Ifc2X3Product( null,
+                    StringConverter.FromNative( product->Name ),
+                    StringConverter.FromNative( product->Description ),
+                    StringConverter.FromNative( product->ObjectType ) );
+        }
+
+        // ----------------------------------------------------------------------
         private static Ifc2X3OwnerHistoryState FromNative(
                 ImportCommon.IFC2X3_OwnerHistoryState_s ownerHistoryState
         )

@@ -7,6 +7,45 @@ namespace Tekla.ModelSharingFoundation.Data.Interop
     internal unsafe partial struct PropertySetConverter
     {
         // ----------------------------------------------------------------------
+        public static unsafe Ifc2X3PropertySet FromNative( ImportCommon.IFC2X3_PSet_Custom_s* propertySet )
+        {
+            return new Ifc2X3PropertySet( propertySet->Guid,
+                    StringConverter.FromNative( propertySet->Name ),
+                    StringConverter.FromNative( propertySet->Description ),
+                    FromNative( propertySet->Properties )
+            );
+        }
+
+        // ----------------------------------------------------------------------
+        private static unsafe Ifc2X3PropertySingleValue FromNative( char* pName, char* pDescription,
+                ImportCommon.IFC2X3PropertySingleValue* propertySingleValue )
+        {
+            // A null value stays null; the other kinds become string, long, double or Ifc2X3Logical.
+            object value = null;
+            if (!Module1.IsSingleValueNull( propertySingleValue ))
+            {
+                switch (Module1.GetSingleValueType( propertySingleValue ))
+                {
+                    case ImportCommon.IFC2X3PropertySingleValue.ValueType_t.eVT_STRING:
+                        value = StringConverter.FromNative( Module1.GetStringValue( propertySingleValue ) );
+                        break;
+                    case ImportCommon.IFC2X3PropertySingleValue.ValueType_t.eVT_INTEGER:
+                        value = Module1.GetIntegerValue( propertySingleValue );
+                        break;
+                    case ImportCommon.IFC2X3PropertySingleValue.ValueType_t.eVT_REAL:
+                        value = Module1.GetRealValue( propertySingleValue );
+                        break;
+                    case ImportCommon.IFC2X3PropertySingleValue.ValueType_t.eVT_LOGICAL:
+                        value = (Ifc2X3Logical)Module1.GetLogicalValue( propertySingleValue );
+                        break;
+                }
+            }
+
+            return new Ifc2X3PropertySingleValue( StringConverter.FromNative( pName ),
+                    StringConverter.FromNative( pDescription ), value );
+        }
+
+        // ----------------------------------------------------------------------
         private static unsafe object FromNative( ImportCommon.IFC2X3Property* property )
         {
             // Only simple and complex kinds are converted; any other kind yields null, which the

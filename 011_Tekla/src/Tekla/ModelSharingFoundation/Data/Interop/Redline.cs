@@ -151,7 +151,53 @@ namespace Tekla.ModelSharingFoundation.Data.Interop
         }
 
         /// <summary>
-        /// These flags start false and nothing in this class sets them. They decide whether
+        /// Adds 2D segments drawn in a screen-aligned plane through planeOrigin.
+        /// </summary>
+        public unsafe void AddSegments25(PositionVector planeOrigin, System.Collections.Generic.IEnumerable<Tekla.Common.Geometry.Segment2> segments)
+        {
+            Module1.SetRedlineProjection(m_pRedline, red_projection_e.RED_PROJECTION_25D, 0.0, 0.0, ToNative(planeOrigin), default(red_point3d_t), default(red_point3d_t));
+            foreach (var segment in segments)
+            {
+                Module1.AddRedlineLine2D(m_pRedline, new red_line2d_t { start = ToNative(segment.NegativeEnd), end = ToNative(segment.PositiveEnd) });
+            }
+            m_segment2Added = true;
+        }
+
+        public unsafe void AddSegment3(Tekla.Common.Geometry.Segment3 segment)
+        {
+            Module1.AddRedlineLine3D(m_pRedline, new red_line3d_t { start = ToNative(segment.NegativeEnd), end = ToNative(segment.PositiveEnd) });
+        }
+
+        /// <summary>
+        /// Sets the text shown at planeOrigin; alignmentFactor places it relative to that point.
+        /// </summary>
+        public unsafe void SetText25(PositionVector planeOrigin, Tekla.Common.Geometry.Vector2 alignmentFactor, string text)
+        {
+            fixed (char* pText = text ?? string.Empty)
+                Module1.SetRedlineText(m_pRedline, ToNative(planeOrigin), pText, ToNative(alignmentFactor));
+            m_text2Set = true;
+        }
+
+        /// <summary>
+        /// Marks a target point: a 3D line of no length at the position.
+        /// </summary>
+        public unsafe void SetTargetPoint(PositionVector position)
+        {
+            Module1.AddRedlineLine3D(m_pRedline, new red_line3d_t { start = ToNative(position), end = ToNative(position) });
+        }
+
+        private static red_point3d_t ToNative(Tekla.Common.Geometry.Vector3 point)
+        {
+            return new red_point3d_t { x = point.X, y = point.Y, z = point.Z };
+        }
+
+        private static red_point2d_t ToNative(Tekla.Common.Geometry.Vector2 point)
+        {
+            return new red_point2d_t { x = point.X, y = point.Y };
+        }
+
+        /// <summary>
+        /// These flags start false; AddSegments25 and SetText25 set them. They decide whether
         /// SetRedlineState applies its extra segment and text steps.
         /// </summary>
         public bool Segment2Added()

@@ -7,6 +7,26 @@ namespace Tekla.ModelSharingFoundation.Data.Interop
     internal struct ReferenceObjectClassConverter
     {
         /// <summary>
+        /// Builds the managed class from the native format and class value. Formats without a
+        /// managed class (Cadmatic) give null.
+        /// </summary>
+        public static unsafe ReferenceObjectClass FromNative(ImportCommon.ReferenceObjectClass* nativeClass)
+        {
+            switch ((ReferenceObjectFormat)nativeClass->Format)
+            {
+                case ReferenceObjectFormat.Ifc:
+                    return new ReferenceObjectClassIfc(CreateReferenceObjectTypeIfc((ImportCommon.AttributeClassIFC_e)nativeClass->Class));
+                case ReferenceObjectFormat.Dwg:
+                    return new ReferenceObjectClassDwg(CreateReferenceObjectTypeDwg((ImportCommon.AttributeClassDWG_e)nativeClass->Class));
+                case ReferenceObjectFormat.Dgn:
+                    return new ReferenceObjectClassDgn(CreateReferenceObjectTypeDgn((ImportCommon.AttributeClassDGN_e)nativeClass->Class));
+                case ReferenceObjectFormat.WebViewerXml:
+                    return new ReferenceObjectClassWebViewerXml((ReferenceObjectTypeWebViewerXml)nativeClass->Class);
+            }
+            return null;
+        }
+
+        /// <summary>
         /// Maps each known native IFC class to the managed value of the same meaning. Any value
         /// without a case falls back to Auto.
         /// </summary>

@@ -471,6 +471,186 @@ namespace Tekla.ModelSharingFoundation.Data.Interop
         }
 
         /// <summary>
+        /// The model's world, window, scene and scene context that this viewport shows.
+        /// </summary>
+        public ViewBinding ViewBinding
+        {
+            set
+            {
+                m_worldID = value.getWorldID();
+                m_windowID = value.getWindowID();
+                m_sceneID = value.getSceneID();
+                m_sceneContextID = value.getSceneContextID();
+            }
+        }
+
+        /// <summary>
+        /// Embeds the Z-KIT window as a child of the parent window and returns its handle. The
+        /// scene context and a navigation interactor are attached to the window.
+        /// </summary>
+        public unsafe HandleRef CreateZKitView(HandleRef hwndParent)
+        {
+            ZKitWindowWin32* memory = (ZKitWindowWin32*)Module1.@new(64ul);
+            bool constructed = false;
+            try
+            {
+                m_pZKitWindowWin32 = memory != null ? Module1.AttachWindowHandle(memory, (HWND__*)hwndParent.Handle, true) : null;
+                constructed = true;
+            }
+            finally
+            {
+                if (!constructed)
+                    Module1.delete(memory);
+            }
+            ZKit.dzg_windowattachscenecontext(m_worldID, m_windowID, m_sceneContextID);
+            dz_interactor_t interactorID;
+            ZKit.dzg_librarycreateinteractor_debug(m_worldID, default(dz_interactortype_e), &interactorID, null, 0);
+            m_interactorID = interactorID;
+            ZKit.dzg_windowattachinteractor(m_worldID, m_windowID, m_interactorID);
+            return new HandleRef(this, ZKit.GetWindowHandle(m_pZKitWindowWin32));
+        }
+
+        public unsafe void DestroyZKitView()
+        {
+            if (m_pZKitWindowWin32 != null)
+            {
+                Module1.DisposeWindowWin32(m_pZKitWindowWin32);
+                Module1.delete(m_pZKitWindowWin32);
+                m_pZKitWindowWin32 = null;
+            }
+        }
+
+        // set camera location, viewing direction and up vector
+        public void SetCameraOrientation(Vector3 location, UnitVector3 direction, UnitVector3 upVector)
+        {
+            ZKit.dzg_windowsetorientation(m_worldID, m_windowID, location.X, location.Y, location.Z,
+                direction.X, direction.Y, direction.Z, upVector.X, upVector.Y, upVector.Z);
+            ZKit.RefreshWindow(m_worldID, m_windowID);
+            ZKit.gll_windowchangecb(m_worldID, m_windowID, 0, 0);
+        }
+
+        /// <summary>
+        /// Rows of background colours, top row first; null leaves the device's own background.
+        /// </summary>
+        public unsafe void SetBackgroundTable(System.Drawing.Color[][] backgroundTable)
+        {
+            Module1.delete(m_colorArray);
+            m_colorArray = null;
+            m_colorArrayHeight = backgroundTable == null ? 0u : (uint)backgroundTable.Length;
+            m_colorArrayWidth = m_colorArrayHeight == 0 ? 0u : (uint)backgroundTable[0].Length;
+            if (m_colorArrayHeight == 0 || m_colorArrayWidth == 0)
+                return;
+            m_colorArray = (dz_color_t*)Module1.@new((ulong)(m_colorArrayWidth * m_colorArrayHeight * sizeof(dz_color_t)));
+            for (int y = 0; y < m_colorArrayHeight; y++)
+                for (int x = 0; x < m_colorArrayWidth; x++)
+                    m_colorArray[y * m_colorArrayWidth + x] = Module1.ToNativeColor(backgroundTable[y][x]);
+            if (m_renderingdevicecontextID.IsValid() && !m_useDX11Rendering)
+                ZKit.dzg_renderingdeviceopenglsetbackgroundcolortable(m_worldID, m_renderingdeviceID, m_renderingdevicecontextID, m_colorArrayWidth, m_colorArrayHeight, m_colorArray);
+        }
+
+        #region Cursors
+
+        /// <summary>
+        /// Appends a native cursor handle and returns its index, the id SetCursor takes.
+        /// </summary>
+        private unsafe int AddCursor(void* cursor)
+        {
+            HICON__** cursors = (HICON__**)Module1.@new((ulong)((m_nCursors + 1) * sizeof(void*)));
+            for (int i = 0; i < m_nCursors; i++)
+                cursors[i] = m_aCursors[i];
+            cursors[m_nCursors] = (HICON__*)cursor;
+            Module1.delete(m_aCursors);
+            m_aCursors = cursors;
+            return m_nCursors++;
+        }
+
+        public unsafe int CreateCursor(BitmapCursor bitmapCursor)
+        {
+            return AddCursor(ZKit.CreateCursor((int)bitmapCursor));
+        }
+
+        /// <summary>
+        /// Pixels of the colour key become transparent.
+        /// </summary>
+        public unsafe int CreateCursorFromBitmap(int hotSpotX, int hotSpotY, System.Drawing.Bitmap bitmap, System.Drawing.Color colorKey)
+        {
+            var data = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height),
+                System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            try
+            {
+                return AddCursor(ZKit.CreateCursorFromBitmap(hotSpotX, hotSpotY, bitmap.Width, bitmap.Height, (int*)data.Scan0, colorKey.ToArgb()));
+            }
+            finally
+            {
+                bitmap.UnlockBits(data);
+            }
+        }
+
+        public unsafe int CreateCursorFromFile(string fileName)
+        {
+            fixed (char* pFileName = fileName)
+                return AddCursor(ZKit.CreateCursorFromFile(pFileName));
+        }
+
+        /// <summary>
+        /// An id not made by the Create calls, or a call before the window exists, does nothing.
+        /// </summary>
+        public unsafe void SetCursor(int cursorId)
+        {
+            if (m_pZKitWindowWin32 != null && cursorId >= 0 && cursorId < m_nCursors)
+                Module1.SetWindowIcon(m_pZKitWindowWin32, m_aCursors[cursorId]);
+        }
+
+        public unsafe void SetCustomCursorLines(System.Collections.Generic.IEnumerable<Segment3> customCursorLines)
+        {
+            Segment3[] segments = customCursorLines == null ? new Segment3[0] : customCursorLines.ToArray();
+            dzg_cursorcustomline_t* lines = stackalloc dzg_cursorcustomline_t[segments.Length];
+            for (int i = 0; i < segments.Length; i++)
+            {
+                Vector3 start = segments[i].NegativeEnd, end = segments[i].PositiveEnd;
+                lines[i] = new dzg_cursorcustomline_t { x1 = start.X, y1 = start.Y, z1 = start.Z, x2 = end.X, y2 = end.Y, z2 = end.Z };
+            }
+            ZKit.dzg_interactorsetcustomcursorlines(m_worldID, m_interactorID, segments.Length, lines);
+        }
+
+        #endregion
+
+        #region Touch
+
+        /// <summary>
+        /// Registers the window for touch messages; returns nonzero on success.
+        /// </summary>
+        public unsafe int RegisterTouchWindow(bool fineTouch, bool wantPalm)
+        {
+            return ZKit.RegisterTouchWindow(m_pZKitWindowWin32, (fineTouch ? 1u : 0u) | (wantPalm ? 2u : 0u));
+        }
+
+        public unsafe void UnregisterTouchWindow()
+        {
+            ZKit.UnregisterTouchWindow(m_pZKitWindowWin32);
+        }
+
+        /// <summary>
+        /// The touch points of a touch message (its lParam and point count); empty when they
+        /// cannot be read.
+        /// </summary>
+        public unsafe TouchInput[] GetTouchInputs(IntPtr lParam, int count)
+        {
+            long* data = stackalloc long[8 * Math.Max(count, 1)];
+            if (!ZKit.GetTouchInputs(lParam, count, data))
+                return new TouchInput[0];
+            var inputs = new TouchInput[count];
+            for (int i = 0; i < count; i++)
+            {
+                long* d = data + i * 8;
+                inputs[i] = new TouchInput((int)d[0], (int)d[1], (int)d[2], (int)d[3], (int)d[4], (IntPtr)d[5], (int)d[6], (int)d[7]);
+            }
+            return inputs;
+        }
+
+        #endregion
+
+        /// <summary>
         /// Lets corrupted-state exceptions from native teardown reach this method. Both disposing
         /// and non-disposing calls do the same native cleanup.
         /// </summary>

@@ -33,6 +33,17 @@ namespace Tekla.ModelSharingFoundation.Data
     /// <summary>
     /// Progress is building a cache.
     /// </summary>
-    Caching
+    Caching,
+
+    /// <summary>
+    /// Waiting for the file, before loading.
+    /// </summary>
+    Downloading = Wait,
+
+    Ready = Loaded,
+
+    LoadingFailed = Failed,
+
+    Cancelled = Canceled
   }
 }

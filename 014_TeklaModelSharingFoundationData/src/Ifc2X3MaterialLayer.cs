@@ -48,7 +48,6 @@ namespace Tekla.ModelSharingFoundation.Data
                 sb.AppendFormat(" LayerThickness {0}", LayerThickness.Value);
             }
             sb.AppendFormat(" {0}", Ventilated);
-            sb.AppendFormat(" {0}", Material);
 
             return sb.ToString();
         }

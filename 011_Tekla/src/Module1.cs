@@ -1119,11 +1119,10 @@ internal partial class Module1
     internal static unsafe CRedline* CloneRedline(CRedline* pThis) => (CRedline*)ZKit.CloneRedline(pThis);
 
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static extern unsafe bool SetRedlineStyle(RedliningZkit* pThis,
+    internal static unsafe bool SetRedlineStyle(RedliningZkit* pThis,
         RedliningZkit.VisualStyle_e p0, dz_color_t p1, dz_color_t p2, uint p3,
-        sbyte* p4);
+        sbyte* p4) => ZKit.SetRedlineStyle(pThis, p0, p1, p2, p3, p4);
 
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]

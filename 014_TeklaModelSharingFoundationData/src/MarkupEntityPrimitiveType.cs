@@ -27,6 +27,17 @@ namespace Tekla.ModelSharingFoundation.Data {
 		/// <summary>
 		/// A text segment that is viewer dependent.
 		/// </summary>
-		ViewDependentText2 = 5
+		ViewDependentText2 = 5,
+		/// <summary>
+		/// The filled area of a markup.
+		/// </summary>
+		Surface = 6,
+		Segment2 = Segment2WithPosition,
+		Text = Text2WithPosition,
+		Label = Text2WithPosition,
+		ViewSegment2 = ViewDependentSegment2,
+		ViewText = ViewDependentText2,
+		Point = Bitmap,
+		Position = Bitmap
 	}
 }

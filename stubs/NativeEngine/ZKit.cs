@@ -235,6 +235,12 @@ public static unsafe class ZKit
     public static bool SetRedlineLineWidth(RedliningZkit* pThis, RedliningZkit.VisualStyle_e p0, dz_color_t p1, dz_materiallinewidth_t p2) { Keep("redline segment2 " + p0, new object[] { p1, p2 }); return true; }
     public static bool SetRedlineTextColor(RedliningZkit* pThis, RedliningZkit.VisualStyle_e p0, dz_color_t p1, dz_materiallinewidth_t p2) { Keep("redline text " + p0, new object[] { p1, p2 }); return true; }
 
+    /// <summary>The text colour, background, font size and font of one visual style.</summary>
+    public static bool SetRedlineStyle(RedliningZkit* pThis, RedliningZkit.VisualStyle_e p0, dz_color_t p1, dz_color_t p2, uint p3, sbyte* p4) { Keep("redline font " + p0, new object[] { p1, p2, p3, new string(p4) }); return true; }
+
+    /// <summary>The bitmap marking target points in one visual style.</summary>
+    public static void SetRedlinePlacementBitmap(RedliningZkit* kit, RedliningZkit.VisualStyle_e style, int width, int height, int* argb) { Keep("redline placement " + style, new[] { width, height }); }
+
     #endregion
 
     #region 2D symbols

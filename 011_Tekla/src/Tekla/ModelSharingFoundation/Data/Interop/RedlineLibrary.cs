@@ -298,6 +298,68 @@ namespace Tekla.ModelSharingFoundation.Data.Interop
         }
 
         /// <summary>
+        /// Sets the text colours, font size and font of texts in the state. Returns false only
+        /// when there is no kit.
+        /// </summary>
+        public unsafe bool SetRedlineStateMaterialText(RedlineState redlineState, System.Drawing.Color textColor, System.Drawing.Color backgroundColor, int fontPixelSize, string fontName)
+        {
+            if (m_redliningZkit == null)
+            {
+                return false;
+            }
+            IntPtr pFontName = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(fontName);
+            try
+            {
+                Module1.SetRedlineStyle(m_redliningZkit, ToNative(redlineState), Module1.ToNativeColor(textColor), Module1.ToNativeColor(backgroundColor), (uint)fontPixelSize, (sbyte*)pFontName);
+            }
+            finally
+            {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(pFontName);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Sets the bitmap that marks a redline's target point in the state; its pixels go over
+        /// as 32-bit ARGB rows. Returns false only when there is no kit.
+        /// </summary>
+        public unsafe bool SetRedlineStatePlacementBitmap(RedlineState redlineState, System.Drawing.Bitmap bitmap)
+        {
+            if (m_redliningZkit == null)
+            {
+                return false;
+            }
+            var data = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height),
+                System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            try
+            {
+                ZKit.SetRedlinePlacementBitmap(m_redliningZkit, ToNative(redlineState), bitmap.Width, bitmap.Height, (int*)data.Scan0);
+            }
+            finally
+            {
+                bitmap.UnlockBits(data);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The same state mapping as the setters above: an unknown state is HIDDEN.
+        /// </summary>
+        private static RedliningZkit.VisualStyle_e ToNative(RedlineState redlineState)
+        {
+            switch (redlineState)
+            {
+                case RedlineState.Normal:
+                    return RedliningZkit.VisualStyle_e.REDLINE_ZKIT_VISUALSTYLE_NORMAL;
+                case RedlineState.Highlighted:
+                    return RedliningZkit.VisualStyle_e.REDLINE_ZKIT_VISUALSTYLE_HIGHLIGHTED;
+                case RedlineState.Selected:
+                    return RedliningZkit.VisualStyle_e.REDLINE_ZKIT_VISUALSTYLE_SELECTED;
+            }
+            return RedliningZkit.VisualStyle_e.REDLINE_ZKIT_VISUALSTYLE_HIDDEN;
+        }
+
+        /// <summary>
         /// Does not check Initialize. If the kit is null, the Redline is built with a null kit, and
         /// CreateRedlineSymbol on it returns the invalid ID.
         /// </summary>

@@ -10,7 +10,7 @@ namespace Tekla.ModelSharingFoundation.Data
     public class Ifc2X3PropertyCollection : List<object>
     {
         public Ifc2X3PropertyCollection(IEnumerable<object> properties)
-            : base(properties ?? Enumerable.Empty<object>())
+            : base(properties)
         {
         }
 

@@ -222,7 +222,7 @@ namespace Tekla.Common.Geometry
         }
 
         /// <summary>The normalized cross product; throws for parallel directions.</summary>
-        public UnitVector3 UnitCross(UnitVector3 other)
+        public UnitVector3 UnitCross(Vector3 other)
         {
             return Cross(other).GetNormalized();
         }

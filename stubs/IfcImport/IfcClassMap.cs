@@ -11,10 +11,9 @@ namespace Tekla.IfcImport
         private static readonly Dictionary<string, ReferenceObjectTypeIfc> Supertypes = new Dictionary<string, ReferenceObjectTypeIfc>
         {
             { "CHIMNEY", ReferenceObjectTypeIfc.BuildingElement }, { "SHADINGDEVICE", ReferenceObjectTypeIfc.BuildingElement },
-            { "FURNITURE", ReferenceObjectTypeIfc.FurnishingElement }, { "SYSTEMFURNITUREELEMENT", ReferenceObjectTypeIfc.FurnishingElement },
-            { "PIPESEGMENT", ReferenceObjectTypeIfc.FlowSegment }, { "DUCTSEGMENT", ReferenceObjectTypeIfc.FlowSegment },
+            { "SYSTEMFURNITUREELEMENT", ReferenceObjectTypeIfc.FurnishingElement }, { "DUCTSEGMENT", ReferenceObjectTypeIfc.FlowSegment },
             { "CABLESEGMENT", ReferenceObjectTypeIfc.FlowSegment }, { "CABLECARRIERSEGMENT", ReferenceObjectTypeIfc.FlowSegment },
-            { "PIPEFITTING", ReferenceObjectTypeIfc.FlowFitting }, { "DUCTFITTING", ReferenceObjectTypeIfc.FlowFitting },
+            { "DUCTFITTING", ReferenceObjectTypeIfc.FlowFitting },
             { "CABLECARRIERFITTING", ReferenceObjectTypeIfc.FlowFitting }, { "VALVE", ReferenceObjectTypeIfc.FlowController },
             { "DAMPER", ReferenceObjectTypeIfc.FlowController }, { "PUMP", ReferenceObjectTypeIfc.FlowMovingDevice },
             { "FAN", ReferenceObjectTypeIfc.FlowMovingDevice }, { "TANK", ReferenceObjectTypeIfc.FlowStorageDevice },

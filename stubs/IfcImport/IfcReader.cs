@@ -80,7 +80,7 @@ namespace Tekla.IfcImport
                 var parser = new StepParser(text);
                 try
                 {
-                    parser.ReadHeader();
+                    if (!parser.ReadHeader()) return m;
                 }
                 catch (StepException ex)
                 {

@@ -50,13 +50,18 @@ namespace Tekla.IfcImport
         public int Length { get { return s.Length; } }
         public Dictionary<string, List<object>> Header = new Dictionary<string, List<object>>();
 
-        public void ReadHeader()
+        /// <summary>Reads up to the data section; false for an exchange structure that ends at once, holding nothing.</summary>
+        public bool ReadHeader()
         {
             if (s.Length > 0 && s[0] == '\uFEFF') p = 1;
-            Expect("ISO-10303-21"); Expect(";"); Expect("HEADER"); Expect(";");
+            Expect("ISO-10303-21"); Expect(";");
+            SkipSpace();
+            if (At("END-ISO-10303-21")) return false;
+            Expect("HEADER"); Expect(";");
             for (string kw; (kw = Keyword()) != "ENDSEC"; Expect(";"))
                 Header[kw] = List();
             Expect(";"); Expect("DATA"); Expect(";");
+            return true;
         }
 
         /// <summary>Next entity of the data section; null at its ENDSEC.</summary>

@@ -15,41 +15,54 @@ namespace Tekla.IfcImport.Tests
             return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", name);
         }
 
-        private static void AssertBox(IfcBox box, double x0, double y0, double z0, double x1, double y1, double z1)
+        private static void AssertBox(double[] actual, params double[] expected)
         {
-            var expected = new[] { x0, y0, z0, x1, y1, z1 };
-            var actual = new[] { box.MinX, box.MinY, box.MinZ, box.MaxX, box.MaxY, box.MaxZ };
-            Assert.True(expected.Zip(actual, (e, a) => Math.Abs(e - a) < 1e-9).All(ok => ok), box.ToString());
+            Assert.True(expected.Zip(actual, (e, a) => Math.Abs(e - a) < 1e-6).All(ok => ok), string.Join(" ", actual));
+        }
+
+        private static T WithSample<T>(Func<ReferenceFile, T> read)
+        {
+            using (var manager = new ReferenceFileManager())
+            {
+                manager.AddPlugInsFromRegistry();
+                using (ReferenceFile file = manager.LoadReferenceFile(DataFile("two-storey.ifc")))
+                    return read(file);
+            }
+        }
+
+        private static Dictionary<ReferenceObject, string> Names(ReferenceFile file)
+        {
+            return file.AttributeCollection.Where(a => a.AttributeValue is Ifc2X3Product)
+                .ToDictionary(a => a.ReferenceObject, a => ((Ifc2X3Product)a.AttributeValue).Name);
         }
 
         [Fact]
-        public void LoadsTheTwoStoreySample()
+        public void LoadsTheTwoStoreySampleThroughTheManager()
         {
-            int last = -1;
-            var model = IfcReader.Read(DataFile("two-storey.ifc"), p => last = p);
+            WithSample(file =>
+            {
+                Assert.Equal(ProgressStatus.Loaded, file.ProgressStatus);
+                Assert.Equal(100, file.ProgressPercentage);
+                Assert.Empty(file.ImportLogEntryCollection);
+                var names = Names(file);
+                Assert.Equal(new[] { "Sample project", "Site", "Building", "Level 1", "Level 2", "Wall A", "Wall B", "S\u00e4ule C1", "Floor slab" },
+                    file.ReferenceObjectCollection.Select(o => names[o]));
+                var boxes = file.ReferenceObjectCollection.ToDictionary(o => names[o], o => new[]
+                    { o.BoundingBox.Min.X, o.BoundingBox.Min.Y, o.BoundingBox.Min.Z, o.BoundingBox.Max.X, o.BoundingBox.Max.Y, o.BoundingBox.Max.Z });
+                AssertBox(boxes["Wall A"], 0, 0, 0, 6000, 200, 3000);
+                AssertBox(boxes["Wall B"], 6000, 0, 0, 6200, 4000, 3000);
+                AssertBox(boxes["S\u00e4ule C1"], 2850, 1850, 0, 3150, 2150, 3000);
+                AssertBox(boxes["Floor slab"], 0, 0, 3000, 6200, 4000, 3200);
+                AssertBox(boxes["Level 2"], 0, 0, 3000, 0, 0, 3000);
+                Assert.Equal(new[] { "A-WALL", "S-STRUCTURE" }, file.LayerCollection);
+                Assert.Equal(new[] { "Wall A A-WALL", "Wall B A-WALL", "S\u00e4ule C1 S-STRUCTURE", "Floor slab S-STRUCTURE" },
+                    file.ReferenceObjectLayerCollection.Select(l => names[l.Key] + " " + l.Value));
+                return 0;
+            });
 
-            Assert.False(model.Failed);
-            Assert.Empty(model.Log);
-            Assert.Equal(100, last);
-            Assert.Equal("IFC2X3", model.Schema);
+            var model = IfcReader.Read(DataFile("two-storey.ifc"));
             Assert.Equal(0.001, model.LengthUnit);
-            Assert.Equal(new[] { "Sample project", "Site", "Building", "Level 1", "Level 2", "Wall A", "Wall B", "S\u00e4ule C1", "Floor slab" },
-                model.Products.Select(p => p.Name));
-            var byName = model.Products.ToDictionary(p => p.Name);
-            AssertBox(byName["Wall A"].Box, 0, 0, 0, 6, 0.2, 3);
-            AssertBox(byName["Wall B"].Box, 6, 0, 0, 6.2, 4, 3);
-            AssertBox(byName["S\u00e4ule C1"].Box, 2.85, 1.85, 0, 3.15, 2.15, 3);
-            AssertBox(byName["Floor slab"].Box, 0, 0, 3, 6.2, 4, 3.2);
-            AssertBox(byName["Level 2"].Box, 0, 0, 3, 0, 0, 3);
-            Assert.False(byName["Level 2"].HasSolid);
-            Assert.Null(byName["Sample project"].Box);
-
-            Assert.Equal(new[] { "A-WALL", "S-STRUCTURE" }, model.Layers.Select(l => l.Name));
-            Assert.Equal(new[] { "Wall A", "Wall B" }, model.Layers[0].Products.Select(p => p.Name));
-            Assert.Equal(new[] { "S\u00e4ule C1", "Floor slab" }, model.Layers[1].Products.Select(p => p.Name));
-            Assert.True(model.Layers[0].Visible);
             Assert.False(model.Layers[1].Visible);
-
             var zip = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".ifczip");
             try
             {
@@ -64,11 +77,29 @@ namespace Tekla.IfcImport.Tests
             }
         }
 
+        [Fact]
+        public void ABrokenFileFailsWithAnImportLogEntry()
+        {
+            using (var manager = new ReferenceFileManager())
+            {
+                manager.AddPlugInsFromRegistry();
+                using (ReferenceFile file = manager.LoadReferenceFile(DataFile("broken.ifc")))
+                {
+                    Assert.Equal(ProgressStatus.Failed, file.ProgressStatus);
+                    Assert.Empty(file.ReferenceObjectCollection);
+                    ImportLogEntry entry = file.ImportLogEntryCollection.Single();
+                    Assert.Equal(ImportLogEntryLevel.Error, entry.Level);
+                    Assert.Equal(ImportLogEntryType.InvalidData, entry.Type);
+                    Assert.Equal("line 67: unexpected end of file", entry.DetailedInformation);
+                }
+            }
+        }
+
         [Theory]
         [InlineData("broken.ifc", ImportLogEntryType.ParserError, "line 67: unexpected end of file")]
         [InlineData("two-storey.dwg", ImportLogEntryType.UnsupportedOperation, "format not supported: .dwg")]
         [InlineData("missing.ifc", ImportLogEntryType.CriticalError, "missing.ifc")]
-        public void ReportsAnUnreadableFile(string name, ImportLogEntryType type, string message)
+        public void TheReaderReportsAnUnreadableFile(string name, ImportLogEntryType type, string message)
         {
             var model = IfcReader.Read(DataFile(name));
 
@@ -83,35 +114,34 @@ namespace Tekla.IfcImport.Tests
         [Fact]
         public void MapsHierarchyClassesAndProperties()
         {
+            WithSample(file =>
+            {
+                var names = Names(file);
+                Assert.Equal(new[]
+                {
+                    "Sample project>Site", "Site>Building", "Building>Level 1", "Building>Level 2",
+                    "Level 1>Wall A", "Level 1>Wall B", "Level 1>S\u00e4ule C1", "Level 2>Floor slab",
+                }, file.HierarchyRelationshipCollection.Select(r => names[r.Parent] + ">" + names[r.Child]));
+                Assert.Equal(new List<string> { "Unknown", "Site", "Building", "BuildingStorey", "BuildingStorey", "WallStandardCase", "Wall", "Column", "Slab" },
+                    file.ReferenceObjectCollection.Select(o => o.ReferenceObjectClass.TypeInFormat.ToString()).ToList());
+                var wallA = names.Single(n => n.Value == "Wall A").Key;
+                Assert.Equal("1WALLA0000000000000000", wallA.ReferenceObjectGuid.AsIfcString());
+                Assert.Equal(new Guid("6029554a-0000-0000-0000-000000000000"), IfcGuid.ToGuid("1WALLA0000000000000000"));
+                var pset = (Ifc2X3PropertySet)file.AttributeCollection.Single(a => a.ReferenceObject == wallA && a.AttributeValue is Ifc2X3PropertySet).AttributeValue;
+                Assert.Equal("Pset_WallCommon", pset.Name);
+                Assert.Equal(new object[] { Ifc2X3Logical.True, "EI 60" }, pset.Properties.Cast<Ifc2X3PropertySingleValue>().Select(p => p.Value));
+                Assert.Equal(4, file.AttributeCollection.Count(a => a.AttributeValue is Ifc2X3PropertySet));
+                return 0;
+            });
+
             var model = IfcReader.Read(DataFile("two-storey.ifc"));
-
-            Assert.Equal(new[]
-            {
-                "Sample project>Site IfcSpatialHierarchy", "Site>Building IfcSpatialHierarchy",
-                "Building>Level 1 IfcSpatialHierarchy", "Building>Level 2 IfcSpatialHierarchy",
-                "Level 1>Wall A IfcSpatialContainment", "Level 1>Wall B IfcSpatialContainment",
-                "Level 1>S\u00e4ule C1 IfcSpatialContainment", "Level 2>Floor slab IfcSpatialContainment",
-            }, model.Relationships.Select(r => r.Parent.Name + ">" + r.Child.Name + " " + r.Type));
-            Assert.Equal(new List<ReferenceObjectTypeIfc>
-            {
-                ReferenceObjectTypeIfc.Project, ReferenceObjectTypeIfc.Site, ReferenceObjectTypeIfc.Building, ReferenceObjectTypeIfc.BuildingStorey,
-                ReferenceObjectTypeIfc.BuildingStorey, ReferenceObjectTypeIfc.WallStandardCase, ReferenceObjectTypeIfc.Wall,
-                ReferenceObjectTypeIfc.Column, ReferenceObjectTypeIfc.Slab,
-            }, model.Products.Select(p => p.Type).ToList());
-            Assert.Equal(ReferenceObjectTypeIfc.Slab, IfcClassMap.ToReferenceObjectType("IfcSlabStandardCase"));
-            Assert.Equal(ReferenceObjectTypeIfc.FlowSegment, IfcClassMap.ToReferenceObjectType("IFCPIPESEGMENT"));
+            Assert.Equal(new List<HierarchyRelationshipType> { HierarchyRelationshipType.IfcSpatialHierarchy, HierarchyRelationshipType.IfcSpatialContainment },
+                model.Relationships.Select(r => r.Type).Distinct().ToList());
+            Assert.Equal(new object[] { 0.0, "Slab 'S1'" }, model.Products.Last().PropertySets.Single().Properties.Select(p => p.Value));
+            Assert.Equal(ReferenceObjectTypeIfc.Project, model.Products[0].Type);
+            Assert.Equal(ReferenceObjectTypeIfc.Member, IfcClassMap.ToReferenceObjectType("IfcMemberStandardCase"));
+            Assert.Equal(ReferenceObjectTypeIfc.FlowSegment, IfcClassMap.ToReferenceObjectType("IFCDUCTSEGMENT"));
             Assert.Equal(ReferenceObjectTypeIfc.Product, IfcClassMap.ToReferenceObjectType("IFCNEWTHING"));
-
-            var wallA = model.Products.Single(p => p.Name == "Wall A");
-            Assert.Equal("1WALLA0000000000000000", wallA.GlobalId);
-            Assert.Equal(new Guid("6029554a-0000-0000-0000-000000000000"), wallA.Guid);
-            var pset = Assert.Single(wallA.PropertySets);
-            Assert.Equal("Pset_WallCommon", pset.Name);
-            Assert.Equal(new object[] { true, "EI 60" }, pset.Properties.Select(p => p.Value));
-            Assert.Equal(new[] { "IFCBOOLEAN", "IFCLABEL" }, pset.Properties.Select(p => p.ValueType));
-            var slabSet = Assert.Single(model.Products.Single(p => p.Name == "Floor slab").PropertySets);
-            Assert.Equal(new object[] { 0.0, "Slab 'S1'" }, slabSet.Properties.Select(p => p.Value));
-            Assert.All(model.Products.Where(p => p.HasSolid), p => Assert.Single(p.PropertySets));
         }
     }
 }

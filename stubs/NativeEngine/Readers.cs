@@ -1,9 +1,13 @@
 // Stands in for the import plug-ins of the native engine: the one place where a file's contents are read
-// into its ImportDatabase. No format is read yet: an IFC file loads with no objects, and any other file,
-// or one that is not there, fails with an entry in the import log.
+// into its ImportDatabase. An IFC file is read by Tekla.IfcImport; any other file, or one that is not there
+// or cannot be read, fails with an entry in the import log.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using ImportCommon;
+using Tekla.IfcImport;
+using Tekla.ModelSharingFoundation.Data;
 
 namespace ImportSDK
 {
@@ -30,8 +34,51 @@ namespace ImportSDK
                 file.Fail(LogCursor2.Level_t.eLL_ERROR, LogCursor2.Type_t.eLT_INVALID_DATA, "File not found");
                 return;
             }
+            IfcModel model = IfcReader.Read(file.Path, p => file.Percentage = p, () => file.Status == ProgressStatus_e.ePS_CANCELED);
+            ImportDatabase db = file.Database;
+            var ids = new Dictionary<IfcProduct, int>();
+            foreach (IfcProduct p in model.Products)
+            {
+                AttributeClassIFC_e type;
+                if (!Enum.TryParse(p.IfcClass, true, out type) && !Enum.TryParse("IFC" + p.Type, true, out type))
+                    type = AttributeClassIFC_e.IFCUNKNOWN;
+                var o = new ImportedObject { Id = db.Objects.Count + 1, Format = (int)ReferenceObjectFormat.Ifc, Class = (int)type, GuidType = ExternalGUID.Type_t.eGUID_TS, Guid = p.Guid };
+                if (p.Box != null)
+                    o.Bounds = new[] { p.Box.MinX, p.Box.MinY, p.Box.MinZ, p.Box.MaxX, p.Box.MaxY, p.Box.MaxZ }.Select(v => v * 1000).ToArray();
+                db.Objects.Add(o);
+                ids[p] = o.Id;
+                db.Attributes.Add(new ImportedAttribute { ObjectId = o.Id, Type = AttributeType_t.eAT_PRODUCT, Name = p.Name, Description = p.Description, ObjectType = p.ObjectType });
+                foreach (IfcPropertySet set in p.PropertySets)
+                    db.Attributes.Add(new ImportedAttribute
+                    {
+                        ObjectId = o.Id, Type = AttributeType_t.eAT_PSET_CUSTOM, Guid = IfcGuid.ToGuid(set.GlobalId), Name = set.Name, Description = set.Description,
+                        Properties = set.Properties.Select(x => new ImportedProperty { Name = x.Name, Description = x.Description,
+                            Value = x.Value is bool ? ((bool)x.Value ? IFC2X3PropertySingleValue.Logical_s.eLOGICAL_TRUE : IFC2X3PropertySingleValue.Logical_s.eLOGICAL_FALSE) : x.Value }).ToList(),
+                    });
+            }
+            // The engine has no relation kind for IFC's spatial structure, so these read as Undefined.
+            foreach (IfcRelationship r in model.Relationships)
+                db.Hierarchy.Add(new ImportedRelation { ParentId = ids[r.Parent], ObjectId = ids[r.Child], Type = (HierarchyRelationType_e)(-1) });
+            foreach (IfcLayer layer in model.Layers)
+            {
+                db.Layers.Add(layer.Name);
+                db.Drawables.AddRange(layer.Products.Select(p => new ImportedDrawable { ObjectId = ids[p], Layer = layer.Name }));
+            }
+            var byEntity = model.Products.ToDictionary(p => "#" + p.Id, p => ids[p]);
+            foreach (IfcLogEntry e in model.Log)
+            {
+                int id;
+                byEntity.TryGetValue(e.NativeId, out id);
+                db.Log.Add(new ImportedLogEntry
+                {
+                    ObjectId = id, Source = file.Path, Message = (e.NativeId + " " + e.Message).Trim(),
+                    Level = e.Level == ImportLogEntryLevel.Error ? LogCursor2.Level_t.eLL_ERROR : e.Level == ImportLogEntryLevel.Warning ? LogCursor2.Level_t.eLL_WARNING : LogCursor2.Level_t.eLL_INFO,
+                    Type = e.Type == ImportLogEntryType.UnsupportedOperation ? LogCursor2.Type_t.eLT_BAD_STREAM_CLASS
+                        : e.Type == ImportLogEntryType.InvalidIfcPlacement ? LogCursor2.Type_t.eLT_INVALID_LOCATION : LogCursor2.Type_t.eLT_INVALID_DATA,
+                });
+            }
             file.Percentage = 100;
-            file.Status = ImportCommon.ProgressStatus_e.ePS_LOADED;
+            file.Status = model.Failed ? ProgressStatus_e.ePS_FAILED : model.Cancelled ? ProgressStatus_e.ePS_CANCELED : ProgressStatus_e.ePS_LOADED;
         }
     }
 }

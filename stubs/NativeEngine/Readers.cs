@@ -56,9 +56,8 @@ namespace ImportSDK
                             Value = x.Value is bool ? ((bool)x.Value ? IFC2X3PropertySingleValue.Logical_s.eLOGICAL_TRUE : IFC2X3PropertySingleValue.Logical_s.eLOGICAL_FALSE) : x.Value }).ToList(),
                     });
             }
-            // The engine has no relation kind for IFC's spatial structure, so these read as Undefined.
             foreach (IfcRelationship r in model.Relationships)
-                db.Hierarchy.Add(new ImportedRelation { ParentId = ids[r.Parent], ObjectId = ids[r.Child], Type = (HierarchyRelationType_e)(-1) });
+                db.Hierarchy.Add(new ImportedRelation { ParentId = ids[r.Parent], ObjectId = ids[r.Child], Type = ToNative(r.Type) });
             foreach (IfcLayer layer in model.Layers)
             {
                 db.Layers.Add(layer.Name);
@@ -79,6 +78,12 @@ namespace ImportSDK
             }
             file.Percentage = 100;
             file.Status = model.Failed ? ProgressStatus_e.ePS_FAILED : model.Cancelled ? ProgressStatus_e.ePS_CANCELED : ProgressStatus_e.ePS_LOADED;
+        }
+
+        private static HierarchyRelationType_e ToNative(HierarchyRelationshipType type)
+        {
+            return type == HierarchyRelationshipType.IfcSpatialContainment ? HierarchyRelationType_e.eHRT_IfcSpatialContainment
+                : type == HierarchyRelationshipType.IfcSpatialHierarchy ? HierarchyRelationType_e.eHRT_IfcSpatialHierarchy : HierarchyRelationType_e.eHRT_IfcElementAssembly;
         }
     }
 }

@@ -51,7 +51,7 @@ namespace ImportCommon
     public enum FaceSideBinding_s { eFSB_SINGLE_SIDED, eFSB_DOUBLE_SIDED, eFSB_FRONT_FACE, eFSB_BACK_FACE }
     /// <summary>Values follow Data.DrawableGeometryType.</summary>
     public enum GeoType_t { eGT_INVALID, eGT_TRIMESH, eGT_POINTSET, eGT_SWEPTDISK }
-    public enum HierarchyRelationType_e { eHRT_AttachedToAdded, eHRT_AttachedToRemoved, eHRT_InstanceGroupToRepresentationInstance, eHRT_InstanceOf, eHRT_InstancePartial, eHRT_MeshContains, eHRT_ReferenceTo }
+    public enum HierarchyRelationType_e { eHRT_AttachedToAdded, eHRT_AttachedToRemoved, eHRT_InstanceGroupToRepresentationInstance, eHRT_InstanceOf, eHRT_InstancePartial, eHRT_MeshContains, eHRT_ReferenceTo, eHRT_IfcSpatialHierarchy, eHRT_IfcSpatialContainment, eHRT_IfcElementAssembly }
     public struct IFC2X3Property
     {
         public enum Type_t { eType_COMPLEX, eType_SIMPLE }

@@ -122,6 +122,8 @@ namespace Tekla.IfcImport.Tests
                     "Sample project>Site", "Site>Building", "Building>Level 1", "Building>Level 2",
                     "Level 1>Wall A", "Level 1>Wall B", "Level 1>S\u00e4ule C1", "Level 2>Floor slab",
                 }, file.HierarchyRelationshipCollection.Select(r => names[r.Parent] + ">" + names[r.Child]));
+                Assert.Equal(new List<HierarchyRelationshipType> { HierarchyRelationshipType.IfcSpatialHierarchy, HierarchyRelationshipType.IfcSpatialContainment },
+                    file.HierarchyRelationshipCollection.Select(r => r.RelationshipType).Distinct().ToList());
                 Assert.Equal(new List<string> { "Unknown", "Site", "Building", "BuildingStorey", "BuildingStorey", "WallStandardCase", "Wall", "Column", "Slab" },
                     file.ReferenceObjectCollection.Select(o => o.ReferenceObjectClass.TypeInFormat.ToString()).ToList());
                 var wallA = names.Single(n => n.Value == "Wall A").Key;
@@ -135,8 +137,6 @@ namespace Tekla.IfcImport.Tests
             });
 
             var model = IfcReader.Read(DataFile("two-storey.ifc"));
-            Assert.Equal(new List<HierarchyRelationshipType> { HierarchyRelationshipType.IfcSpatialHierarchy, HierarchyRelationshipType.IfcSpatialContainment },
-                model.Relationships.Select(r => r.Type).Distinct().ToList());
             Assert.Equal(new object[] { 0.0, "Slab 'S1'" }, model.Products.Last().PropertySets.Single().Properties.Select(p => p.Value));
             Assert.Equal(ReferenceObjectTypeIfc.Project, model.Products[0].Type);
             Assert.Equal(ReferenceObjectTypeIfc.Member, IfcClassMap.ToReferenceObjectType("IfcMemberStandardCase"));

@@ -32,6 +32,15 @@ namespace Tekla.ModelSharingFoundation.Data.Interop
                 case ImportCommon.HierarchyRelationType_e.eHRT_InstanceGroupToRepresentationInstance:
                     result = HierarchyRelationshipType.InstanceGroupToRepresentationInstance;
                     break;
+                case ImportCommon.HierarchyRelationType_e.eHRT_IfcSpatialHierarchy:
+                    result = HierarchyRelationshipType.IfcSpatialHierarchy;
+                    break;
+                case ImportCommon.HierarchyRelationType_e.eHRT_IfcSpatialContainment:
+                    result = HierarchyRelationshipType.IfcSpatialContainment;
+                    break;
+                case ImportCommon.HierarchyRelationType_e.eHRT_IfcElementAssembly:
+                    result = HierarchyRelationshipType.IfcElementAssembly;
+                    break;
             }
             return result;
         }

@@ -7,6 +7,9 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace
     public enum ProjectionType
     {
         Orthogonal,
-        Perspective
+        Perspective,
+        // Other names of the orthogonal projection.
+        Parallel = Orthogonal,
+        Orthographic = Orthogonal
     }
 }

@@ -7,6 +7,9 @@ namespace Tekla.ModelSharingFoundation.GeometricModel
   {
     Default,
     Selected,
-    Dragging
+    Dragging,
+    // Other names of the states above.
+    NotSelected = Default,
+    Highlighted = Dragging
   }
 }

@@ -8,6 +8,13 @@ namespace Tekla.ModelSharingFoundation.GeometricModel
     LineWidth1,
     LineWidth2,
     LineWidth4,
-    LineWidth8
+    LineWidth8,
+    // Other names of the widths above.
+    Thin = LineWidth1,
+    Narrow = LineWidth1,
+    Invisible = LineWidth1,
+    Medium = LineWidth2,
+    Thick2 = LineWidth2,
+    Thick = LineWidth4
   }
 }

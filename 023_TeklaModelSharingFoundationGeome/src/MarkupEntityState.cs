@@ -7,6 +7,10 @@ namespace Tekla.ModelSharingFoundation.GeometricModel
   {
     Normal,
     Highlighted,
-    Selected
+    Selected,
+    // Other names of the states above.
+    Default = Normal,
+    NormalDefault = Normal,
+    Active = Highlighted
   }
 }

@@ -75,6 +75,33 @@ namespace Tekla.ModelSharingFoundation.GeometricModel
                 case ReferenceObjectState.TransparentHighlightedSelected:
                     referenceObjectStateState = Data.Interop.ReferenceObjectState.TransparentHighlightedSelected;
                     break;
+
+                // The states of the locked and selection tools have no native state of their own;
+                // each is drawn in the nearest native one.
+                case ReferenceObjectState.Locked:
+                case ReferenceObjectState.SelectionRoot:
+                case ReferenceObjectState.SelectionRootLocked:
+                case ReferenceObjectState.SelectionRootAnchored:
+                    referenceObjectStateState = Data.Interop.ReferenceObjectState.Highlighted;
+                    break;
+
+                case ReferenceObjectState.SelectionRootSelected:
+                case ReferenceObjectState.SelectionRootAnchoredSelected:
+                    referenceObjectStateState = Data.Interop.ReferenceObjectState.HighlightedSelected;
+                    break;
+
+                case ReferenceObjectState.SelectionTargetUnknown:
+                case ReferenceObjectState.SelectionTargetPart:
+                case ReferenceObjectState.SelectionTargetCutting:
+                case ReferenceObjectState.SelectionContextLocked:
+                case ReferenceObjectState.SelectionContextPrimary:
+                case ReferenceObjectState.SelectionContextSecondary:
+                    referenceObjectStateState = Data.Interop.ReferenceObjectState.Transparent;
+                    break;
+
+                case ReferenceObjectState.TransparencyGhostsSelected:
+                    referenceObjectStateState = Data.Interop.ReferenceObjectState.Ghost;
+                    break;
                 // An undefined value, such as an integer cast to the enum, throws here instead of
                 // quietly becoming Default; a state added to the library enum needs a case here
                 // too.

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Tekla.BIM.Components;
 using Tekla.BIM.Toolkit;
 using Tekla.Common.Geometry;
 using Tekla.ModelSharingFoundation.Data;
 using Tekla.ModelSharingFoundation.GeometricModel;
-using Tekla.ModelSharingFoundation.Rendering;
 using Tekla.ModelSharingFoundation.Wpf;
 
 namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics

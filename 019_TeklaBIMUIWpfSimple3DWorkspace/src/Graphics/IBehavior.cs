@@ -3,6 +3,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
     using System;
     using System.Collections.Generic;
     using System.Windows.Input;
+    using TouchPoint = Tekla.BIM.UI.Wpf.Simple3DWorkspace.TouchPoint;
     using Tekla.Common.Geometry;
 
     /// <summary>

@@ -11,7 +11,12 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics {
         /// Also takes items that the region boundary intersects, so it returns a superset of
         /// CompletelyInside.
         /// </summary>
-        CompletelyOrPartiallyInside
+        CompletelyOrPartiallyInside,
+        /// <summary>
+        /// Other names of the modes above: a crossing area or a bounding (window) area.
+        /// </summary>
+        Cross = CompletelyOrPartiallyInside,
+        Bounding = CompletelyInside
     };
 
 }

@@ -79,5 +79,43 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
         {
             self.Unhighlight(self.Highlighted);
         }
+
+        /// <summary>
+        /// Single-item forms of the IVisualState operations.
+        /// </summary>
+        public static void Select<T>(this IVisualState<T> self, T item)
+        {
+            self.Select(new[] { item });
+        }
+
+        public static void Unselect<T>(this IVisualState<T> self, T item)
+        {
+            self.Unselect(new[] { item });
+        }
+
+        public static void ToggleSelected<T>(this IVisualState<T> self, T item)
+        {
+            self.ToggleSelected(new[] { item });
+        }
+
+        public static void ReplaceSelected<T>(this IVisualState<T> self, T item)
+        {
+            self.ReplaceSelected(new[] { item });
+        }
+
+        public static void Highlight<T>(this IVisualState<T> self, T item)
+        {
+            self.Highlight(new[] { item });
+        }
+
+        public static void Unhighlight<T>(this IVisualState<T> self, T item)
+        {
+            self.Unhighlight(new[] { item });
+        }
+
+        public static void ReplaceHighlighted<T>(this IVisualState<T> self, T item)
+        {
+            self.ReplaceHighlighted(new[] { item });
+        }
     }
 }

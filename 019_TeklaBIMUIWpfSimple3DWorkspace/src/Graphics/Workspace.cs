@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows;
 using Tekla.ModelSharingFoundation.Data;
-using Tekla.ModelSharingFoundation.Geometry;
 using Tekla.ModelSharingFoundation.GeometricModel;
 using Tekla.ModelSharingFoundation.Wpf;
 using Tekla.Undo;

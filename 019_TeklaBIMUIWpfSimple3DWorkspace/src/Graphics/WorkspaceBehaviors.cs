@@ -135,27 +135,27 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
             Invoke(behavior => behavior.MouseLeave(workspace, position, mouseButtons, modifierKeys));
         }
 
-        void IInputObserver.MouseButtonDown(IWorkspace workspace, Tekla.Common.Geometry.Vector2 position, Tekla.ModelSharingFoundation.Wpf.MouseButtons button, Tekla.ModelSharingFoundation.Wpf.MouseButtons mouseButtons, ModifierKeys modifierKeys)
+        void IInputObserver.MouseButtonDown(IWorkspace workspace, Tekla.Common.Geometry.Vector2 position, MouseButtons button, MouseButtons mouseButtons, ModifierKeys modifierKeys)
         {
             Invoke(behavior => behavior.MouseButtonDown(workspace, position, button, mouseButtons, modifierKeys));
         }
 
-        void IInputObserver.MouseButtonUp(IWorkspace workspace, Tekla.Common.Geometry.Vector2 position, Tekla.ModelSharingFoundation.Wpf.MouseButtons button, Tekla.ModelSharingFoundation.Wpf.MouseButtons mouseButtons, ModifierKeys modifierKeys)
+        void IInputObserver.MouseButtonUp(IWorkspace workspace, Tekla.Common.Geometry.Vector2 position, MouseButtons button, MouseButtons mouseButtons, ModifierKeys modifierKeys)
         {
             Invoke(behavior => behavior.MouseButtonUp(workspace, position, button, mouseButtons, modifierKeys));
         }
 
-        void IInputObserver.MouseButtonDoubleClicked(IWorkspace workspace, Tekla.Common.Geometry.Vector2 position, Tekla.ModelSharingFoundation.Wpf.MouseButtons button, Tekla.ModelSharingFoundation.Wpf.MouseButtons mouseButtons, ModifierKeys modifierKeys)
+        void IInputObserver.MouseButtonDoubleClicked(IWorkspace workspace, Tekla.Common.Geometry.Vector2 position, MouseButtons button, MouseButtons mouseButtons, ModifierKeys modifierKeys)
         {
             Invoke(behavior => behavior.MouseButtonDoubleClicked(workspace, position, button, mouseButtons, modifierKeys));
         }
 
-        void IInputObserver.MouseModifierKeysChanged(IWorkspace workspace, Tekla.Common.Geometry.Vector2 position, Tekla.ModelSharingFoundation.Wpf.MouseButtons mouseButtons, ModifierKeys modifierKeys)
+        void IInputObserver.MouseModifierKeysChanged(IWorkspace workspace, Tekla.Common.Geometry.Vector2 position, MouseButtons mouseButtons, ModifierKeys modifierKeys)
         {
             Invoke(behavior => behavior.MouseModifierKeysChanged(workspace, position, mouseButtons, modifierKeys));
         }
 
-        void IInputObserver.MouseWheelRotated(IWorkspace workspace, Tekla.Common.Geometry.Vector2 position, Tekla.ModelSharingFoundation.Wpf.MouseButtons mouseButtons, ModifierKeys modifierKeys, double mouseWheelDelta)
+        void IInputObserver.MouseWheelRotated(IWorkspace workspace, Tekla.Common.Geometry.Vector2 position, MouseButtons mouseButtons, ModifierKeys modifierKeys, double mouseWheelDelta)
         {
             Invoke(behavior => behavior.MouseWheelRotated(workspace, position, mouseButtons, modifierKeys, mouseWheelDelta));
         }

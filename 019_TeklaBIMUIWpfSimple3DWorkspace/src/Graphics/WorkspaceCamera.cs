@@ -4,6 +4,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
 	using Tekla.Common.Geometry;
 	using Tekla.ModelSharingFoundation.GeometricModel;
 	using Tekla.ModelSharingFoundation.Wpf;
+	using Camera = Tekla.BIM.UI.Wpf.Simple3DWorkspace.Camera;
 
 	/// <summary>
 	/// The setters ignore writes. Values change only through CopyFrom, which writes the base

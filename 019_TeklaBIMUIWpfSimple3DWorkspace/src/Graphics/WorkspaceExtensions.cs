@@ -6,7 +6,6 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
     using Tekla.BIM.Toolkit;
     using Tekla.Common.Geometry;
     using Tekla.ModelSharingFoundation.Data;
-    using DataExtensions = Tekla.ModelSharingFoundation.Data.Extensions;
 
     /// <summary>
     /// Provides extension methods for <see cref="IWorkspace"/>.

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using Tekla.Common.Geometry;
 using Tekla.ModelSharingFoundation.Data;
-using Tekla.ModelSharingFoundation.Data.Primitives;
 using Tekla.ModelSharingFoundation.GeometricModel;
 namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics {
 	/// <summary>

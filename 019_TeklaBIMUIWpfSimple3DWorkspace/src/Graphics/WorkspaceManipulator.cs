@@ -7,6 +7,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
   using System.Windows;
   using System.Windows.Controls;
   using System.Windows.Input;
+  using TouchPoint = Tekla.BIM.UI.Wpf.Simple3DWorkspace.TouchPoint;
   using System.Windows.Media;
   using System.Windows.Threading;
   using Tekla;
@@ -17,6 +18,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
   using Tekla.ModelSharingFoundation.Data;
   using Tekla.ModelSharingFoundation.GeometricModel;
   using Tekla.ModelSharingFoundation.Wpf;
+  using Camera = Tekla.BIM.UI.Wpf.Simple3DWorkspace.Camera;
 
   using Segment3 = Tekla.Common.Geometry.Segment3;
 

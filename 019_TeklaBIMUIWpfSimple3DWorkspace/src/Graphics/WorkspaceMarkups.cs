@@ -7,13 +7,6 @@ using Tekla.ModelSharingFoundation.GeometricModel;
 
 namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
 {
-    public interface IWorkspaceMarkups : IVisualState<IMarkup>
-    {
-        IMarkup Add(MarkupEntityType type, MarkupEntity normal, VisualState? state = VisualState.Visible);
-
-        IMarkup Add(Color color, MarkupEntity normal, VisualState state = VisualState.Visible);
-    }
-
     internal sealed class WorkspaceMarkups : WorkspaceVisualState<IMarkup>, IWorkspaceMarkups
     {
         private readonly View view;

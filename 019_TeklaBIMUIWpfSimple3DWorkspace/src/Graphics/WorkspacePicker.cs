@@ -1,4 +1,3 @@
-using Init.Utilities.SimpleTypes;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -8,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Media;
 using Tekla.Common.Geometry;
-using Extensions = Tekla.ModelSharingFoundation.GeometricModel.Extensions;
 using Tekla.ModelSharingFoundation.Data;
 using Tekla.ModelSharingFoundation.GeometricModel;
 using Tekla.ModelSharingFoundation.Wpf;

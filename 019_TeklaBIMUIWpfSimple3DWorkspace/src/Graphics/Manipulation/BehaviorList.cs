@@ -4,6 +4,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Manipulation
   using System.Collections.Generic;
   using System.Linq;
   using System.Windows.Input;
+  using TouchPoint = Tekla.BIM.UI.Wpf.Simple3DWorkspace.TouchPoint;
 
   using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Manipulation.Behaviors;
   using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Manipulation.Navigation3D;
@@ -192,7 +193,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Manipulation
     public static readonly BehaviorList Standard = new BehaviorList
       {
        new DragClipPlane(), 
-       new AreaSelect(), 
+       new ModalAreaSelect(), 
        new Navigation(), 
        new Highlight(),
        new Select()

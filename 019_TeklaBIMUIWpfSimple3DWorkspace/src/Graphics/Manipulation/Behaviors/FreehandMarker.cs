@@ -5,6 +5,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Manipulation.Behaviors
   using System.Drawing;
   using System.Linq;
   using System.Windows.Input;
+  using TouchPoint = Tekla.BIM.UI.Wpf.Simple3DWorkspace.TouchPoint;
 
   using Tekla.Common.Geometry;
   using Tekla.ModelSharingFoundation.Data;
@@ -130,7 +131,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Manipulation.Behaviors
         this.geometry = null;
       }
 
-      this.MouseCursor = Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Manipulation.MouseCursors.RedlineCursor;
+      this.MouseCursor = MouseCursors.RedlineCursor;
     }
 
     /// <summary>

@@ -1,6 +1,4 @@
 using System.Linq;
-using Tekla.Bim.Bimsight.Graphics.Manipulation.Markup;
-using Tekla.Bim.Bimsight.Graphics.Visual;
 using Tekla.Common.Geometry;
 using Tekla.ModelSharingFoundation.Data;
 using Tekla.ModelSharingFoundation.GeometricModel;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using Tekla.Bim.Bimsight.Graphics.Manipulation.Markup;
-using Tekla.Bim.Bimsight.Graphics.Visual;
 using Tekla.Common.Geometry;
 using Tekla.ModelSharingFoundation.Data;
 using Tekla.ModelSharingFoundation.GeometricModel;

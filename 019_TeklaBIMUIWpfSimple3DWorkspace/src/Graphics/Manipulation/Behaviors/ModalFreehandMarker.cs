@@ -3,9 +3,6 @@ using System.Linq;
 using System.Windows.Input;
 using Tekla.Common.Geometry;
 using Tekla.ModelSharingFoundation.GeometricModel;
-using Tekla.BIM.Toolkit.Control.Input;
-using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Pen;
-using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.PerformanceStatistics;
 
 namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Manipulation.Behaviors
 {

@@ -1,7 +1,7 @@
 using Tekla.Common.Geometry;
 using Tekla.ModelSharingFoundation.Data;
 
-namespace Tekla.Reviewer.Services
+namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace
 {
     public class PickResult : System.IEquatable<PickResult>
     {
@@ -11,6 +11,8 @@ namespace Tekla.Reviewer.Services
         
         public Line3? Line { get; set; }
         public PickResultLineType LineType { get; set; }
+
+        public Arc3? Arc { get; set; }
 
         public Segment3? LineSegment { get; set; }
         public PickResultLineSegmentType LineSegmentType { get; set; }
@@ -27,7 +29,7 @@ namespace Tekla.Reviewer.Services
         /// </summary>
         public bool Equals(PickResult other)
         {
-            return other != null && Line.Equals(other.Line) &&
+            return other != null && Line.Equals(other.Line) && Arc.Equals(other.Arc) &&
                    LineSegment.Equals(other.LineSegment) && LineSegmentType.Equals(other.LineSegmentType) &&
                    LineType.Equals(other.LineType) && Plane.Equals(other.Plane) && PlaneType.Equals(other.PlaneType) &&
                    Point.Equals(other.Point) && PointType.Equals(other.PointType) &&

@@ -11,6 +11,7 @@ using Tekla.ModelSharingFoundation.Data.Interop;
 using Tekla.ModelSharingFoundation.GeometricModel;
 using Point = System.Windows.Point;
 using Vector2 = Tekla.Common.Geometry.Vector2;
+using ViewBinding = Tekla.ModelSharingFoundation.GeometricModel.ViewBinding;
 
 namespace Tekla.ModelSharingFoundation.Wpf
 {
@@ -178,7 +179,7 @@ namespace Tekla.ModelSharingFoundation.Wpf
         {
             // Only the two known projection values change the mode. Any other value leaves the
             // projection as it was.
-            if (projectionType == ProjectionType.Orthographic)
+            if (projectionType == ProjectionType.Orthogonal)
             {
                 zkitViewport3D.SetOrthogonalMode();
             }

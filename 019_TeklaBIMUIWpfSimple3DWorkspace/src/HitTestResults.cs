@@ -509,12 +509,12 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace
             }
             else if (edgesIndex <= Index && Index < edgesIndex + edges.Length)
             {
-                // An edge is reported together with the first edge point, and only when at least
-                // one edge point exists. Otherwise this slot yields nothing.
+                // An edge is reported together with its own edge point (one per edge), or with the
+                // single edge point when there is one; without edge points this slot yields nothing.
                 if (edgePoints.Count() > 0)
                 {
                     Edge = edges[Index - edgesIndex];
-                    EdgePoint = edgePoints[0];
+                    EdgePoint = edgePoints.Length == edges.Length ? edgePoints[Index - edgesIndex] : edgePoints[0];
                 }
             }
             else if (edgeMiddlePointsIndex <= Index && Index < edgeMiddlePointsIndex + edgeMiddlePoints.Length)

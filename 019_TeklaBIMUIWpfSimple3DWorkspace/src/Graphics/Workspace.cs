@@ -330,7 +330,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
                 bitmapRenderer.CameraDirection = camera.Direction;
                 bitmapRenderer.CameraUpVector = camera.Up;
                 bitmapRenderer.CameraViewAngle = camera.ViewAngle;
-                bitmapRenderer.ProjectionType = camera.ProjectionType == ProjectionType.Orthographic ? Tekla.ModelSharingFoundation.Data.ProjectionType.Orthographic : Tekla.ModelSharingFoundation.Data.ProjectionType.Perspective;
+                bitmapRenderer.ProjectionType = camera.ProjectionType == ProjectionType.Orthographic ? Tekla.ModelSharingFoundation.Data.ProjectionType.Orthogonal : Tekla.ModelSharingFoundation.Data.ProjectionType.Perspective;
                 return bitmapRenderer.Render();
             }
             catch (Exception exception)

@@ -41,7 +41,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
 
 			// Pushes the defaults so the viewport starts in step with this camera.
 			this.viewportCamera.SetCameraOrientation(this.Location, this.Direction, this.Up);
-			this.viewportCamera.SetProjectionType(this.ProjectionType);
+			this.viewportCamera.SetProjectionType(ToViewportType(this.ProjectionType));
 			this.viewportCamera.SetCameraViewAngle(this.ViewAngle);
 			this.viewportCamera.SetCameraViewScale(this.ViewScale);
 		}
@@ -190,11 +190,18 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
 					this.viewportCamera.SetCameraOrientation(this.Location, this.Direction, this.Up);
 				}
 
-				this.viewportCamera.SetProjectionType(this.ProjectionType);
+				this.viewportCamera.SetProjectionType(ToViewportType(this.ProjectionType));
 				this.viewportCamera.SetCameraViewAngle(this.ViewAngle);
 				this.viewportCamera.SetCameraViewScale(this.ViewScale);
 				this.changed = false;
 			}
+		}
+
+		private static Tekla.ModelSharingFoundation.Data.ProjectionType ToViewportType(ProjectionType projectionType)
+		{
+			return projectionType == ProjectionType.Perspective
+				? Tekla.ModelSharingFoundation.Data.ProjectionType.Perspective
+				: Tekla.ModelSharingFoundation.Data.ProjectionType.Orthogonal;
 		}
 
 		#endregion

@@ -224,7 +224,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
                 double olength = Math.Max(boundingBox.ExtentX, Math.Max(boundingBox.ExtentY, boundingBox.ExtentZ));
 
                 // Be under estimate to fit the zoomed geometry in perspective mode.
-                double zoomToDistance = olength / Math.Tan(alignedCamera.ViewAngle / 2) * 2.5;
+                double zoomToDistance = olength / Math.Tan(alignedCamera.ViewAngle.ToRadians() / 2) * 2.5;
 
                 // Distance = extent / tan(half view angle) * 2.5. Example: extent 10 at 90 degrees
                 // gives 10 / 1 * 2.5 = 25 units back from the center.

@@ -314,7 +314,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
         #region Visual States
 
         /// <summary>
-        /// This does not change State. Set State first, because SetStyle reads IsSelected.
+        /// This does not change State; it applies the style of the given state.
         /// </summary>
         public void ModifyState(VisualState state)
         {
@@ -376,10 +376,8 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
         {
             if (gridPlane != null)
             {
-                // Reserved lines keep their state. Every other line becomes Selected or Normal
-                // from IsSelected.
-                gridLines = gridLines.ToDictionary(g => g.Key,
-                                                   g => g.Value != GridLineState.Reserved ? IsSelected ? GridLineState.Selected : GridLineState.Normal : g.Value);
+                // Every line takes the given state.
+                gridLines = gridLines.ToDictionary(g => g.Key, g => state);
 
                 view.SetGridPlaneStates(gridPlane, gridLines.ToDictionary(g => (GridLine)g.Key, g => g.Value));
             }

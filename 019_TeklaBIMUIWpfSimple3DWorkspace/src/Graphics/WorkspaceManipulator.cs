@@ -82,6 +82,8 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
     private Boolean objectUnderMousePicked;
     private GeometryPoint geometryUnderMouse;
     private Boolean geometryUnderMousePicked;
+    private GeometryPoint gridGeometryUnderMouse;
+    private Boolean gridGeometryUnderMousePicked;
     /// <summary>
     /// Set by a viewport double-click and cleared by the next left up.
     /// </summary>
@@ -200,7 +202,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
       this.camera.Changed += (s, e) =>
       {
         this.objectUnderMousePicked = false;
-        this.geometryUnderMousePicked = false;
+        this.geometryUnderMousePicked = this.gridGeometryUnderMousePicked = false;
       };
       // e.Parameter holds the packed button and modifier flags, which are decoded from its low
       // word.
@@ -218,7 +220,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
       this.viewport.EventMouseMove += (s, e) =>
       {
         this.objectUnderMousePicked = false;
-        this.geometryUnderMousePicked = false;
+        this.geometryUnderMousePicked = this.gridGeometryUnderMousePicked = false;
         this.Invoke(i => i.MouseMoved(this.workspace, e.MousePosition, GetMouseButtons(e.Parameter), GetModifierKeys(e.Parameter)), false);
         if (this.IsMouseOver)
         {
@@ -331,28 +333,24 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
     {
       get
       {
-        // Shares the cache fields with GeometryUnderMouse. Whichever of the two is read first
-        // after an invalidation sets the value both return.
-        if (!this.geometryUnderMousePicked)
+        // Has its own cache, invalidated together with the one of GeometryUnderMouse.
+        if (!this.gridGeometryUnderMousePicked)
         {
+          this.gridGeometryUnderMouse = null;
           if (MousePosition != null)
           {
             var gridContext = this.PickGrid(this.MousePosition.Value);
             if (gridContext != null)
             {
               var grid = this.workspace.Grids.First(g => g.GridPlane == gridContext.GridPlane);
-              this.geometryUnderMouse = new GeometryPoint(gridContext.Position, grid.Normal);
+              this.gridGeometryUnderMouse = new GeometryPoint(gridContext.Position, grid.Normal);
             }
           }
-          else
-          {
-            this.geometryUnderMouse = null;
-          }
 
-          this.geometryUnderMousePicked = true;
+          this.gridGeometryUnderMousePicked = true;
         }
 
-        return this.geometryUnderMouse;
+        return this.gridGeometryUnderMouse;
       }
     }
 
@@ -592,7 +590,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
       }
 
       this.objectUnderMousePicked = false;
-      this.geometryUnderMousePicked = false;
+      this.geometryUnderMousePicked = this.gridGeometryUnderMousePicked = false;
       if (this.picker.IsPicking && this.IsMouseOver)
       {
         this.picker.Update(GetMousePosition(this.inputProvider), this.viewport.ViewSize);
@@ -713,7 +711,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
     private void OnTouchMove(object sender, System.Windows.Input.TouchEventArgs e)
     {
       var touchDeviceId = e.TouchDevice.Id;
-      this.geometryUnderMousePicked = false;
+      this.geometryUnderMousePicked = this.gridGeometryUnderMousePicked = false;
       if (this.touchPoints.ContainsKey(touchDeviceId))
       {
         var touchPoint = e.GetTouchPoint(this.inputProvider);
@@ -804,7 +802,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
 
     private void OnProjectedMove(object sender, EventArgs<TouchPoint> e)
     {
-      this.geometryUnderMousePicked = false;
+      this.geometryUnderMousePicked = this.gridGeometryUnderMousePicked = false;
       var touchDeviceId = e.Value.Identifier;
       if (this.touchPoints.ContainsKey(touchDeviceId) && !e.Value.Equals(this.touchPoints[touchDeviceId]))
       {

@@ -179,28 +179,39 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
 
             Viewport3D = new ViewportOpenGL(view.ViewBinding) { PartialScreenRefresh = false };
 
-            Camera = new WorkspaceCamera(view, Viewport3D);
+            // The components are kept in locals of their own types too: the constructors below take
+            // those types, and only they raise Changed.
+            WorkspaceCamera camera;
+            WorkspacePicker picker;
+            WorkspacePresentationStyle presentationStyle;
+            WorkspaceObjects objects;
+            WorkspaceMarkups markups;
+            WorkspaceGraphics graphics;
+            WorkspaceClipPlanes clipPlanes;
+            WorkspaceGrids grids;
+            WorkspaceManipulator manipulator;
+            Camera = camera = new WorkspaceCamera(view, Viewport3D);
             // The picker and manipulator take the camera, and several components take the
             // presentation style, so those are created before them.
-            Picker = new WorkspacePicker(view, Viewport3D, Camera, this);
-            PresentationStyle = new WorkspacePresentationStyle();
-            Objects = new WorkspaceObjects(view, PresentationStyle);
-            Markups = new WorkspaceMarkups(view, PresentationStyle);
-            Graphics = new WorkspaceGraphics(view);
-            ClipPlanes = new WorkspaceClipPlanes(view, PresentationStyle);
-            Grids = new WorkspaceGrids(view, PresentationStyle);
+            Picker = picker = new WorkspacePicker(view, Viewport3D, camera, this);
+            PresentationStyle = presentationStyle = new WorkspacePresentationStyle();
+            Objects = objects = new WorkspaceObjects(view, presentationStyle);
+            Markups = markups = new WorkspaceMarkups(view, presentationStyle);
+            Graphics = graphics = new WorkspaceGraphics(view);
+            ClipPlanes = clipPlanes = new WorkspaceClipPlanes(view, presentationStyle);
+            Grids = grids = new WorkspaceGrids(view, presentationStyle);
             var workspaceBehaviors = new WorkspaceBehaviors(this);
-            Manipulator = new WorkspaceManipulator(view, Camera, Picker, Markups, ClipPlanes, Grids, workspaceBehaviors, this);
+            Manipulator = manipulator = new WorkspaceManipulator(view, camera, picker, markups, clipPlanes, grids, workspaceBehaviors, this);
             // Every component's change is routed through RaiseChanged, so suppression and dirty
             // tracking apply to all of them in one place.
-            Camera.Changed += (s, e) => RaiseChanged(e);
-            PresentationStyle.Changed += (s, e) => RaiseChanged(e);
-            Objects.Changed += (s, e) => RaiseChanged(e);
-            Markups.Changed += (s, e) => RaiseChanged(e);
-            Graphics.Changed += (s, e) => RaiseChanged(e);
-            ClipPlanes.Changed += (s, e) => RaiseChanged(e);
-            Manipulator.Changed += (s, e) => RaiseChanged(e);
-            Grids.Changed += (s, e) => RaiseChanged(e);
+            camera.Changed += (s, e) => RaiseChanged(e);
+            presentationStyle.Changed += (s, e) => RaiseChanged(e);
+            objects.Changed += (s, e) => RaiseChanged(e);
+            markups.Changed += (s, e) => RaiseChanged(e);
+            graphics.Changed += (s, e) => RaiseChanged(e);
+            clipPlanes.Changed += (s, e) => RaiseChanged(e);
+            manipulator.Changed += (s, e) => RaiseChanged(e);
+            grids.Changed += (s, e) => RaiseChanged(e);
 
             bitmapRenderer = new BitmapRenderer(view.ViewBinding);
             // The behaviors instance is created earlier because the manipulator needs it. It is

@@ -30,7 +30,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
 		public static MarkupEntity CreateMarkupEntity(this ICamera camera, Vector2 viewSize, 
 			IEnumerable<Segment2> segments)
 		{
-			var markupEntity = new MarkupEntityMultiMaterial();
+			var markupEntity = new MarkupEntityMultiMaterial(null);
 			// Markup is anchored on a point 10000 units ahead of the camera along its view
 			// direction.
 			var cameraLocation = new PositionVector(camera.Location + 10000 * camera.Direction);

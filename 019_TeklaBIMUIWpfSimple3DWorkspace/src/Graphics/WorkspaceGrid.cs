@@ -349,9 +349,9 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
                     break;
             }
             // Raised after the style is applied so listeners see the final state.
-            PropertyChanged.Raise(() => IsVisible);
-            PropertyChanged.Raise(() => IsHighlighted);
-            PropertyChanged.Raise(() => IsSelected);
+            PropertyChanged.Raise(this, nameof(IsVisible));
+            PropertyChanged.Raise(this, nameof(IsHighlighted));
+            PropertyChanged.Raise(this, nameof(IsSelected));
         }
 
         public bool IsVisible
@@ -423,7 +423,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
         {
             get
             {
-                var lines = GridPlane.GridLines.Select(line => new { l = line, s = line as GridLineSegment }).Select(c => c.l.Segment);
+                var lines = GridPlane.GridLines.Select(line => new { l = line, s = line as GridLineSegment }).Select(c => c.s.Segment);
                 return lines.CalculateBoundingBox();
             }
         }

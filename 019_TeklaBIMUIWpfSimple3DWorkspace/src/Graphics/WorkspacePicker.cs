@@ -531,7 +531,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
     private void AddMarkup(IEnumerable<Segment3> segments)
     {
       // Create a markup with the graphics
-      MarkupEntityMultiMaterial markup = new MarkupEntityMultiMaterial();
+      MarkupEntityMultiMaterial markup = new MarkupEntityMultiMaterial(null);
       markup.AddSegments3(segments);
 
       if (visibleMarkups.Add(markup))
@@ -541,7 +541,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
         markupsList.Add(markup);
 
         // The view is not refreshed here.
-        view.AttachMarkupEntities(PresentationStyles.Annotation, markupsList, refreshMarkupEntities: false);
+        view.AttachMarkupEntities(PresentationStyles.Annotation, markupsList, recalculateBoundingBox: false);
       }
     }
     /// <summary>
@@ -551,7 +551,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
     private void AddMarkupOnTop(IEnumerable<Segment3> segments)
     {
 
-      MarkupEntityMultiMaterial markup = new MarkupEntityMultiMaterial();
+      MarkupEntityMultiMaterial markup = new MarkupEntityMultiMaterial(null);
 
       PositionVector position;
 
@@ -569,7 +569,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
 
         markupsList.Add(markup);
 
-        view.AttachMarkupEntities(PresentationStyles.Annotation, markupsList, refreshMarkupEntities: false);
+        view.AttachMarkupEntities(PresentationStyles.Annotation, markupsList, recalculateBoundingBox: false);
       }
     }
 
@@ -648,7 +648,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
       visibleSymbols.Clear();
 
       // Delete markup displayed.
-      view.DetachMarkupEntities(visibleMarkups, refreshMarkupEntities: false);
+      view.DetachMarkupEntities(visibleMarkups, recalculateBoundingBox: false);
       visibleMarkups.Clear();
 
       if (graphics != null)

@@ -54,7 +54,7 @@ namespace Tekla.ModelSharingFoundation.GeometricModel
         private readonly Dictionary<MarkupEntityState, MarkupFont> markupFontsByState =
             new Dictionary<MarkupEntityState, MarkupFont>();
 
-        public MarkupEntityCollection(GeometricModel geometricModel)
+        public MarkupEntityCollection(Data.Interop.GeometricModel geometricModel)
         {
             markupEntityRedlines = new MarkupEntityRedlines(geometricModel);
 

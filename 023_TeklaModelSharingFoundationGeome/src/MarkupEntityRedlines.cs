@@ -129,7 +129,7 @@ namespace Tekla.ModelSharingFoundation.GeometricModel
                 foreach (int segments3Id in multiMaterial.Segments3IdCollection)
                 {
                     Redline redline = redlineLibrary.CreateRedline();
-                    List<Segment3> segments3 = multiMaterial.GetSegments3(segments3Id);
+                    IEnumerable<Segment3> segments3 = multiMaterial.GetSegments3(segments3Id);
                     foreach (Segment3 segment3 in segments3)
                     {
                         // Segments of extent 0.01 or less are skipped; a group made only of such

@@ -4,6 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using Tekla.ModelSharingFoundation.Data;
 using Tekla.ModelSharingFoundation.Data.Interop;
+using ReferenceFile = Tekla.ModelSharingFoundation.Data.ReferenceFile;
 
 namespace Tekla.ModelSharingFoundation.GeometricModel
 {

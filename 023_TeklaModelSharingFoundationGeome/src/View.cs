@@ -6,6 +6,7 @@ using System.Windows;
 using Tekla.Common.Geometry;
 using Tekla.ModelSharingFoundation.Data;
 using Tekla.ModelSharingFoundation.Data.Interop;
+using ReferenceFile = Tekla.ModelSharingFoundation.Data.ReferenceFile;
 using Tekla.ModelSharingFoundation.GeometricModel.Journaling;
 using Tekla.ModelSharingFoundation.GeometricModel.Journaling.Records;
 
@@ -198,7 +199,7 @@ namespace Tekla.ModelSharingFoundation.GeometricModel
                     var referenceObject = pair.Key;
                     var material        = pair.Value;
                     var referenceObjectId = referenceFile.GetReferenceObjectId(referenceObject);
-                    interopReferenceObjectsWithMaterial.Add(new KeyValuePair<Data.Interop.ReferenceObjectId, Material>(referenceObjectId, material));
+                    interopReferenceObjectsWithMaterial.Add(new KeyValuePair<ReferenceObjectId, Material>(referenceObjectId, material));
                 }
             }
 

@@ -187,7 +187,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
 			}
 			catch(KeyNotFoundException)
 			{
-				Tekla.BIM.Toolkit.DebugOutput.WriteLine(view, "ReferenceFile not found in the view.");
+				DebugOutput.WriteLine(view, "ReferenceFile not found in the view.");
 			}
 		}
 

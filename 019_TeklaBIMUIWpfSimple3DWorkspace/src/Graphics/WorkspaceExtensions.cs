@@ -6,6 +6,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
     using Tekla.BIM.Toolkit;
     using Tekla.Common.Geometry;
     using Tekla.ModelSharingFoundation.Data;
+    using ProjectionType = Tekla.BIM.UI.Wpf.Simple3DWorkspace.ProjectionType;
 
     /// <summary>
     /// Provides extension methods for <see cref="IWorkspace"/>.

@@ -203,9 +203,9 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Manipulation.Behaviors
 				{
 					var point = workspace.Manipulator.ViewToWorld(position);
 					var line = new Line3(planePositions[MouseId], clipPlanes[MouseId].Direction);
-					// Projecting the pointer's world point onto the normal line keeps the plane's
-					// orientation and moves only its offset.
-					var location = DistanceLine3.ClosestPointTo(line, point);
+					// Taking the point of the normal line nearest to the pointer's ray keeps the
+					// plane's orientation and moves only its offset.
+					var location = line.ClosestPointTo(point);
 					clipPlanes[MouseId].CopyFrom(new ClipPlane { Location = location, Direction = clipPlanes[MouseId].Direction });
 				}
 				return Response.Break();
@@ -249,7 +249,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Manipulation.Behaviors
 						var point = touchPoint.Position.AsVector2(workspace.Manipulator.Visual);
 						var position = workspace.Manipulator.ViewToWorld(point);
 						var line = new Line3(planePositions[device], clipPlanes[device].Direction);
-						var location = DistanceLine3.ClosestPointTo(line, position);
+						var location = line.ClosestPointTo(position);
 						clipPlanes[device].CopyFrom(new ClipPlane { Location = location, Direction = clipPlanes[device].Direction });
 					}
 				}

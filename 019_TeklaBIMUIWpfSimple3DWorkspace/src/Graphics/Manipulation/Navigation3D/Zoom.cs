@@ -78,7 +78,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Manipulation.Navigation3D
             {
                 // Parallel views zoom by scaling and shift the camera 10% toward the cursor's ray
                 // origin, so the point under the cursor drifts less.
-                if (camera.ProjectionType == CameraProjectionType.Parallel)
+                if (camera.ProjectionType == ProjectionType.Parallel)
                 {
                     double factor = mouseWheelDelta > 0 ? 0.9 : 1.1;
                     // The scale never drops below 0.01; once clamped, further zoom-in leaves the

@@ -33,6 +33,24 @@ namespace Tekla.Common.Geometry
         }
 
         /// <summary>
+        /// The point of the line nearest to the ray. When the directions are parallel, or the
+        /// nearest point of the ray would lie behind its origin, the point nearest to the origin.
+        /// </summary>
+        public static Vector3 ClosestPointTo( this Line3 line, Ray3 ray )
+        {
+            var w = line.Origin - ray.Origin;
+            double b = line.Direction.Dot( ray.Direction ), d = line.Direction.Dot( w ), e = ray.Direction.Dot( w );
+            double denominator = 1.0 - ( b * b );
+            double s = denominator > 1e-12 ? ( ( b * e ) - d ) / denominator : -d;
+            if ( e + ( s * b ) < 0 )
+            {
+                s = -d;
+            }
+
+            return line.Origin + ( line.Direction * s );
+        }
+
+        /// <summary>
         /// The given axes are normalized here, so callers may pass axes of any nonzero length.
         /// Origin and scale are kept.
         /// </summary>

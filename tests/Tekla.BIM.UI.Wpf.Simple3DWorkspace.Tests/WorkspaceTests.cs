@@ -1,0 +1,107 @@
+using System;
+using System.IO;
+using System.Linq;
+using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
+using Tekla.Common.Geometry;
+using Tekla.ModelSharingFoundation.Data;
+using Tekla.ModelSharingFoundation.GeometricModel;
+using Xunit;
+
+namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Tests
+{
+    public class WorkspaceTests : IDisposable
+    {
+        private readonly ReferenceFileManager manager = new ReferenceFileManager();
+        private readonly View view = new View();
+        private readonly TestWorkspace workspace;
+        private readonly ReferenceFile model;
+
+        public WorkspaceTests()
+        {
+            workspace = new TestWorkspace(view);
+            manager.AddPlugInsFromRegistry();
+            model = manager.LoadReferenceFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "two-beams.ifc"));
+        }
+
+        public void Dispose()
+        {
+            workspace.Objects.Clear();
+            workspace.ClipPlanes.Clear();
+            view.Dispose();
+            manager.Dispose();
+        }
+
+        [Fact]
+        public void SelectionHidingAndClipPlanesAreUndoneAndRedone()
+        {
+            workspace.Objects.Add(model, Matrix4.Identity.AsAffineTransform3());
+            var beams = model.ReferenceObjectCollection.Where(o => ReferenceObjectTypeIfc.Beam.Equals(o.ReferenceObjectClass.TypeInFormat)).ToArray();
+            Assert.Equal(2, beams.Length);
+            Assert.Equal(model.ReferenceObjectCollection.Count(), workspace.Objects.Visible.Count());
+            // The model went through the renderer stand-in, whose world box now holds both beams.
+            Assert.Equal(2300, view.CalculateWorldBoundingBox().MaxZ, 6);
+
+            var saved = new WorkspaceSnapshot(workspace);
+            workspace.Objects.Select(beams[0]);
+            workspace.Objects.Hide(new[] { beams[1] });
+            workspace.ClipPlanes.Add(new Vector3(0, 0, 1000), UnitVector3.UnitZ);
+            Assert.Equal(ReferenceObjectState.Selected, view.GetReferenceObjectState(beams[0]));
+            Assert.Equal(ReferenceObjectState.Hidden, view.GetReferenceObjectState(beams[1]));
+            Assert.Single(view.DynamicClippingPlanes);
+
+            // Undo: the saved step comes back, after the current one is kept for redo.
+            var changed = new WorkspaceSnapshot(workspace);
+            saved.Apply(workspace);
+            Assert.Empty(workspace.Objects.Selected);
+            Assert.Empty(workspace.Objects.Hidden);
+            Assert.All(beams, beam => Assert.Equal(ReferenceObjectState.Default, view.GetReferenceObjectState(beam)));
+            Assert.Empty(view.DynamicClippingPlanes);
+
+            // Redo.
+            changed.Apply(workspace);
+            Assert.Equal(new[] { beams[0] }, workspace.Objects.Selected.ToArray());
+            Assert.Equal(ReferenceObjectState.Hidden, view.GetReferenceObjectState(beams[1]));
+            Assert.Equal(1000, view.DynamicClippingPlanes.Single().Position.Z, 6);
+        }
+
+        [Fact]
+        public void ReplaceSelectedSelectsExactlyTheGivenObjectsAndReportsOnlyChanges()
+        {
+            workspace.Objects.Add(model, Matrix4.Identity.AsAffineTransform3());
+            var objects = model.ReferenceObjectCollection.ToArray();
+            workspace.Objects.Select(new[] { objects[0], objects[1] });
+            VisualStateChangedEventArgs<ReferenceObject> reported = null;
+            ((WorkspaceObjects)workspace.Objects).Changed += (s, e) => reported = e as VisualStateChangedEventArgs<ReferenceObject> ?? reported;
+
+            workspace.Objects.ReplaceSelected(new[] { objects[1], objects[2] });
+
+            Assert.Equal(new[] { objects[1], objects[2] }, workspace.Objects.Selected.OrderBy(o => Array.IndexOf(objects, o)).ToArray());
+            Assert.Equal(new[] { objects[2] }, reported.Selected.ToArray());
+            Assert.Equal(new[] { objects[0] }, reported.Unselected.ToArray());
+            Assert.Empty(reported.Hidden);
+            Assert.Equal(ReferenceObjectState.Default, view.GetReferenceObjectState(objects[0]));
+        }
+
+        [Fact]
+        public void ZoomToBacksAPerspectiveCameraOffByTheViewAngleInDegrees()
+        {
+            var camera = new Camera { ViewAngle = 90, Direction = UnitVector3.UnitX };
+            var box = new AxisAlignedBox3(new Vector3(0, 0, 0), new Vector3(10, 4, 2));
+
+            var zoomed = workspace.GetCameraZoomTo(box, camera);
+
+            // The largest (half) extent 5 over tan(45 degrees) = 1, times 2.5, back from the centre.
+            Assert.Equal(5 - 12.5, zoomed.Location.X, 6);
+        }
+
+        [Fact]
+        public void TheNearestPointOfALineToARayStaysBeforeTheRayOrigin()
+        {
+            var line = new Line3(new Vector3(0, 0, 0), UnitVector3.UnitX);
+
+            Assert.Equal(5, line.ClosestPointTo(new Ray3(new Vector3(5, 5, 10), -UnitVector3.UnitZ)).X, 6);
+            // Pointing away from the line, the ray's nearest point is its origin.
+            Assert.Equal(7, line.ClosestPointTo(new Ray3(new Vector3(7, 0, 10), new UnitVector3(1, 0, 1))).X, 6);
+        }
+    }
+}

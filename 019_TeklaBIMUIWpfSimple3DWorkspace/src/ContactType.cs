@@ -9,7 +9,8 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace
         Touch = 0,
         Pen = 1,
         Eraser = 2,
-        // Other name of the touch contact.
-        Finger = Touch
+        // Other names of the touch and pen contacts.
+        Finger = Touch,
+        StylusTip = Pen
     }
 }

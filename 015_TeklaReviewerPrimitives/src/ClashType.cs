@@ -13,6 +13,8 @@ namespace Tekla.Reviewer.Primitives
         FailedSolid,
         FailedTest,
         IsInside,
-        MinimumDistance
+        MinimumDistance,
+        DirectClash, PenetrationClash, LongPenetrationClash, PartialDirectClash, InsideClash, ViolationIssue,
+        ClashWithTolerance, ClashWithSplitting, CutClash, Containment, SolidFailure, CheckFailure
     }
 }

@@ -6,6 +6,8 @@ namespace Tekla.Reviewer.Primitives
         /// Visible is zero, so it is the default choice.
         /// </summary>
         Visible = 0,
-        Selected
+        Selected,
+        Primary,
+        Secondary
     }
 }

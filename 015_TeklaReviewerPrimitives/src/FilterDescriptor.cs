@@ -4,6 +4,7 @@ namespace Tekla.Reviewer.Primitives
     using System.ComponentModel;
     using System.Diagnostics;
     using System.Xml.Serialization;
+    using HashCode = Tekla.BIM.Toolkit.HashCode;
 
 
 /// <summary>

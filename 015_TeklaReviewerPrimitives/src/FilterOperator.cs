@@ -14,6 +14,8 @@ namespace Tekla.Reviewer.Primitives
         IsLessThan,
         IsLessThanOrEqualTo,
         IsNotEqualTo,
-        StartsWith
+        StartsWith,
+        Equal = IsEqualTo,
+        In = IsContainedIn
     }
 }

@@ -10,6 +10,7 @@ namespace Tekla.Reviewer.Primitives
         Assigned,
         Critical,
         Resolved,
-        Ignored
+        Ignored,
+        Closed = Resolved
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Xml.Serialization;
 using Tekla.Common.Geometry;
 using Tekla.Reviewer.Primitives.XmlFomatters;
+using Vector3XmlFormatter = Tekla.Reviewer.Primitives.XmlFomatters.Vector3XmlFormatter;
 
 namespace Tekla.Reviewer.Primitives
 {

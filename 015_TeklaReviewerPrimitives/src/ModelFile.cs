@@ -6,8 +6,6 @@ namespace Tekla.Reviewer.Primitives
     using Tekla.Common.Geometry;
     using Tekla.Reviewer.Primitives.IfcParser;
 
-    using global::Tekla.ModelSharingFoundation.Data.Primitives;
-
     /// <summary>
     /// A referenced model file placed in the project. Its axis vectors carry both orientation and
     /// scale, and the length of AxisX is the scale.

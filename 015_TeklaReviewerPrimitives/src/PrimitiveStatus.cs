@@ -10,6 +10,8 @@ namespace Tekla.Reviewer.Primitives
     {
         Default = 0x0,
         Removed = 0x1,
-        ReadOnly = 0x2
+        ReadOnly = 0x2,
+        Dirty = 0x4,
+        TemplateDefined = 0x8
     }
 }

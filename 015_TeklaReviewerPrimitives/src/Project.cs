@@ -182,11 +182,11 @@ namespace Tekla.Reviewer.Primitives
             {
                 if (CultureInfo.CurrentCulture.Equals(UnitedStatesCulture))
                 {
-                    return global::Tekla.BIM.Quantities.LengthUnit.foot;
+                    return global::Tekla.BIM.Quantities.LengthUnit.Foot;
                 }
                 else
                 {
-                    return global::Tekla.BIM.Quantities.LengthUnit.meter;
+                    return global::Tekla.BIM.Quantities.LengthUnit.Meter;
                 }
             }
         }

@@ -12,7 +12,7 @@ namespace Tekla.Reviewer.Primitives
 	/// </summary>
 	public sealed class TextSearchTerm : SearchTerm
 	{
-		/// <see cref="Extensions.Contains(string, string, StringComparison)"/>
+		/// <see cref="PrimitiveExtensions.Contains(string, string, StringComparison)"/>
 		private const StringComparison ComparisonType = StringComparison.InvariantCultureIgnoreCase;
 
 		private string _text = String.Empty;

@@ -4,7 +4,7 @@ namespace Tekla.Reviewer
     using System.Linq;
     using Tekla.Reviewer.Primitives;
 
-    public static class Extensions
+    public static class PrimitiveExtensions
     {
         /// <summary>
         /// Determines whether this string contains the specified value using the given comparison method.

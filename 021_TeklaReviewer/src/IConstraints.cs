@@ -34,5 +34,9 @@ namespace Tekla.Reviewer
         /// <param name="issue">The Issue</param>
         /// <returns>The collection of constraints.</returns>
         IEnumerable<Constraint> GetConstraints(Issue issue);
+
+        void Add(Constraint constraint);
+
+        void Remove(Constraint constraint);
     }
 }

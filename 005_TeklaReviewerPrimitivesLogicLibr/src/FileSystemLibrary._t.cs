@@ -1,6 +1,3 @@
-using Tekla.Reviewer.Model;
-using Tekla.Reviewer.Model.IO;
-
 namespace Tekla.Reviewer.Primitives.Logic.Libraries
 {
 	/// <summary>

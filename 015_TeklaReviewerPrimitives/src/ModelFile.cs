@@ -272,7 +272,7 @@ namespace Tekla.Reviewer.Primitives
         /// </summary>
         public void CopyFrom(ModelFile source)
         {
-            Require.ArgumentNotNull(source, "updatePrimitive");
+            Require.ArgumentNotNull(source, "source");
             this.Position = source.Position;
             this.AxisX = source.AxisX;
             this.AxisY = source.AxisY;

@@ -205,6 +205,14 @@ namespace Tekla.Reviewer.Primitives
         }
 
         /// <summary>
+        /// Gets the path of the project file: the file in the project folder named by the short identifier.
+        /// </summary>
+        public string GetPathToFile()
+        {
+            return Path.Combine(this.DirectoryPath, this.ShortIdentifier);
+        }
+
+        /// <summary>
         /// Gets the folder the original model files are stored.
         /// </summary>
         public string FilesDirectoryPath

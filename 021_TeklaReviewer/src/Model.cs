@@ -376,7 +376,7 @@ namespace Tekla.Reviewer
 
                     ReferenceObjectAttributeSet referenceObjectAttributeSet = null;
 
-                    if (attributeEntry.AttributeEntryType == ReferenceObjectAttributeEntryType.IfcProperty)
+                    if (attributeEntry.AttributeEntryType == ReferenceObjectAttributeEntryType.Ifc2X3PropertySet)
                     {
                         var propertySet = (Ifc2X3PropertySet)attributeEntry.AttributeValue;
                         var propertySetGuid = propertySet.PropertySetGuid;
@@ -400,13 +400,13 @@ namespace Tekla.Reviewer
                                 });
                         }
                     }
-                    else if (attributeEntry.AttributeEntryType == ReferenceObjectAttributeEntryType.WebViewerXmlStringMap)
+                    else if (attributeEntry.AttributeEntryType == ReferenceObjectAttributeEntryType.WebViewerXmlAttributes)
                     {
                         var value = (WebViewerXmlAttributes)attributeEntry.AttributeValue;
                         referenceObjectAttributeSet = new ReferenceObjectAttributeSet(value);
                         attributeSets.Add(referenceObjectAttributeSet);
                     }
-                    else if (attributeEntry.AttributeEntryType == ReferenceObjectAttributeEntryType.IfcMaterial)
+                    else if (attributeEntry.AttributeEntryType == ReferenceObjectAttributeEntryType.Ifc2X3Material)
                     {
                         var material = (Ifc2X3Material)attributeEntry.AttributeValue;
                         var materialName = material.MaterialName;
@@ -420,13 +420,13 @@ namespace Tekla.Reviewer
                             return result;
                         });
                     }
-                    else if (attributeEntry.AttributeEntryType == ReferenceObjectAttributeEntryType.IfcMaterialLayerSetUsage)
+                    else if (attributeEntry.AttributeEntryType == ReferenceObjectAttributeEntryType.Ifc2X3MaterialLayerSetUsage)
                     {
                         var materialLayerSetUsage = (Ifc2X3MaterialLayerSetUsage)attributeEntry.AttributeValue;
                         referenceObjectAttributeSet = new ReferenceObjectAttributeSet(materialLayerSetUsage);
                         attributeSets.Add(referenceObjectAttributeSet);
                     }
-                    else if (attributeEntry.AttributeEntryType == ReferenceObjectAttributeEntryType.IfcProduct)
+                    else if (attributeEntry.AttributeEntryType == ReferenceObjectAttributeEntryType.Ifc2X3Product)
                     {
                         var product = (Ifc2X3Product)attributeEntry.AttributeValue;
                         referenceObjectAttributeSet = new ReferenceObjectAttributeSet(product);

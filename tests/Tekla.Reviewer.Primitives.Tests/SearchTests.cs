@@ -34,8 +34,8 @@ namespace Tekla.Reviewer.Primitives.Tests
                 manager.AddPlugInsFromRegistry();
                 ((IReferenceFileInfo)model).Loaded(manager.LoadReferenceFile(path), CancellationToken.None);
             }
-            var wallA = model.Parts.Single(i => i.Name == "Wall A");
-            var wallB = model.Parts.Single(i => i.Name == "Wall B");
+            var wallA = model.Parts.Single(i => i.Identifier.EndsWith("1WALLA0000000000000000"));
+            var wallB = model.Parts.Single(i => i.Identifier.EndsWith("1WALLB0000000000000000"));
             Mock.Get(session.Container.GetExportedValue<IModelParts>())
                 .Setup(i => i.GetPart(It.IsAny<ReferenceObject>()))
                 .Returns((ReferenceObject o) => model.Parts.Single(i => i.ReferenceObject == o));

@@ -22,7 +22,7 @@ namespace Tekla.Reviewer.Primitives.Tests
         static Session()
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataHome);
-            Environment.SetEnvironmentVariable("LOCALAPPDATA", DataHome);
+            Directory.CreateDirectory(DataHome);
         }
 
         public Session()

@@ -2,6 +2,7 @@ namespace Tekla.Reviewer.Primitives.Tests
 {
     using System;
     using System.Collections.Generic;
+    using System.Collections.Specialized;
     using System.IO;
     using System.Linq;
     using System.Threading;
@@ -20,6 +21,9 @@ namespace Tekla.Reviewer.Primitives.Tests
         public void ProjectWithModelFileAndNoteIsSavedClosedAndReadBack()
         {
             var project = new Project { Name = "Round trip" };
+            var notes = session.Container.GetExportedValue<INotes>();
+            var changes = new List<NotifyCollectionChangedAction>();
+            ((INotifyCollectionChanged)notes).CollectionChanged += (s, e) => changes.Add(e.Action);
             session.Projects.Create(project);
             session.Projects.Open(project, null, CancellationToken.None);
             var path = Path.Combine(project.FilesDirectoryPath, "beam.ifc");
@@ -34,7 +38,9 @@ namespace Tekla.Reviewer.Primitives.Tests
             session.Projects.SaveAndClose(project, null, CancellationToken.None);
 
             Assert.Null(data.ActiveProject);
-            Assert.Empty(data.Notes);
+            Assert.Same(notes, data.Notes);
+            Assert.Empty(notes);
+            Assert.Equal(new List<NotifyCollectionChangedAction> { NotifyCollectionChangedAction.Reset, NotifyCollectionChangedAction.Add, NotifyCollectionChangedAction.Reset }, changes);
             Assert.Equal(Session.UserId, project.Owner);
             Assert.True(File.Exists(Path.Combine(project.DirectoryPath, Note.LibraryName, note.ShortIdentifier)));
 

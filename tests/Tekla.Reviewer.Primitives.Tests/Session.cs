@@ -23,7 +23,7 @@ namespace Tekla.Reviewer.Primitives.Tests
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataHome);
             Directory.CreateDirectory(DataHome);
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => Directory.Delete(DataHome, true);
+            AppDomain.CurrentDomain.DomainUnload += (s, e) => Directory.Delete(DataHome, true);
         }
 
         public Session()

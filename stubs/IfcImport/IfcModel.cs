@@ -30,11 +30,31 @@ namespace Tekla.IfcImport
         public string Name { get; internal set; }
         public string Description { get; internal set; }
         public string ObjectType { get; internal set; }
+        /// <summary>Null when the file leaves it unset ($).</summary>
+        public IfcOwnerHistory OwnerHistory { get; internal set; }
         public List<IfcPropertySet> PropertySets { get; } = new List<IfcPropertySet>();
         public List<IfcLayer> Layers { get; } = new List<IfcLayer>();
         /// <summary>World box in metres: of the extruded rectangles where present, else the placement origin; null without placement.</summary>
         public IfcBox Box { get; internal set; }
         public bool HasSolid { get; internal set; }
+    }
+
+    public sealed class IfcOwnerHistory
+    {
+        /// <summary>Identification of the owning IfcPerson and Name of the owning IfcOrganization.</summary>
+        public string PersonId { get; internal set; }
+        public string OrganizationName { get; internal set; }
+        /// <summary>Name of the owning application's developer organization.</summary>
+        public string ApplicationDeveloper { get; internal set; }
+        public string Version { get; internal set; }
+        public string ApplicationFullName { get; internal set; }
+        public string ApplicationIdentifier { get; internal set; }
+        /// <summary>IfcStateEnum and IfcChangeActionEnum names as written, e.g. READWRITE, ADDED; null when unset.</summary>
+        public string State { get; internal set; }
+        public string ChangeAction { get; internal set; }
+        /// <summary>IfcTimeStamp: seconds since 1970-01-01 UTC.</summary>
+        public long CreationDate { get; internal set; }
+        public long? LastModifiedDate { get; internal set; }
     }
 
     public sealed class IfcPropertySet

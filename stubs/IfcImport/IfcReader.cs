@@ -114,7 +114,7 @@ namespace Tekla.IfcImport
                 var all = ents.Values.ToList();
                 m.LengthUnit = LengthUnit(all.FirstOrDefault(e => e.Type == "IFCPROJECT"));
                 foreach (var e in all.Where(IsProduct))
-                    products[e.Id] = new IfcProduct { Id = e.Id, GlobalId = e[0] as string, IfcClass = e.Type, Name = e[2] as string, Description = e[3] as string, ObjectType = e[4] as string };
+                    products[e.Id] = new IfcProduct { Id = e.Id, GlobalId = e[0] as string, IfcClass = e.Type, Name = e[2] as string, Description = e[3] as string, ObjectType = e[4] as string, OwnerHistory = OwnerHistory(Get(e[1])) };
                 int done = 0;
                 foreach (var p in products.Values)
                 {
@@ -183,6 +183,21 @@ namespace Tekla.IfcImport
                 if (e[6] != null && (shape == null || shape.Type != "IFCPRODUCTDEFINITIONSHAPE")) return false;
                 ReferenceObjectTypeIfc type;
                 return placement != null || shape != null || IfcClassMap.TryMap(e.Type, out type);
+            }
+
+            // IfcOwnerHistory: OwningUser (IfcPersonAndOrganization), OwningApplication, State, ChangeAction, LastModifiedDate,
+            // LastModifyingUser, LastModifyingApplication, CreationDate.
+            private IfcOwnerHistory OwnerHistory(StepEntity h)
+            {
+                if (h == null || h.Type != "IFCOWNERHISTORY") return null;
+                StepEntity user = Get(h[0]), app = Get(h[1]);
+                return new IfcOwnerHistory
+                {
+                    PersonId = Get(user?[0])?[0] as string, OrganizationName = Get(user?[1])?[1] as string,
+                    ApplicationDeveloper = Get(app?[0])?[1] as string, Version = app?[1] as string, ApplicationFullName = app?[2] as string, ApplicationIdentifier = app?[3] as string,
+                    State = (h[2] as StepEnum)?.Name, ChangeAction = (h[3] as StepEnum)?.Name,
+                    LastModifiedDate = h[4] == null ? (long?)null : (long)Num(h[4]), CreationDate = (long)Num(h[7]),
+                };
             }
 
             private double LengthUnit(StepEntity project)

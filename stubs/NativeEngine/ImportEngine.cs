@@ -50,6 +50,17 @@ namespace ImportSDK
         public string Name, Description, ObjectType;
         public Guid Guid;
         public List<ImportedProperty> Properties = new List<ImportedProperty>();
+        /// <summary>Of a product; null when it has none.</summary>
+        public ImportedOwnerHistory OwnerHistory;
+    }
+
+    public sealed class ImportedOwnerHistory
+    {
+        public string PersonId, OrganizationName, Version, ApplicationFullName, ApplicationIdentifier;
+        public IFC2X3_OwnerHistoryState_s State;
+        public IFC2X3_OwnerHistoryChangeAction_s ChangeAction;
+        public long CreationDate;
+        public long? LastModifiedDate;
     }
 
     /// <summary>
@@ -324,7 +335,17 @@ namespace ImportSDK
         {
             Cursor c = Cursor(p0);
             ImportedAttribute a = Item<ImportedAttribute>(p0);
-            return c.Keep(new IFC2X3_Product_s { Name = c.Wide(a.Name), Description = c.Wide(a.Description), ObjectType = c.Wide(a.ObjectType) });
+            ImportedOwnerHistory h = a.OwnerHistory;
+            return c.Keep(new IFC2X3_Product_s
+            {
+                Name = c.Wide(a.Name), Description = c.Wide(a.Description), ObjectType = c.Wide(a.ObjectType),
+                OwnerHistory = h == null ? null : c.Keep(new IFC2X3_OwnerHistory_s
+                {
+                    PersonId = c.Wide(h.PersonId), OrganizationName = c.Wide(h.OrganizationName), Version = c.Wide(h.Version),
+                    ApplicationFullName = c.Wide(h.ApplicationFullName), ApplicationIdentifier = c.Wide(h.ApplicationIdentifier), State = h.State,
+                    ChangeAction = h.ChangeAction, CreationDate = h.CreationDate, LastModifiedDate = h.LastModifiedDate.HasValue ? c.Keep(h.LastModifiedDate.Value) : null,
+                }),
+            });
         }
 
         public static IFC2X3_PSet_Custom_s* GetCustomPropertySet(AttributeCursor* p0)

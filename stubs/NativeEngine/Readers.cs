@@ -47,7 +47,7 @@ namespace ImportSDK
                     o.Bounds = new[] { p.Box.MinX, p.Box.MinY, p.Box.MinZ, p.Box.MaxX, p.Box.MaxY, p.Box.MaxZ }.Select(v => v * 1000).ToArray();
                 db.Objects.Add(o);
                 ids[p] = o.Id;
-                db.Attributes.Add(new ImportedAttribute { ObjectId = o.Id, Type = AttributeType_t.eAT_PRODUCT, Name = p.Name, Description = p.Description, ObjectType = p.ObjectType });
+                db.Attributes.Add(new ImportedAttribute { ObjectId = o.Id, Type = AttributeType_t.eAT_PRODUCT, Name = p.Name, Description = p.Description, ObjectType = p.ObjectType, OwnerHistory = ToNative(p.OwnerHistory) });
                 foreach (IfcPropertySet set in p.PropertySets)
                     db.Attributes.Add(new ImportedAttribute
                     {
@@ -78,6 +78,25 @@ namespace ImportSDK
             }
             file.Percentage = 100;
             file.Status = model.Failed ? ProgressStatus_e.ePS_FAILED : model.Cancelled ? ProgressStatus_e.ePS_CANCELED : ProgressStatus_e.ePS_LOADED;
+        }
+
+        // The engine's states have no slot for the IfcStateEnum values, so a set State has no counterpart; an unset one is NONE.
+        // NOCHANGE is NONE; MODIFIEDADDED, MODIFIEDDELETED and NOTDEFINED have no counterpart.
+        private static ImportedOwnerHistory ToNative(IfcOwnerHistory h)
+        {
+            return h == null ? null : new ImportedOwnerHistory
+            {
+                PersonId = h.PersonId, OrganizationName = h.OrganizationName, Version = h.Version, ApplicationFullName = h.ApplicationFullName,
+                ApplicationIdentifier = h.ApplicationIdentifier, CreationDate = h.CreationDate, LastModifiedDate = h.LastModifiedDate,
+                State = h.State == null ? IFC2X3_OwnerHistoryState_s.eOWNER_HISTORY_STATE_NONE : (IFC2X3_OwnerHistoryState_s)(-1),
+                ChangeAction = ToNative("eOWNER_HISTORY_CHANGE_ACTION_" + (h.ChangeAction == "NOCHANGE" ? "NONE" : h.ChangeAction)),
+            };
+        }
+
+        private static IFC2X3_OwnerHistoryChangeAction_s ToNative(string name)
+        {
+            IFC2X3_OwnerHistoryChangeAction_s action;
+            return Enum.TryParse(name, out action) ? action : (IFC2X3_OwnerHistoryChangeAction_s)(-1);
         }
 
         private static HierarchyRelationType_e ToNative(HierarchyRelationshipType type)

@@ -84,7 +84,14 @@ namespace ImportCommon
     public struct IFC2X3_ParametricObject_TrapeziumProfile_s { }
     public struct IFC2X3_ParametricObject_UShapeProfile_s { }
     public struct IFC2X3_ParametricObject_ZShapeProfile_s { }
-    public unsafe struct IFC2X3_Product_s { public char* Name; public char* Description; public char* ObjectType; }
+    /// <summary>Dates as seconds since 1970 UTC; LastModifiedDate is null when unset.</summary>
+    public unsafe struct IFC2X3_OwnerHistory_s
+    {
+        public char* PersonId; public char* OrganizationName; public char* Version; public char* ApplicationFullName; public char* ApplicationIdentifier;
+        public IFC2X3_OwnerHistoryState_s State; public IFC2X3_OwnerHistoryChangeAction_s ChangeAction; public long CreationDate; public long* LastModifiedDate;
+    }
+    /// <summary>OwnerHistory is null when the file has none.</summary>
+    public unsafe struct IFC2X3_Product_s { public char* Name; public char* Description; public char* ObjectType; public IFC2X3_OwnerHistory_s* OwnerHistory; }
     public struct ParametricObject_CustomProfile_s { }
     public enum ProgressStatus_e { ePS_WAIT, ePS_LOADING, ePS_CACHING, ePS_LOADED, ePS_FAILED, ePS_CANCELED }
     /// <summary>Format as ReferenceObjectFormat; Class as the format's AttributeClass*_e value.</summary>

@@ -133,6 +133,10 @@ namespace Tekla.IfcImport.Tests
                 Assert.Equal("Pset_WallCommon", pset.Name);
                 Assert.Equal(new object[] { Ifc2X3Logical.True, "EI 60" }, pset.Properties.Cast<Ifc2X3PropertySingleValue>().Select(p => p.Value));
                 Assert.Equal(4, file.AttributeCollection.Count(a => a.AttributeValue is Ifc2X3PropertySet));
+                var history = ((Ifc2X3Product)file.AttributeCollection.First(a => a.ReferenceObject == wallA && a.AttributeValue is Ifc2X3Product).AttributeValue).OwnerHistory;
+                Assert.Equal(new object[] { null, "Sample Office", "Sample", "1.0", Ifc2X3OwnerHistoryChangeAction.Added, new DateTime(2024, 5, 2, 10, 0, 0), null },
+                    new object[] { history.OwningUser.ThePerson.Id, history.OwningUser.TheOrganization.Name, history.OwningApplication.ApplicationFullName,
+                        history.OwningApplication.Version, history.ChangeAction, history.CreationDate, history.LastModifiedDate });
                 return 0;
             });
 

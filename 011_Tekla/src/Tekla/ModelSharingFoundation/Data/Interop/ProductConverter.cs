@@ -1,3 +1,4 @@
+using System;
 using Tekla.Common.Geometry;
 using Tekla.ModelSharingFoundation.Data.Primitives;
 
@@ -8,11 +9,28 @@ namespace Tekla.ModelSharingFoundation.Data.Interop
         // ----------------------------------------------------------------------
         public static Ifc2X3Product FromNative( ImportCommon.IFC2X3_Product_s* product )
         {
-            // The native product carries no owner history here, so OwnerHistory is null.
-            return new Ifc2X3Product( null,
+            return new Ifc2X3Product( FromNative( product->OwnerHistory ),
                     StringConverter.FromNative( product->Name ),
                     StringConverter.FromNative( product->Description ),
                     StringConverter.FromNative( product->ObjectType ) );
+        }
+
+        // ----------------------------------------------------------------------
+        private static Ifc2X3OwnerHistory FromNative( ImportCommon.IFC2X3_OwnerHistory_s* history )
+        {
+            if (history == null)
+                return null;
+            return new Ifc2X3OwnerHistory(
+                    new Ifc2X3PersonAndOrganization(
+                            new Ifc2X3Person( StringConverter.FromNative( history->PersonId ), null, null, null, null ),
+                            new Ifc2X3Organization( null, StringConverter.FromNative( history->OrganizationName ), null ) ),
+                    new Ifc2X3Application( StringConverter.FromNative( history->Version ),
+                            StringConverter.FromNative( history->ApplicationFullName ),
+                            StringConverter.FromNative( history->ApplicationIdentifier ) ),
+                    FromNative( history->State ),
+                    FromNative( history->ChangeAction ),
+                    DateTimeOffset.FromUnixTimeSeconds( history->CreationDate ).UtcDateTime,
+                    history->LastModifiedDate == null ? (DateTime?)null : DateTimeOffset.FromUnixTimeSeconds( *history->LastModifiedDate ).UtcDateTime );
         }
 
         // ----------------------------------------------------------------------

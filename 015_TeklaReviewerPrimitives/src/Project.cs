@@ -182,11 +182,11 @@ namespace Tekla.Reviewer.Primitives
             {
                 if (CultureInfo.CurrentCulture.Equals(UnitedStatesCulture))
                 {
-                    return global::Tekla.BIM.Quantities.LengthUnit.foot;
+                    return global::Tekla.BIM.Quantities.LengthUnit.Foot;
                 }
                 else
                 {
-                    return global::Tekla.BIM.Quantities.LengthUnit.meter;
+                    return global::Tekla.BIM.Quantities.LengthUnit.Meter;
                 }
             }
         }
@@ -202,6 +202,14 @@ namespace Tekla.Reviewer.Primitives
                 // SharedProjectFolder and ProjectModelFolder do not affect it.
                 return Path.Combine(DefaultFolder, this.ShortIdentifier);
             }
+        }
+
+        /// <summary>
+        /// Gets the path of the project file: the file in the project folder named by the short identifier.
+        /// </summary>
+        public string GetPathToFile()
+        {
+            return Path.Combine(this.DirectoryPath, this.ShortIdentifier);
         }
 
         /// <summary>

@@ -175,7 +175,7 @@ namespace Tekla.Reviewer.Services
         {
             // Only comments, document files and constraints may be linked to model entities; any
             // other primitive gives false with no change.
-            if (!(first is Comment || first is DocumentFile || first is Constrain))
+            if (!(first is Comment || first is DocumentFile || first is Constrain || first is Constraint))
             {
                 return false;
             }

@@ -7,7 +7,6 @@ using System.Windows.Threading;
 using Tekla.ModelSharingFoundation.Data;
 using Tekla.Reviewer.Primitives;
 using Tekla.Reviewer.Primitives.IfcParser;
-using Tekla.Reviewer.Services.Interfaces;
 
 namespace Tekla.Reviewer.Services
 {

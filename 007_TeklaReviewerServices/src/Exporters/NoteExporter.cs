@@ -12,6 +12,8 @@ using Tekla.ModelSharingFoundation.Data;
 using Tekla.Reviewer.Primitives;
 using Tekla.Reviewer.Services;
 using Comment = Tekla.Bcf.Comment;
+using Point = Tekla.Bcf.Point;
+using ProjectionType = Tekla.BIM.UI.Wpf.Simple3DWorkspace.ProjectionType;
 
 namespace Tekla.Reviewer.Services.Exporters
 {

@@ -10,13 +10,29 @@ namespace Tekla.Reviewer.Services
 
 	[Export(typeof(IReferenceObjects))]
 	public class ReferenceObjectCache:
-		IReferenceObjects
+		IReferenceObjects, IPartImportsSatisfiedNotification
 	{
 		private readonly HashSet<ReferenceModel> referenceModels =
 			new HashSet<ReferenceModel>();
 
 		private readonly Dictionary<ReferenceModel, Dictionary<string, ReferenceObject>> identifierToReferenceObject =
 			new Dictionary<ReferenceModel, Dictionary<string, ReferenceObject>>();
+
+		[Import(typeof(IModelParts))]
+		public IModelParts ModelParts { private get; set; }
+
+		/// <summary>
+		/// Models already loaded are indexed, and then each one as the model parts service loads or removes it.
+		/// </summary>
+		public void OnImportsSatisfied()
+		{
+			this.ModelParts.Loaded += (s, e) => this.Add(new ReferenceModel(e.Value), e.Value.ModelFile);
+			this.ModelParts.Removed += (s, e) => this.Remove(this.referenceModels.FirstOrDefault(i => i.Model == e.Value));
+			foreach(var model in this.ModelParts.LoadedModels)
+			{
+				this.Add(new ReferenceModel(model), model.ModelFile);
+			}
+		}
 
 		public void Dispose()
 		{

@@ -43,6 +43,7 @@ namespace Tekla.Reviewer.Services.Tests
       var modelFile = new ModelFile(sample) { Owner = Session.UserId };
       session.Data.ModelFiles.Add(modelFile);
       var parts = session.Get<IModelParts>();
+      var cache = session.Get<IReferenceObjects>();
       var frame = new DispatcherFrame();
       parts.Ready += (s, e) => frame.Continue = false;
       var timeout = new DispatcherTimer { Interval = TimeSpan.FromSeconds(20) };
@@ -56,6 +57,7 @@ namespace Tekla.Reviewer.Services.Tests
       Assert.Same(modelFile, model.ModelFile);
       Assert.NotEmpty(model.Parts);
       Assert.NotEmpty(parts.GetParts(model.Parts.First().Identifier));
+      Assert.Equal(model.ReferenceObjects.Count(), cache.ReferenceObjects.Count());
     }
 
     [Fact]

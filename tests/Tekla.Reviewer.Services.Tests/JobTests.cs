@@ -4,7 +4,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Threading;
-using System.Windows.Threading;
 using System.Xml.Linq;
 using Tekla.Bcf;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace;
@@ -25,33 +24,17 @@ namespace Tekla.Reviewer.Services.Tests
   {
     private readonly Session session = new Session();
 
-    private Project OpenNewProject(string name)
-    {
-      var project = new Project { Name = name };
-      session.Projects.Create(project);
-      session.Projects.Open(project, null, CancellationToken.None);
-      return project;
-    }
-
     [Fact]
     public void SampleIfcIsTakenAsANewProjectAndItsModelLoads()
     {
-      var sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "two-storey.ifc");
-      Assert.Equal(typeof(Project), session.Get<IImporting>().GetImportedType(sample));
+      Assert.Equal(typeof(Project), session.Get<IImporting>().GetImportedType(Session.Sample));
 
-      OpenNewProject("Sample");
-      var modelFile = new ModelFile(sample) { Owner = Session.UserId };
+      session.OpenNewProject("Sample");
+      var modelFile = new ModelFile(Session.Sample) { Owner = Session.UserId };
       session.Data.ModelFiles.Add(modelFile);
       var parts = session.Get<IModelParts>();
       var cache = session.Get<IReferenceObjects>();
-      var frame = new DispatcherFrame();
-      parts.Ready += (s, e) => frame.Continue = false;
-      var timeout = new DispatcherTimer { Interval = TimeSpan.FromSeconds(20) };
-      timeout.Tick += (s, e) => frame.Continue = false;
-      timeout.Start();
-      parts.Add(modelFile);
-      Dispatcher.PushFrame(frame);
-      timeout.Stop();
+      session.Load(modelFile);
 
       var model = parts.LoadedModels.Single();
       Assert.Same(modelFile, model.ModelFile);
@@ -63,7 +46,7 @@ namespace Tekla.Reviewer.Services.Tests
     [Fact]
     public void ProjectIsExportedToAPackageWithItsManifestAndWithoutItsCache()
     {
-      var project = OpenNewProject("Packed");
+      var project = session.OpenNewProject("Packed");
       var note = new Note { Type = "Issue", Text = "Beam too short", Owner = Session.UserId };
       session.Data.Notes.Add(note);
       session.Projects.Save(project);
@@ -88,7 +71,7 @@ namespace Tekla.Reviewer.Services.Tests
     [Fact]
     public void NotesWithCommentsAndAViewAreExportedToBcf()
     {
-      var project = OpenNewProject("Noted");
+      var project = session.OpenNewProject("Noted");
       var data = session.Data;
       var first = new Note { Type = "Clash", Text = "Beam hits duct", Tags = "Open", Owner = Session.UserId };
       var second = new Note { Type = "Question", Text = "Which level?", Owner = Session.UserId };

@@ -3,7 +3,10 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Windows.Threading;
 using Moq;
+using Tekla.Reviewer.Primitives;
 using Tekla.Principal;
 using Tekla.Reviewer.Primitives.Logic;
 using Tekla.Reviewer.Services.Importers;
@@ -33,7 +36,7 @@ namespace Tekla.Reviewer.Services.Tests
     {
       var services = typeof(IFileImporter).Assembly;
       var parts = new[] { "Importers.Importer", "Importers.ProjectImporter", "Importers.ModelImporter", "Importers.BcfZipFileImporter",
-        "Exporters.ExporterProvider", "Exporters.NoteExporter", "ModelParts", "Issues", "ReferenceObjectCache" };
+        "Exporters.ExporterProvider", "Exporters.NoteExporter", "ModelParts", "Issues", "ReferenceObjectCache", "WorkspaceViewport" };
       var catalog = new AggregateCatalog(new AssemblyCatalog(typeof(Library<>).Assembly),
         new TypeCatalog(parts.Select(name => services.GetType("Tekla.Reviewer.Services." + name, true))));
       var identity = Mock.Of<ITeklaIdentity>(i => i.Identifier == UserId && i.DisplayName == "Ann");
@@ -52,6 +55,36 @@ namespace Tekla.Reviewer.Services.Tests
     public T Get<T>()
     {
       return Container.GetExportedValue<T>();
+    }
+
+    public static string Sample
+    {
+      get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "two-storey.ifc"); }
+    }
+
+    public Project OpenNewProject(string name)
+    {
+      var project = new Project { Name = name };
+      Projects.Create(project);
+      Projects.Open(project, null, CancellationToken.None);
+      return project;
+    }
+
+    /// <summary>
+    /// Adds the model file to the model parts service and runs the dispatcher until the service has loaded it.
+    /// </summary>
+    public Model Load(ModelFile modelFile)
+    {
+      var parts = Get<IModelParts>();
+      var frame = new DispatcherFrame();
+      parts.Ready += (s, e) => frame.Continue = false;
+      var timeout = new DispatcherTimer { Interval = TimeSpan.FromSeconds(20) };
+      timeout.Tick += (s, e) => frame.Continue = false;
+      timeout.Start();
+      var model = parts.Add(modelFile);
+      Dispatcher.PushFrame(frame);
+      timeout.Stop();
+      return model;
     }
 
     public static string Temp(string name)

@@ -9,5 +9,6 @@ namespace Tekla.Reviewer.Services.ConstrainCheckers.GeometryClash
         Visible,
         Selected,
         Model,
+        Exclusive,
     }
 }

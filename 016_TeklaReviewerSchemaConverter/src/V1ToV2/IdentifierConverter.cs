@@ -144,7 +144,7 @@ namespace Tekla.Reviewer.SchemaConverter.V1ToV2
                                               // mapping uses 90 to 100. Overall progress is the
                                               // integer mean over all models, so with two models
                                               // at 90 and 45 it reports 67.
-                                              progress[e.ReferenceFileInfo] = (int)(e.ReferenceFileInfo.ProgressPercentage * 90);
+                                              progress[e.ReferenceFileInfo] = (int)(e.ReferenceFileInfo.ProgressPercentage * 0.9);
 
                                               if (onProgressChanged != null)
                                               {
@@ -237,6 +237,13 @@ namespace Tekla.Reviewer.SchemaConverter.V1ToV2
                     if (referenceObject.ReferenceObjectClass != null)
                     {
                         referenceObjects.Add(referenceObject);
+
+                        // The minimum is found over all objects before any offset is taken, so
+                        // ids 12, 10, 15 without UUIDs give the offsets 2, 0 and 5.
+                        if (minReferenceObjectId == 0 || minReferenceObjectId > referenceObject.ReferenceObjectId)
+                        {
+                            minReferenceObjectId = referenceObject.ReferenceObjectId;
+                        }
                     }
 
                     if (++count % 1000 == 0 && onProgressChanged != null)
@@ -260,14 +267,6 @@ namespace Tekla.Reviewer.SchemaConverter.V1ToV2
                 cancellationToken.ThrowIfCancellationRequested();
 
                 AxisAlignedBox3 emptyBox = default(AxisAlignedBox3);
-
-                // The minimum is tracked while iterating, so the offset for each object is
-                // measured from the smallest id seen so far. With ids 12, 10, 15 and no UUIDs, the
-                // offsets are 0, 0 and 5.
-                if (minReferenceObjectId == 0 || minReferenceObjectId > referenceObject.ReferenceObjectId)
-                {
-                    minReferenceObjectId = referenceObject.ReferenceObjectId;
-                }
 
                 string v1Identifier = FormatV1Identifier(referenceObject, v1Prefix, minReferenceObjectId);
 

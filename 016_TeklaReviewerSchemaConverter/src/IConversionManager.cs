@@ -9,6 +9,16 @@ namespace Tekla.Reviewer
     public interface IConversionManager
     {
         /// <summary>
+        /// The newest schema version this manager converts to.
+        /// </summary>
+        int LatestVersion { get; }
+
+        /// <summary>
+        /// Converts the project folder in place up to the target version, reporting progress.
+        /// </summary>
+        void Convert(string projectFolder, int targetVersion, Action<SchemaConverter.ConversionProgressEventArgs> onProgress);
+
+        /// <summary>
         /// Starts the conversion process.
         /// </summary>
         /// <param name="project">The project.</param>

@@ -20,6 +20,11 @@ namespace Tekla.ModelSharingFoundation.Data
         private readonly CancellationTokenSource cancellation = new CancellationTokenSource();
         private bool started;
 
+        public ReferenceFileLoader()
+        {
+            manager.AddPlugInsFromRegistry();
+        }
+
         public string CacheDirectory
         {
             get { return manager.CacheDirectory; }

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Tekla.BIM.Components;
 using Tekla.BIM.Toolkit;
 using Tekla.Common.Geometry;
 using Tekla.ModelSharingFoundation.Data;
 using Tekla.ModelSharingFoundation.GeometricModel;
-using Tekla.ModelSharingFoundation.Rendering;
 using Tekla.ModelSharingFoundation.Wpf;
 
 namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
@@ -32,7 +30,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
 		public static MarkupEntity CreateMarkupEntity(this ICamera camera, Vector2 viewSize, 
 			IEnumerable<Segment2> segments)
 		{
-			var markupEntity = new MarkupEntityMultiMaterial();
+			var markupEntity = new MarkupEntityMultiMaterial(null);
 			// Markup is anchored on a point 10000 units ahead of the camera along its view
 			// direction.
 			var cameraLocation = new PositionVector(camera.Location + 10000 * camera.Direction);
@@ -189,7 +187,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
 			}
 			catch(KeyNotFoundException)
 			{
-				Tekla.BIM.Toolkit.DebugOutput.WriteLine(view, "ReferenceFile not found in the view.");
+				DebugOutput.WriteLine(view, "ReferenceFile not found in the view.");
 			}
 		}
 

@@ -1,230 +1,250 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Threading;
-
 namespace Tekla.ModelSharingFoundation.Data
 {
+  using System;
+  using System.Collections;
+  using System.Collections.Generic;
+  using System.Linq;
+  using System.Threading;
+
+  /// <summary>
+  /// Event data naming the item a reference file loader works on.
+  /// </summary>
+  public class ReferenceFileLoaderEventArgs<T> : EventArgs
+  {
+    public ReferenceFileLoaderEventArgs(T referenceFileInfo)
+    {
+      ReferenceFileInfo = referenceFileInfo;
+    }
+
+    public T ReferenceFileInfo { get; private set; }
+  }
+
+  /// <summary>
+  /// Loads the reference files of its items one at a time through the reference file manager. The owner
+  /// polls Load, which takes one step and returns true while work remains.
+  /// </summary>
+  public sealed class ReferenceFileLoader<T> : IEnumerable<T>, IDisposable where T : class, IReferenceFileInfo
+  {
+    private readonly ReferenceFileManager manager = new ReferenceFileManager();
+    private readonly List<T> items = new List<T>();
+    private readonly List<T> pending = new List<T>();
+    private readonly Dictionary<T, ReferenceFile> referenceFiles = new Dictionary<T, ReferenceFile>();
+    private CancellationTokenSource cancellation = new CancellationTokenSource();
+    private T current;
+    private bool busy;
+
+    public ReferenceFileLoader()
+    {
+      try
+      {
+        manager.AddPlugInsFromRegistry();
+      }
+      catch (Exception ex)
+      {
+        DebugOutput.WriteLine(this, "Failed to load import plugins. {0}", ex.Message);
+      }
+    }
+
+    public event EventHandler<ReferenceFileLoaderEventArgs<T>> Adding;
+    public event EventHandler<ReferenceFileLoaderEventArgs<T>> Added;
+    public event EventHandler<ReferenceFileLoaderEventArgs<T>> Removing;
+    public event EventHandler<ReferenceFileLoaderEventArgs<T>> Removed;
+    public event EventHandler<ReferenceFileLoaderEventArgs<T>> Loading;
+    public event EventHandler<ReferenceFileLoaderEventArgs<T>> Loaded;
+    public event EventHandler<ReferenceFileLoaderEventArgs<T>> Failed;
+
+    /// <summary>Raised when loading starts after the loader was idle.</summary>
+    public event EventHandler First;
+
+    /// <summary>Raised when the last queued item has been loaded or has failed.</summary>
+    public event EventHandler Ready;
+
+    /// <summary>Raised when the last item is removed.</summary>
+    public event EventHandler Empty;
+
+    public string CacheDirectory
+    {
+      get { return manager.CacheDirectory; }
+      set
+      {
+        manager.CacheDirectory = value;
+        manager.Caching = !string.IsNullOrEmpty(value);
+      }
+    }
+
+    public bool IsLoading
+    {
+      get { return busy; }
+    }
+
+    public void Add(T item)
+    {
+      if (items.Contains(item))
+        return;
+
+      Raise(Adding, item);
+      items.Add(item);
+      pending.Add(item);
+      item.Added();
+      item.Waiting();
+      Raise(Added, item);
+    }
+
+    public void Remove(T item)
+    {
+      if (!items.Contains(item))
+        return;
+
+      Raise(Removing, item);
+      if (item == current)
+      {
+        cancellation.Cancel();
+        cancellation = new CancellationTokenSource();
+        current = null;
+      }
+
+      pending.Remove(item);
+      Unload(item);
+      items.Remove(item);
+      item.Removed();
+      Raise(Removed, item);
+
+      if (items.Count == 0)
+      {
+        busy = false;
+        Raise(Empty);
+      }
+    }
+
+    public void Clear()
+    {
+      foreach (var item in items.ToArray())
+        Remove(item);
+    }
+
     /// <summary>
-    /// Loads reference files step by step: the owner calls Load (from a timer or a loop) until it
-    /// returns false. Each item hears its state through its IReferenceFileInfo callbacks, and the
-    /// owner through the events.
+    /// Starts the next queued item, or reports on the one loading. Returns true while items remain to load.
     /// </summary>
-    public sealed class ReferenceFileLoader<T> : IEnumerable<T>, IDisposable where T : IReferenceFileInfo
+    public bool Load()
     {
-        private readonly ReferenceFileManager manager = new ReferenceFileManager();
-        private readonly List<T> items = new List<T>();
-        private readonly List<T> pending = new List<T>();
-        private readonly List<T> loading = new List<T>();
-        private readonly Dictionary<T, ReferenceFile> files = new Dictionary<T, ReferenceFile>();
-        private readonly CancellationTokenSource cancellation = new CancellationTokenSource();
-        private bool started;
+      if (current == null)
+      {
+        if (pending.Count == 0)
+          return false;
 
-        public ReferenceFileLoader()
+        if (!busy)
         {
-            manager.AddPlugInsFromRegistry();
+          busy = true;
+          Raise(First);
         }
 
-        public string CacheDirectory
+        current = pending[0];
+        pending.RemoveAt(0);
+
+        try
         {
-            get { return manager.CacheDirectory; }
-            set
-            {
-                manager.CacheDirectory = value;
-                manager.Caching = !string.IsNullOrEmpty(value);
-            }
+          referenceFiles[current] = manager.LoadReferenceFile(current.Location);
         }
-
-        public bool IsLoading
+        catch (Exception ex)
         {
-            get { return pending.Count > 0 || loading.Count > 0; }
+          Fail(ex.Message);
+          return Continue();
         }
+      }
 
-        public void Add(T item)
-        {
-            Raise(Adding, item);
-            items.Add(item);
-            pending.Add(item);
-            item.Added();
-            Raise(Added, item);
-        }
+      var item = current;
+      var referenceFile = referenceFiles[item];
 
-        public void Remove(T item)
-        {
-            if (!items.Contains(item))
-            {
-                return;
-            }
+      switch (referenceFile.ProgressStatus)
+      {
+        case ProgressStatus.Loaded:
+          try
+          {
+            item.Loaded(referenceFile, cancellation.Token);
+          }
+          catch (Exception ex)
+          {
+            Fail(ex.Message);
+            return Continue();
+          }
 
-            Raise(Removing, item);
-            items.Remove(item);
-            pending.Remove(item);
-            loading.Remove(item);
-            Unload(item);
-            item.Removed();
-            Raise(Removed, item);
-            if (items.Count == 0)
-            {
-                Raise(Empty);
-            }
-        }
+          current = null;
+          Raise(Loaded, item);
+          break;
 
-        public void Clear()
-        {
-            foreach (T item in items.ToArray())
-            {
-                Remove(item);
-            }
-        }
+        case ProgressStatus.Failed:
+        case ProgressStatus.Canceled:
+          Fail(referenceFile.ProgressTitle);
+          break;
 
-        /// <summary>
-        /// Starts the pending files and reports on the ones loading. Returns true while work remains.
-        /// </summary>
-        public bool Load()
-        {
-            if (!started && IsLoading)
-            {
-                started = true;
-                Raise(First);
-            }
+        default:
+          item.Loading(referenceFile.ProgressTitle, referenceFile.ProgressPercentage);
+          Raise(Loading, item);
+          return true;
+      }
 
-            foreach (T item in pending.ToArray())
-            {
-                pending.Remove(item);
-                item.Waiting();
-                try
-                {
-                    files.Add(item, manager.LoadReferenceFile(item.Location));
-                    loading.Add(item);
-                }
-                catch (Exception exception)
-                {
-                    Fail(item, exception.Message);
-                }
-            }
-
-            foreach (T item in loading.ToArray())
-            {
-                ReferenceFile file = files[item];
-                switch (file.ProgressStatus)
-                {
-                    case ProgressStatus.Loaded:
-                        loading.Remove(item);
-                        item.Loaded(file, cancellation.Token);
-                        Raise(Loaded, item);
-                        break;
-                    case ProgressStatus.Failed:
-                    case ProgressStatus.Canceled:
-                        loading.Remove(item);
-                        string text = file.ProgressTitle;
-                        Unload(item);
-                        Fail(item, text);
-                        break;
-                    default:
-                        item.Loading(file.ProgressTitle, file.ProgressPercentage);
-                        Raise(Loading, item);
-                        break;
-                }
-            }
-
-            if (started && !IsLoading)
-            {
-                started = false;
-                Raise(Ready);
-            }
-
-            return IsLoading;
-        }
-
-        public void Dispose()
-        {
-            cancellation.Cancel();
-            items.Clear();
-            pending.Clear();
-            loading.Clear();
-            files.Clear();
-            manager.Dispose();
-        }
-
-        public IEnumerator<T> GetEnumerator()
-        {
-            return items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
-
-        private void Fail(T item, string text)
-        {
-            item.Failed(text);
-            Raise(Failed, item);
-        }
-
-        private void Unload(T item)
-        {
-            ReferenceFile file;
-            if (files.TryGetValue(item, out file))
-            {
-                files.Remove(item);
-                manager.UnloadReferenceFile(file);
-            }
-        }
-
-        private void Raise(EventHandler<ReferenceFileInfoEventArgs<T>> handler, T item)
-        {
-            if (handler != null)
-            {
-                handler(this, new ReferenceFileInfoEventArgs<T>(item));
-            }
-        }
-
-        private void Raise(EventHandler handler)
-        {
-            if (handler != null)
-            {
-                handler(this, EventArgs.Empty);
-            }
-        }
-
-        public event EventHandler<ReferenceFileInfoEventArgs<T>> Adding;
-
-        public event EventHandler<ReferenceFileInfoEventArgs<T>> Added;
-
-        public event EventHandler<ReferenceFileInfoEventArgs<T>> Removing;
-
-        public event EventHandler<ReferenceFileInfoEventArgs<T>> Removed;
-
-        public event EventHandler<ReferenceFileInfoEventArgs<T>> Loading;
-
-        public event EventHandler<ReferenceFileInfoEventArgs<T>> Loaded;
-
-        public event EventHandler<ReferenceFileInfoEventArgs<T>> Failed;
-
-        /// <summary>
-        /// Loading begins after the loader was idle.
-        /// </summary>
-        public event EventHandler First;
-
-        /// <summary>
-        /// Every file has loaded or failed.
-        /// </summary>
-        public event EventHandler Ready;
-
-        /// <summary>
-        /// The last file was removed.
-        /// </summary>
-        public event EventHandler Empty;
+      return Continue();
     }
 
-    public class ReferenceFileInfoEventArgs<T> : EventArgs where T : IReferenceFileInfo
+    public IEnumerator<T> GetEnumerator()
     {
-        public ReferenceFileInfoEventArgs(T referenceFileInfo)
-        {
-            ReferenceFileInfo = referenceFileInfo;
-        }
-
-        public T ReferenceFileInfo { get; private set; }
+      return items.GetEnumerator();
     }
+
+    IEnumerator IEnumerable.GetEnumerator()
+    {
+      return GetEnumerator();
+    }
+
+    public void Dispose()
+    {
+      Clear();
+      manager.Dispose();
+    }
+
+    private bool Continue()
+    {
+      if (current != null || pending.Count > 0)
+        return true;
+
+      if (busy)
+      {
+        busy = false;
+        Raise(Ready);
+      }
+
+      return false;
+    }
+
+    private void Fail(string errorText)
+    {
+      var item = current;
+      current = null;
+      Unload(item);
+      item.Failed(errorText);
+      Raise(Failed, item);
+    }
+
+    private void Unload(T item)
+    {
+      ReferenceFile referenceFile;
+      if (referenceFiles.TryGetValue(item, out referenceFile))
+      {
+        referenceFiles.Remove(item);
+        manager.UnloadReferenceFile(referenceFile);
+      }
+    }
+
+    private void Raise(EventHandler<ReferenceFileLoaderEventArgs<T>> handler, T item)
+    {
+      if (handler != null)
+        handler(this, new ReferenceFileLoaderEventArgs<T>(item));
+    }
+
+    private void Raise(EventHandler handler)
+    {
+      if (handler != null)
+        handler(this, EventArgs.Empty);
+    }
+  }
 }

@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using Tekla.Reviewer.Primitives;
+using Tekla.Reviewer.SchemaConverter;
 using Xunit;
 
 namespace SchemaConverter.Tests
@@ -28,24 +30,28 @@ namespace SchemaConverter.Tests
         [Fact]
         public void Version1ProjectIsConvertedInPlace()
         {
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), ProjectId);
-            Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Version1", ProjectId), folder);
+            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string folder = Path.Combine(root, ProjectId);
+            Copy(Source, folder);
 
             var run = Run(folder);
+            var snapshot = Read(folder, "snapshots/9e2b4d61-3a7c-4f18-b5e0-6d1c8a2f4b37", "VisibleParts", "SelectedParts", "HighlightedParts");
+            var view = Read(folder, "views/c3f7a902-5e1d-4b6a-8c24-7f9b0e3d5a18", "VisibleParts");
+            var parts = Read(folder, "links/4a8d1f3e-6b2c-4e97-a053-1d7f9c2b8e64", "To");
+            var snapshots = Read(folder, "links/6e0b3c7a-9d4f-4a21-8f65-2b1d0e9c7a53", "To");
+            var version = Read(folder, ProjectId, "SchemaVersion");
+            Directory.Delete(root, true);
 
             Assert.True(run.ExitCode == 0, run.Output + run.Error);
             Assert.Contains("Conversion completed.", run.Output);
-            Assert.Equal("5", Read(folder, ProjectId, "SchemaVersion").Single());
-            // Object ids: the UUID text of v1 becomes the IFC GlobalId.
-            Assert.Equal(new[] { Model + "/1Column000000000000000", Model + "/3Beam00000000000000000" }, Read(folder, "links/4a8d1f3e-6b2c-4e97-a053-1d7f9c2b8e64", "To"));
-            Assert.Equal(new[] { "project://snapshots/9e2b4d61-3a7c-4f18-b5e0-6d1c8a2f4b37" }, Read(folder, "links/6e0b3c7a-9d4f-4a21-8f65-2b1d0e9c7a53", "To"));
+            Assert.Equal(new[] { "5" }, version);
+            // Object ids: the UUID text of v1 becomes the IFC GlobalId; other links stay as they were.
+            Assert.Equal(new[] { Model + "/1Column000000000000000", Model + "/3Beam00000000000000000" }, parts);
+            Assert.Equal(new[] { "project://snapshots/9e2b4d61-3a7c-4f18-b5e0-6d1c8a2f4b37" }, snapshots);
             // Masks: v1 bits follow the sorted ids of the objects with a box (column, wall, beam); v2 bits
-            // follow all sorted v2 ids (storey, column, wall, beam, project).
-            string snapshot = "snapshots/9e2b4d61-3a7c-4f18-b5e0-6d1c8a2f4b37";
-            Assert.Equal(new[] { Base64(0x0A) }, Read(folder, snapshot, "VisibleParts"));
-            Assert.Equal(new[] { Base64(0x04) }, Read(folder, snapshot, "SelectedParts"));
-            Assert.Equal(new[] { Base64(0x08) }, Read(folder, snapshot, "HighlightedParts"));
-            Assert.Equal(new[] { Base64(0x0E) }, Read(folder, "views/c3f7a902-5e1d-4b6a-8c24-7f9b0e3d5a18", "VisibleParts"));
+            // follow all sorted v2 ids, the storey's first.
+            Assert.Equal(new[] { Base64(0x0A), Base64(0x04), Base64(0x08) }, snapshot);
+            Assert.Equal(new[] { Base64(0x0E) }, view);
         }
 
         [Fact]
@@ -56,6 +62,50 @@ namespace SchemaConverter.Tests
             Assert.Equal(2, run.ExitCode);
             Assert.Contains("Conversion failed with error: ", run.Error);
             Assert.DoesNotContain("Conversion completed.", run.Output);
+        }
+
+        [Fact]
+        public void AppConversionKeepsABackupAndReportsTheConvertedProject()
+        {
+            // The project root lies under the user's data folder: a new one, read by a new domain.
+            string dataHome = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string previous = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome);
+            AppDomain app = AppDomain.CreateDomain("app", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                app.DoCallBack(ConvertAsTheApp);
+                Assert.Equal("5 5", app.GetData("result"));
+            }
+            finally
+            {
+                AppDomain.Unload(app);
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", previous);
+            }
+
+            string projects = Path.Combine(dataHome, "Tekla", "BIMsight");
+            var versions = Read(Path.Combine(projects, "projects", ProjectId), ProjectId, "SchemaVersion")
+                .Concat(Read(Path.Combine(projects, "projects.backup", ProjectId), ProjectId, "SchemaVersion"));
+            Directory.Delete(dataHome, true);
+            Assert.Equal(new[] { "5", "1" }, versions);
+        }
+
+        private static void ConvertAsTheApp()
+        {
+            var project = new Project { Identifier = Primitive.FormatIdentifier(Project.LibraryName, ProjectId), SchemaVersion = 1 };
+            Copy(Source, project.DirectoryPath);
+            var manager = new ConversionManager();
+            Project completed = null;
+            manager.ConversionCompleted += (s, e) => completed = e.Project;
+
+            manager.ConvertProject(project);
+
+            AppDomain.CurrentDomain.SetData("result", project.SchemaVersion + " " + completed.SchemaVersion);
+        }
+
+        private static string Source
+        {
+            get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Version1", ProjectId); }
         }
 
         private static (int ExitCode, string Output, string Error) Run(params string[] args)
@@ -78,10 +128,10 @@ namespace SchemaConverter.Tests
             }
         }
 
-        private static string[] Read(string folder, string file, string element)
+        private static string[] Read(string folder, string file, params string[] elements)
         {
-            XElement found = XDocument.Load(Path.Combine(folder, file)).Root.Element(element);
-            return found.HasElements ? found.Elements().Select(e => e.Value).ToArray() : new[] { found.Value };
+            XElement root = XDocument.Load(Path.Combine(folder, file)).Root;
+            return elements.Select(name => root.Element(name)).SelectMany(e => e.HasElements ? e.Elements() : new[] { e }).Select(e => e.Value).ToArray();
         }
 
         private static string Base64(byte mask)

@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
+using System.Xml.Serialization;
 using Tekla.Reviewer.Primitives;
+using Tekla.Reviewer.Primitives.IfcParser;
 using Tekla.Reviewer.SchemaConverter.V1ToV2;
 
 namespace Tekla.Reviewer.SchemaConverter
@@ -38,10 +42,11 @@ namespace Tekla.Reviewer.SchemaConverter
                 ProjectDataConverter.Convert(folder, identifierConverter, onProgress);
             }
 
-            // The later versions only add fields that read back with their defaults, so the
-            // steps after V1ToV2 change nothing but the version.
+            // Past V1ToV2 the later versions add fields that read back with their defaults, and the
+            // fingerprint links the app looks models up by.
             if (version < targetVersion)
             {
+                AddFingerprintLinks(folder, (string)project.Root.Element("Owner"));
                 project.Root.SetElementValue("SchemaVersion", targetVersion);
                 project.Save(projectFile);
             }
@@ -71,6 +76,40 @@ namespace Tekla.Reviewer.SchemaConverter
             if (completed != null)
             {
                 completed(this, new ConversionCompletedEventArgs(project));
+            }
+        }
+
+        /// <summary>
+        /// The app finds the models of a snapshot or view through a "modelfingerprints" link from each
+        /// model reference to the fingerprint of its file's header; models without one get it.
+        /// </summary>
+        private static void AddFingerprintLinks(string folder, string owner)
+        {
+            string modelReferences = Path.Combine(folder, ModelFile.LibraryName);
+            string links = Path.Combine(folder, Link.LibraryName);
+            if (!Directory.Exists(modelReferences))
+            {
+                return;
+            }
+
+            Directory.CreateDirectory(links);
+            var linked = new HashSet<string>(Directory.GetFiles(links).Select(XDocument.Load)
+                .Where(link => (string)link.Root.Element("TypeName") == LinkTypeNames.ModelFingerprints)
+                .Select(link => (string)link.Root.Element("From")));
+            var serializer = new XmlSerializer(typeof(Link));
+            foreach (var model in Directory.GetFiles(modelReferences).Select(file => new V1ToV2.Model(folder, file)))
+            {
+                string fingerprint = File.Exists(model.Location) ? new IfcHeaderParser(model.Location).Hashcode : null;
+                if (linked.Contains(model.Identifier) || string.IsNullOrEmpty(fingerprint))
+                {
+                    continue;
+                }
+
+                var link = new Link { Owner = owner, TypeName = LinkTypeNames.ModelFingerprints, From = model.Identifier, To = new[] { fingerprint } };
+                using (var stream = File.Create(Path.Combine(links, link.ShortIdentifier)))
+                {
+                    serializer.Serialize(stream, link);
+                }
             }
         }
 

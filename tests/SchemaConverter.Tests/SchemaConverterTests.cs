@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Tekla.Reviewer.Primitives;
+using Tekla.Reviewer.Primitives.IfcParser;
 using Tekla.Reviewer.SchemaConverter;
 using Xunit;
 
@@ -40,6 +41,9 @@ namespace SchemaConverter.Tests
             var parts = Read(folder, "links/4a8d1f3e-6b2c-4e97-a053-1d7f9c2b8e64", "To");
             var snapshots = Read(folder, "links/6e0b3c7a-9d4f-4a21-8f65-2b1d0e9c7a53", "To");
             var version = Read(folder, ProjectId, "SchemaVersion");
+            var fingerprints = Directory.GetFiles(Path.Combine(folder, "links")).Select(file => XDocument.Load(file).Root)
+                .Where(link => (string)link.Element("TypeName") == "modelfingerprints").Select(link => (string)link.Element("From") + " " + link.Element("To").Value).ToArray();
+            string header = new IfcHeaderParser(Path.Combine(folder, "files", "sample.ifc")).Hashcode;
             Directory.Delete(root, true);
 
             Assert.True(run.ExitCode == 0, run.Output + run.Error);
@@ -52,6 +56,8 @@ namespace SchemaConverter.Tests
             // follow all sorted v2 ids, the storey's first.
             Assert.Equal(new[] { Base64(0x0A), Base64(0x04), Base64(0x08) }, snapshot);
             Assert.Equal(new[] { Base64(0x0E) }, view);
+            // The app finds the snapshot's model by the fingerprint of its file's header.
+            Assert.Equal(new[] { Model + " " + header }, fingerprints);
         }
 
         [Fact]

@@ -342,7 +342,8 @@ namespace Tekla.Reviewer.Services
       if (hiddenObjects.HasValue)
         presentationStyle.HiddenObjects = hiddenObjects.Value;
       Workspace.PresentationStyle.CopyFrom(presentationStyle);
-      PropertyChanged.Raise(() => IsSolid);
+      if (PropertyChanged != null)
+        PropertyChanged(this, new PropertyChangedEventArgs(null));
     }
   }
 }

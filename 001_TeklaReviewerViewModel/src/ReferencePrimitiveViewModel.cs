@@ -14,20 +14,16 @@ namespace Tekla.Reviewer.ViewModel
 
     public ReferencePrimitive ReferencePrimitive => referencePrimitive;
 
-    /// <summary>
-    /// Location, OriginalLocation and Extension all read and write the primitive's Name, so setting
-    /// any one changes what the other two and Name return.
-    /// </summary>
     public string Location
     {
       get
       {
-        return referencePrimitive.Name;
+        return referencePrimitive.Location;
       }
 
       set
       {
-        referencePrimitive.Name = value;
+        referencePrimitive.Location = value;
       }
     }
 
@@ -35,12 +31,12 @@ namespace Tekla.Reviewer.ViewModel
     {
       get
       {
-        return referencePrimitive.Name;
+        return referencePrimitive.OriginalLocation;
       }
 
       set
       {
-        referencePrimitive.Name = value;
+        referencePrimitive.OriginalLocation = value;
       }
     }
 
@@ -48,12 +44,12 @@ namespace Tekla.Reviewer.ViewModel
     {
       get
       {
-        return referencePrimitive.Name;
+        return referencePrimitive.Extension;
       }
 
       set
       {
-        referencePrimitive.Name = value;
+        referencePrimitive.Extension = value;
       }
     }
   }

@@ -165,16 +165,14 @@ namespace Tekla.Reviewer.ViewModel.Models
     /// </summary>
     public string AuthoredWith 
     {
-      // Reads and writes ModelIdentifier, the same value as the ModelIdentifier property, so the
-      // two always agree.
       get
       {
-        return modelFile.ModelIdentifier;
+        return modelFile.AuthoredWith;
       }
 
       set
       {
-        modelFile.ModelIdentifier = value;
+        modelFile.AuthoredWith = value;
       }
     }
   }

@@ -45,8 +45,7 @@ namespace Tekla.Reviewer.ViewModel.Projects
         {
           message = string.Format("Import of project '{0}' has failed. Project has been saved with later version. Please update BIMsight.", projectName);
         }
-        // Dictionary.Add throws if the same project fails twice before the errors are cleared.
-        _importFailedProjects.Add(eventArgs.Project, message);
+        _importFailedProjects[eventArgs.Project] = message;
       }
     }
 
@@ -60,8 +59,7 @@ namespace Tekla.Reviewer.ViewModel.Projects
         {
           message = string.Format("Load of project '{0}' failed. Project has been saved with later version. Please update BIMsight.", projectName);
         }
-        // As with imports, a second failure for an uncleared project throws.
-        _loadFailedProjects.Add(eventArgs.Project, message);
+        _loadFailedProjects[eventArgs.Project] = message;
       }      
     }
 

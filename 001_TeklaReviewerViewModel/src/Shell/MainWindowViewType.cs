@@ -8,6 +8,14 @@ namespace Tekla.Reviewer.ViewModel.Shell
         None,
         ProjectLibrary,
         Workspace,
-        HelpCenter
+        HelpCenter,
+
+        // Names the views use for the same values.
+        Undefined = None,
+        ProjectWorkspace = Workspace,
+        ModelView = Workspace,
+        EditConstraint = Workspace,
+        Red = Workspace,
+        WebBrowser = HelpCenter
     }
 }

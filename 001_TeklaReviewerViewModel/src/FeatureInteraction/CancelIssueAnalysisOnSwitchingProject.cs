@@ -8,7 +8,7 @@ namespace Tekla.Reviewer.ViewModel.FeatureInteraction
   /// <summary>
   /// Issue analyses are cancelled when a project is deactivated so none keep running against it.
   /// </summary>
-  [SystemComponent]
+  // Not a system component: cancelling the issue analyses is SwitchProject's work, which does it once.
   internal class CancelIssueAnalysisOnSwitchingProject : IPartImportsSatisfiedNotification
   {
     [Import]

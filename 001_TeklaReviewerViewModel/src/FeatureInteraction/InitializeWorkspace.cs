@@ -12,7 +12,7 @@ using System.Collections.Generic;
 
 namespace Tekla.Reviewer.ViewModel.FeatureInteraction
 {
-    [SystemComponent]
+    // Not a system component: resetting the workspace when a project opens and closes is SwitchProject's work, which does it once.
     internal class InitializeWorkspace : IPartImportsSatisfiedNotification
     {
         /// <summary>

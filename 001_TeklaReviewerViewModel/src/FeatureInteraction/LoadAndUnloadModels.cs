@@ -1,5 +1,4 @@
 using System.ComponentModel.Composition;
-using Tekla.Reviewer.Library;
 using Tekla.Reviewer.Services;
 using Tekla.Reviewer.ViewModel.Models;
 using Tekla.Reviewer.ViewModel.Projects;
@@ -19,25 +18,15 @@ namespace Tekla.Reviewer.ViewModel.FeatureInteraction
         public ProjectManagement ProjectManagement { get; set; }
 
         /// <summary>
-        /// These four subscriptions are never removed.
+        /// Loading the models of a project that opens, asking for models when it has none and
+        /// unloading them when it closes are SwitchProject's work; only a model added to the open
+        /// project is loaded here.
         /// </summary>
         public void OnImportsSatisfied()
         {
             // A newly added model file is loaded at once.
             ModelList.Added +=
                 (s, e) => ModelList.Load(e.ModelFile);
-
-            ProjectManagement.Activated +=
-                (s, e) => ModelList.LoadAll();
-
-            // An empty library opens the add dialog, so a fresh project does not stay with no
-            // models.
-            ModelList.NoModelFilesInLibrary +=
-                (s, e) => ModelList.Add();
-
-            // Closing a project unloads every model, and activating one loads them all again.
-            ProjectManagement.Deactivated +=
-                (s, e) => ModelList.UnloadAll();
         }
 
     }

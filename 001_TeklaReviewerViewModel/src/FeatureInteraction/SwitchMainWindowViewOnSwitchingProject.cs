@@ -9,7 +9,7 @@ namespace Tekla.Reviewer.ViewModel.FeatureInteraction
   /// Switches the main window to the workspace on activation and back to the library on
   /// deactivation.
   /// </summary>
-  [SystemComponent]
+  // Not a system component: switching the main window view is SwitchProject's work, which does it once.
   internal class SwitchMainWindowViewOnSwitchingProject : IPartImportsSatisfiedNotification
   {
     [Import]

@@ -8,27 +8,20 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Tekla.DynamicObjects;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
 using Tekla.Common.Geometry;
-using Tekla.ComponentModel;
 using Tekla.ModelSharingFoundation.Data;
 using Tekla.ModelSharingFoundation.GeometricModel;
 using Tekla.Reviewer.Primitives;
-using Tekla.Reviewer.ViewModel.Boards;
 using Tekla.Reviewer.ViewModel.Documents;
 using Tekla.Reviewer.ViewModel.Entities;
 using Tekla.Reviewer.ViewModel.Issues;
-using Tekla.Reviewer.ViewModel.Markups;
 using Tekla.Reviewer.ViewModel.Measurements;
 using Tekla.Reviewer.ViewModel.Models;
-using Tekla.Reviewer.ViewModel.ProjectExplorer.Folders;
 using Tekla.Reviewer.ViewModel.ProjectWorkspace;
 using Tekla.Reviewer.ViewModel.Projects;
 using Tekla.WPF.Composition;
-using Tekla.WPF.DynamicObjects.InputControls;
 using Tekla.Reviewer.Resources;
-using Tekla.Reviewer.ViewModel.Resources;
 using Tekla.Reviewer.ViewModel.Shell;
 
 namespace Tekla.Reviewer.ViewModel.FeatureInteraction

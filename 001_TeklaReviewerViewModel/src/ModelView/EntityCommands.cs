@@ -1,5 +1,6 @@
 using System.ComponentModel.Composition;
-using Tekla.Reviewer.Services;
+using System.Linq;
+using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
 using Tekla.WPF.Composition;
 
 namespace Tekla.Reviewer.ViewModel.ModelView
@@ -18,22 +19,16 @@ namespace Tekla.Reviewer.ViewModel.ModelView
     }
 
     /// <summary>
-    /// get selectable item index
+    /// get the loaded model parts
     /// </summary>
     [Import]
-    public ISelectableItemIndex SelectableItemIndex { private get; set; }
+    public IModelParts ModelParts { private get; set; }
 
     /// <summary>
-    /// get view ontext
+    /// get the 3D view
     /// </summary>
     [Import]
-    public IViewportContext ViewContext { private get; set; }
-
-    /// <summary>
-    /// get the model
-    /// </summary>
-    [Import]
-    public IModels Models { private get; set; }
+    public IWorkspace Workspace { private get; set; }
 
     /// <summary>
     /// Hides all entities which are <b>not</b> contained in the parameter
@@ -45,7 +40,7 @@ namespace Tekla.Reviewer.ViewModel.ModelView
     {
       // Entities not in the translated parameter are removed from the visible set; nothing is made
       // visible.
-      ViewContext.VisibleEntities.IntersectWith( TranslateParameter( parameter ) );
+      Workspace.Objects.Hide( Workspace.Objects.Visible.Except( TranslateParameter( parameter ) ).ToList() );
     }
 
     /// <summary>
@@ -56,7 +51,7 @@ namespace Tekla.Reviewer.ViewModel.ModelView
     {
       // After this call the visible set equals the translated parameter, unlike HideOther, which
       // cannot add entities.
-      ViewContext.VisibleEntities.IntersectUnionWith( TranslateParameter( parameter ) );
+      Workspace.Objects.ReplaceHidden( Workspace.Objects.Except( TranslateParameter( parameter ) ).ToList() );
     }
 
     /// <summary>
@@ -68,7 +63,7 @@ namespace Tekla.Reviewer.ViewModel.ModelView
     public void Hide( object parameter )
     {
       // Entities named by the parameter are removed from the visible set; others are untouched.
-      ViewContext.VisibleEntities.ExceptWith( TranslateParameter( parameter ) );
+      Workspace.Objects.Hide( TranslateParameter( parameter ).ToList() );
     }
 
     /// <summary>
@@ -80,7 +75,7 @@ namespace Tekla.Reviewer.ViewModel.ModelView
     public void Show( object parameter )
     {
       // Adds to the visible set without hiding anything already shown.
-      ViewContext.VisibleEntities.UnionWith( TranslateParameter( parameter ) );
+      Workspace.Objects.Unhide( TranslateParameter( parameter ).ToList() );
     }
 
     /// <summary>
@@ -92,7 +87,7 @@ namespace Tekla.Reviewer.ViewModel.ModelView
     public void SelectItems( object parameter )
     {
       // Replaces the current selection with the translated entities rather than adding to it.
-      ViewContext.SelectedItems.IntersectUnionWith( TranslateParameter( parameter ) );
+      Workspace.Objects.ReplaceSelected( TranslateParameter( parameter ).ToList() );
     }
   }
 }

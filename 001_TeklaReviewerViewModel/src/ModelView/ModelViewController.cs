@@ -2,19 +2,16 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
+using Tekla.BIM.UI.Wpf.Simple3DWorkspace;
+using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
 using Tekla.ModelSharingFoundation.Data;
 using Tekla.Reviewer.Primitives;
-using Tekla.Reviewer.Services;
 using Tekla.Reviewer.ViewModel.Measurements;
-using Tekla.Reviewer.ViewModel.Redlining;
 using Tekla.WPF.Composition;
 
 namespace Tekla.Reviewer.ViewModel.ModelView {
     [SystemComponent]
     internal sealed partial class ModelViewController {
-
-        [Import(typeof(IClippingPlanes))]
-        public IClippingPlanes ClippingPlanes { private get; set; }
 
         [Import(typeof(IMeasurements))]
         public IMeasurements Measurements { private get; set; }
@@ -22,15 +19,12 @@ namespace Tekla.Reviewer.ViewModel.ModelView {
         [Import(typeof(IRedlineMarkups))]
         public IRedlineMarkups RedlineMarkups { private get; set; }
 
-        [Import(typeof(IViewportInteractive))]
-        public IViewportInteractive ViewportInteractive { private get; set; }
-
-        [Import(typeof(ISelectableItemIndex))]
-        public ISelectableItemIndex SelectableItemIndex { private get; set; }
+        [Import(typeof(IWorkspace))]
+        public IWorkspace Workspace { private get; set; }
 
         [CommandHandler("ClearClippingPlanes")]
         public void ClearClippingPlanes() {
-            ClippingPlanes.ClearDynamicClippingPlanes();
+            Workspace.ClipPlanes.Clear();
         }
 
         /// <summary>
@@ -40,7 +34,7 @@ namespace Tekla.Reviewer.ViewModel.ModelView {
         [CommandHandler("ZoomToSelectedItems", typeof(object))]
         public void ZoomToSelectedItems(object itemOrCollection) {
             var items = GetSelectableItems(itemOrCollection);
-            ViewportInteractive.ZoomTo(items);
+            Workspace.ZoomTo(items.OfType<ReferenceObject>(), items.OfType<IMarkup>(), items.OfType<IGrid>());
         }
 
         [CommandHandler("DeleteSelectedItems", typeof(object))]
@@ -49,26 +43,27 @@ namespace Tekla.Reviewer.ViewModel.ModelView {
 
             // ToArray takes a snapshot first, because Remove changes the collections the selection
             // is drawn from while the loop runs.
-            foreach(var markup in selectableItems.OfType<ISelectableMarkup>().ToArray()) {
-                // A markup is routed by the type of its data object; markups that are neither
-                // measurements nor redlines are left in place.
-                if(markup.DataObject is Measurement) {
-                    Measurements.Remove(markup);
+            foreach(var markup in selectableItems.OfType<IMarkup>().ToArray()) {
+                // A markup is routed by what it draws; markups that are neither measurements nor
+                // redlines are left in place.
+                var measurement = Measurements.GetMeasurement(markup);
+                if(measurement != null) {
+                    Measurements.Remove(measurement);
                 }
-                if(markup.DataObject is Redline) {
-                    RedlineMarkups.Remove(markup);
+                var redline = RedlineMarkups.GetRedline(markup);
+                if(redline != null) {
+                    RedlineMarkups.Remove(redline);
                 }
             }
 
             // Only dynamic clipping planes are removed here; other selected items are not touched
             // by this pass.
-            var dynamicClippingPlanes = from s in selectableItems.OfType<SelectableClippingPlane>()
-                                        select s.DynamicClippingPlane;
+            var dynamicClippingPlanes = selectableItems.OfType<IClipPlane>();
 
             // Materialized before removal so that removing planes cannot disturb the query that is
             // still enumerating the selection.
             foreach(var clippingPlane in dynamicClippingPlanes.ToArray()) {
-                ClippingPlanes.RemoveDynamicClippingPlane(clippingPlane);
+                Workspace.ClipPlanes.Remove(clippingPlane);
             }
         }
 

@@ -10,7 +10,6 @@ using Tekla.Common.Geometry;
 using Tekla.ModelSharingFoundation.Data;
 using Tekla.Reviewer.Primitives;
 using Tekla.Reviewer.Primitives.Logic;
-using Tekla.Reviewer.ViewModel.Utilities;
 using Tekla.WPF.Composition;
 
 namespace Tekla.Reviewer.ViewModel.Models

@@ -8,7 +8,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Tekla.ModelSharingFoundation.Data;
 using Tekla.Reviewer.ViewModel.Projects;
-using Tekla.Reviewer.ViewModel.Tasks;
 
 namespace Tekla.Reviewer.ViewModel.Entities {
 
@@ -75,7 +74,7 @@ namespace Tekla.Reviewer.ViewModel.Entities {
             return values.SelectMany(v => _namesByValues[v]).Distinct();
         }
 
-        public event EventHandler<TaskEventArgs> IndexingInProgress;
+        public event EventHandler<TaskInProgressEventArgs> IndexingInProgress;
 
         /// <summary>
         /// The old index is always dropped first, so a failed memory check leaves no index rather
@@ -114,12 +113,12 @@ namespace Tekla.Reviewer.ViewModel.Entities {
             var token = _cancellationTokenSource.Token;
 
             var progress = new Tekla.Progress();
-            var task = Async.Run(token, () => CreateAttributeValuesByNamesIndex(progress));
+            var task = Async.Run(() => CreateAttributeValuesByNamesIndex(progress), token);
 
             try {
                 // Progress is raised only if the build is still running after 1.5 s, so short
                 // builds never show it.
-                DelayedActionBeforeWait(() => IndexingInProgress.Raise(this, new TaskEventArgs(task){Progress = progress}), task, 1500);
+                DelayedActionBeforeWait(() => IndexingInProgress.Raise(this, new TaskInProgressEventArgs(task){Progress = progress}), task, 1500);
                 TaskEnded(task);
             }
             catch(AggregateException e) {

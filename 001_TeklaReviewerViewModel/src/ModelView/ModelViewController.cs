@@ -11,6 +11,7 @@ using Tekla.WPF.Composition;
 
 namespace Tekla.Reviewer.ViewModel.ModelView {
     [SystemComponent]
+    [Export(typeof(ModelViewController))]
     internal sealed partial class ModelViewController {
 
         [Import(typeof(IMeasurements))]

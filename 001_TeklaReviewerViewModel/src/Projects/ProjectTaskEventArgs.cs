@@ -6,7 +6,7 @@ using System.Windows;
 
 namespace Tekla.Reviewer.ViewModel.Projects
 {
-    public class ProjectTaskEventArgs : TaskEventArgs
+    public class ProjectTaskEventArgs : TaskInProgressEventArgs
     {
         /// <summary>
         /// A null project throws; the task goes to the base class unchecked here.

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using Tekla.BIM.Toolkit;
 using Tekla.WPF;
 
 namespace Tekla.Reviewer.ViewModel

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using Tekla.BIM.Toolkit;
 
 namespace Tekla.Reviewer.ViewModel
 {

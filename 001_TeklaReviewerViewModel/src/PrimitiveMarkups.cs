@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
+using Tekla.BIM.Toolkit;
 using Tekla.Common.Geometry;
 using Tekla.Diagnostics;
 using Tekla.ModelSharingFoundation.GeometricModel;

@@ -12,6 +12,8 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Windows.Input;
 
+using TouchPoint = Tekla.BIM.UI.Wpf.Simple3DWorkspace.TouchPoint;
+
 namespace Tekla.Reviewer.ViewModel.ModelView
 {
     using Tekla.Reviewer.Primitives;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.IO;
 using System.Threading;
-using Tekla.Common.Primitives;
 using Tekla.Diagnostics;
 using Tekla.Reviewer.Primitives;
 using P = Tekla.Reviewer.Primitives;

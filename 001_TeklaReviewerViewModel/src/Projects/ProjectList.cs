@@ -19,7 +19,6 @@ namespace Tekla.Reviewer.ViewModel.Projects
     using Tekla.Reviewer.Primitives.Logic;
     using Tekla.Reviewer.Resources;
     using Tekla.Reviewer.ViewModel.Online;
-    using Tekla.Reviewer.ViewModel.Services;
     using Tekla.Reviewer.ViewModel.Shell;
     using Tekla.WPF;
     using Tekla.WPF.Commands;
@@ -27,6 +26,7 @@ namespace Tekla.Reviewer.ViewModel.Projects
     using Tekla.WPF.Controls;
 
     using Application = System.Windows.Application;
+    using BindingSource = Tekla.BIM.Toolkit.BindingSource;
     using ListViewItem = System.Windows.Controls.ListViewItem;
     using MessageBox = Tekla.Reviewer.ViewModel.Shell.MessageBox;
 

@@ -7,8 +7,6 @@ using System.Windows.Threading;
 using System.Collections;
 
 using Tekla.BIM;
-using Tekla.BIM.Support;
-using Tekla.BIM.UI.Support;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
 using Tekla.BIM.Toolkit;
@@ -17,9 +15,7 @@ using Tekla.Reviewer.Resources;
 using Tekla.Reviewer.Primitives;
 using Tekla.Reviewer.ViewModel.Documents;
 using Tekla.Reviewer.ViewModel.Issues;
-using Tekla.Reviewer.ViewModel.Markups;
 using Tekla.Reviewer.ViewModel.Notes;
-using Tekla.Reviewer.ViewModel.SelectionManager;
 using Tekla.WPF;
 
 namespace Tekla.Reviewer.ViewModel.Entities.Entity

@@ -1,11 +1,8 @@
 using System.ComponentModel.Composition;
-using Tekla.Reviewer.Library;
+using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
 using Tekla.Reviewer.ViewModel.Models;
 using Tekla.Reviewer.Primitives;
 using Tekla.WPF.Composition;
-using Tekla.Reviewer.Services;
-using Tekla.Reviewer.ViewModel.Settings;
-using Tekla.CollectionExtensions;
 
 namespace Tekla.Reviewer.ViewModel.FeatureInteraction
 {
@@ -18,16 +15,16 @@ namespace Tekla.Reviewer.ViewModel.FeatureInteraction
         /// </summary>
         public void OnImportsSatisfied()
         {
-            ViewportContext.SelectedItems.AddCollectionChangedHandler(OnViewportSelectedItemsChanged);
-            ViewportContext.HighlightedItems.AddCollectionChangedHandler(OnViewportHighlightedItemsChanged);
+            Workspace.Changed += OnViewportSelectedItemsChanged;
+            Workspace.Changed += OnViewportHighlightedItemsChanged;
         }
 
         /// <summary>
-        /// Imported services are set by MEF before OnImportsSatisfied runs, so the viewport context
-        /// is available there.
+        /// Imported services are set by MEF before OnImportsSatisfied runs, so the 3D view is
+        /// available there.
         /// </summary>
-        [Import(typeof(IViewportContext))]
-        public IViewportContext ViewportContext { get; set; }
+        [Import(typeof(IWorkspace))]
+        public IWorkspace Workspace { get; set; }
 
         [Import(typeof(ModelList))]
         public ModelList ModelList { get; set; }

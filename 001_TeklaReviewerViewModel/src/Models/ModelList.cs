@@ -30,7 +30,6 @@ namespace Tekla.Reviewer.ViewModel.Models
         private readonly Dictionary<ModelFile, ModelListItem> items = new Dictionary<ModelFile, ModelListItem>();
         private readonly Dictionary<ModelGroup, ModelListItemGroup> groups = new Dictionary<ModelGroup, ModelListItemGroup>();
         private readonly CollectionBindingSource<object> rows = new CollectionBindingSource<object>();
-        private bool updatingStates;
 
         [Import(typeof(IProjectData))]
         public IProjectData ProjectData { private get; set; }
@@ -60,6 +59,22 @@ namespace Tekla.Reviewer.ViewModel.Models
             get { return rows; }
         }
 
+        internal IEnumerable<ModelListItem> AllItems
+        {
+            get { return items.Values; }
+        }
+
+        internal IEnumerable<ModelListItemGroup> Groups
+        {
+            get { return groups.Values; }
+        }
+
+        /// <summary>
+        /// Set while the rows are brought in step with the 3D view, so that the new states are not
+        /// sent back to it.
+        /// </summary>
+        internal bool IsSynchronizing { get; set; }
+
         public void OnImportsSatisfied()
         {
             rows.ItemsSource = GetRows();
@@ -72,7 +87,6 @@ namespace Tekla.Reviewer.ViewModel.Models
             ModelParts.Removed += (s, e) => { Update(e.Value, false); Unloaded.Raise(this); };
             ModelParts.Ready += (s, e) => AllLoaded.Raise(this);
             ModelRelocation.Relocated += (s, e) => { var item = GetItem(e.ModelFile); if (item != null) item.ModelRelocated(); };
-            Workspace.Changed += (s, e) => UpdateStates();
             Settings.PropertyChanged += (s, e) => items.Values.ToList().ForEach(i => i.SettingsChanged());
         }
 
@@ -370,39 +384,10 @@ namespace Tekla.Reviewer.ViewModel.Models
                 item.IsVisible = true;
         }
 
-        /// <summary>
-        /// A row is selected or highlighted when all its objects are, and visible when all are
-        /// shown; a group row sums up its models the same way.
-        /// </summary>
-        private void UpdateStates()
-        {
-            updatingStates = true;
-            var hidden = new HashSet<ReferenceObject>(Workspace.Objects.Hidden);
-            var selected = new HashSet<ReferenceObject>(Workspace.Objects.Selected);
-            var highlighted = new HashSet<ReferenceObject>(Workspace.Objects.Highlighted);
-            foreach (var item in items.Values.Where(i => i.Model.IsLoaded() && i.Model.ReferenceObjects.Count > 0))
-            {
-                var objects = item.Model.ReferenceObjects;
-                item.IsVisible = objects.All(o => !hidden.Contains(o)) ? true : objects.All(hidden.Contains) ? false : (bool?)null;
-                item.IsSelected = objects.All(selected.Contains);
-                item.IsHighlighted = objects.All(highlighted.Contains);
-            }
-
-            foreach (var group in groups.Values)
-            {
-                var members = GetItems(group.ModelGroup).Where(i => i.Model.IsLoaded()).ToList();
-                group.IsVisible = members.All(i => i.IsVisible == true) ? true : members.All(i => i.IsVisible == false) ? false : (bool?)null;
-                group.IsSelected = members.Count > 0 && members.All(i => i.IsSelected);
-                group.IsHighlighted = members.Count > 0 && members.All(i => i.IsHighlighted);
-            }
-
-            updatingStates = false;
-        }
-
         private void OnItemPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             var item = (ModelListItem)sender;
-            if (updatingStates || !item.Model.IsLoaded())
+            if (IsSynchronizing || !item.Model.IsLoaded())
                 return;
 
             if (e.PropertyName == "IsVisible" && item.IsVisible.HasValue)
@@ -414,7 +399,7 @@ namespace Tekla.Reviewer.ViewModel.Models
         private void OnGroupPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             var group = (ModelListItemGroup)sender;
-            if (!updatingStates && e.PropertyName == "IsVisible" && group.IsVisible.HasValue)
+            if (!IsSynchronizing && e.PropertyName == "IsVisible" && group.IsVisible.HasValue)
                 SetVisible(GetItems(group.ModelGroup).Where(i => i.Model.IsLoaded()).SelectMany(i => i.Model.ReferenceObjects), group.IsVisible.Value);
         }
 

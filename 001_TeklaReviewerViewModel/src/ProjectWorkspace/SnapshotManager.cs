@@ -379,8 +379,8 @@ namespace Tekla.Reviewer.ViewModel.ProjectWorkspace {
             byte[] bytes = new byte[(model.MaximumIndex + 1) * 4];
             foreach (ModelPart part in model.Parts) {
                 int i = part.Index * 4;
-                var color = default(Color);
-                if (Workspace.Objects.GetColor(part.ReferenceObject, ref color)) {
+                Color color;
+                if (Workspace.Objects.GetColor(part.ReferenceObject, out color)) {
                     bytes[i++] = color.A;
                     bytes[i++] = color.R;
                     bytes[i++] = color.G;

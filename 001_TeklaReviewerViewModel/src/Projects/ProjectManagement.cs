@@ -194,13 +194,17 @@ namespace Tekla.Reviewer.ViewModel.Projects
             Close(Projects.ActiveProject);
         }
 
-        /// <summary>
-        /// Deletes the project and its folder unless a handler of Removing cancels.
-        /// </summary>
         [CommandHandler("RemoveProject", typeof(ProjectViewModel))]
         public void Remove(ProjectViewModel projectViewModel)
         {
-            var project = projectViewModel.Project;
+            Remove(projectViewModel.Project);
+        }
+
+        /// <summary>
+        /// Deletes the project and its folder unless a handler of Removing cancels.
+        /// </summary>
+        public void Remove(Project project)
+        {
             var removing = new ProjectCancelEventArgs(project);
             Removing.Raise(this, removing);
             if (removing.Cancel)

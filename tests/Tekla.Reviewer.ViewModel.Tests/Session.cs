@@ -1,0 +1,70 @@
+namespace Tekla.Reviewer.ViewModel.Tests
+{
+    using System;
+    using System.ComponentModel.Composition.Hosting;
+    using System.IO;
+    using Moq;
+    using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
+    using Tekla.Principal;
+    using Tekla.Reviewer.Primitives.Logic;
+    using Tekla.Reviewer.ViewModel.Models;
+    using Tekla.Reviewer.ViewModel.Projects;
+
+    /// <summary>
+    /// The project services composed from their assembly as the application composes them, and
+    /// the view models of projects and models over them. The user, the loaded models and the 3D
+    /// view are stand-ins. All sessions keep their data under one temporary data folder.
+    /// </summary>
+    internal sealed class Session
+    {
+        public const string UserId = "user-1";
+
+        public static readonly string DataHome = Path.Combine(Path.GetTempPath(), "reviewer-vm-tests-" + Guid.NewGuid().ToString("N"));
+
+        static Session()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataHome);
+            Environment.SetEnvironmentVariable("LOCALAPPDATA", DataHome);
+        }
+
+        public Session()
+        {
+            var identity = Mock.Of<ITeklaIdentity>(i => i.Identifier == UserId && i.DisplayName == "Ann");
+            var container = new CompositionContainer(new AssemblyCatalog(typeof(Library<>).Assembly));
+            container.ComposeExportedValue(Mock.Of<ITeklaPrincipal>(p => p.Identity == identity));
+            container.ComposeExportedValue(Mock.Of<IIssues>());
+            container.ComposeExportedValue(ModelParts.Object);
+            Projects = container.GetExportedValue<IProjects>();
+            Data = container.GetExportedValue<IProjectData>();
+            Management = new ProjectManagement { Projects = Projects, ProjectData = Data };
+            Models = new ModelList
+            {
+                ProjectData = Data,
+                ModelParts = ModelParts.Object,
+                Workspace = Workspace.Object,
+                ModelRelocation = new ModelRelocation { ModelParts = ModelParts.Object, Workspace = Workspace.Object }
+            };
+        }
+
+        public Mock<IModelParts> ModelParts { get; } = new Mock<IModelParts>();
+
+        public Mock<IWorkspace> Workspace { get; } = new Mock<IWorkspace> { DefaultValue = DefaultValue.Mock };
+
+        public IProjects Projects { get; private set; }
+
+        public IProjectData Data { get; private set; }
+
+        public ProjectManagement Management { get; private set; }
+
+        public ModelList Models { get; private set; }
+
+        public static string WriteFile(string name, string text)
+        {
+            var folder = Path.Combine(DataHome, "sources");
+            Directory.CreateDirectory(folder);
+            var path = Path.Combine(folder, name);
+            File.WriteAllText(path, text);
+            return path;
+        }
+    }
+}

@@ -33,6 +33,9 @@ namespace Tekla.Reviewer.ViewModel.Projects
         [Import(typeof(ProjectPackaging))]
         public ProjectPackaging ProjectPackaging { private get; set; }
 
+        [Import(typeof(IImporting))]
+        public IImporting Importer { private get; set; }
+
         public event EventHandler<ProjectEventArgs> Added;
         public event EventHandler<ProjectCancelEventArgs> Removing;
         public event EventHandler<ProjectEventArgs> Removed;
@@ -80,7 +83,8 @@ namespace Tekla.Reviewer.ViewModel.Projects
 
         /// <summary>
         /// Reads the project library at startup; a project folder that cannot be read is reported
-        /// through ProjectLoadFailed and left out of the list.
+        /// through ProjectLoadFailed and left out of the list. Sample projects scheduled for
+        /// install are imported, a package that fails through ProjectImportFailed.
         /// </summary>
         [StartupMethod]
         public void LoadProjectLibrary()
@@ -90,6 +94,19 @@ namespace Tekla.Reviewer.ViewModel.Projects
                 Logger.LogException(exception);
                 ProjectLoadFailed.Raise(this, new ProjectErrorEventArgs(new Project { Name = Path.GetFileName(path) }, exception));
             }, CancellationToken.None);
+
+            foreach (var package in SamplesInstaller.TakeScheduledPackages())
+            {
+                try
+                {
+                    Added.Raise(this, new ProjectEventArgs(Importer.Import(package, null, null, CancellationToken.None, new ImportException[0])));
+                }
+                catch (Exception exception)
+                {
+                    Logger.LogException(exception);
+                    ProjectImportFailed.Raise(this, new ProjectErrorEventArgs(new Project { Name = Path.GetFileNameWithoutExtension(package) }, exception.InnerException ?? exception));
+                }
+            }
         }
 
         [CommandHandler("CreateProject")]

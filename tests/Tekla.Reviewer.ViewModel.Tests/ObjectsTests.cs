@@ -71,43 +71,48 @@ namespace Tekla.Reviewer.ViewModel.Tests
             workspace.Raise(w => w.Changed += null, new VisualStateChangedEventArgs<ReferenceObject>(hidden: add));
         }
 
-        private ModelPart Part(string name)
+        private ModelPart Part(string type)
         {
-            return parts.Single(p => p.Name == name);
+            return parts.Single(p => p.Type == type);
         }
 
         [Fact]
         public void ObjectsHiddenShownAndSelectedThroughTheCommandsShowInTheObjectList()
         {
-            var walls = new[] { Part("Wall A"), Part("Wall B") };
-            var column = Part("S\u00e4ule C1");
-            var wallGroup = list.Items.OfType<EntityGroup>().Single(g => g.Parts.Contains(walls[0]));
-            Assert.Equal(walls, wallGroup.Parts);
+            var walls = parts.Where(p => p.Type.StartsWith("Wall")).ToList();
+            var column = Part("Column");
+            list.GroupBy = "Model";
+            var model = list.Items.OfType<EntityGroup>().Single();
+            Assert.Equal(parts.Count, model.Count);
 
             commands.Hide(walls);
+            Assert.Equal(2, walls.Count);
             Assert.All(walls, p => Assert.False(p.IsVisible));
             Assert.All(parts.Except(walls), p => Assert.True(p.IsVisible));
-            Assert.False(wallGroup.IsVisible);
+            Assert.Null(model.IsVisible);
 
-            commands.Show(walls[1].ReferenceObject);
-            Assert.Null(wallGroup.IsVisible);
+            commands.Show(walls.Select(p => p.ReferenceObject));
+            Assert.True(model.IsVisible);
 
-            commands.SelectItems(wallGroup);
-            Assert.True(wallGroup.IsSelected);
-            Assert.False(column.IsSelected);
+            commands.SelectItems(column);
+            Assert.Equal(new[] { column }, parts.Where(p => p.IsSelected));
+            Assert.False(model.IsSelected);
+            commands.SelectItems(model);
+            Assert.True(model.IsSelected);
 
             commands.ShowOnly(column);
             Assert.Equal(new[] { column }, parts.Where(p => p.IsVisible));
 
-            commands.HideOther(new object[] { });
+            commands.HideOther(new object[0]);
             Assert.Empty(parts.Where(p => p.IsVisible));
         }
 
         [Fact]
         public void ObjectListGroupsByTheChosenPropertyAndListsTheOpenGroupsParts()
         {
-            var slab = Part("Floor slab");
+            var slab = Part("Slab");
             var slabGroup = list.Items.OfType<EntityGroup>().Single(g => g.Parts.Contains(slab));
+            Assert.Equal("Slab", slabGroup.Name);
             Assert.DoesNotContain(slab, list.Items);
 
             list.ToggleGroupExpandedState(slabGroup);

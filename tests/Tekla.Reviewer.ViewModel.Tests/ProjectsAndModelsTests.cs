@@ -100,7 +100,7 @@ namespace Tekla.Reviewer.ViewModel.Tests
             session.Models.MoveToGroup(b, second, 0);
             session.Models.MoveToGroup(c, first, 0);
 
-            Assert.Equal(new[] { c, a, b }.Select(m => m.Name), session.Data.GetChildModelFiles(first).Select(m => m.Name));
+            Assert.Equal(new[] { c, a }.Select(m => m.Name), session.Data.GetChildModelFiles(first).Select(m => m.Name));
             Assert.Equal(new[] { "b.ifc" }, session.Data.GetChildModelFiles(second).Select(m => m.Name));
         }
 

@@ -1,6 +1,7 @@
 namespace Tekla.Reviewer.ViewModel.Tests
 {
     using System;
+    using System.ComponentModel.Composition;
     using System.ComponentModel.Composition.Hosting;
     using System.IO;
     using Moq;

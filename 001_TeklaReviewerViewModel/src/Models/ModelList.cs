@@ -239,7 +239,7 @@ namespace Tekla.Reviewer.ViewModel.Models
         [CommandHandler("AddModelGroup")]
         public void AddGroup()
         {
-            var modelGroup = new ModelGroup { Name = ProjectData.ModelGroups.CreateName(Application.Current.FindStringResource("Common.Models"), " {0}") };
+            var modelGroup = new ModelGroup { Name = ProjectData.ModelGroups.CreateName(DefaultGroupName(), " {0}") };
             AddGroup(modelGroup);
             GroupAdded.Raise(this, new EventArgs<ModelGroup>(modelGroup));
         }
@@ -287,7 +287,7 @@ namespace Tekla.Reviewer.ViewModel.Models
             var modelGroup = GetGroups().FirstOrDefault();
             if (modelGroup == null)
             {
-                modelGroup = new ModelGroup { Name = Application.Current.FindStringResource("Common.Models") };
+                modelGroup = new ModelGroup { Name = DefaultGroupName() };
                 AddGroup(modelGroup);
             }
 
@@ -415,6 +415,11 @@ namespace Tekla.Reviewer.ViewModel.Models
                 state.Unhide(list);
             else
                 state.Hide(list);
+        }
+
+        private static string DefaultGroupName()
+        {
+            return Application.Current.FindStringResource("Common.Models");
         }
 
         private static void ShowAddFailed(string path, Exception exception)

@@ -1,8 +1,6 @@
-using Geom3d = Tekla.Common.Geometry;
-using Tekla.Common.Geometry.Primitives;
+using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
 using Tekla.WPF.Composition;
 using Tekla.Reviewer.ViewModel.Issues;
-using Tekla.Reviewer.Services;
 using Primitives = Tekla.Reviewer.Primitives;
 using System.Collections.Specialized;
 using System.ComponentModel.Composition;
@@ -11,7 +9,6 @@ using System.Collections;
 using System.Linq;
 using Tekla.WPF;
 using System;
-using Tekla.GUIPlugIn;
 using System.ComponentModel;
 using System.Windows.Threading;
 
@@ -45,7 +42,7 @@ namespace Tekla.Reviewer.ViewModel.FeatureInteraction
         }
 
         /// <summary>
-        /// Events can only be attached here, since IssueList and ViewportContext are null until
+        /// Events can only be attached here, since IssueList and Workspace are null until
         /// imports are satisfied.
         /// </summary>
         public void OnImportsSatisfied()
@@ -80,8 +77,8 @@ namespace Tekla.Reviewer.ViewModel.FeatureInteraction
             IssueList.IssueListSelectedItems.AddCollectionChangedHandler(OnSelectedItemsChanged);
             IssueList.IssueListHighlightedItems.AddCollectionChangedHandler(OnHighlightedItemsChanged);
 
-            ViewportContext.SelectedItems.AddCollectionChangedHandler(OnViewportSelectedItemsChanged);
-            ViewportContext.HighlightedItems.AddCollectionChangedHandler(OnViewportHighlightedItemsChanged);
+            Workspace.Changed += OnViewportSelectedItemsChanged;
+            Workspace.Changed += OnViewportHighlightedItemsChanged;
         }
 
         private void DetachEvents()
@@ -89,8 +86,8 @@ namespace Tekla.Reviewer.ViewModel.FeatureInteraction
             IssueList.IssueListSelectedItems.RemoveCollectionChangedHandler(OnSelectedItemsChanged);
             IssueList.IssueListHighlightedItems.RemoveCollectionChangedHandler(OnHighlightedItemsChanged);
 
-            ViewportContext.SelectedItems.RemoveCollectionChangedHandler(OnViewportSelectedItemsChanged);
-            ViewportContext.HighlightedItems.RemoveCollectionChangedHandler(OnViewportHighlightedItemsChanged);
+            Workspace.Changed -= OnViewportSelectedItemsChanged;
+            Workspace.Changed -= OnViewportHighlightedItemsChanged;
         }
 
         private void OnSelectedItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -130,22 +127,23 @@ namespace Tekla.Reviewer.ViewModel.FeatureInteraction
                 selectedIssues.UnionWith(IssueList.IssueListSelectedItems.OfType<IssueGroup>().SelectMany(group => group.Issues));
                 selectedIssues.UnionWith(IssueList.IssueListSelectedItems.OfType<IssueWrapper>());
 
-                IEnumerable<ISelectableEntity> selectableEntities = (
+                var selectableEntities = (
                     from issue in selectedIssues
-                    from entity in issue.WrappedIssue.Issue.Entities
-                    select entity).Distinct().Select(entity => SelectableItemIndex.GetSelectableEntity(entity));
+                    from entity in issue.WrappedIssue.Entities
+                    select entity).Distinct().SelectMany(entity => ModelParts.GetParts(entity)).Select(part => part.ReferenceObject).ToList();
 
                 // Entities shared by several issues are looked up once; the viewport selection is
                 // reduced and widened to exactly these entities.
-                ViewportContext.SelectedItems.IntersectUnionWith(selectableEntities);
+                Workspace.Objects.ReplaceSelected(selectableEntities);
 
-                // IssueMarkups is expected to hold a markup for every selected issue.
-                HashSet<ISelectableItem> selectedMarkups = new HashSet<ISelectableItem>(
+                // An issue without a marker adds none.
+                var selectedMarkups = new HashSet<IMarkup>(
                     from d in selectedIssues
-                    select IssueMarkups[d.WrappedIssue.Issue]);
+                    let markup = IssueIndicators[d.WrappedIssue]
+                    where markup != null
+                    select markup);
 
-                // Markups are added after the intersect so they are not removed by it.
-                ViewportContext.SelectedItems.UnionWith(selectedMarkups);
+                Workspace.Markups.ReplaceSelected(selectedMarkups);
 
                 IssueList.IssueListSelectedItems.AddCollectionChangedHandler(OnSelectedItemsChanged);
 
@@ -167,13 +165,15 @@ namespace Tekla.Reviewer.ViewModel.FeatureInteraction
                 highlightedIssues.UnionWith(IssueList.IssueListHighlightedItems.OfType<IssueGroup>().SelectMany(group => group.Issues));
                 highlightedIssues.UnionWith(IssueList.IssueListHighlightedItems.OfType<IssueWrapper>());
 
-                HashSet<ISelectableItem> highlightedMarkups = new HashSet<ISelectableItem>(
+                var highlightedMarkups = new HashSet<IMarkup>(
                     from d in highlightedIssues
-                    select IssueMarkups[d.WrappedIssue.Issue]);
+                    let markup = IssueIndicators[d.WrappedIssue]
+                    where markup != null
+                    select markup);
 
                 // Only markups are highlighted, not model entities, and existing viewport
                 // highlights are kept.
-                ViewportContext.HighlightedItems.UnionWith(highlightedMarkups);
+                Workspace.Markups.Highlight(highlightedMarkups);
 
                 IssueList.IssueListHighlightedItems.AddCollectionChangedHandler(OnHighlightedItemsChanged);
 
@@ -184,14 +184,14 @@ namespace Tekla.Reviewer.ViewModel.FeatureInteraction
         /// <summary>
         /// Defaults let this be called directly to resync the list after the view is shown.
         /// </summary>
-        private void OnViewportSelectedItemsChanged(object sender = null, NotifyCollectionChangedEventArgs e = null)
+        private void OnViewportSelectedItemsChanged(object sender = null, EventArgs e = null)
         {
             if (IssueList.IsSelectionBusy == false)
             {
                 IssueList.IsSelectionBusy = true;
                 // Only markups whose data carries issue info map back to issues; other selected
                 // objects are ignored.
-                IEnumerable<Primitives.Issue> selectedItems = ViewportContext.SelectedItems.OfType<ISelectableMarkup>().Select(p => p.DataObject).OfType<IIssueInfo>().Select(r => r.Issue);
+                IEnumerable<Primitives.Issue> selectedItems = IssueIndicators.GetPrimitives(Workspace.Markups.Selected);
                 // An empty viewport selection clears the list selection instead of calling
                 // SelectIssues with nothing.
                 if (selectedItems.Count() > 0)
@@ -207,13 +207,13 @@ namespace Tekla.Reviewer.ViewModel.FeatureInteraction
             }
         }
 
-        private void OnViewportHighlightedItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
+        private void OnViewportHighlightedItemsChanged(object sender, EventArgs e)
         {
             if (IssueList.IsHighlightBusy == false)
             {
                 IssueList.IsHighlightBusy = true;
 
-                IEnumerable<Primitives.Issue> highlightedItems = ViewportContext.HighlightedItems.OfType<ISelectableMarkup>().Select(p => p.DataObject).OfType<IIssueInfo>().Select(r => r.Issue).Distinct();
+                IEnumerable<Primitives.Issue> highlightedItems = IssueIndicators.GetPrimitives(Workspace.Markups.Highlighted);
                 if (highlightedItems.Count() > 0)
                 {
                     IssueList.HighlightIssues(highlightedItems);
@@ -238,16 +238,16 @@ namespace Tekla.Reviewer.ViewModel.FeatureInteraction
             }
         }
 
-        [Import(typeof(IViewportContext))]
-        public IViewportContext ViewportContext { get; set; }
+        [Import(typeof(IWorkspace))]
+        public IWorkspace Workspace { get; set; }
 
         [Import(typeof(IssueList))]
         public IssueList IssueList { get; set; }
 
-        [Import(typeof(ISelectableItemIndex))]
-        public ISelectableItemIndex SelectableItemIndex { get; set; }
+        [Import(typeof(IModelParts))]
+        public IModelParts ModelParts { get; set; }
 
-        [Import(typeof(IIssueMarkups))]
-        public IIssueMarkups IssueMarkups { get; set; }
+        [Import(typeof(IIssueIndicators))]
+        public IIssueIndicators IssueIndicators { get; set; }
     }
 }

@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Windows.Threading;
+using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
+using Tekla.ModelSharingFoundation.Data;
 using Tekla.Reviewer.Primitives;
-using Tekla.Reviewer.Services;
 using Tekla.Reviewer.ViewModel.Notes;
 using Tekla.WPF;
 using Tekla.WPF.Composition;
@@ -24,8 +25,11 @@ namespace Tekla.Reviewer.ViewModel.FeatureInteraction {
             _selectionTimer.Tick += OnSelectionTimerTick;
         }
 
-        [Import( typeof( IViewportContext ) )]
-        public IViewportContext ViewportContext { get; set; }
+        [Import( typeof( IWorkspace ) )]
+        public IWorkspace Workspace { get; set; }
+
+        [Import( typeof( INoteIndicators ) )]
+        public INoteIndicators NoteIndicators { get; set; }
 
         [Import( typeof( NoteList ) )]
         public NoteList NoteList { get; set; }
@@ -52,14 +56,14 @@ namespace Tekla.Reviewer.ViewModel.FeatureInteraction {
 
         private void AttachEvents() {
             NoteList.NotesListSelectedItems.AddCollectionChangedHandler( OnSelectedItemsChanged );
-            ViewportContext.SelectedItems.AddCollectionChangedHandler( OnViewportSelectedItemsChanged );
-            ViewportContext.HighlightedItems.AddCollectionChangedHandler( OnViewportHighlightedItemsChanged );
+            Workspace.Changed += OnViewportSelectedItemsChanged;
+            Workspace.Changed += OnViewportHighlightedItemsChanged;
         }
 
         private void DetachEvents() {
             NoteList.NotesListSelectedItems.RemoveCollectionChangedHandler( OnSelectedItemsChanged );
-            ViewportContext.SelectedItems.RemoveCollectionChangedHandler( OnViewportSelectedItemsChanged );
-            ViewportContext.HighlightedItems.RemoveCollectionChangedHandler( OnViewportHighlightedItemsChanged );
+            Workspace.Changed -= OnViewportSelectedItemsChanged;
+            Workspace.Changed -= OnViewportHighlightedItemsChanged;
         }
 
         private void OnSelectedItemsChanged( object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e ) {
@@ -113,11 +117,11 @@ namespace Tekla.Reviewer.ViewModel.FeatureInteraction {
                 oldSelection.IntersectWith( NoteList.NotesListSelectedItems );
                 oldSelection.UnionWith( NoteList.NotesListSelectedItems );
 
-                var selectedSelectableItems = NoteList.NotesListSelectedItems.OfType<IEnumerable<ISelectableItem>>().SelectMany( p => p ).Distinct();
+                var selectedSelectableItems = NoteList.NotesListSelectedItems.OfType<IEnumerable<ReferenceObject>>().SelectMany( p => p ).Distinct().ToList();
                 // With an empty list selection the viewport selection is left unchanged rather
                 // than cleared.
                 if( selectedSelectableItems.Any() ) {
-                    ViewportContext.SelectedItems.IntersectUnionWith( selectedSelectableItems );
+                    Workspace.Objects.ReplaceSelected( selectedSelectableItems );
                 }
                 NoteList.NotesListSelectedItems.AddCollectionChangedHandler( OnSelectedItemsChanged );
                 NoteList.IsSelectionBusy = false;
@@ -127,12 +131,12 @@ namespace Tekla.Reviewer.ViewModel.FeatureInteraction {
 		/// <summary>
 		/// The optional parameters let this be called directly when the list becomes visible.
 		/// </summary>
-		private void OnViewportSelectedItemsChanged( object sender = null, System.Collections.Specialized.NotifyCollectionChangedEventArgs e = null ) {
+		private void OnViewportSelectedItemsChanged( object sender = null, System.EventArgs e = null ) {
             if( !NoteList.IsSelectionBusy ) {
                 NoteList.IsSelectionBusy = true;
                 // Only markups whose data object is note info count, and each contributes all of
                 // its notes.
-                var noteItems = ViewportContext.SelectedItems.OfType<ISelectableMarkup>().Select( p => p.DataObject ).OfType<INoteInfo>().Select( r => r.Primitives ).SelectMany( q => q );
+                var noteItems = NoteIndicators.GetPrimitives( Workspace.Markups.Selected ).Select( note => NoteList[note.Identifier] ).Where( item => item != null );
                 NoteList.SelectNoteItems( noteItems );
                 oldSelection.IntersectWith( NoteList.NotesListSelectedItems );
                 oldSelection.UnionWith( NoteList.NotesListSelectedItems );
@@ -140,11 +144,11 @@ namespace Tekla.Reviewer.ViewModel.FeatureInteraction {
             }
         }
 
-        private void OnViewportHighlightedItemsChanged( object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e ) {
+        private void OnViewportHighlightedItemsChanged( object sender, System.EventArgs e ) {
             // IsHighlightBusy stops re-entry while the list updates its own highlighting.
             if( !NoteList.IsHighlightBusy ) {
                 NoteList.IsHighlightBusy = true;
-                var noteItems = ViewportContext.HighlightedItems.OfType<ISelectableMarkup>().Select( p => p.DataObject ).OfType<INoteInfo>().Select( r => r.Primitives ).SelectMany( q => q ).Distinct();
+                var noteItems = NoteIndicators.GetPrimitives( Workspace.Markups.Highlighted ).Select( note => NoteList[note.Identifier] ).Where( item => item != null ).Distinct();
                 NoteList.HighlightNoteItems( noteItems );
                 NoteList.IsHighlightBusy = false;
             }

@@ -13,7 +13,6 @@ using Tekla.Common.Geometry;
 using Tekla.ModelSharingFoundation.Data;
 using Tekla.ModelSharingFoundation.GeometricModel;
 using Tekla.Reviewer.Primitives;
-using Tekla.Reviewer.Services;
 using Tekla.Reviewer.ViewModel.Documents;
 using Tekla.Reviewer.ViewModel.Entities;
 using Tekla.Reviewer.ViewModel.Issues;

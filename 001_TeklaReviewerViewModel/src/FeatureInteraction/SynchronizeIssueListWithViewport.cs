@@ -1,3 +1,4 @@
+using Tekla.BIM.UI.Wpf.Simple3DWorkspace;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
 using Tekla.WPF.Composition;
 using Tekla.Reviewer.ViewModel.Issues;

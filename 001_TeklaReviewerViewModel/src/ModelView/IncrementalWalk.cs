@@ -5,7 +5,6 @@ using Tekla.BIM.UI.Wpf.Simple3DWorkspace;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Manipulation.Navigation3D;
 using Tekla.Common.Geometry;
-using Tekla.Reviewer.Services;
 
 namespace Tekla.Reviewer.ViewModel.ModelView
 {

@@ -365,7 +365,7 @@ namespace Tekla.Reviewer.ViewModel.ProjectWorkspace {
             snapshot.Ghost = ModelViewPresentation.IsGhost;
 
             snapshot.Camera.CopyFrom(Workspace.Camera);
-            snapshot.ClippingPlanes = Workspace.ClipPlanes.Select((i) => new ClipPlane(i)).ToArray();
+            snapshot.ClippingPlanes = Enumerable.Select(Workspace.ClipPlanes, (i) => new ClipPlane(i)).ToArray();
             snapshot.TransparencyLevel = ModelViewPresentation.Transparency;
         }
 

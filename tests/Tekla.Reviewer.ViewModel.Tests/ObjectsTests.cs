@@ -14,7 +14,7 @@ namespace Tekla.Reviewer.ViewModel.Tests
     using Xunit;
 
     /// <summary>
-    /// The object list and the object commands over the two-storey sample loaded through the model
+    /// The object list and the object commands over a small model loaded through the model
     /// data layer, in a 3D view stand-in that keeps the hidden and selected objects.
     /// </summary>
     public sealed class ObjectsTests : IDisposable
@@ -30,7 +30,7 @@ namespace Tekla.Reviewer.ViewModel.Tests
 
         public ObjectsTests()
         {
-            var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "two-storey.ifc");
+            var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "objects.ifc");
             var model = new Model(new ModelFile(path));
             manager.AddPlugInsFromRegistry();
             ((IReferenceFileInfo)model).Loaded(manager.LoadReferenceFile(path), CancellationToken.None);

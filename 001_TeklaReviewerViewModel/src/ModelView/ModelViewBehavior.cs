@@ -152,11 +152,11 @@ namespace Tekla.Reviewer.ViewModel.ModelView
 
             // A second tap counts as a double-tap only when it comes from the same touch device
             // within 800 ms and 15 units of the first tap.
-            if (lastActivatedTouchDeviceId == touchPoint.TouchDevice.Id && tickCountDelta <= 800)
+            if (lastActivatedTouchDeviceId == touchPoint.Identifier && tickCountDelta <= 800)
             {
                 if ((position - lastTouchPosition).Length <= 15)
                 {
-                    var gObject = workspace.Manipulator.GetObjectUnderTouch(touchPoint.TouchDevice.Id);
+                    var gObject = workspace.Manipulator.GetObjectUnderTouch(touchPoint.Identifier);
                     var markup = gObject as IMarkup;
                     var referenceObject = gObject as ReferenceObject;
                     
@@ -172,7 +172,7 @@ namespace Tekla.Reviewer.ViewModel.ModelView
                         // the object to aligning the camera.
                         if (Keyboard.Modifiers.HasFlag(ModifierKeys.Alt))
                         {
-                            var geometry = workspace.Manipulator.GetGeometryUnderTouch(touchPoint.TouchDevice.Id);
+                            var geometry = workspace.Manipulator.GetGeometryUnderTouch(touchPoint.Identifier);
                             workspace.AlignCameraToGeometry(geometry);
                         }
                         else
@@ -191,7 +191,7 @@ namespace Tekla.Reviewer.ViewModel.ModelView
 
             // Only taps that are not handled as a double-tap record state, so a third tap after a
             // double-tap is not paired with it.
-            lastActivatedTouchDeviceId = touchPoint.TouchDevice.Id;
+            lastActivatedTouchDeviceId = touchPoint.Identifier;
             lastTouchPosition = position;
             lastTickCount = Environment.TickCount;
             

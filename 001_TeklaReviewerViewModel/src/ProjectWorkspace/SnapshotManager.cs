@@ -365,7 +365,7 @@ namespace Tekla.Reviewer.ViewModel.ProjectWorkspace {
             snapshot.Ghost = ModelViewPresentation.IsGhost;
 
             snapshot.Camera.CopyFrom(Workspace.Camera);
-            snapshot.ClippingPlanes = Workspace.ClipPlanes.Select((i) => new ClipPlane(i)).ToArray();
+            snapshot.ClippingPlanes = Enumerable.Select(Workspace.ClipPlanes, (i) => new ClipPlane(i)).ToArray();
             snapshot.TransparencyLevel = ModelViewPresentation.Transparency;
         }
 
@@ -379,8 +379,8 @@ namespace Tekla.Reviewer.ViewModel.ProjectWorkspace {
             byte[] bytes = new byte[(model.MaximumIndex + 1) * 4];
             foreach (ModelPart part in model.Parts) {
                 int i = part.Index * 4;
-                var color = default(Color);
-                if (Workspace.Objects.GetColor(part.ReferenceObject, ref color)) {
+                Color color;
+                if (Workspace.Objects.GetColor(part.ReferenceObject, out color)) {
                     bytes[i++] = color.A;
                     bytes[i++] = color.R;
                     bytes[i++] = color.G;

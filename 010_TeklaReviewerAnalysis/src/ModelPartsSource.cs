@@ -4,7 +4,6 @@ namespace Tekla.Reviewer.Analysis
     using System.Collections.Generic;
     using System.ComponentModel.Composition;
     using System.Linq;
-    using Tekla.Core;
     using Tekla.ModelSharingFoundation.Data;
     using Tekla.Reviewer.Primitives;
 
@@ -29,7 +28,7 @@ namespace Tekla.Reviewer.Analysis
                 // Property names are compared ordinally and case-sensitively.
                 if (string.Equals(filterDescriptor.Property, ModelPartProperties.Identifier))
                 {
-                    if (filterDescriptor.Operator == FilterOperator.Contains)
+                    if (filterDescriptor.Operator == FilterOperator.Contains || filterDescriptor.Operator == FilterOperator.In)
                     {
                         // A Contains value that is not a string sequence becomes empty, so the
                         // filter then matches no parts.

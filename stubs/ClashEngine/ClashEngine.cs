@@ -149,7 +149,8 @@ namespace Tekla.ClashEngine
             {
                 for (int j = i + 1; j < boxes.Count && boxes[j].Box.MinX <= boxes[i].Box.MaxX + range && !cancelled; j++)
                 {
-                    if (!skipped.Contains(Key(boxes[i].Class, boxes[j].Class)))
+                    // An object given in two classes is not tested against itself.
+                    if (!skipped.Contains(Key(boxes[i].Class, boxes[j].Class)) && !ReferenceEquals(boxes[i].Entity, boxes[j].Entity))
                     {
                         test(boxes[i], boxes[j]);
                     }

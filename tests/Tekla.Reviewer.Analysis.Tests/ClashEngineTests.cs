@@ -82,13 +82,15 @@ namespace Tekla.Reviewer.Analysis.Tests
         }
 
         [Fact]
-        public void SkippedClassesAndBoxesWithoutVolumeAreNotTested()
+        public void SkippedClassesTheSameObjectAndBoxesWithoutVolumeAreNotTested()
         {
             var engine = new ClashEngine.ClashEngine();
             engine.Add("a", 1, new AxisAlignedBox3(0, 10, 0, 10, 0, 10));
             engine.Add("b", 1, new AxisAlignedBox3(5, 15, 5, 15, 5, 15));
             engine.Add("point", 2, new AxisAlignedBox3(5, 5, 5, 5, 5, 5));
+            engine.Add("a", 3, new AxisAlignedBox3(0, 10, 0, 10, 0, 10));
             engine.Skip(1, 1);
+            engine.Skip(3, 1);
 
             var failed = Assert.IsType<FailedSolid>(Assert.Single(Run(engine)));
             Assert.Equal("point", failed.ObjectHavingTheSolid);

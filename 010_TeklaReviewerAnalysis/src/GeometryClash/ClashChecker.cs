@@ -6,7 +6,6 @@ namespace Tekla.Reviewer.Analysis.GeometryClash
     using System.ComponentModel.Composition;
     using System.Diagnostics.CodeAnalysis;
     using System.Linq;
-    using Tekla.FileTypes.ModelSharingFoundation.Analysis;
     using Tekla.Reviewer.Primitives;
     using Tekla;
     using System.Collections;

@@ -153,12 +153,12 @@ namespace Tekla.Reviewer.Analysis.GeometryClash
 
 					// Violation results count only when a minimum distance is enabled. Any other
 					// clash type is always dropped.
-					var isReportedType = clash.ClashType == ClashType.DirectClash ||
-						clash.ClashType == ClashType.PenetrationClash ||
-						clash.ClashType == ClashType.LongPenetrationClash ||
-						clash.ClashType == ClashType.PartialDirectClash ||
-						clash.ClashType == ClashType.InsideClash ||
-						(clash.ClashType == ClashType.ViolationIssue && _constraint.MinimumDistance != null && _constraint.MinimumDistance.IsEnabled);
+					var isReportedType = clash.ClashType == ClashType.ClashWithTolerance ||
+						clash.ClashType == ClashType.ClashWithSplitting ||
+						clash.ClashType == ClashType.CutClash ||
+						clash.ClashType == ClashType.ExactMatch ||
+						clash.ClashType == ClashType.Containment ||
+						(clash.ClashType == ClashType.MinimumDistance && _constraint.MinimumDistance != null && _constraint.MinimumDistance.IsEnabled);
 
 					if (!isReportedType)
 					{
@@ -168,7 +168,7 @@ namespace Tekla.Reviewer.Analysis.GeometryClash
 					// Direct clashes whose absolute distance is within the tolerance are dropped.
 					// For example, with a 2 mm tolerance a distance of -1.5 is skipped and -2.5 is
 					// reported.
-					if (clash.ClashType == ClashType.DirectClash && _constraint.OverlapTolerance != null && _constraint.OverlapTolerance.IsEnabled && Math.Abs(clash.Distance) <= _constraint.OverlapTolerance.Millimeters)
+					if (clash.ClashType == ClashType.ClashWithTolerance && _constraint.OverlapTolerance != null && _constraint.OverlapTolerance.IsEnabled && Math.Abs(clash.Distance) <= _constraint.OverlapTolerance.Millimeters)
 					{
 						// Skip direct clashes if their distance is less than tolerance
 						continue;
@@ -176,7 +176,7 @@ namespace Tekla.Reviewer.Analysis.GeometryClash
 
 					// A violation is kept only when it is closer than the minimum. For example,
 					// with a 50 mm minimum a distance of 30 is reported and 60 is skipped.
-					if (clash.ClashType == ClashType.ViolationIssue && _constraint.MinimumDistance != null && _constraint.MinimumDistance.IsEnabled && Math.Abs(clash.Distance) >= _constraint.MinimumDistance.Millimeters)
+					if (clash.ClashType == ClashType.MinimumDistance && _constraint.MinimumDistance != null && _constraint.MinimumDistance.IsEnabled && Math.Abs(clash.Distance) >= _constraint.MinimumDistance.Millimeters)
 					{
 						// Skip distance violations that keep the required minimum distance
 						continue;
@@ -294,10 +294,10 @@ namespace Tekla.Reviewer.Analysis.GeometryClash
 					List<ModelSharingFoundation.Data.ReferenceObject> rebarsInSet =
 						GetRebars(refObjects);
 
-					// Parts matched by GetRebars are removed here whatever IncludeRebars says,
+					// Parts matched by GetRebars are removed here unless IncludeRebars is set,
 					// before ToBeIgnored is applied.
 					var notRebarsInSet =
-						refObjects.Where(r => !(rebarsInSet.Contains(r.Key)));
+						refObjects.Where(r => _constraint.IncludeRebars || !(rebarsInSet.Contains(r.Key)));
 
 
 					// Add reference objects per model. The Engine needs this for orientated positions,
@@ -418,17 +418,17 @@ namespace Tekla.Reviewer.Analysis.GeometryClash
 				// When rebars are excluded, IFC slabs, walls and building element proxies are
 				// ignored as well as reinforcing bars.
 				return (referenceObject.ReferenceObjectClass.Format == ModelSharingFoundation.Data.ReferenceObjectFormat.Ifc &&
-					((ModelSharingFoundation.Data.ReferenceObjectTypeIfc)referenceObject.ReferenceObjectClass.TypeInFormat == ModelSharingFoundation.Data.ReferenceObjectTypeIfc.InIfcSlab ||
-					(ModelSharingFoundation.Data.ReferenceObjectTypeIfc)referenceObject.ReferenceObjectClass.TypeInFormat == ModelSharingFoundation.Data.ReferenceObjectTypeIfc.InIfcWall ||
-					(ModelSharingFoundation.Data.ReferenceObjectTypeIfc)referenceObject.ReferenceObjectClass.TypeInFormat == ModelSharingFoundation.Data.ReferenceObjectTypeIfc.InIfcBuildingElementProxy ||
-					(ModelSharingFoundation.Data.ReferenceObjectTypeIfc)referenceObject.ReferenceObjectClass.TypeInFormat == ModelSharingFoundation.Data.ReferenceObjectTypeIfc.InIfcReinforcingBar));
+					((ModelSharingFoundation.Data.ReferenceObjectTypeIfc)referenceObject.ReferenceObjectClass.TypeInFormat == ModelSharingFoundation.Data.ReferenceObjectTypeIfc.Slab ||
+					(ModelSharingFoundation.Data.ReferenceObjectTypeIfc)referenceObject.ReferenceObjectClass.TypeInFormat == ModelSharingFoundation.Data.ReferenceObjectTypeIfc.Wall ||
+					(ModelSharingFoundation.Data.ReferenceObjectTypeIfc)referenceObject.ReferenceObjectClass.TypeInFormat == ModelSharingFoundation.Data.ReferenceObjectTypeIfc.BuildingElementProxy ||
+					(ModelSharingFoundation.Data.ReferenceObjectTypeIfc)referenceObject.ReferenceObjectClass.TypeInFormat == ModelSharingFoundation.Data.ReferenceObjectTypeIfc.ReinforcingBar));
 			}
 
 			// Otherwise only IFC reinforcing bars are ignored, and only if fasteners are excluded.
 			// When both flags are true nothing is ignored.
 			return ((_constraint.IncludeRebars == false || _constraint.IncludeFasteners == false) &&
 				(referenceObject.ReferenceObjectClass.Format == ModelSharingFoundation.Data.ReferenceObjectFormat.Ifc &&
-				((ModelSharingFoundation.Data.ReferenceObjectTypeIfc)referenceObject.ReferenceObjectClass.TypeInFormat == ModelSharingFoundation.Data.ReferenceObjectTypeIfc.InIfcReinforcingBar)));
+				((ModelSharingFoundation.Data.ReferenceObjectTypeIfc)referenceObject.ReferenceObjectClass.TypeInFormat == ModelSharingFoundation.Data.ReferenceObjectTypeIfc.ReinforcingBar)));
 		}
 
 		/// <summary>

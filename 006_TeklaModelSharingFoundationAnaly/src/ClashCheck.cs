@@ -86,7 +86,7 @@ namespace Tekla.ModelSharingFoundation.Analysis
             // single time; a null referenceObjects throws on Select rather than on this method's
             // own null check.
             var interopReferenceObjects = referenceObjects.Select(referenceObject => new KeyValuePair<ReferenceObject, DataInterop.ClashCheckClassification>(
-                referenceObject.Key, referenceObject.Value)).ToList();
+                referenceObject.Key, (DataInterop.ClashCheckClassification)referenceObject.Value)).ToList();
 
             // The group transform (origin, three axes, scale) is passed through unchanged and
             // applies to every object in this call.
@@ -98,7 +98,7 @@ namespace Tekla.ModelSharingFoundation.Analysis
         /// </summary>
         public ClashCheckClassification CreateClassification()
         {
-            return clashCheckInputContainer.CreateClashCheckClassification();
+            return (ClashCheckClassification)clashCheckInputContainer.CreateClashCheckClassification();
         }
 
         /// <summary>
@@ -106,7 +106,7 @@ namespace Tekla.ModelSharingFoundation.Analysis
         /// </summary>
         public void IgnoreClashCheckingByClass(ClashCheckClassification classificationA, ClashCheckClassification classificationB)
         {
-            clashCheckInputContainer.IgnoreCheckByClass(classificationA, classificationB);
+            clashCheckInputContainer.IgnoreCheckByClass((DataInterop.ClashCheckClassification)classificationA, (DataInterop.ClashCheckClassification)classificationB);
         }
         
         /// <summary>

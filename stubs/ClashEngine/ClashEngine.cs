@@ -1,27 +1,47 @@
-// Stands in for the native clash engine that 011 ClashCheckInputContainer hands its input to (clash input boxes,
-// class ranges to skip, start, progress, cancel and the result entities). It compares axis-aligned boxes only.
+// Stands in for the comparison done by the native clash engine that 011 ClashCheckInputContainer hands its
+// input to (clash input boxes by mapping id and classification, class pairs not to check, start, progress,
+// cancel, result entities). It compares axis-aligned boxes only.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Tekla.Common.Geometry;
-using Tekla.ModelSharingFoundation.Data;
-using Tekla.ModelSharingFoundation.Data.Analysis;
 
-namespace Tekla.ClashEngine
+namespace BoxClash
 {
+    /// <summary>The kinds of result, numbered as the engine's result entity types.</summary>
+    public enum BoxClashType
+    {
+        Clash = 1,
+        ExactMatch = 4,
+        IsInside = 7,
+        MinimumDistance = 8
+    }
+
     /// <summary>
-    /// Tests every pair of added boxes whose classes are not skipped and queues one result per pair: ExactMatch,
-    /// IsInside, CutThrough, Clash (overlap; touching gives depth 0), MinimumDistance (apart by less than
-    /// ClearanceRange); FailedSolid for a box without volume. Lengths are in the units of the boxes.
+    /// One result. Clash: Depth and the corners of the overlap; IsInside: First contains Second;
+    /// MinimumDistance: the nearest points of First and Second.
     /// </summary>
-    public sealed class ClashEngine
+    public sealed class BoxClashResult
+    {
+        public BoxClashType Type;
+        public uint First, Second;
+        public double Depth;
+        public Vector3 FirstPoint, SecondPoint;
+    }
+
+    /// <summary>
+    /// Tests every pair of added boxes whose classes are not skipped, in a worker thread, and queues one result
+    /// per pair: ExactMatch, IsInside, Clash (overlap; touching gives depth 0) or MinimumDistance (apart by less
+    /// than ClearanceRange). Boxes without volume are not tested. Lengths are in the units of the boxes.
+    /// </summary>
+    public sealed class BoxClashEngine
     {
         private const double Epsilon = 1e-6;
         private readonly List<Item> items = new List<Item>();
         private readonly HashSet<ulong> skipped = new HashSet<ulong>();
-        private readonly ConcurrentQueue<object> results = new ConcurrentQueue<object>();
+        private readonly ConcurrentQueue<BoxClashResult> results = new ConcurrentQueue<BoxClashResult>();
         private Task worker;
         private volatile bool cancelled;
         private int testsTotal, testsDone;
@@ -38,23 +58,9 @@ namespace Tekla.ClashEngine
 
         private bool IsRunning { get { return worker != null && !worker.IsCompleted; } }
 
-        public void Add(object entity, uint classification, AxisAlignedBox3 box)
+        public void Add(uint id, uint classification, AxisAlignedBox3 box)
         {
-            items.Add(new Item { Entity = entity, Class = classification, Box = box, Index = items.Count });
-        }
-
-        /// <summary>Adds a box given in model coordinates, placed by the model's transform.</summary>
-        public void Add(object entity, uint classification, AxisAlignedBox3 box, AffineTransform3 placement)
-        {
-            Vector3 min = Vector3.MaxValue, max = -Vector3.MaxValue;
-            for (int corner = 0; corner < 8; corner++)
-            {
-                var p = placement.Origin + placement.Scale * (placement.AxisX * ((corner & 1) == 0 ? box.MinX : box.MaxX)
-                    + placement.AxisY * ((corner & 2) == 0 ? box.MinY : box.MaxY) + placement.AxisZ * ((corner & 4) == 0 ? box.MinZ : box.MaxZ));
-                min = new Vector3(Math.Min(min.X, p.X), Math.Min(min.Y, p.Y), Math.Min(min.Z, p.Z));
-                max = new Vector3(Math.Max(max.X, p.X), Math.Max(max.Y, p.Y), Math.Max(max.Z, p.Z));
-            }
-            Add(entity, classification, new AxisAlignedBox3(min, max));
+            items.Add(new Item { Id = id, Class = classification, Box = box, Index = items.Count });
         }
 
         /// <summary>Pairs of these two classes (either way round) are not tested.</summary>
@@ -71,7 +77,7 @@ namespace Tekla.ClashEngine
             skipped.Clear();
         }
 
-        /// <summary>Starts the check on a worker thread; with <paramref name="wait"/> it returns when the check is done.</summary>
+        /// <summary>Starts the check; with <paramref name="wait"/> it returns when the check is done.</summary>
         public bool Start(bool wait)
         {
             if (IsRunning)
@@ -79,20 +85,7 @@ namespace Tekla.ClashEngine
                 return false;
             }
 
-            var boxes = new List<Item>();
-            foreach (var item in items)
-            {
-                var box = item.Box;
-                if (box.MaxX - box.MinX > 0 && box.MaxY - box.MinY > 0 && box.MaxZ - box.MinZ > 0)
-                {
-                    boxes.Add(item);
-                }
-                else
-                {
-                    results.Enqueue(new FailedSolid(item.Entity, "The object has no solid.", null));
-                }
-            }
-
+            var boxes = items.FindAll(i => i.Box.MaxX - i.Box.MinX > 0 && i.Box.MaxY - i.Box.MinY > 0 && i.Box.MaxZ - i.Box.MinZ > 0);
             boxes.Sort((a, b) => a.Box.MinX.CompareTo(b.Box.MinX));
             var range = ClearanceRange;
             var total = 0;
@@ -128,7 +121,7 @@ namespace Tekla.ClashEngine
                 worker.Wait();
             }
 
-            object result;
+            BoxClashResult result;
             while (results.TryDequeue(out result))
             {
             }
@@ -136,10 +129,10 @@ namespace Tekla.ClashEngine
             return inProgress;
         }
 
-        /// <summary>The next result (one of the Data.Analysis classes), or null when none waits.</summary>
-        public object PopResult()
+        /// <summary>The next result, or null when none waits.</summary>
+        public BoxClashResult PopResult()
         {
-            object result;
+            BoxClashResult result;
             return results.TryDequeue(out result) ? result : null;
         }
 
@@ -149,8 +142,7 @@ namespace Tekla.ClashEngine
             {
                 for (int j = i + 1; j < boxes.Count && boxes[j].Box.MinX <= boxes[i].Box.MaxX + range && !cancelled; j++)
                 {
-                    // An object given in two classes is not tested against itself.
-                    if (!skipped.Contains(Key(boxes[i].Class, boxes[j].Class)) && !ReferenceEquals(boxes[i].Entity, boxes[j].Entity))
+                    if (!skipped.Contains(Key(boxes[i].Class, boxes[j].Class)))
                     {
                         test(boxes[i], boxes[j]);
                     }
@@ -158,53 +150,44 @@ namespace Tekla.ClashEngine
             }
         }
 
-        private static object Test(Item first, Item second, double range)
+        private static BoxClashResult Test(Item first, Item second, double range)
         {
             AxisAlignedBox3 a = first.Box, b = second.Box;
-            var low = new Vector3(Math.Max(a.MinX, b.MinX), Math.Max(a.MinY, b.MinY), Math.Max(a.MinZ, b.MinZ));
-            var high = new Vector3(Math.Min(a.MaxX, b.MaxX), Math.Min(a.MaxY, b.MaxY), Math.Min(a.MaxZ, b.MaxZ));
-            var overlap = high - low;
+            var result = new BoxClashResult { First = first.Id, Second = second.Id };
+            result.FirstPoint = new Vector3(Math.Max(a.MinX, b.MinX), Math.Max(a.MinY, b.MinY), Math.Max(a.MinZ, b.MinZ));
+            result.SecondPoint = new Vector3(Math.Min(a.MaxX, b.MaxX), Math.Min(a.MaxY, b.MaxY), Math.Min(a.MaxZ, b.MaxZ));
+            var overlap = result.SecondPoint - result.FirstPoint;
             if (overlap.X < -Epsilon || overlap.Y < -Epsilon || overlap.Z < -Epsilon)
             {
-                var gap = new Segment3(Nearest(a, b), Nearest(b, a));
-                return gap.Extent * 2 < range ? new MinimumDistance(first.Entity, second.Entity, gap) : null;
+                result.Type = BoxClashType.MinimumDistance;
+                result.FirstPoint = Nearest(a, b);
+                result.SecondPoint = Nearest(b, a);
+                return (result.SecondPoint - result.FirstPoint).Length < range ? result : null;
             }
 
-            var segments = new[] { new Segment3(low, high) };
-            int aSpans = Spans(a, b), bSpans = Spans(b, a);
-            if (aSpans == 7 && bSpans == 7)
+            bool aCovers = Covers(a, b), bCovers = Covers(b, a);
+            if (aCovers || bCovers)
             {
-                return new ExactMatch(first.Entity, second.Entity);
+                result.Type = aCovers && bCovers ? BoxClashType.ExactMatch : BoxClashType.IsInside;
+                if (!aCovers)
+                {
+                    result.First = second.Id;
+                    result.Second = first.Id;
+                }
+
+                return result;
             }
 
-            if (aSpans == 7 || bSpans == 7)
-            {
-                return aSpans == 7 ? new IsInside(first.Entity, second.Entity) : new IsInside(second.Entity, first.Entity);
-            }
-
-            if ((aSpans | bSpans) == 7)
-            {
-                // Each axis is spanned by one of the two, like a pipe through a wall: the smaller one cuts through.
-                return Volume(a) <= Volume(b)
-                    ? new CutThrough(first.Entity, second.Entity, segments)
-                    : new CutThrough(second.Entity, first.Entity, segments);
-            }
-
-            var depth = Math.Max(0, Math.Min(overlap.X, Math.Min(overlap.Y, overlap.Z)));
-            return new Clash(first.Entity, second.Entity, depth, new PositionVector(low), new PositionVector(high), segments);
+            result.Type = BoxClashType.Clash;
+            result.Depth = Math.Max(0, Math.Min(overlap.X, Math.Min(overlap.Y, overlap.Z)));
+            return result;
         }
 
-        /// <summary>Bit per axis (1 x, 2 y, 4 z) where <paramref name="a"/> reaches over the whole of <paramref name="b"/>.</summary>
-        private static int Spans(AxisAlignedBox3 a, AxisAlignedBox3 b)
+        /// <summary>Whether <paramref name="a"/> reaches over the whole of <paramref name="b"/>.</summary>
+        private static bool Covers(AxisAlignedBox3 a, AxisAlignedBox3 b)
         {
-            return (a.MinX <= b.MinX + Epsilon && a.MaxX >= b.MaxX - Epsilon ? 1 : 0)
-                | (a.MinY <= b.MinY + Epsilon && a.MaxY >= b.MaxY - Epsilon ? 2 : 0)
-                | (a.MinZ <= b.MinZ + Epsilon && a.MaxZ >= b.MaxZ - Epsilon ? 4 : 0);
-        }
-
-        private static double Volume(AxisAlignedBox3 box)
-        {
-            return box.ExtentX * box.ExtentY * box.ExtentZ;
+            return a.MinX <= b.MinX + Epsilon && a.MaxX >= b.MaxX - Epsilon && a.MinY <= b.MinY + Epsilon
+                && a.MaxY >= b.MaxY - Epsilon && a.MinZ <= b.MinZ + Epsilon && a.MaxZ >= b.MaxZ - Epsilon;
         }
 
         /// <summary>The point of <paramref name="a"/> nearest to <paramref name="b"/>.</summary>
@@ -225,8 +208,7 @@ namespace Tekla.ClashEngine
 
         private sealed class Item
         {
-            public object Entity;
-            public uint Class;
+            public uint Id, Class;
             public AxisAlignedBox3 Box;
             public int Index;
         }

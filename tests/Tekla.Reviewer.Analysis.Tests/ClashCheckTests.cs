@@ -13,21 +13,18 @@ namespace Tekla.Reviewer.Analysis.Tests
 {
     public class ClashCheckTests : IDisposable
     {
-        private readonly string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".ifc");
         private readonly ReferenceFileManager manager = new ReferenceFileManager();
         private readonly ReferenceFile referenceFile;
 
         public ClashCheckTests()
         {
-            File.WriteAllText(path, "ISO-10303-21;\nEND-ISO-10303-21;\n");
             manager.AddPlugInsFromRegistry();
-            referenceFile = manager.LoadReferenceFile(path);
+            referenceFile = manager.LoadReferenceFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "walls-and-columns.ifc"));
         }
 
         public void Dispose()
         {
             manager.Dispose();
-            File.Delete(path);
         }
 
         private static ReferenceObject Part(ReferenceObjectTypeIfc type, double minX, double maxX, double minY, double maxY, double minZ, double maxZ)
@@ -61,7 +58,32 @@ namespace Tekla.Reviewer.Analysis.Tests
         }
 
         [Fact]
-        public void WallsAgainstColumnsGiveClashesTouchesContainmentAndClearances()
+        public void WallsAgainstColumnsOfALoadedModelGiveAClashAndAClearance()
+        {
+            var parts = referenceFile.ReferenceObjectCollection.ToLookup(o => o.ReferenceObjectClass.TypeInFormat.ToString());
+            using (var check = new ClashCheck())
+            {
+                ClashCheckClassification walls = check.CreateClassification(), columns = check.CreateClassification();
+                check.IgnoreClashCheckingByClass(walls, walls);
+                check.IgnoreClashCheckingByClass(columns, columns);
+                Add(check, walls, 0, parts["WallStandardCase"].ToArray());
+                Add(check, columns, 0, parts["Column"].ToArray());
+
+                Assert.True(check.DoClashCheck());
+                var results = Results(check);
+
+                Assert.Equal(2, results.Count);
+                var clash = Assert.Single(results.OfType<NativeAnalysis.Clash>());
+                Assert.Equal(200, clash.PenetrationDepth, 6);
+                Assert.Equal(new[] { parts["WallStandardCase"].Single(), parts["Column"].First() }, new[] { clash.FirstEntity, clash.SecondEntity });
+                var clearance = Assert.Single(results.OfType<NativeAnalysis.MinimumDistance>());
+                Assert.Equal(300, clearance.MinimumSegmentBetweenObject.Extent * 2, 6);
+                Assert.Equal(parts["Column"].ElementAt(1), clearance.SecondEntity);
+            }
+        }
+
+        [Fact]
+        public void PlacedBoxesGiveClashesTouchesContainmentAndClearances()
         {
             var wall = Part(ReferenceObjectTypeIfc.Wall, 0, 6000, 0, 200, 0, 3000);
             using (var check = new ClashCheck())

@@ -4,6 +4,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
 	using Tekla.Common.Geometry;
 	using Tekla.ModelSharingFoundation.GeometricModel;
 	using Tekla.ModelSharingFoundation.Wpf;
+	using Camera = Tekla.BIM.UI.Wpf.Simple3DWorkspace.Camera;
 
 	/// <summary>
 	/// The setters ignore writes. Values change only through CopyFrom, which writes the base
@@ -40,7 +41,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
 
 			// Pushes the defaults so the viewport starts in step with this camera.
 			this.viewportCamera.SetCameraOrientation(this.Location, this.Direction, this.Up);
-			this.viewportCamera.SetProjectionType(this.ProjectionType);
+			this.viewportCamera.SetProjectionType(ToViewportType(this.ProjectionType));
 			this.viewportCamera.SetCameraViewAngle(this.ViewAngle);
 			this.viewportCamera.SetCameraViewScale(this.ViewScale);
 		}
@@ -189,11 +190,18 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
 					this.viewportCamera.SetCameraOrientation(this.Location, this.Direction, this.Up);
 				}
 
-				this.viewportCamera.SetProjectionType(this.ProjectionType);
+				this.viewportCamera.SetProjectionType(ToViewportType(this.ProjectionType));
 				this.viewportCamera.SetCameraViewAngle(this.ViewAngle);
 				this.viewportCamera.SetCameraViewScale(this.ViewScale);
 				this.changed = false;
 			}
+		}
+
+		private static Tekla.ModelSharingFoundation.Data.ProjectionType ToViewportType(ProjectionType projectionType)
+		{
+			return projectionType == ProjectionType.Perspective
+				? Tekla.ModelSharingFoundation.Data.ProjectionType.Perspective
+				: Tekla.ModelSharingFoundation.Data.ProjectionType.Orthogonal;
 		}
 
 		#endregion

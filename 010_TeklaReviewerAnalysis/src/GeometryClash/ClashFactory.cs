@@ -89,7 +89,7 @@ namespace Tekla.Reviewer.Analysis.GeometryClash
                 Distance = nativeClash.PenetrationDepth,
                 FirstPoint = nativeClash.FirstPoint,
                 SecondPoint = nativeClash.SecondPoint,
-                MarkupPosition = (nativeClash.FirstPoint + nativeClash.SecondPoint) / 2,
+                MarkupPosition = ((Vector3)nativeClash.FirstPoint + nativeClash.SecondPoint) / 2,
                 Entities = ConvertNotNullToEnumerable(firstEntity, secondEntity)
                     .Select(referenceObjectToModelResolver)
                     .ToArray()

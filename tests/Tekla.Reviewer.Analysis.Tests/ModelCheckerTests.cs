@@ -151,6 +151,8 @@ namespace Tekla.Reviewer.Analysis.Tests
             var wallAndC1 = new[] { Id(Wall), Id(C1) };
             Assert.Single(Run(Rule(ModelPartProperties.Identifier, FilterOperator.Contains, wallAndC1)).Result);
             Assert.Single(Run(Rule(ModelPartProperties.Identifier, FilterOperator.In, wallAndC1)).Result);
+            // The rule editor's first rule: the same parts as primary and secondary set; no part clashes with itself.
+            Assert.Single(Run(Rule(wallAndC1, wallAndC1)).Result);
             Assert.Empty(Run(Rule(ModelPartProperties.Identifier, FilterOperator.Equal, Id(Wall))).Result);
             // The whole model against itself: C1, B1 and R1 in the wall (the bar is left out unless the rule includes rebars).
             Assert.Equal(2, Run(Rule(ModelPartProperties.ModelFileIdentifier, FilterOperator.Equal, model.ModelFile.Identifier)).Result.Count());

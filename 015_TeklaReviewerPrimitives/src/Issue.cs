@@ -90,8 +90,7 @@ namespace Tekla.Reviewer.Primitives
         private double distance;
         private Vector3 firstPoint;
         private Vector3 secondPoint;
-        private string firstEntity;
-        private string secondEntity;
+        private string reason;
 
         public ClashType ClashType
         {
@@ -119,16 +118,29 @@ namespace Tekla.Reviewer.Primitives
             set { if (!secondPoint.Equals(value)) { secondPoint = value; Raise(_ => SecondPoint); } }
         }
 
-        public string FirstEntity
+        /// <summary>
+        /// The failure text of a solid or check failure.
+        /// </summary>
+        public string Reason
         {
-            get { return firstEntity; }
-            set { if (firstEntity != value) { firstEntity = value; Raise(_ => FirstEntity); } }
+            get { return reason; }
+            set { if (reason != value) { reason = value; Raise(_ => Reason); } }
         }
 
+        /// <summary>
+        /// The first clashing part, the first of <see cref="Issue.Entities"/>.
+        /// </summary>
+        public string FirstEntity
+        {
+            get { return Entities.Length > 0 ? Entities[0] : null; }
+        }
+
+        /// <summary>
+        /// The second clashing part, the second of <see cref="Issue.Entities"/>.
+        /// </summary>
         public string SecondEntity
         {
-            get { return secondEntity; }
-            set { if (secondEntity != value) { secondEntity = value; Raise(_ => SecondEntity); } }
+            get { return Entities.Length > 1 ? Entities[1] : null; }
         }
     }
 }

@@ -5,7 +5,7 @@ namespace Tekla.Reviewer.ViewModel.Online
 {
     /// <summary>
     /// Trial dialog showing start-ups left and expiry as read when it was built; it closes itself
-    /// once activation completes.
+    /// once activation succeeds.
     /// </summary>
     public class EvaluationDialogVM : DialogViewModel
     {
@@ -32,7 +32,8 @@ namespace Tekla.Reviewer.ViewModel.Online
 
         private void OnActivateCompleted(object sender, EventArgs e)
         {
-            Close();
+            if (_applicationLicense.IsActivated)
+                Close();
         }
 
         public bool HasEvaluationExpired { get { return _evaluationExpired; } }

@@ -1,20 +1,12 @@
 using System.ComponentModel.Composition;
 using Tekla.Common.Geometry;
 using Tekla.Common.Geometry.Primitives;
-using Tekla.Network.Contracts;
 using Tekla.Reviewer.Analysis;
-using Tekla.Reviewer.Analysis.Recognizers;
-using Tekla.Reviewer.Analysis.Recognizers.Collector;
-using Tekla.Reviewer.Contracts;
-using Tekla.Reviewer.Data;
 using Tekla.Reviewer.Primitives;
-using Tekla.Reviewer.Primitives.Logic;
 using Tekla.Reviewer.ViewModel;
 using Tekla.Reviewer.Services;
-using Tekla.Reviewer.ViewModel.Workspaces;
 using Tekla.BIM.Toolkit;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace;
-using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Controls;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
 
 namespace Tekla.Reviewer.ViewModel.Settings

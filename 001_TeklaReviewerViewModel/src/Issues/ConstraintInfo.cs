@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 
 using Tekla.ModelSharingFoundation.Data;
 
@@ -92,6 +93,11 @@ namespace Tekla.Reviewer.ViewModel.Issues
         }
 
         public S.Constraint Constraint { get { return _constraint; } }
+
+        public IEnumerable<ReferenceObject> Entities
+        {
+            get { return _constraint.Issues.SelectMany(issue => issue.Entities).Distinct().SelectMany(id => _modelParts.GetParts(id)).Select(part => part.ReferenceObject); }
+        }
 
         #endregion
 

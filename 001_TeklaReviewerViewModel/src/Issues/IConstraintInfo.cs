@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using Tekla.Reviewer.Primitives;
 
 namespace Tekla.Reviewer.ViewModel.Issues
@@ -5,7 +6,7 @@ namespace Tekla.Reviewer.ViewModel.Issues
     /// <summary>
     /// Constraint together with its analysis status and progress, which is settable from outside.
     /// </summary>
-    public interface IConstraintInfo : IObjectContainer
+    public interface IConstraintInfo : IObjectContainer, IEditableObject, INotifyPropertyChanged
     {
         bool IsAnalysing { get; }
 

@@ -4,6 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using JetBrains.Annotations;
 using Tekla.BIM.Toolkit;
+using Tekla.ModelSharingFoundation.Data;
 using Tekla.Reviewer.Primitives;
 
 namespace Tekla.Reviewer.ViewModel.Issues
@@ -62,6 +63,11 @@ namespace Tekla.Reviewer.ViewModel.Issues
         public Issue WrappedIssue { get; private set; }
 
         public Constraint Constraint { get; private set; }
+
+        public IEnumerable<ReferenceObject> Entities
+        {
+            get { return WrappedIssue.Entities.SelectMany(_modelParts.GetParts).Select(part => part.ReferenceObject); }
+        }
 
         public bool IsVisible
         {

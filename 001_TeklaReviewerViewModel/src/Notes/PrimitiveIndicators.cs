@@ -6,6 +6,7 @@ using System.Linq;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
 using Tekla.Common.Geometry;
+using Tekla.ModelSharingFoundation.GeometricModel;
 using Tekla.ModelSharingFoundation.Data;
 using Tekla.Reviewer.Primitives;
 

@@ -27,9 +27,7 @@ namespace Tekla.Reviewer.ViewModel.Redlining
                 Workspace.Markups.Remove(markup);
             }
             redlineToMarkup.Clear();
-            // Changed is raised with no null check, so a handler must be attached before Clear,
-            // Add or a successful Remove is called.
-            Changed(this, MarkupsChangedEventArgs.Empty);
+            Changed.Raise(this, MarkupsChangedEventArgs.Empty);
         }
 
         public void Add(Redline redline)
@@ -41,7 +39,7 @@ namespace Tekla.Reviewer.ViewModel.Redlining
             // Adding a redline that is already present keeps its existing markup and creates no
             // second one, yet Changed is still raised.
             redlineToMarkup.TryAdd(redline, r => CreateMarkup(r));
-            Changed(this, MarkupsChangedEventArgs.Empty);
+            Changed.Raise(this, MarkupsChangedEventArgs.Empty);
         }
 
         public bool Remove(Redline redline)
@@ -55,7 +53,7 @@ namespace Tekla.Reviewer.ViewModel.Redlining
             if (redlineToMarkup.TryRemove(redline, out markup))
             {
                 Workspace.Markups.Remove(markup);
-                Changed(this, MarkupsChangedEventArgs.Empty);
+                Changed.Raise(this, MarkupsChangedEventArgs.Empty);
                 return true;
             }
             return false;

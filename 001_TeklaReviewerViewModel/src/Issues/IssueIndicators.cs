@@ -1,85 +1,148 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.ComponentModel.Composition;
 using System.Linq;
+using Tekla.BIM.Toolkit;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
-using Tekla.Common.Geometry;
 using Tekla.ModelSharingFoundation.Data;
 using Tekla.ModelSharingFoundation.GeometricModel;
+using Tekla.ObservableCollections;
 using Tekla.Reviewer.Primitives;
 using Tekla.WPF.Composition;
 
 namespace Tekla.Reviewer.ViewModel.Issues
 {
     /// <summary>
-    /// Issue markers at the issue's markup position, in the colour of its state; the markers of a
-    /// state are shown only while that state is enabled.
+    /// One marker per issue at its markup position, in the style of its state; the markers of a
+    /// state are drawn only while that state is enabled, hidden issues get none.
     /// </summary>
     [Export(typeof(IIssueIndicators))]
     [SystemComponent]
-    internal sealed class IssueIndicators : PrimitiveIndicators<Issue>, IIssueIndicators
+    internal sealed class IssueIndicators : BindingSource, IIssueIndicators, IPartImportsSatisfiedNotification
     {
-        private readonly Dictionary<IssueState, bool> _enabled = new Dictionary<IssueState, bool>
-        {
-            { IssueState.New, true }, { IssueState.Pending, true }, { IssueState.Assigned, true },
-            { IssueState.Critical, true }, { IssueState.Resolved, true }, { IssueState.Ignored, true }
-        };
+        private readonly Dictionary<Issue, IMarkup> _markups = new Dictionary<Issue, IMarkup>();
+        private readonly HashSet<Issue> _hidden = new HashSet<Issue>();
+        private readonly Dictionary<IssueState, bool> _enabled = Enum.GetValues(typeof(IssueState)).Cast<IssueState>().Distinct().ToDictionary(s => s, s => true);
+        private bool _isEnabled;
 
-        [Import(typeof(IModelParts))]
-        public IModelParts ModelParts { private get; set; }
+        [Import(typeof(IProjectData))]
+        public IProjectData ProjectData { private get; set; }
 
-        public override void OnImportsSatisfied()
+        [Import(typeof(IWorkspace))]
+        public IWorkspace Workspace { private get; set; }
+
+        public event EventHandler Changed;
+
+        public event EventHandler<CollectionModifiedEventArgs<Issue>> HiddenCollectionChanged;
+
+        public void OnImportsSatisfied()
         {
-            base.OnImportsSatisfied();
-            ProjectData.Issues.CollectionChanged += (s, e) => UpdateIndicators(GetAllPrimitives());
+            ProjectData.Issues.CollectionChanged += (s, e) => UpdateIndicators();
+            Workspace.Changed += (s, e) =>
+            {
+                if (e is VisualStateChangedEventArgs<IMarkup>)
+                    Changed.Raise(this, e);
+            };
         }
 
-        public bool IsNewEnabled { get { return _enabled[IssueState.New]; } set { SetEnabled(IssueState.New, value); } }
+        public bool IsEnabled { get { return _isEnabled; } set { if (_isEnabled != value) { _isEnabled = value; RaisePropertyChanged("IsEnabled"); UpdateIndicators(); } } }
 
-        public bool IsPendingEnabled { get { return _enabled[IssueState.Pending]; } set { SetEnabled(IssueState.Pending, value); } }
+        public bool IsNewEnabled { get { return _enabled[IssueState.New]; } set { SetEnabled(IssueState.New, value, "IsNewEnabled"); } }
 
-        public bool IsAssignedEnabled { get { return _enabled[IssueState.Assigned]; } set { SetEnabled(IssueState.Assigned, value); } }
+        public bool IsPendingEnabled { get { return _enabled[IssueState.Pending]; } set { SetEnabled(IssueState.Pending, value, "IsPendingEnabled"); } }
 
-        public bool IsCriticalEnabled { get { return _enabled[IssueState.Critical]; } set { SetEnabled(IssueState.Critical, value); } }
+        public bool IsAssignedEnabled { get { return _enabled[IssueState.Assigned]; } set { SetEnabled(IssueState.Assigned, value, "IsAssignedEnabled"); } }
 
-        public bool IsResolvedEnabled { get { return _enabled[IssueState.Resolved]; } set { SetEnabled(IssueState.Resolved, value); } }
+        public bool IsCriticalEnabled { get { return _enabled[IssueState.Critical]; } set { SetEnabled(IssueState.Critical, value, "IsCriticalEnabled"); } }
 
-        public bool IsIgnoredEnabled { get { return _enabled[IssueState.Ignored]; } set { SetEnabled(IssueState.Ignored, value); } }
+        public bool IsResolvedEnabled { get { return _enabled[IssueState.Resolved]; } set { SetEnabled(IssueState.Resolved, value, "IsResolvedEnabled"); } }
+
+        public bool IsIgnoredEnabled { get { return _enabled[IssueState.Ignored]; } set { SetEnabled(IssueState.Ignored, value, "IsIgnoredEnabled"); } }
+
+        public IMarkup this[Issue issue]
+        {
+            get { IMarkup markup; return issue != null && _markups.TryGetValue(issue, out markup) ? markup : null; }
+        }
 
         public Issue GetIssue(IMarkup markup)
         {
-            return markup == null ? null : GetPrimitives(new[] { markup }).FirstOrDefault();
+            return markup == null ? null : markup.DataObject as Issue;
         }
 
-        protected override bool IsShown(Issue primitive)
+        public IEnumerable<Issue> GetPrimitives(IEnumerable<IMarkup> markups)
         {
-            return _enabled[primitive.State];
+            return markups.Select(GetIssue).Where(issue => issue != null && _markups.ContainsKey(issue)).Distinct().ToList();
         }
 
-        protected override IEnumerable<Issue> GetAllPrimitives()
+        public bool HasIndicator(Issue primitive)
         {
-            return ProjectData.Issues;
+            return this[primitive] != null;
         }
 
-        protected override IEnumerable<Issue> GetAssociatedPrimitives(ReferenceObject referenceObject)
+        public bool IsSelected(Issue primitive)
         {
-            return ProjectData.Issues.GetIssues(ModelParts.GetPart(referenceObject).Identifier);
+            return HasIndicator(primitive) && Workspace.Markups.IsSelected(this[primitive]);
         }
 
-        protected override IEnumerable<ReferenceObject> GetAssociatedReferenceObjects(Issue primitive)
+        public bool IsHighlighted(Issue primitive)
         {
-            return primitive.Entities.SelectMany(ModelParts.GetParts).Select(part => part.ReferenceObject);
+            return HasIndicator(primitive) && Workspace.Markups.IsHighlighted(this[primitive]);
         }
 
-        protected override MarkupEntityType GetMarkupEntityType()
+        public bool IsHidden(Issue primitive)
         {
-            return PresentationStyles.ConflictNew;
+            return _hidden.Contains(primitive);
         }
 
-        protected override MarkupEntityType GetMarkupEntityType(Issue primitive)
+        public void Hide(IEnumerable<Issue> primitives)
         {
-            switch (primitive.State)
+            var added = primitives.Where(_hidden.Add).ToArray();
+            if (added.Length > 0)
+                HiddenChanged(added, null);
+        }
+
+        public void Unhide(IEnumerable<Issue> primitives)
+        {
+            var removed = primitives.Where(_hidden.Remove).ToArray();
+            if (removed.Length > 0)
+                HiddenChanged(null, removed);
+        }
+
+        /// <summary>
+        /// Draws the markers again from the project's issues, their states and the hidden set.
+        /// </summary>
+        public void UpdateIndicators()
+        {
+            Workspace.Markups.Remove(_markups.Values.ToList());
+            _markups.Clear();
+            if (_isEnabled && ProjectData.ActiveProject != null)
+            {
+                foreach (var issue in ProjectData.Issues.Where(i => _enabled[i.State] && !IsHidden(i)))
+                {
+                    var markup = Workspace.Markups.Add(GetMarkupEntityType(issue.State), issue.ToMarkupWithSegments(issue.Id));
+                    markup.DataObject = issue;
+                    _markups.Add(issue, markup);
+                }
+            }
+
+            Changed.Raise(this, EventArgs.Empty);
+        }
+
+        public IEnumerator<Issue> GetEnumerator()
+        {
+            return _markups.Keys.ToList().GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        private static MarkupEntityType GetMarkupEntityType(IssueState state)
+        {
+            switch (state)
             {
                 case IssueState.Pending: return PresentationStyles.ConflictPending;
                 case IssueState.Assigned: return PresentationStyles.ConflictAssigned;
@@ -90,22 +153,19 @@ namespace Tekla.Reviewer.ViewModel.Issues
             }
         }
 
-        protected override Vector3? GetPosition(Issue primitive)
-        {
-            return primitive.MarkupPosition;
-        }
-
-        protected override Vector3 GetPositionOffset()
-        {
-            return new Vector3(0, 0, 0);
-        }
-
-        private void SetEnabled(IssueState state, bool enabled)
+        private void SetEnabled(IssueState state, bool enabled, string propertyName)
         {
             if (_enabled[state] == enabled)
                 return;
             _enabled[state] = enabled;
-            UpdateIndicators(GetAllPrimitives().Where(issue => issue.State == state));
+            RaisePropertyChanged(propertyName);
+            UpdateIndicators();
+        }
+
+        private void HiddenChanged(Issue[] added, Issue[] removed)
+        {
+            HiddenCollectionChanged.Raise(this, new CollectionModifiedEventArgs<Issue>(added, removed));
+            UpdateIndicators();
         }
     }
 }

@@ -11,8 +11,8 @@ namespace Tekla.Reviewer.ViewModel.Notes
     [SystemComponent]
     public class NoteCommands
     {
-        [Import(typeof (INoteMarkups))]
-        public INoteMarkups NoteMarkups { private get; set; }
+        [Import(typeof (INoteIndicators))]
+        public INoteIndicators NoteIndicators { private get; set; }
 
         [CommandHandler("NoteCommands.ToggleMarkups", typeof(NoteGroup))]
         public void ToggleMarkups(NoteGroup noteGroup)
@@ -25,13 +25,13 @@ namespace Tekla.Reviewer.ViewModel.Notes
 
             // Only when every note in the group is hidden does the whole group show again; with a
             // mix, all notes get hidden.
-            if (NoteMarkups.HiddenPrimitives.IsSupersetOf(hideNoteMarkups))
+            if (hideNoteMarkups.All(NoteIndicators.IsHidden))
             {
-                NoteMarkups.HiddenPrimitives.ExceptWith(hideNoteMarkups);
+                NoteIndicators.Unhide(hideNoteMarkups);
             }
             else
             {
-                NoteMarkups.HiddenPrimitives.UnionWith(hideNoteMarkups);
+                NoteIndicators.Hide(hideNoteMarkups);
             }
         }
 
@@ -41,13 +41,13 @@ namespace Tekla.Reviewer.ViewModel.Notes
             if (noteItem == null)
                 return;
             // A single note toggles on its own state, whatever the rest of its group shows.
-            if (NoteMarkups.HiddenPrimitives.Contains(noteItem.Note))
+            if (NoteIndicators.IsHidden(noteItem.Note))
             {
-                NoteMarkups.HiddenPrimitives.Remove(noteItem.Note);
+                NoteIndicators.Unhide(new[] { noteItem.Note });
             }
             else
             {
-                NoteMarkups.HiddenPrimitives.Add(noteItem.Note);
+                NoteIndicators.Hide(new[] { noteItem.Note });
             }
         }
     }

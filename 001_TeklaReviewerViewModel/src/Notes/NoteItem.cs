@@ -31,8 +31,6 @@ namespace Tekla.Reviewer.ViewModel.Notes
 {
 	public sealed class NoteItem : BindingSource, IEnumerable<ReferenceObject>, IViewItemStates
 	{
-        private readonly DateTimeToAgeConverter ageConverter = new DateTimeToAgeConverter();
-
 		private bool isHighlighted;
 		private bool isSelected;
 		private bool isVisible;

@@ -166,10 +166,6 @@ namespace Tekla.Reviewer.ViewModel.Notes
 					if (notes.Any())
 					{
 						this.ExportNotesToFile(ProjectManagement.ActiveProject.Project, notes);
-						// The private ExportNotesToFile already raises Exported after a successful
-						// export. This second raise means file exports from this command report
-						// twice.
-						this.Exported.Raise(this, new NoteExportedEventArgs(NoteExportMode.File, notes.Count));
 					}
 				}
 				catch (Exception exception)
@@ -208,8 +204,8 @@ namespace Tekla.Reviewer.ViewModel.Notes
 		{
 			var eventArgs = new SelectPathEventArgs();
 			this.SelectingFileToExport.Raise(this, eventArgs);
-			// The export runs only if no handler cancelled and a handler supplied a path. With no
-			// subscribers, Path stays empty and nothing happens.
+			SelectPathIfUnanswered(eventArgs, new Microsoft.Win32.SaveFileDialog { DefaultExt = BcfFormatExtension });
+			// The export runs only if no one cancelled and a path was chosen.
 			if (!eventArgs.Cancel && !string.IsNullOrEmpty(eventArgs.Path))
 			{
 				var notes = items.ToList();
@@ -257,6 +253,7 @@ namespace Tekla.Reviewer.ViewModel.Notes
 				{
 					var eventArgs = new SelectPathEventArgs();
 					this.SelectingFileToImport.Raise(this, eventArgs);
+					SelectPathIfUnanswered(eventArgs, new Microsoft.Win32.OpenFileDialog());
 					if (!eventArgs.Cancel && !string.IsNullOrEmpty(eventArgs.Path))
 					{
 						// A second args object goes to Importing, so subscribers see the chosen
@@ -381,6 +378,26 @@ namespace Tekla.Reviewer.ViewModel.Notes
 			while (doLoop);
 
 			return importProject;
+		}
+
+		/// <summary>
+		/// When no listener chose a path or cancelled, asks for a BCF file with the dialog.
+		/// </summary>
+		private static void SelectPathIfUnanswered(SelectPathEventArgs eventArgs, Microsoft.Win32.FileDialog dialog)
+		{
+			if (eventArgs.Cancel || !string.IsNullOrEmpty(eventArgs.Path))
+			{
+				return;
+			}
+			dialog.Filter = string.Format("BCF files (*{0})|*{0}", BcfFormatExtension);
+			if (dialog.ShowDialog(Application.Current.MainWindow) == true)
+			{
+				eventArgs.Path = dialog.FileName;
+			}
+			else
+			{
+				eventArgs.Cancel = true;
+			}
 		}
 
 		public static bool IsSupportedExtension(string path)

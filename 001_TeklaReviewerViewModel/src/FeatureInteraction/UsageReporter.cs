@@ -178,8 +178,9 @@ namespace Tekla.Reviewer.ViewModel.FeatureInteraction
         [StartupMethod]
         public void ReportSessionStarted()
         {
-            // An unknown or malformed locale code makes the CultureInfo constructor throw here.
-            var locale = new CultureInfo(ApplicationSettings.LanguageLocaleCode);
+            // An unknown or malformed locale code makes the CultureInfo constructor throw here; with
+            // no settings loaded the user interface culture is reported.
+            var locale = ApplicationSettings.LanguageLocaleCode == null ? CultureInfo.CurrentUICulture : new CultureInfo(ApplicationSettings.LanguageLocaleCode);
             UsageReporting.ReportAppSessionStarted(locale);
         }
 

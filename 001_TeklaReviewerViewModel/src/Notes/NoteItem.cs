@@ -8,24 +8,14 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
 
-using Tekla.BIM.Analysis.Resources;
 using Tekla.BIM.Toolkit;
 using Tekla.Collections;
-using Tekla.Collections.Extensions;
-using Tekla.EventArgs;
-using Tekla.Globalization;
 using Tekla.ModelSharingFoundation.Data;
-using Tekla.ModelSharingFoundation.GeometricModel.Primitives;
 using Tekla.Reviewer.Analysis;
 using Tekla.Reviewer.Primitives;
-using Tekla.Reviewer.Primitives.Resources;
 using Tekla.Reviewer.Resources;
-using Tekla.Reviewer.Utils;
-using Tekla.Reviewer.ViewModel.Resources;
 using Tekla.WPF.Converters;
 using Tekla.WPF.Data;
-using Tekla.WPF.Utils;
-using Tekla.WPF.Utils.Imaging;
 
 namespace Tekla.Reviewer.ViewModel.Notes
 {

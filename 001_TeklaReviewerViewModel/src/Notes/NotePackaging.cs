@@ -3,11 +3,10 @@ namespace Tekla.Reviewer.ViewModel.Notes
 	using System.ComponentModel.Composition;
 	using System.Linq;
 	using System.Windows;
-	using Logic;
 	using Mail;
 	using Primitives;
 	using Projects;
-	using Resources;
+	using Tekla.Reviewer.Resources;
 	using Shell;
 	using System;
 	using System.Collections;
@@ -17,7 +16,6 @@ namespace Tekla.Reviewer.ViewModel.Notes
 	using System.Text;
 	using System.Threading;
 	using WPF.Composition;
-	using WPF.Mvvm;
 	using System.Windows.Controls;
 	using ArrowheadOnline.Client;
 	using WPF;

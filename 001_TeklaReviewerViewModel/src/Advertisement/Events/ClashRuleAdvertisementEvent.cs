@@ -14,8 +14,7 @@ namespace Tekla.Reviewer.ViewModel.Advertisement.Events
 
         public void Register()
         {
-            // Called as a delegate, with no Raise helper.
-            this.IssueManagement.ConflictCheckStarted += (s, e) => this.activated(this, new EventArgs());
+            this.IssueManagement.ConflictCheckStarted += (s, e) => this.activated.Raise(this, new EventArgs());
         }
 
         public event EventHandler Activated

@@ -6,8 +6,8 @@ namespace Tekla.Reviewer.ViewModel.Measurements
     static class Extensions
     {
         /// <summary>
-        /// Copies all nine pick fields one to one; ToPickResult below is the exact inverse, so a
-        /// field added to one must be added to both.
+        /// Copies all nine pick fields one to one (the kinds are enums of the same values);
+        /// ToPickResult below is the exact inverse, so a field added to one must be added to both.
         /// </summary>
         public static MeasurementPick ToMeasurementPick(this PickResult pickResult)
         {
@@ -15,13 +15,13 @@ namespace Tekla.Reviewer.ViewModel.Measurements
             {
                 Line = pickResult.Line,
                 LineSegment = pickResult.LineSegment,
-                LineSegmentType = pickResult.LineSegmentType,
-                LineType = pickResult.LineType,
+                LineSegmentType = (MeasurementPick.PickLineSegmentType)pickResult.LineSegmentType,
+                LineType = (MeasurementPick.PickLineType)pickResult.LineType,
                 Plane = pickResult.Plane,
-                PlaneType = pickResult.PlaneType,
+                PlaneType = (MeasurementPick.PickPlaneType)pickResult.PlaneType,
                 Point = pickResult.Point,
-                PointType = pickResult.PointType,
-                Type = pickResult.Type,
+                PointType = (MeasurementPick.PickPointType)pickResult.PointType,
+                Type = (MeasurementPick.PickTypes)pickResult.Type,
             };
         }
 
@@ -31,13 +31,13 @@ namespace Tekla.Reviewer.ViewModel.Measurements
             {
                 Line = measurementPick.Line,
                 LineSegment = measurementPick.LineSegment,
-                LineSegmentType = measurementPick.LineSegmentType,
-                LineType = measurementPick.LineType,
+                LineSegmentType = (PickResultLineSegmentType)measurementPick.LineSegmentType,
+                LineType = (PickResultLineType)measurementPick.LineType,
                 Plane = measurementPick.Plane,
-                PlaneType = measurementPick.PlaneType,
+                PlaneType = (PickResultPlaneType)measurementPick.PlaneType,
                 Point = measurementPick.Point,
-                PointType = measurementPick.PointType,
-                Type = measurementPick.Type,
+                PointType = (PickResultPointType)measurementPick.PointType,
+                Type = (PickResultTypes)measurementPick.Type,
             };
         }
     }

@@ -7,7 +7,6 @@ using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Manipulation;
 using Tekla.Common.Geometry;
 using Tekla.ModelSharingFoundation.Data;
-using Tekla.Reviewer.Infrastructure;
 using Tekla.Reviewer.MeasurementGraphics;
 using Tekla.Reviewer.ViewModel.Settings;
 

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.Composition;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Manipulation;
 using Tekla.Common.Geometry;
-using Tekla.Reviewer.Infrastructure;
 using Tekla.Reviewer.MeasurementGraphics;
 using Tekla.Reviewer.Primitives;
 using Tekla.Reviewer.ViewModel.Settings;

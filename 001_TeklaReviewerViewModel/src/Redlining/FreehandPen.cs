@@ -29,7 +29,7 @@ namespace Tekla.Reviewer.ViewModel.Redlining
 
     public override Response ToolDown(IWorkspace workspace, TouchPoint point)
     {
-      if (point.Type != ContactType.Mouse)
+      if (point.Type != ContactType.Pen)
       {
         return Response.Continue();
       }

@@ -4,7 +4,6 @@ using System.Linq;
 using Tekla.Reviewer.Primitives;
 using Tekla.Reviewer.ViewModel.Issues;
 using Tekla.WPF.Composition;
-using Tekla.WPF.Settings;
 
 namespace Tekla.Reviewer.ViewModel.Notes
 {

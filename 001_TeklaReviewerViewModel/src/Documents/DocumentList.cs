@@ -17,10 +17,6 @@ using DocumentFile = Tekla.Reviewer.Primitives.DocumentFile;
 using MessageBox = Tekla.Reviewer.ViewModel.Shell.MessageBox;
 using Tekla.Reviewer.ViewModel.Projects;
 using Tekla.ModelSharingFoundation.Data;
-using Tekla.Reviewer.ViewModel.Navigation;
-using Tekla.Reviewer.Primitives.IFC;
-using Tekla.Reviewer.ViewModel.IFC;
-using Tekla.Reviewer.ViewModel.OpenBim;
 
 namespace Tekla.Reviewer.ViewModel.Documents
 {

@@ -108,7 +108,7 @@ namespace Tekla.Reviewer.ViewModel.Measurements
       {
         // Objects without a geometry classification yield no identifier, so the measurement end is
         // not tied to a part.
-        if (pickResult.ReferenceObject.GeometryClassification.GeometryClassificationType != GeometryClassificationType.None)
+        if (pickResult.ReferenceObject.GeometryClassification.GeometryClassificationType != GeometryClassificationType.Invalid)
         {
           return ModelParts.GetPart(pickResult.ReferenceObject).Identifier;
         }

@@ -21,6 +21,8 @@ namespace Tekla.Reviewer.ViewModel.Notes
 {
 	public sealed class NoteItem : BindingSource, IEnumerable<ReferenceObject>, IViewItemStates
 	{
+        private readonly DateTimeToAgeConverter ageConverter = new DateTimeToAgeConverter();
+
 		private bool isHighlighted;
 		private bool isSelected;
 		private bool isVisible;

@@ -1222,7 +1222,7 @@ namespace Tekla.Reviewer.ViewModel.Snapshots
       view.Ghost = this.ModelViewPresentation.IsGhost;
 
       view.Camera.CopyFrom(this.Workspace.Camera);
-      view.ClippingPlanes = this.Workspace.ClipPlanes.Select(i => new ClipPlane(i)).ToArray();
+      view.ClippingPlanes = Enumerable.Select(this.Workspace.ClipPlanes, i => new ClipPlane(i)).ToArray();
       view.Measurements = this.Measurements.ToArray();
 
       view.TransparencyLevel = this.ModelViewPresentation.Transparency;

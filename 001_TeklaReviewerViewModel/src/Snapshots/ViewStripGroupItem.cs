@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows.Media.Imaging;
 using Tekla.Reviewer.Primitives;
-using Tekla.WPF.Shell;
 
 namespace Tekla.Reviewer.ViewModel.Snapshots
 {
@@ -19,8 +18,8 @@ namespace Tekla.Reviewer.ViewModel.Snapshots
         {
             get
             {
-                var first = ViewManagement.ProjectData.FindLinkTargets(LinkTypeNames.Views, Identifier).From(ViewManagement.ProjectData.Views).FirstOrDefault();
-                return first == null ? null : first.PreviewImage.ToBitmapSource();
+                var first = ViewManagement.GetViewGroupItems(ViewGroup).FirstOrDefault();
+                return first == null ? null : first.Image;
             }
         }
 

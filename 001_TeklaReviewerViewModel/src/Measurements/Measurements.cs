@@ -26,9 +26,6 @@ namespace Tekla.Reviewer.ViewModel.Measurements
         [Import(typeof(IMeasurementGraphicsFactory))]
         public IMeasurementGraphicsFactory MeasurementGraphicsFactory { private get; set; }
 
-        [Import(typeof(QuantityUnitSettings))]
-        public QuantityUnitSettings Settings { private get; set; }
-
         public event EventHandler<ChangedEventArgs> Changed;
 
         public int Count { get { return _markups.Count; } }
@@ -41,14 +38,15 @@ namespace Tekla.Reviewer.ViewModel.Measurements
         }
 
         /// <summary>
-        /// A measurement whose points give no graphics is not added.
+        /// A measurement whose points give no graphics is not added; one with no format of its
+        /// own gets the factory's.
         /// </summary>
         public void Add(Measurement item)
         {
             if (item == null || _markups.ContainsKey(item))
                 return;
 
-            var format = Settings.GetLenghtMeasurementUnitFormat(item.QuantityUnitFormat, item.UnitType).FormatString;
+            var format = QuantityUnitFormat.Decimals.Concat(QuantityUnitFormat.Fractions).Where(f => f.Name == item.QuantityUnitFormat).Select(f => f.FormatString).FirstOrDefault();
             var graphics = MeasurementGraphicsFactory.CreateGraphics(item.Start.ToPickResult(), item.End.ToPickResult(), MeasurementGraphicsState.Committed, item.UnitType, format);
             if (graphics == null)
                 return;

@@ -6,8 +6,6 @@ namespace Tekla.Reviewer.Primitives
     using Tekla.Common.Geometry;
     using Tekla.Reviewer.Primitives.IfcParser;
 
-    using global::Tekla.ModelSharingFoundation.Data.Primitives;
-
     /// <summary>
     /// A referenced model file placed in the project. Its axis vectors carry both orientation and
     /// scale, and the length of AxisX is the scale.
@@ -274,7 +272,7 @@ namespace Tekla.Reviewer.Primitives
         /// </summary>
         public void CopyFrom(ModelFile source)
         {
-            Require.ArgumentNotNull(source, "updatePrimitive");
+            Require.ArgumentNotNull(source, "source");
             this.Position = source.Position;
             this.AxisX = source.AxisX;
             this.AxisY = source.AxisY;

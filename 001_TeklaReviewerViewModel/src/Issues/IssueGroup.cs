@@ -17,6 +17,7 @@ namespace Tekla.Reviewer.ViewModel.Issues
         private string property;
         private string propertyKey;
         private string propertyValue;
+        private int count;
         private bool isExpanded;
         private bool isSelected;
         private bool isHighlighted;
@@ -34,6 +35,7 @@ namespace Tekla.Reviewer.ViewModel.Issues
             set
             {
                 this.issues = value;
+                this.count = value.Count();
                 this.RaisePropertyChanged("Issues", "Count", "IsVisible");
             }
         }
@@ -58,7 +60,8 @@ namespace Tekla.Reviewer.ViewModel.Issues
 
         public int Count
         {
-            get { return this.issues.Count(); }
+            get { return this.count; }
+            set { if (this.count != value) { this.count = value; this.RaisePropertyChanged("Count"); } }
         }
 
         public bool IsExpanded

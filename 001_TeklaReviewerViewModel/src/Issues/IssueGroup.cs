@@ -18,6 +18,7 @@ namespace Tekla.Reviewer.ViewModel.Issues
         private string propertyKey;
         private string propertyValue;
         private int count;
+        private bool? isVisible = true;
         private bool isExpanded;
         private bool isSelected;
         private bool isHighlighted;
@@ -36,7 +37,7 @@ namespace Tekla.Reviewer.ViewModel.Issues
             {
                 this.issues = value;
                 this.count = value.Count();
-                this.RaisePropertyChanged("Issues", "Count", "IsVisible");
+                this.RaisePropertyChanged("Issues", "Count");
             }
         }
 
@@ -83,12 +84,8 @@ namespace Tekla.Reviewer.ViewModel.Issues
         /// </summary>
         public bool? IsVisible
         {
-            get
-            {
-                if (this.issues.All(i => i.IsVisible)) return true;
-                if (this.issues.All(i => !i.IsVisible)) return false;
-                return null;
-            }
+            get { return this.isVisible; }
+            set { if (this.isVisible != value) { this.isVisible = value; this.RaisePropertyChanged("IsVisible"); } }
         }
 
         public bool IsSelected

@@ -18,6 +18,15 @@ namespace Tekla.Reviewer.ViewModel.Measurements
 {
   public class Magnify: Behavior
   {
+    /// <summary>
+    /// The cursor over the workspace while measuring, set by the measure tool.
+    /// </summary>
+    public new MouseCursor MouseCursor
+    {
+      get { return base.MouseCursor; }
+      set { base.MouseCursor = value; }
+    }
+
     public override Response TouchDown(IWorkspace workspace, TouchPoint touchPoint)
     {
       // The magnifier only starts while a pick is in progress; any other touch is passed on

@@ -25,7 +25,7 @@ namespace Tekla.Reviewer.ViewModel.Measurements
     /// The behavior is inserted on Start and removed on Stop; its cursor shows whether the current
     /// snap is a usable point.
     /// </summary>
-    private readonly Behavior _behavior = new Magnify();
+    private readonly Magnify _behavior = new Magnify();
 
     #endregion
 
@@ -285,7 +285,7 @@ namespace Tekla.Reviewer.ViewModel.Measurements
       var plane = new Plane3(camera.Direction, p0);
       // In parallel projection the ray follows the view direction; in perspective it runs from the
       // eye through the end point.
-      var normal = camera.ProjectionType == ProjectionType.Parallel
+      var normal = camera.ProjectionType == Tekla.BIM.UI.Wpf.Simple3DWorkspace.ProjectionType.Parallel
         ? camera.Direction
         : (end - camera.Location).GetNormalized();
 

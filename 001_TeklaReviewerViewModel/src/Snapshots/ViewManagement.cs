@@ -291,7 +291,7 @@ namespace Tekla.Reviewer.ViewModel.Snapshots
 
           if (index >= 0)
           {
-            items.Reverse().ForEach(j => list.Insert(index, j.View.Identifier));
+            Enumerable.Reverse(items).ForEach(j => list.Insert(index, j.View.Identifier));
             return;
           }
 
@@ -1497,7 +1497,7 @@ namespace Tekla.Reviewer.ViewModel.Snapshots
         int i = part.Index * 4;
         Color color = default(Color);
 
-        if (this.Workspace.Objects.GetColor(part.ReferenceObject, ref color))
+        if (this.Workspace.Objects.GetColor(part.ReferenceObject, out color))
         {
           bytes[i++] = color.A;
           bytes[i++] = color.R;

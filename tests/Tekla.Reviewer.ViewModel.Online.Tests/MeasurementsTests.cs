@@ -1,3 +1,4 @@
+using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using Moq;
@@ -28,6 +29,7 @@ namespace Tekla.Reviewer.ViewModel.Online.Tests
             var markups = new Mock<IWorkspaceMarkups>();
             var marker = new Mock<IMarkup>();
             marker.SetupProperty(m => m.DataObject);
+            marker.Setup(m => m.Equals(It.IsAny<IMarkup>())).Returns<IMarkup>(other => ReferenceEquals(other, marker.Object));
             MarkupEntity drawn = null;
             markups.Setup(m => m.Add(It.IsAny<MarkupEntityType>(), It.IsAny<MarkupEntity>(), It.IsAny<VisualState?>()))
                 .Callback<MarkupEntityType, MarkupEntity, VisualState?>((t, e, s) => drawn = e).Returns(marker.Object);

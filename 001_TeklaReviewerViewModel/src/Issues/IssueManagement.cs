@@ -24,8 +24,8 @@ namespace Tekla.Reviewer.ViewModel.Issues
         [Import(typeof(IModelChecker))]
         public IModelChecker ModelChecker { private get; set; }
 
-        [Import(typeof(IIssues))]
-        public IIssues Issues { private get; set; }
+        [Import(typeof(Tekla.Reviewer.IIssues))]
+        public Tekla.Reviewer.IIssues Issues { private get; set; }
 
         [Import(typeof(ITeklaPrincipal))]
         public ITeklaPrincipal Principal { private get; set; }

@@ -49,6 +49,7 @@ namespace Tekla.Reviewer.ViewModel.Notes
         {
             ProjectData.Notes.Changed += (s, e) => Refresh();
             ProjectData.Comments.Changed += (s, e) => Refresh();
+            ProjectData.Links.Changed += (s, e) => Refresh();
             Refresh();
         }
 

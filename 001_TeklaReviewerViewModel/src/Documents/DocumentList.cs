@@ -9,33 +9,14 @@ using Tekla.BIM.Toolkit;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
 using Tekla.Reviewer.Primitives;
 using Tekla.Reviewer.Resources;
-using Tekla.Reviewer.Text;
-using Tekla.Reviewer.ViewModel.Controls.CommandSets;
-using Tekla.Reviewer.ViewModel.Markups.Linking;
 using Tekla.Reviewer.ViewModel.Models;
-using Tekla.Reviewer.ViewModel.Services;
 using Tekla.Reviewer.ViewModel.Shell;
-using Tekla.Reviewer.ViewModel.Structure;
-using Tekla.Reviewer.ViewModel.Pim;
-using Tekla.Shell.ViewModel;
-using Tekla.Network.Contracts;
 using Tekla.WPF;
 using Tekla.WPF.Composition;
 using DocumentFile = Tekla.Reviewer.Primitives.DocumentFile;
-using DataContext = Tekla.Reviewer.ViewModel.Navigation.DataContext;
 using MessageBox = Tekla.Reviewer.ViewModel.Shell.MessageBox;
-using Tekla.Reviewer.Logic.Integration;
-using Tekla.Reviewer.ViewModel.Controls.References;
-using Tekla.Reviewer.Logic.Text;
-using Tekla.Reviewer.ViewModel.Controls.Documents;
 using Tekla.Reviewer.ViewModel.Projects;
-using Tekla.Reviewer.ViewModel.Pim.Commands;
 using Tekla.ModelSharingFoundation.Data;
-using Tekla.Reviewer.ViewModel.Navigation;
-using Tekla.Reviewer.Primitives.IFC;
-using Tekla.Reviewer.Logic.IFC;
-using Tekla.Reviewer.ViewModel.IFC;
-using Tekla.Reviewer.ViewModel.OpenBim;
 
 namespace Tekla.Reviewer.ViewModel.Documents
 {

@@ -6,10 +6,8 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using Tekla.Common.Geometry;
-using Tekla.WPF.Components;
 using Tekla.WPF.Controls;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace;
-using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Controls;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Manipulation;
 using Rect = System.Windows.Rect;
@@ -20,6 +18,15 @@ namespace Tekla.Reviewer.ViewModel.Measurements
 {
   public class Magnify: Behavior
   {
+    /// <summary>
+    /// The cursor over the workspace while measuring, set by the measure tool.
+    /// </summary>
+    public new MouseCursor MouseCursor
+    {
+      get { return base.MouseCursor; }
+      set { base.MouseCursor = value; }
+    }
+
     public override Response TouchDown(IWorkspace workspace, TouchPoint touchPoint)
     {
       // The magnifier only starts while a pick is in progress; any other touch is passed on

@@ -7,7 +7,6 @@ using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Manipulation;
 using Tekla.Common.Geometry;
 using Tekla.ModelSharingFoundation.Data;
-using Tekla.Reviewer.Infrastructure;
 using Tekla.Reviewer.MeasurementGraphics;
 using Tekla.Reviewer.ViewModel.Settings;
 
@@ -26,7 +25,7 @@ namespace Tekla.Reviewer.ViewModel.Measurements
     /// The behavior is inserted on Start and removed on Stop; its cursor shows whether the current
     /// snap is a usable point.
     /// </summary>
-    private readonly Behavior _behavior = new Magnify();
+    private readonly Magnify _behavior = new Magnify();
 
     #endregion
 
@@ -109,7 +108,7 @@ namespace Tekla.Reviewer.ViewModel.Measurements
       {
         // Objects without a geometry classification yield no identifier, so the measurement end is
         // not tied to a part.
-        if (pickResult.ReferenceObject.GeometryClassification.GeometryClassificationType != GeometryClassificationType.None)
+        if (pickResult.ReferenceObject.GeometryClassification.GeometryClassificationType != GeometryClassificationType.Invalid)
         {
           return ModelParts.GetPart(pickResult.ReferenceObject).Identifier;
         }
@@ -286,7 +285,7 @@ namespace Tekla.Reviewer.ViewModel.Measurements
       var plane = new Plane3(camera.Direction, p0);
       // In parallel projection the ray follows the view direction; in perspective it runs from the
       // eye through the end point.
-      var normal = camera.ProjectionType == ProjectionType.Parallel
+      var normal = camera.ProjectionType == Tekla.BIM.UI.Wpf.Simple3DWorkspace.ProjectionType.Parallel
         ? camera.Direction
         : (end - camera.Location).GetNormalized();
 

@@ -291,7 +291,7 @@ namespace Tekla.Reviewer.ViewModel.Snapshots
 
           if (index >= 0)
           {
-            items.Reverse().ForEach(j => list.Insert(index, j.View.Identifier));
+            Enumerable.Reverse(items).ForEach(j => list.Insert(index, j.View.Identifier));
             return;
           }
 
@@ -1222,7 +1222,7 @@ namespace Tekla.Reviewer.ViewModel.Snapshots
       view.Ghost = this.ModelViewPresentation.IsGhost;
 
       view.Camera.CopyFrom(this.Workspace.Camera);
-      view.ClippingPlanes = this.Workspace.ClipPlanes.Select(i => new ClipPlane(i)).ToArray();
+      view.ClippingPlanes = Enumerable.Select(this.Workspace.ClipPlanes, i => new ClipPlane(i)).ToArray();
       view.Measurements = this.Measurements.ToArray();
 
       view.TransparencyLevel = this.ModelViewPresentation.Transparency;
@@ -1497,7 +1497,7 @@ namespace Tekla.Reviewer.ViewModel.Snapshots
         int i = part.Index * 4;
         Color color = default(Color);
 
-        if (this.Workspace.Objects.GetColor(part.ReferenceObject, ref color))
+        if (this.Workspace.Objects.GetColor(part.ReferenceObject, out color))
         {
           bytes[i++] = color.A;
           bytes[i++] = color.R;

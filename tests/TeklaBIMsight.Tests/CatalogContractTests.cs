@@ -1,0 +1,149 @@
+namespace TeklaBIMsight.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using Xunit;
+
+    /// <summary>
+    /// Reads the parts of the application's catalogs without loading them (WPF does not run here)
+    /// and checks that every single import finds exactly one export.
+    /// </summary>
+    public class CatalogContractTests
+    {
+        private const string Mef = "System.ComponentModel.Composition.";
+
+        [Fact]
+        public void EveryImportOfTheAppCatalogsHasOneExport()
+        {
+            var here = AppDomain.CurrentDomain.BaseDirectory;
+            var framework = typeof(CatalogContractTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "FrameworkReferencePath").Value;
+            var paths = Directory.GetFiles(framework, "*.dll").Concat(Directory.GetFiles(Path.Combine(framework, "Facades"), "*.dll"))
+                .GroupBy(Path.GetFileName).Select(g => g.First()).ToDictionary(Path.GetFileNameWithoutExtension, StringComparer.OrdinalIgnoreCase);
+            foreach (var file in Directory.GetFiles(here, "*.dll").Concat(Directory.GetFiles(here, "*.exe")))
+                paths[Path.GetFileNameWithoutExtension(file)] = file;
+
+            using (var context = new MetadataLoadContext(new PathAssemblyResolver(paths.Values), "mscorlib"))
+            {
+                var app = context.LoadFromAssemblyPath(paths["TeklaBIMsight"]).GetType("Tekla.Reviewer.App", true);
+                var assemblies = CatalogAssemblies(app).ToList();
+                Assert.Equal(9, assemblies.Count);
+
+                var parts = assemblies.SelectMany(a => a.GetTypes()).Distinct().Where(t => t.IsClass && !t.IsAbstract && Exports(t).Any()).ToList();
+                var exports = parts.SelectMany(Exports).ToLookup(c => c);
+                var missing = new[] { app }.Concat(parts).SelectMany(p => Imports(p).Select(i => new { Part = p, Import = i }))
+                    .Where(x => exports[x.Import.Item1].Count() != 1 && !(x.Import.Item2 && !exports[x.Import.Item1].Any()))
+                    .Select(x => string.Format("{0} imports {1}: {2} exports", x.Part.FullName, x.Import.Item1, exports[x.Import.Item1].Count()))
+                    .Distinct().OrderBy(s => s).ToList();
+
+                Assert.True(missing.Count == 0, string.Join(Environment.NewLine, missing));
+            }
+        }
+
+        /// <summary>
+        /// The assemblies App's constructor names by typeof(...), read from its IL (ldtoken).
+        /// </summary>
+        private static IEnumerable<Assembly> CatalogAssemblies(Type app)
+        {
+            var ctor = app.GetConstructor(Type.EmptyTypes);
+            var il = ctor.GetMethodBody().GetILAsByteArray();
+            var found = new List<Assembly>();
+            for (int i = 0; i + 4 < il.Length; i++)
+            {
+                if (il[i] == 0xD0)
+                {
+                    var type = app.Module.ResolveType(BitConverter.ToInt32(il, i + 1));
+                    if (!found.Contains(type.Assembly))
+                        found.Add(type.Assembly);
+                    i += 4;
+                }
+            }
+            return found;
+        }
+
+        private static IEnumerable<string> Exports(Type part)
+        {
+            foreach (var a in part.GetCustomAttributesData().Where(a => IsA(a.AttributeType, Mef + "ExportAttribute")))
+                yield return Contract(a, part);
+            for (var t = part; t != null; t = t.BaseType)
+                foreach (var i in new[] { t }.Concat(t == part ? part.GetInterfaces() : new Type[0]))
+                    foreach (var a in i.GetCustomAttributesData().Where(a => a.AttributeType.FullName == Mef + "InheritedExportAttribute"))
+                        yield return Contract(a, i);
+            foreach (var m in Members(part))
+                foreach (var a in m.GetCustomAttributesData().Where(a => IsA(a.AttributeType, Mef + "ExportAttribute")))
+                    yield return Contract(a, MemberType(m));
+        }
+
+        /// <summary>
+        /// Contract and whether the import may stay empty, for single imports only.
+        /// </summary>
+        private static IEnumerable<Tuple<string, bool>> Imports(Type part)
+        {
+            foreach (var m in Members(part))
+                foreach (var a in m.GetCustomAttributesData().Where(a => IsA(a.AttributeType, Mef + "ImportAttribute")))
+                    yield return Tuple.Create(Contract(a, Unwrap(MemberType(m))), a.NamedArguments.Any(n => n.MemberName == "AllowDefault" && (bool)n.TypedValue.Value));
+            foreach (var c in part.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                if (c.GetCustomAttributesData().Any(a => a.AttributeType.FullName == Mef + "ImportingConstructorAttribute"))
+                    foreach (var p in c.GetParameters())
+                    {
+                        var a = p.GetCustomAttributesData().FirstOrDefault(x => IsA(x.AttributeType, Mef + "ImportAttribute") || IsA(x.AttributeType, Mef + "ImportManyAttribute"));
+                        if (a == null || IsA(a.AttributeType, Mef + "ImportAttribute"))
+                            yield return Tuple.Create(a == null ? Name(Unwrap(p.ParameterType)) : Contract(a, Unwrap(p.ParameterType)), false);
+                    }
+        }
+
+        private static IEnumerable<MemberInfo> Members(Type part)
+        {
+            for (var t = part; t != null && t.FullName != "System.Object"; t = t.BaseType)
+                foreach (var m in t.GetMembers(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (m is PropertyInfo || m is FieldInfo || m is MethodInfo)
+                        yield return m;
+        }
+
+        private static string Contract(CustomAttributeData attribute, Type memberType)
+        {
+            var args = attribute.ConstructorArguments;
+            var name = args.Where(a => a.ArgumentType.FullName == "System.String").Select(a => (string)a.Value).FirstOrDefault();
+            if (name != null)
+                return name;
+            var type = args.Where(a => a.ArgumentType.FullName == "System.Type").Select(a => (Type)a.Value).FirstOrDefault();
+            if (type != null)
+                return Name(type);
+            // Export attributes of Tekla.WPF that name their contract in a constant.
+            var constant = attribute.AttributeType.GetField("ContractName");
+            return constant != null ? (string)constant.GetRawConstantValue() : Name(memberType);
+        }
+
+        private static Type MemberType(MemberInfo member)
+        {
+            var property = member as PropertyInfo;
+            var field = member as FieldInfo;
+            return property != null ? property.PropertyType : field != null ? field.FieldType : member.DeclaringType;
+        }
+
+        private static Type Unwrap(Type type)
+        {
+            if (type.IsGenericType && (type.GetGenericTypeDefinition().FullName == "System.Lazy`1" || type.GetGenericTypeDefinition().FullName == "System.Lazy`2" || type.Name == "ExportFactory`1"))
+                return type.GetGenericArguments()[0];
+            return type;
+        }
+
+        private static string Name(Type type)
+        {
+            if (!type.IsGenericType || type.IsGenericTypeDefinition)
+                return type.FullName ?? type.Name;
+            var definition = type.GetGenericTypeDefinition().FullName;
+            return definition.Substring(0, definition.IndexOf('`')) + "(" + string.Join(",", type.GetGenericArguments().Select(Name)) + ")";
+        }
+
+        private static bool IsA(Type type, string baseName)
+        {
+            for (var t = type; t != null; t = t.BaseType)
+                if (t.FullName == baseName)
+                    return true;
+            return false;
+        }
+    }
+}

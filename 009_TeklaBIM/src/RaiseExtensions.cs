@@ -254,6 +254,30 @@ namespace Tekla
         }
 
         /// <summary>
+        /// Raises for the property named in <c>() =&gt; this.Name</c>; the captured object is the sender.
+        /// </summary>
+        static public void Raise<TReturn>(
+            this PropertyChangedEventHandler eventHandler,
+            Expression<Func<TReturn>> property
+            )
+        {
+            var memberExpression = property.Body as MemberExpression;
+
+            if (memberExpression == null)
+            {
+                throw new ArgumentException("body");
+            }
+
+            if (eventHandler != null)
+            {
+                eventHandler(((ConstantExpression)memberExpression.Expression).Value,
+                        RaiseExtensions.PropertyChangedEventArgs.GetOrAdd(
+                            memberExpression.Member.Name,
+                            key => new PropertyChangedEventArgs(key)));
+            }
+        }
+
+        /// <summary>
         /// Calls to this method, including their arguments, are compiled only when DEBUG is
         /// defined.
         /// </summary>

@@ -1,5 +1,7 @@
 namespace Tekla.Reviewer.UserInterface.Contracts
 {
+    using System;
+
     /// <summary>
     /// Supplies display names; GetName should be called only for items CanProvideInfo accepts.
     /// </summary>
@@ -26,5 +28,10 @@ namespace Tekla.Reviewer.UserInterface.Contracts
         /// The name that shall be given to the user for the item.
         /// </returns>
         string GetName(object item);
+
+        /// <summary>
+        /// Returns the local time the given item was last modified.
+        /// </summary>
+        DateTime GetModified(object item);
     }
 }

@@ -34,6 +34,11 @@ namespace Tekla.Reviewer.UserInterface.Notes
             return item is Comment;
         }
         
+        public System.DateTime GetModified(object item)
+        {
+            return ((Primitive)item).Timestamp.ToLocalTime();
+        }
+
         /// <summary>
         /// Gets the name of the comment or note.
         /// </summary>

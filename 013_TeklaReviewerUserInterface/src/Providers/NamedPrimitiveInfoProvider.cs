@@ -12,6 +12,11 @@ namespace Tekla.Reviewer.UserInterface.Providers
             return item is NamedPrimitive;
         }
 
+        public System.DateTime GetModified(object item)
+        {
+            return ((Primitive)item).Timestamp.ToLocalTime();
+        }
+
         /// <summary>
         /// Callers must check CanProvideInfo first; any item that is not a NamedPrimitive makes the
         /// cast throw.

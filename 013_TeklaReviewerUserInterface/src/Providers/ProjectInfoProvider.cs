@@ -13,6 +13,11 @@ namespace Tekla.Reviewer.UserInterface.Providers
             return item is Project;
         }
 
+        public System.DateTime GetModified(object item)
+        {
+            return ((Primitive)item).Timestamp.ToLocalTime();
+        }
+
         public string GetName(object item)
         {
             // The direct cast throws for a null or non-Project item; check CanProvideInfo first.

@@ -21,6 +21,11 @@ namespace Tekla.Reviewer.UserInterface.Providers
             return item is ReferencePrimitive;
         }
 
+        public System.DateTime GetModified(object item)
+        {
+            return ((Primitive)item).Timestamp.ToLocalTime();
+        }
+
         public string GetName(object item)
         {
             // The getters cast without checking. Call CanProvideInfo first, as the converters do,

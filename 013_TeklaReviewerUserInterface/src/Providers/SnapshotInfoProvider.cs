@@ -89,6 +89,11 @@ namespace Tekla.Reviewer.UserInterface.Providers
             return (item is SnapshotBase);
         }
 
+        public System.DateTime GetModified(object item)
+        {
+            return ((Primitive)item).Timestamp.ToLocalTime();
+        }
+
         /// <summary>
         /// Gets item info for the specified model object.
         /// </summary>

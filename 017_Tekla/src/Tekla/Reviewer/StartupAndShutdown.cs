@@ -7,7 +7,6 @@ namespace Tekla.Reviewer
 	using System.IO;
 	using System.Linq;
 	using System.Windows;
-	using Configuration;
 	using FileAssociations;
 	using Microsoft.Win32;
 	using Microsoft.Shell;
@@ -139,7 +138,7 @@ namespace Tekla.Reviewer
 
 
 		[Import]
-		public ProjectLibraryLoadErrors ProjectLibraryLoadErrors
+		public ProjectLoadImportErrors ProjectLoadImportErrors
 		{
 			private get;
 			set;
@@ -198,7 +197,7 @@ namespace Tekla.Reviewer
 
 				if (this.License.IsValid)
 				{
-					this.ProjectLibraryLoadErrors.ShowAllErrors();
+					this.ProjectLoadImportErrors.ShowAllProjectErrorsAndClear();
 				}
 			}
 

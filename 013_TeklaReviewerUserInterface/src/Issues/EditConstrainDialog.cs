@@ -65,7 +65,7 @@ namespace Tekla.Reviewer.UserInterface.Issues
             // This handler is removed in OnClosing. If that step is dropped, the constraint
             // library keeps the closed dialog alive.
             _projectData.Constraints.AddCollectionChangedHandler(OnConstrainsLibraryChanged);
-            AddHandler(Validation.ErrorEvent, new RoutedEventHandler(OnValidationError));
+            AddHandler(System.Windows.Controls.Validation.ErrorEvent, new RoutedEventHandler(OnValidationError));
         }
 
         public override void OnApplyTemplate()

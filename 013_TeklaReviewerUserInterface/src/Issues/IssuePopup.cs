@@ -52,7 +52,7 @@ namespace Tekla.Reviewer.UserInterface.Issues
                     textBox.GotKeyboardFocus += ((s, e) =>
                         {
                             // Set popup focusable true explicitly
-                            Shell.SetFocusToPopup((Popup)popupContent.Parent);
+                            Tekla.WPF.Shell.Shell.SetFocusToPopup((Popup)popupContent.Parent);
                             // Set focus explicitly to child in order for caret to appear
                             textBox.Focus();
                         });

@@ -11,7 +11,6 @@ using System.Windows.Input;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
 using Tekla.Bcf;
-using Tekla.CollectionExtensions;
 using Tekla.ModelSharingFoundation.Data;
 using Tekla.Reviewer.Primitives;
 using Tekla.Reviewer.UserInterface.ProjectWorkspace;
@@ -19,7 +18,7 @@ using Tekla.Reviewer.ViewModel;
 using Tekla.Reviewer.ViewModel.Notes;
 using Tekla.WPF.Composition;
 using Tekla.WPF.Controls;
-using Tekla.WPF.Extensions;
+using static Tekla.WPF.Extensions;
 using Tekla.WPF.Shell;
 
 namespace Tekla.Reviewer.UserInterface.Notes
@@ -537,7 +536,7 @@ namespace Tekla.Reviewer.UserInterface.Notes
       // unlocked file.
       stream.Close();
 
-      Shell.Execute(path, "open");
+      Tekla.WPF.Shell.Shell.Execute(path, "open");
     }
 
     private int lastClickIndex = -1;

@@ -61,7 +61,7 @@ namespace Tekla.Reviewer.UserInterface.Online
             var dataContext = e.NewValue as DialogViewModel;
             if (dataContext != null)
             {
-                this.AddHandler(Validation.ErrorEvent, new RoutedEventHandler(dataContext.OnValidationError));
+                this.AddHandler(System.Windows.Controls.Validation.ErrorEvent, new RoutedEventHandler(dataContext.OnValidationError));
             }
         }
     }

@@ -46,7 +46,7 @@ namespace Tekla.Reviewer.UserInterface.Online
         {
             if (e.NewValue is ViewModel.DialogViewModel viewModel)
             {
-                AddHandler(Validation.ErrorEvent, new RoutedEventHandler(viewModel.OnValidationError));
+                AddHandler(System.Windows.Controls.Validation.ErrorEvent, new RoutedEventHandler(viewModel.OnValidationError));
             }
         }
     }

@@ -36,7 +36,7 @@ namespace Tekla.Reviewer.UserInterface.Online
       {
         // Validation errors from child bindings bubble up to the view model, so it can track
         // invalid input.
-        AddHandler(Validation.ErrorEvent, new RoutedEventHandler(context.OnValidationError));
+        AddHandler(System.Windows.Controls.Validation.ErrorEvent, new RoutedEventHandler(context.OnValidationError));
       }
     }
   }

@@ -25,7 +25,6 @@ using Tekla.Reviewer.Primitives;
 using Tekla.Reviewer.ViewModel.Settings;
 using Tekla.Reviewer.ViewModel.Snapshots;
 using Tekla.WPF;
-using Tekla.RaiseExtensions;
 using IWorkspace=Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.IWorkspace;
 using IWorkspaceBehaviors = Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.IWorkspaceBehaviors;
 
@@ -252,7 +251,7 @@ namespace Tekla.Reviewer.UserInterface.ProjectWorkspace
                         }
                     }
                 }
-                if (memoryStreams.All(t => BcfFile.IsValid(t.Item2)))
+                if (memoryStreams.All(t => BcfFile.IsValid(t.Item1)))
                 {
                     var  inputNames = new List<string> ();
                     foreach (var t in memoryStreams)

@@ -7,7 +7,6 @@ namespace Tekla.Reviewer.UserInterface.ProjectWorkspace
     using System.Windows.Input;
     using System.Windows.Interop;
 
-    using Tekla.WPF.Interactivity;
 
     /// <summary>
     /// Represents the pan sub menu of the <see cref="Joystick"/> control.

@@ -6,7 +6,6 @@ namespace Tekla.Reviewer.UserInterface.ProjectWorkspace
     using System.Windows.Controls.Primitives;
     using System.Windows.Input;
 
-    using Tekla.WPF.Interactivity;
 
     /// <summary>
     /// Represents the zoom sub menu of the <see cref="Joystick"/> control.

@@ -40,7 +40,7 @@ namespace Tekla.Reviewer.UserInterface.Projects
 
     static WpfMessageBoxResult ShowConfirmRemoveDialog(Primitives.Project project)
     {
-      return Shell.MessageBox.ShowQuestion(
+      return Tekla.Reviewer.ViewModel.Shell.MessageBox.ShowQuestion(
         String.Format(Application.Current.FindStringResource("ConfirmProjectRemoval.RemoveProjectMessage"), project.Name),
         Application.Current.FindStringResource("Common.RemoveProject"),
         MessageBoxButton.OKCancel);

@@ -167,15 +167,15 @@ namespace Tekla.Reviewer.UserInterface.Projects
         if (streams.All(t => Importer.GetImportedType(t.Item1) == typeof(Reviewer.Primitives.Project)))
         {
           List<string> openingFileNames = new List<string>();
-          foreach (Stream stream in streams.Select(t => t.Item1))
+          foreach (var t in streams)
           {
-            // Every stream in this loop takes the name of the first path in the file drop list.
-            string FileName = ((string[])e.Data.GetData(DataFormats.FileDrop))[0];
+            Stream stream = t.Item1;
+            string FileName = t.Item2;
             // Names are compared by file name only, so two files with the same name from different
             // folders import once.
             if (!openingFileNames.Contains(Path.GetFileName(FileName)))
             {
-              openingFileNames.Add(FileName);
+              openingFileNames.Add(Path.GetFileName(FileName));
               ProjectPackaging.TryImport(stream, FileName ?? string.Empty);
             }
           }

@@ -10,7 +10,7 @@ namespace Tekla.Reviewer.UserInterface.Shell
     using System.Windows.Controls;
     using System.Windows.Input;
     using System.Windows.Interop;
-    using Microsoft.Windows.Shell;
+    using System.Windows.Shell;
     using Primitives;
     using ViewModel.Entities;
     using ViewModel.KeyboardShortcuts;
@@ -95,14 +95,14 @@ namespace Tekla.Reviewer.UserInterface.Shell
                 if (chrome != null)
                     showPoint = new Point(0, chrome.ResizeBorderThickness.Top + chrome.CaptionHeight);
                 else
-                    showPoint = new Point(SystemParameters2.Current.WindowNonClientFrameThickness.Left, SystemParameters2.Current.WindowNonClientFrameThickness.Top);
+                    showPoint = new Point(SystemParameters.WindowNonClientFrameThickness.Left, SystemParameters.WindowNonClientFrameThickness.Top);
 
                 if (window.WindowState == WindowState.Maximized)
                 {
                     // the non-client frame thickness appears to be included in Left and Top when in the Maximized visual state but is not included in Right and Bottom
                     // compensate by adding Left twice so that the menu is shifted to the left and down so it won't overlap with the title bar text
-                    showPoint.X += SystemParameters2.Current.WindowNonClientFrameThickness.Left;
-                    showPoint.Y += SystemParameters2.Current.WindowNonClientFrameThickness.Left;
+                    showPoint.X += SystemParameters.WindowNonClientFrameThickness.Left;
+                    showPoint.Y += SystemParameters.WindowNonClientFrameThickness.Left;
                 }
 
                 // PointToScreen converts to screen coordinates; clamping to zero keeps the menu

@@ -5,7 +5,7 @@ namespace Tekla.Reviewer.UserInterface.Shell
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Media.Animation;
-    using Microsoft.Windows.Shell;
+    using System.Windows.Shell;
     using Tekla.WPF;
     using ViewModel.Shell;
     using WPF;

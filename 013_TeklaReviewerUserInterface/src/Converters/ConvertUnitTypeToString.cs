@@ -18,20 +18,20 @@ namespace Tekla.Reviewer.UserInterface.Converters
 
       switch (unitType)
       {
-        case UnitType.Centimeters:
+        case UnitType.Centimeter:
           converted = "cm";
           break;
-        case UnitType.Feet:
+        case UnitType.Foot:
           // Feet is written as "f", not "ft".
           converted = "f";
           break;
-        case UnitType.Inches:
+        case UnitType.Inch:
           converted = "inch";
           break;
-        case UnitType.Meters:
+        case UnitType.Meter:
           converted = "m";
           break;
-        case UnitType.Millimeters:
+        case UnitType.Millimeter:
           converted = "mm";
           break;
         // Unlisted units give an empty string rather than null.

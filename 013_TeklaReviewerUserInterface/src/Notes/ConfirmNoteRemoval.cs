@@ -87,7 +87,7 @@ namespace Tekla.Reviewer.UserInterface.Notes
             // Unchanged notes close at once; the checks below run only when there are pending
             // edits.
             NoteEditState state = noteVM.State;
-            if (state != NoteEditState.Unchanged)
+            if (state != NoteEditState.NotModified)
             {
                 // An invalid note cannot be saved, so the user may only discard the edits or stay
                 // on the tab.

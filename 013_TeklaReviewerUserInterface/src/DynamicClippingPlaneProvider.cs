@@ -11,8 +11,8 @@ namespace Tekla.Reviewer.UserInterface
     /// <summary>
     ///     Provides popup for clipping planes.
     /// </summary>
-    [Export(typeof (IPrimitivePopupProvider))]
-    internal class DynamicClippingPlaneProvider : IPrimitivePopupProvider
+    [Export(typeof (IPopupProvider))]
+    internal class DynamicClippingPlaneProvider : IPopupProvider
     {
         #region Implementation of IPrimitivePopupProvider
 

@@ -11,8 +11,8 @@ namespace Tekla.Reviewer.UserInterface.Entities
     using Tekla.Reviewer.ViewModel.Entities;
     using Tekla.Reviewer.ViewModel.ProjectWorkspace;
 
-    [Export(typeof(IPrimitivePopupProvider))]
-    class SelectableEntityPopupProvider : IPrimitivePopupProvider {
+    [Export(typeof(IPopupProvider))]
+    class SelectableEntityPopupProvider : IPopupProvider {
 
         /// <summary>
         /// Only a collection holding at least one entity item, group or selectable entity

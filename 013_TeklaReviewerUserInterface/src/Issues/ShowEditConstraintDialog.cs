@@ -10,6 +10,7 @@ using Tekla.Reviewer.ViewModel.Shell;
 namespace Tekla.Reviewer.UserInterface.Issues
 {
   [Export(typeof (ShowEditConstraintDialog))]
+  [Tekla.WPF.Composition.SystemComponent]
   internal sealed class ShowEditConstraintDialog : BindingSource, IPartImportsSatisfiedNotification
   {
     private Window _dialog;

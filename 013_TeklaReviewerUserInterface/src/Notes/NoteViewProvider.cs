@@ -9,10 +9,9 @@ namespace Tekla.Reviewer.UserInterface.Notes
     using Tekla.Principal;
     using Tekla.Reviewer.Primitives;
     using Tekla.Reviewer.UserInterface.Contracts;
-    using Tekla.Reviewer.Utility;
     using Tekla.Reviewer.ViewModel.Notes;
     using Tekla.Reviewer.ViewModel.ProjectWorkspace;
-    using IProjectData = global::Tekla.Reviewer.Utility.IProjectData;
+    using IProjectData = global::Tekla.Reviewer.IProjectData;
     using SnapshotManager = Tekla.Reviewer.ViewModel.ProjectWorkspace.SnapshotManager;
 
     /// <summary>

@@ -5,7 +5,6 @@ namespace Tekla.Reviewer.UserInterface.PrimitiveViews
 	using System.Windows.Controls;
 	using Tekla.Reviewer.Primitives;
 	using Tekla.Reviewer.UserInterface.Entities.Entity;
-	using Tekla.Reviewer.Utility;
 	using Tekla.Reviewer.ViewModel.Entities.Entity;
 	using Tekla.WPF;
 	using Tekla.WPF.Controls;

@@ -6,16 +6,15 @@ namespace Tekla.Reviewer.UserInterface.Providers
     using Tekla.Reviewer.Primitives;
     using Tekla.Reviewer.UserInterface.Contracts;
     using Tekla.Reviewer.UserInterface.PrimitiveViews;
-    using Tekla.Reviewer.Utility;
     using Tekla.Reviewer.ViewModel.Documents;
     using Tekla.Reviewer.ViewModel.Entities.Entity;
     using EntityPropertiesViewModel = Tekla.Reviewer.ViewModel.Entities.Entity.EntityPropertiesViewModel;
     using IDocumentIndicators = Tekla.Reviewer.Utility.IDocumentIndicators;
     using IIssueIndicators = Tekla.Reviewer.ViewModel.Issues.IIssueIndicators;
     using INoteIndicators = Tekla.Reviewer.Utility.INoteIndicators;
-    using IProjectData = global::Tekla.Reviewer.Utility.IProjectData;
+    using IProjectData = global::Tekla.Reviewer.IProjectData;
     using IssueList = Tekla.Reviewer.ViewModel.Issues.IssueList;
-    using ModelPart = Tekla.Reviewer.Primitives.ModelPart;
+    using ModelPart = Tekla.Reviewer.ModelPart;
     using NoteList = Tekla.Reviewer.ViewModel.Notes.NoteList;
 
     /// <summary>

@@ -1,0 +1,100 @@
+namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.WPF
+{
+    using System;
+    using System.Windows;
+    using System.Windows.Data;
+    using System.Windows.Markup;
+    using System.Windows.Media;
+
+    /// <summary>
+    /// Shows its overlay in a transparent window kept over this element, so that the overlay draws
+    /// above a hosted native 3D view, which WPF content of the same window cannot cover.
+    /// </summary>
+    [ContentProperty("Overlay")]
+    public class AirspaceRepair : FrameworkElement
+    {
+        public static readonly DependencyProperty OverlayProperty = DependencyProperty.Register(
+            "Overlay", typeof(object), typeof(AirspaceRepair),
+            new PropertyMetadata(null, (d, e) => ((AirspaceRepair)d).TransparentWindow.Content = e.NewValue));
+
+        private Window owner;
+
+        public AirspaceRepair()
+        {
+            TransparentWindow = new Window
+            {
+                WindowStyle = WindowStyle.None,
+                AllowsTransparency = true,
+                Background = Brushes.Transparent,
+                ShowInTaskbar = false,
+                ShowActivated = false,
+                ResizeMode = ResizeMode.NoResize
+            };
+            TransparentWindow.SetBinding(DataContextProperty, new Binding("DataContext") { Source = this });
+
+            Loaded += (s, e) => Attach();
+            Unloaded += (s, e) => Detach();
+            LayoutUpdated += (s, e) => Reposition();
+            IsVisibleChanged += (s, e) => Reposition();
+        }
+
+        /// <summary>
+        /// Gets the window that holds the overlay.
+        /// </summary>
+        public Window TransparentWindow { get; private set; }
+
+        public object Overlay
+        {
+            get { return GetValue(OverlayProperty); }
+            set { SetValue(OverlayProperty, value); }
+        }
+
+        private void Attach()
+        {
+            owner = Window.GetWindow(this);
+            if (owner == null)
+                return;
+
+            TransparentWindow.Owner = owner;
+            owner.LocationChanged += OnOwnerMoved;
+            owner.StateChanged += OnOwnerMoved;
+            Reposition();
+        }
+
+        private void Detach()
+        {
+            if (owner != null)
+            {
+                owner.LocationChanged -= OnOwnerMoved;
+                owner.StateChanged -= OnOwnerMoved;
+                owner = null;
+            }
+
+            TransparentWindow.Hide();
+        }
+
+        private void OnOwnerMoved(object sender, EventArgs e)
+        {
+            Reposition();
+        }
+
+        private void Reposition()
+        {
+            var source = PresentationSource.FromVisual(this);
+            if (owner == null || source == null || !IsVisible || owner.WindowState == WindowState.Minimized)
+            {
+                TransparentWindow.Hide();
+                return;
+            }
+
+            // Screen position is in device pixels; the window is placed in device-independent units.
+            var topLeft = source.CompositionTarget.TransformFromDevice.Transform(PointToScreen(new Point()));
+            TransparentWindow.Left = topLeft.X;
+            TransparentWindow.Top = topLeft.Y;
+            TransparentWindow.Width = ActualWidth;
+            TransparentWindow.Height = ActualHeight;
+            if (!TransparentWindow.IsVisible)
+                TransparentWindow.Show();
+        }
+    }
+}

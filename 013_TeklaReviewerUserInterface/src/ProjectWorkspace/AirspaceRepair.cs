@@ -25,7 +25,9 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.WPF
             {
                 WindowStyle = WindowStyle.None,
                 AllowsTransparency = true,
-                Background = Brushes.Transparent,
+                // Nearly transparent rather than clear: a clear layered window lets the mouse through,
+                // and the workspace takes its input from this window.
+                Background = new SolidColorBrush(Color.FromArgb(1, 255, 255, 255)),
                 ShowInTaskbar = false,
                 ShowActivated = false,
                 ResizeMode = ResizeMode.NoResize

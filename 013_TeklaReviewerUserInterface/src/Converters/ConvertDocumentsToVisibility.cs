@@ -31,9 +31,9 @@ namespace Tekla.Reviewer.UserInterface.Converters {
 
             // An empty set is a subset of anything, so with no documents among the values the
             // result is false.
-            if (DocumentMarkups.HiddenPrimitives.IsSupersetOf(irrelevantFiles))
+            if (irrelevantFiles.All(DocumentIndicators.IsHidden))
                 return false;
-            if (DocumentMarkups.HiddenPrimitives.Overlaps(irrelevantFiles))
+            if (irrelevantFiles.Any(DocumentIndicators.IsHidden))
                 return null;
             return true;
         }
@@ -46,7 +46,7 @@ namespace Tekla.Reviewer.UserInterface.Converters {
         /// <summary>
         /// Supplied through MEF; Convert throws if it runs before this import is set.
         /// </summary>
-        [Import(typeof(IDocumentMarkups))]
-        public IDocumentMarkups DocumentMarkups { private get; set; }
+        [Import(typeof(IDocumentIndicators))]
+        public IDocumentIndicators DocumentIndicators { private get; set; }
     }
 }

@@ -8,6 +8,7 @@ namespace Tekla.Reviewer.UserInterface.Converters {
     using System.Windows.Controls;
 	using System.Windows.Data;
 	using Tekla.Reviewer.UserInterface.ProjectWorkspace;
+	using Tekla.Reviewer.Primitives;
 	using Tekla.Reviewer.ViewModel.Issues;
 
     [Export(typeof(ConvertIssuesToVisibility))]
@@ -21,7 +22,7 @@ namespace Tekla.Reviewer.UserInterface.Converters {
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture) {
             // Issues from whole groups and from single wrappers are merged into one set, so an
             // issue listed twice counts once.
-            HashSet<IIssueInfo> irrelevantItems = new HashSet<IIssueInfo>();
+            HashSet<Issue> irrelevantItems = new HashSet<Issue>();
             irrelevantItems.UnionWith(((IEnumerable<object>)values).OfType<IssueGroup>().SelectMany(
                 (IssueGroup issueGroup) => { return issueGroup.Issues; },
                 (IssueGroup issueGroup, IssueWrapper issueWrapper) => { return issueWrapper.WrappedIssue; }
@@ -30,9 +31,9 @@ namespace Tekla.Reviewer.UserInterface.Converters {
 
             // An empty set is a subset of anything, so with no issues among the values the result
             // is false.
-            if (IssueMarkups.HiddenItems.IsSupersetOf(irrelevantItems))
+            if (irrelevantItems.All(IssueIndicators.IsHidden))
                 return false;
-            if (IssueMarkups.HiddenItems.Overlaps(irrelevantItems))
+            if (irrelevantItems.Any(IssueIndicators.IsHidden))
                 return null;
             return true;
         }
@@ -45,7 +46,7 @@ namespace Tekla.Reviewer.UserInterface.Converters {
         /// <summary>
         /// Supplied through MEF; Convert throws if it runs before this import is set.
         /// </summary>
-        [Import(typeof(IIssueMarkups))]
-        public IIssueMarkups IssueMarkups { private get; set; }
+        [Import(typeof(IIssueIndicators))]
+        public IIssueIndicators IssueIndicators { private get; set; }
     }
 }

@@ -23,8 +23,8 @@ namespace Tekla.Reviewer.UserInterface.Converters
         /// <summary>
         /// Gets/sets the note markups.
         /// </summary>
-        [Import(typeof (INoteMarkups))]
-        public INoteMarkups NoteMarkups { private get; set; }
+        [Import(typeof (INoteIndicators))]
+        public INoteIndicators NoteIndicators { private get; set; }
 
         /// <summary>
         /// Determines whether the given notes are visible, hidden or partly hidden.
@@ -45,7 +45,7 @@ namespace Tekla.Reviewer.UserInterface.Converters
                                    select noteItem.Note);
 
             // Counts how many of the selected notes are currently hidden in the note markups.
-            var hiddenNotecount = NoteMarkups.HiddenPrimitives.Count(checkedNotes.Contains);
+            var hiddenNotecount = checkedNotes.Count(NoteIndicators.IsHidden);
 
             // All hidden gives false; none hidden gives true; a mix gives null, the indeterminate
             // state of a three-state check box. With no notes at all the count is 0 == 0, so the

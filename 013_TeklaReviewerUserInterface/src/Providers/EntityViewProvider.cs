@@ -9,9 +9,9 @@ namespace Tekla.Reviewer.UserInterface.Providers
     using Tekla.Reviewer.ViewModel.Documents;
     using Tekla.Reviewer.ViewModel.Entities.Entity;
     using EntityPropertiesViewModel = Tekla.Reviewer.ViewModel.Entities.Entity.EntityPropertiesViewModel;
-    using IDocumentIndicators = Tekla.Reviewer.Utility.IDocumentIndicators;
+    using IDocumentIndicators = Tekla.Reviewer.IDocumentIndicators;
     using IIssueIndicators = Tekla.Reviewer.ViewModel.Issues.IIssueIndicators;
-    using INoteIndicators = Tekla.Reviewer.Utility.INoteIndicators;
+    using INoteIndicators = Tekla.Reviewer.INoteIndicators;
     using IProjectData = global::Tekla.Reviewer.IProjectData;
     using IssueList = Tekla.Reviewer.ViewModel.Issues.IssueList;
     using ModelPart = Tekla.Reviewer.ModelPart;

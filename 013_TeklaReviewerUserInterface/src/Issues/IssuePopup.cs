@@ -13,7 +13,6 @@ using Tekla.WPF.Shell;
 
 namespace Tekla.Reviewer.UserInterface.Issues
 {
-    using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Primitives;
     
     [TemplatePart(Name = ElementAssignTo, Type = typeof(TextBox))]
     [TemplatePart(Name = ElementStateItems, Type = typeof(ItemsControl))]

@@ -3,7 +3,6 @@ namespace Tekla.Reviewer.UserInterface.ProjectWorkspace {
 	using System.Windows;
 	using System.Windows.Controls;
 
-	using Tekla.OpenApi.UI;
     using Tekla.Reviewer.Primitives;
     using Tekla.Reviewer.ViewModel.ProjectWorkspace;
 	using Tekla.WPF.Controls;

@@ -2,7 +2,6 @@ namespace Tekla.Reviewer.UserInterface.Projects {
 	using System;
 	using System.ComponentModel.Composition;
 	using System.Windows;
-	using Tekla.OpenApi.UI;
     using Tekla.Reviewer.ViewModel.Projects;
     using Tekla.WPF.Composition;
 	using Tekla.WPF.Controls;

@@ -1,11 +1,12 @@
 namespace Tekla.Reviewer.UserInterface.Contracts
 {
+    using System.Collections.Generic;
     using System.Collections.ObjectModel;
 
     /// <summary>
     /// A tree node that keeps both its parent and its children, so both links must be kept in step.
     /// </summary>
-    public interface ICustomTreeViewNode
+    public interface ICustomTreeViewNode : IEnumerable<object>
     {
         ObservableCollection<ICustomTreeViewNode> Children { get; set; }
 

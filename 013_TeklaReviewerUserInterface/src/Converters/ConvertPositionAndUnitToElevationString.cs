@@ -18,8 +18,8 @@ namespace Tekla.Reviewer.UserInterface.Converters {
             // returning empty.
             Vector3 position = (Vector3)values[0];
             string unit = values[1] as string;
-            Distance.UnitType unitType;
-            if (Enum.TryParse<Distance.UnitType>(unit, out unitType)) {
+            UnitType unitType;
+            if (Enum.TryParse<UnitType>(unit, out unitType)) {
                 Distance d = new Distance(position.Z);
                 // The global unit-suffix flag is switched off only for this call and then
                 // restored; an exception in ToString would leave it off.

@@ -25,8 +25,8 @@ namespace Tekla.Reviewer.UserInterface.Converters
                 var unit = values[1] as string;
                 var param = parameter as string;
 
-                // If we're able to parse the unit to a Distance.UnitType format
-                Distance.UnitType dUnit;
+                // If we're able to parse the unit to a UnitType format
+                UnitType dUnit;
                 if (Enum.TryParse(unit, out dUnit))
                 {
                     bool useUnitsInDecimalString = Distance.UseUnitsInDecimalString;

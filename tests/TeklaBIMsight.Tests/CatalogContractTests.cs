@@ -5,6 +5,9 @@ namespace TeklaBIMsight.Tests
     using System.IO;
     using System.Linq;
     using System.Reflection;
+    using System.Reflection.Metadata;
+    using System.Reflection.Metadata.Ecma335;
+    using System.Reflection.PortableExecutable;
     using Xunit;
 
     /// <summary>
@@ -19,6 +22,20 @@ namespace TeklaBIMsight.Tests
         public void EveryImportOfTheAppCatalogsHasOneExport()
         {
             var here = AppDomain.CurrentDomain.BaseDirectory;
+            var names = CatalogAssemblyNames(Path.Combine(here, "TeklaBIMsight.exe")).ToList();
+            Assert.Equal(9, names.Count);
+
+            var missing = UnsatisfiedImports(names);
+            Assert.True(missing.Count == 0, string.Join(Environment.NewLine, missing));
+        }
+
+        /// <summary>
+        /// Single imports of the parts of the named assemblies, and of App, that do not find exactly
+        /// one export among those parts (an import that allows a default may find none).
+        /// </summary>
+        internal static List<string> UnsatisfiedImports(IEnumerable<string> assemblyNames)
+        {
+            var here = AppDomain.CurrentDomain.BaseDirectory;
             var framework = typeof(CatalogContractTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "FrameworkReferencePath").Value;
             var paths = Directory.GetFiles(framework, "*.dll").Concat(Directory.GetFiles(Path.Combine(framework, "Facades"), "*.dll"))
                 .GroupBy(Path.GetFileName).Select(g => g.First()).ToDictionary(Path.GetFileNameWithoutExtension, StringComparer.OrdinalIgnoreCase);
@@ -28,51 +45,59 @@ namespace TeklaBIMsight.Tests
             using (var context = new MetadataLoadContext(new PathAssemblyResolver(paths.Values), "mscorlib"))
             {
                 var app = context.LoadFromAssemblyPath(paths["TeklaBIMsight"]).GetType("Tekla.Reviewer.App", true);
-                var assemblies = CatalogAssemblies(app).ToList();
-                Assert.Equal(9, assemblies.Count);
-
-                var parts = assemblies.SelectMany(a => a.GetTypes()).Distinct().Where(t => t.IsClass && !t.IsAbstract && Exports(t).Any()).ToList();
+                var parts = assemblyNames.Select(n => context.LoadFromAssemblyPath(paths[n])).SelectMany(a => a.GetTypes()).Distinct()
+                    .Where(t => t.IsClass && !t.IsAbstract && Exports(t).Any()).ToList();
                 var exports = parts.SelectMany(Exports).ToLookup(c => c);
-                var missing = new[] { app }.Concat(parts).SelectMany(p => Imports(p).Select(i => new { Part = p, Import = i }))
+                return new[] { app }.Concat(parts).SelectMany(p => Imports(p).Select(i => new { Part = p, Import = i }))
                     .Where(x => exports[x.Import.Item1].Count() != 1 && !(x.Import.Item2 && !exports[x.Import.Item1].Any()))
                     .Select(x => string.Format("{0} imports {1}: {2} exports", x.Part.FullName, x.Import.Item1, exports[x.Import.Item1].Count()))
                     .Distinct().OrderBy(s => s).ToList();
-
-                Assert.True(missing.Count == 0, string.Join(Environment.NewLine, missing));
             }
         }
 
         /// <summary>
-        /// The assemblies App's constructor names by typeof(...), read from its IL (ldtoken).
+        /// The assemblies whose types App's constructor names by typeof(...): each
+        /// "ldtoken T; call GetTypeFromHandle" in its IL, read with System.Reflection.Metadata.
         /// </summary>
-        private static IEnumerable<Assembly> CatalogAssemblies(Type app)
+        private static IEnumerable<string> CatalogAssemblyNames(string exePath)
         {
-            var ctor = app.GetConstructor(Type.EmptyTypes);
-            var il = ctor.GetMethodBody().GetILAsByteArray();
-            var found = new List<Assembly>();
-            for (int i = 0; i + 4 < il.Length; i++)
+            using (var pe = new PEReader(File.OpenRead(exePath)))
             {
-                if (il[i] == 0xD0)
+                var md = pe.GetMetadataReader();
+                var app = md.TypeDefinitions.Select(md.GetTypeDefinition).Single(t => md.GetString(t.Name) == "App" && md.GetString(t.Namespace) == "Tekla.Reviewer");
+                var ctor = app.GetMethods().Select(md.GetMethodDefinition).Single(m => md.GetString(m.Name) == ".ctor");
+                var il = pe.GetMethodBody(ctor.RelativeVirtualAddress).GetILBytes();
+                var names = new List<string>();
+                for (int i = 0; i + 5 < il.Length; i++)
                 {
-                    var type = app.Module.ResolveType(BitConverter.ToInt32(il, i + 1));
-                    if (!found.Contains(type.Assembly))
-                        found.Add(type.Assembly);
-                    i += 4;
+                    if (il[i] != 0xD0 || il[i + 5] != 0x28)
+                        continue;
+                    var handle = MetadataTokens.EntityHandle(BitConverter.ToInt32(il, i + 1));
+                    var name = md.GetString(md.GetAssemblyDefinition().Name);
+                    if (handle.Kind == HandleKind.TypeReference)
+                    {
+                        var scope = md.GetTypeReference((TypeReferenceHandle)handle).ResolutionScope;
+                        while (scope.Kind == HandleKind.TypeReference)
+                            scope = md.GetTypeReference((TypeReferenceHandle)scope).ResolutionScope;
+                        name = md.GetString(md.GetAssemblyReference((AssemblyReferenceHandle)scope).Name);
+                    }
+                    if (!names.Contains(name))
+                        names.Add(name);
                 }
+                return names;
             }
-            return found;
         }
 
         private static IEnumerable<string> Exports(Type part)
         {
-            foreach (var a in part.GetCustomAttributesData().Where(a => IsA(a.AttributeType, Mef + "ExportAttribute")))
+            foreach (var a in part.GetCustomAttributesData().Where(a => IsA(a.Constructor.DeclaringType, Mef + "ExportAttribute")))
                 yield return Contract(a, part);
             for (var t = part; t != null; t = t.BaseType)
                 foreach (var i in new[] { t }.Concat(t == part ? part.GetInterfaces() : new Type[0]))
-                    foreach (var a in i.GetCustomAttributesData().Where(a => a.AttributeType.FullName == Mef + "InheritedExportAttribute"))
+                    foreach (var a in i.GetCustomAttributesData().Where(a => a.Constructor.DeclaringType.FullName == Mef + "InheritedExportAttribute"))
                         yield return Contract(a, i);
             foreach (var m in Members(part))
-                foreach (var a in m.GetCustomAttributesData().Where(a => IsA(a.AttributeType, Mef + "ExportAttribute")))
+                foreach (var a in m.GetCustomAttributesData().Where(a => IsA(a.Constructor.DeclaringType, Mef + "ExportAttribute")))
                     yield return Contract(a, MemberType(m));
         }
 
@@ -82,14 +107,14 @@ namespace TeklaBIMsight.Tests
         private static IEnumerable<Tuple<string, bool>> Imports(Type part)
         {
             foreach (var m in Members(part))
-                foreach (var a in m.GetCustomAttributesData().Where(a => IsA(a.AttributeType, Mef + "ImportAttribute")))
+                foreach (var a in m.GetCustomAttributesData().Where(a => IsA(a.Constructor.DeclaringType, Mef + "ImportAttribute")))
                     yield return Tuple.Create(Contract(a, Unwrap(MemberType(m))), a.NamedArguments.Any(n => n.MemberName == "AllowDefault" && (bool)n.TypedValue.Value));
             foreach (var c in part.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                if (c.GetCustomAttributesData().Any(a => a.AttributeType.FullName == Mef + "ImportingConstructorAttribute"))
+                if (c.GetCustomAttributesData().Any(a => a.Constructor.DeclaringType.FullName == Mef + "ImportingConstructorAttribute"))
                     foreach (var p in c.GetParameters())
                     {
-                        var a = p.GetCustomAttributesData().FirstOrDefault(x => IsA(x.AttributeType, Mef + "ImportAttribute") || IsA(x.AttributeType, Mef + "ImportManyAttribute"));
-                        if (a == null || IsA(a.AttributeType, Mef + "ImportAttribute"))
+                        var a = p.GetCustomAttributesData().FirstOrDefault(x => IsA(x.Constructor.DeclaringType, Mef + "ImportAttribute") || IsA(x.Constructor.DeclaringType, Mef + "ImportManyAttribute"));
+                        if (a == null || IsA(a.Constructor.DeclaringType, Mef + "ImportAttribute"))
                             yield return Tuple.Create(a == null ? Name(Unwrap(p.ParameterType)) : Contract(a, Unwrap(p.ParameterType)), false);
                     }
         }
@@ -112,7 +137,7 @@ namespace TeklaBIMsight.Tests
             if (type != null)
                 return Name(type);
             // Export attributes of Tekla.WPF that name their contract in a constant.
-            var constant = attribute.AttributeType.GetField("ContractName");
+            var constant = attribute.Constructor.DeclaringType.GetField("ContractName");
             return constant != null ? (string)constant.GetRawConstantValue() : Name(memberType);
         }
 

@@ -7,8 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
 using Tekla.Reviewer.Primitives;
-using Tekla.Reviewer.Tools;
-using Tekla.Reviewer.UserInterface.Infrastructure;
 using Tekla.Reviewer.ViewModel;
 using Tekla.Reviewer.ViewModel.Issues;
 using Tekla.WPF.Controls;

@@ -5,11 +5,9 @@ using System.Windows.Controls;
 
 using Tekla.Reviewer.Primitives;
 using Tekla.Reviewer.Resources;
-using Tekla.Reviewer.Transactions;
 using Tekla.Reviewer.UserInterface.Entities;
 using Tekla.Reviewer.ViewModel;
 using Tekla.Reviewer.ViewModel.Issues;
-using Tekla.Reviewer.Primitives.Exceptions;
 using Tekla.Reviewer.ViewModel.Entities.Entity;
 
 

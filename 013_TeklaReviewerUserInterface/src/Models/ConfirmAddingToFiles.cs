@@ -2,7 +2,6 @@ using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
 using System.Windows;
-using Tekla.Reviewer.Contracts;
 using Tekla.Reviewer.Primitives;
 using Tekla.Reviewer.Resources;
 using Tekla.Reviewer.ViewModel;

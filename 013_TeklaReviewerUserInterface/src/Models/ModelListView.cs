@@ -13,7 +13,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace;
-using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Geometry;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
 using Tekla.ModelSharingFoundation.Data;
 using Tekla.Reviewer.Primitives;

@@ -16,7 +16,6 @@ using Tekla.Common.Geometry;
 using Tekla.ModelSharingFoundation.Data;
 using Tekla.Reviewer.Primitives;
 using Tekla.Reviewer.ViewModel.Issues;
-using Tekla.Reviewer.ViewModel.Markups;
 using Tekla.Reviewer.ViewModel.Measurements;
 using Tekla.BIM.Toolkit;
 

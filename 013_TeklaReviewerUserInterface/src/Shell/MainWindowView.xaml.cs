@@ -6,11 +6,9 @@ namespace Tekla.Reviewer.UserInterface.Shell
     using System.Windows;
     using System.Windows.Automation;
     using System.Windows.Controls;
-    using ViewModel.ProjectLibrary;
     using ViewModel.ProjectWorkspace;
     using ViewModel.Shell;
     using Contracts;
-    using ModelGraphics;
     using Online;
     using ProjectWorkspace;
     using Tekla.WPF.Controls;

@@ -13,7 +13,6 @@ using Tekla.WPF.Shell;
 
 namespace Tekla.Reviewer.UserInterface.Issues
 {
-    using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Primitives;
     
     [TemplatePart(Name = ElementAssignTo, Type = typeof(TextBox))]
     [TemplatePart(Name = ElementStateItems, Type = typeof(ItemsControl))]
@@ -52,7 +51,7 @@ namespace Tekla.Reviewer.UserInterface.Issues
                     textBox.GotKeyboardFocus += ((s, e) =>
                         {
                             // Set popup focusable true explicitly
-                            Shell.SetFocusToPopup((Popup)popupContent.Parent);
+                            Tekla.WPF.Shell.Shell.SetFocusToPopup((Popup)popupContent.Parent);
                             // Set focus explicitly to child in order for caret to appear
                             textBox.Focus();
                         });

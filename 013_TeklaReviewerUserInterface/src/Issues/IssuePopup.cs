@@ -164,7 +164,7 @@ namespace Tekla.Reviewer.UserInterface.Issues
 
                 // IssueList is used here before its null check below, so it must be set whenever
                 // this handler runs.
-                IssueList.IssueIndicators.UpdateIndicators(issues);
+                IssueList.IssueIndicators.UpdateIndicators();
 
                 foreach (Constraint c in usedConstraints)
                 {

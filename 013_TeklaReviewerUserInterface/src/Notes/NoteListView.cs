@@ -80,7 +80,7 @@ namespace Tekla.Reviewer.UserInterface.Notes
           if (commentItem != null)
           {
             // A comment acts on behalf of its parent note for selection and for properties.
-            itemObject = NoteList[commentItem.Note];
+            itemObject = NoteList[commentItem.Note.Identifier];
           }
 
           // Right-clicking outside the current selection first selects the clicked row, so the
@@ -114,7 +114,7 @@ namespace Tekla.Reviewer.UserInterface.Notes
               CommentItem commentItem = e.FindParentDataContext<ListViewItem, CommentItem>();
               if (commentItem != null)
               {
-                item = NoteList[commentItem.Note];
+                item = NoteList[commentItem.Note.Identifier];
               }
 
               Tekla.Reviewer.Primitives.Note note = item != null ? ProjectData.Notes[item.Identifier] : null;
@@ -174,7 +174,7 @@ namespace Tekla.Reviewer.UserInterface.Notes
 
       if (commentItem != null)
       {
-        itemObject = NoteList[commentItem.Note];
+        itemObject = NoteList[commentItem.Note.Identifier];
         // A comment row has no index of its own for range selection, so the row of its parent note
         // is used; the index is -1 when that note has no container, for example when it is
         // scrolled out of a virtualized list.

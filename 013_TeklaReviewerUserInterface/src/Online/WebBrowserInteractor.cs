@@ -10,6 +10,7 @@ using System.Windows.Navigation;
 using Tekla.Principal;
 using Tekla.Reviewer.Resources;
 using Tekla.Reviewer.ViewModel.Shell;
+using Tekla.WPF;
 using Tekla.WPF.Controls;
 using MessageBox = Tekla.Reviewer.ViewModel.Shell.MessageBox;
 

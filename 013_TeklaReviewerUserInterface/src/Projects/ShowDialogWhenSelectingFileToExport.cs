@@ -41,7 +41,7 @@ namespace Tekla.Reviewer.UserInterface.Projects
 
                     // A single-entry array so the same Join calls build both the visible label and
                     // the pattern list, as in the import dialog.
-                    var packgeExtensions = new[] {"*" + Project.PackageExtension};
+                    var packgeExtensions = new[] {"*" + Tekla.Reviewer.Services.ProjectPackaging.TbpPackage.PackageExtension};
 
                     var filter = new StringBuilder();
                     // Filter strings alternate label and pattern separated by '|'; patterns in one

@@ -36,7 +36,7 @@ namespace Tekla.Reviewer.UserInterface.Projects
                     const string filterSeparator = " ";
                     const string fileExtensionSeparator = ";";
 
-                    var packageExtensions = new[] {"*" + Project.PackageExtension};
+                    var packageExtensions = new[] {"*" + Tekla.Reviewer.Services.ProjectPackaging.TbpPackage.PackageExtension};
                     // Each model extension becomes a wildcard pattern, e.g. ".x" becomes "*.x".
                     var modelExtensions = ModelFile.ModelFileExtensions.Select(i => "*" + i).ToArray();
                     // The first filter combines package and model patterns, so both kinds show by

@@ -289,7 +289,7 @@ namespace Tekla.Reviewer.UserInterface.Entities.Entity
             if (item.GetDataContext() is CommentItem)
             {
                 var comment = item.GetDataContext() as CommentItem;
-                note = _entityAssociationsListViewModel.GetItems().OfType<NoteItem>().FirstOrDefault(n => comment.Note == n.Identifier);
+                note = _entityAssociationsListViewModel.GetItems().OfType<NoteItem>().FirstOrDefault(n => comment.Note.Identifier == n.Identifier);
             }
 
             if (note != null || group != null)

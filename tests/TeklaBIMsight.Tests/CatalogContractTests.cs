@@ -18,6 +18,12 @@ namespace TeklaBIMsight.Tests
     {
         private const string Mef = "System.ComponentModel.Composition.";
 
+        /// <summary>
+        /// Parts that nothing imports, so MEF never creates them: the touch-table start-up of 013,
+        /// whose platform (IDirectManipulation) no assembly of the application implements.
+        /// </summary>
+        private static readonly string[] NeverCreated = { "Tekla.Reviewer.UserInterface.DirectManipulation" };
+
         [Fact]
         public void EveryImportOfTheAppCatalogsHasOneExport()
         {
@@ -48,6 +54,9 @@ namespace TeklaBIMsight.Tests
                 var parts = assemblyNames.Select(n => context.LoadFromAssemblyPath(paths[n])).SelectMany(a => a.GetTypes()).Distinct()
                     .Where(t => t.IsClass && !t.IsAbstract && Exports(t).Any()).ToList();
                 var exports = parts.SelectMany(Exports).ToLookup(c => c);
+                var imported = new HashSet<string>(new[] { app }.Concat(parts).SelectMany(p => Imports(p, true)).Select(i => i.Item1));
+                Assert.DoesNotContain(NeverCreated, imported.Contains);
+                parts.RemoveAll(p => NeverCreated.Contains(p.FullName));
                 return new[] { app }.Concat(parts).SelectMany(p => Imports(p).Select(i => new { Part = p, Import = i }))
                     .Where(x => exports[x.Import.Item1].Count() != 1 && !(x.Import.Item2 && !exports[x.Import.Item1].Any()))
                     .Select(x => string.Format("{0} imports {1}: {2} exports", x.Part.FullName, x.Import.Item1, exports[x.Import.Item1].Count()))
@@ -104,11 +113,16 @@ namespace TeklaBIMsight.Tests
         /// <summary>
         /// Contract and whether the import may stay empty, for single imports only.
         /// </summary>
-        private static IEnumerable<Tuple<string, bool>> Imports(Type part)
+        private static IEnumerable<Tuple<string, bool>> Imports(Type part, bool many = false)
         {
             foreach (var m in Members(part))
-                foreach (var a in m.GetCustomAttributesData().Where(a => IsA(a.Constructor.DeclaringType, Mef + "ImportAttribute")))
-                    yield return Tuple.Create(Contract(a, Unwrap(MemberType(m))), a.NamedArguments.Any(n => n.MemberName == "AllowDefault" && (bool)n.TypedValue.Value));
+                foreach (var a in m.GetCustomAttributesData().Where(a => IsA(a.Constructor.DeclaringType, Mef + "ImportAttribute") || many && IsA(a.Constructor.DeclaringType, Mef + "ImportManyAttribute")))
+                {
+                    var type = MemberType(m);
+                    if (IsA(a.Constructor.DeclaringType, Mef + "ImportManyAttribute") && type.IsGenericType)
+                        type = type.GetGenericArguments()[0];
+                    yield return Tuple.Create(Contract(a, Unwrap(type)), a.NamedArguments.Any(n => n.MemberName == "AllowDefault" && (bool)n.TypedValue.Value));
+                }
             foreach (var c in part.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 if (c.GetCustomAttributesData().Any(a => a.Constructor.DeclaringType.FullName == Mef + "ImportingConstructorAttribute"))
                     foreach (var p in c.GetParameters())

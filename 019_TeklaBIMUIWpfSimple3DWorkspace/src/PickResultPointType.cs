@@ -7,6 +7,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace
         EdgePoint = 2,
         EdgeMiddlePoint = 3,
         FacePoint = 4,
-        MousePoint = 5
+        MousePoint = 5,
+        Center = 6
     }
 }

@@ -402,7 +402,7 @@ namespace Tekla.Reviewer
 							{
 								using (var noteStream = File.OpenRead(path))
 								{
-									Project noteImportProject = this.NotePackaging.TryImport(noteStream, path, null);
+									Project noteImportProject = this.NotePackaging.TryImport(noteStream, path, (Project)null);
 
 									if (noteImportProject != null)
 									{

@@ -19,6 +19,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace
         Faces = 0x0040,
         ReferenceObjects = 0x0080,
         Arcs = 0x0100,
+        PlaneIntersection = 0x0200,
         // Combinations.
         OutlinePoints = CornerPoints | EdgePoints | EdgeMiddlePoints,
         /// <summary>

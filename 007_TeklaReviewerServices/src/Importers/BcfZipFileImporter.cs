@@ -106,9 +106,9 @@ namespace Tekla.Reviewer.Services.Importers
             throw new ImportException(new ActiveProjectException(Projects.ActiveProject, originProject));
 
 			foreach (var bcfTopic in topics)
-				ImportBcfTopicToProject(bcfTopic, project);
+				ImportBcfTopicToProject(bcfTopic, originProject);
 
-			return project;
+			return originProject;
 		}
 
         private Project OriginatingProject(IEnumerable<BcfTopic> topics)

@@ -119,8 +119,8 @@ namespace Tekla.Reviewer.ViewModel.Measurements
 
     private void OnPicked(PickResult pickResult)
     {
-      // Center-type picks never fix a point; they only drive the preview.
-      var isValid = pickResult.Type != PickResultTypes.None && pickResult.PointType != PickResultPointType.Center;
+      // Mouse points (on no geometry) never fix a point; they only drive the preview.
+      var isValid = pickResult.Type != PickResultTypes.None && pickResult.PointType != PickResultPointType.MousePoint;
 
       switch (this.State)
       {
@@ -134,14 +134,14 @@ namespace Tekla.Reviewer.ViewModel.Measurements
             this.StartPoint = pickResult;
             this.State = MeasureToolState.FirstPicked;
 
-            var supportedPicks = MeasurementGraphicsFactory.SupportedEndPickTypes | PickTypes.PlaneIntersection;
+            var supportedPicks = MeasurementGraphicsFactory.SupportedEndPickTypes | PickTypes.MousePoint;
             // After the start point, the end is picked with the factory's end pick types plus
-            // plane intersections.
+            // mouse points.
             Workspace.Picker.Pick(supportedPicks, OnPicked, OnPreviewSnap);
           }
           else
           {
-            var supportedPicks = MeasurementGraphicsFactory.SupportedStartPickTypes | PickTypes.PlaneIntersection;
+            var supportedPicks = MeasurementGraphicsFactory.SupportedStartPickTypes | PickTypes.MousePoint;
             Workspace.Picker.Pick(supportedPicks, OnPicked, OnPreviewSnap);
           }
           break;
@@ -179,7 +179,7 @@ namespace Tekla.Reviewer.ViewModel.Measurements
           }
           else
           {
-            var supportedPicks = MeasurementGraphicsFactory.SupportedEndPickTypes | PickTypes.PlaneIntersection;
+            var supportedPicks = MeasurementGraphicsFactory.SupportedEndPickTypes | PickTypes.MousePoint;
             // A rejected pick leaves the start point in place and asks again for an end.
             Workspace.Picker.Pick(supportedPicks, OnPicked, OnPreviewSnap);
           }
@@ -205,7 +205,7 @@ namespace Tekla.Reviewer.ViewModel.Measurements
     
     private bool OnPreviewSnap(PickResult snapResult)
     {
-      var isValid = snapResult.Type != PickResultTypes.None && snapResult.PointType != PickResultPointType.Center;
+      var isValid = snapResult.Type != PickResultTypes.None && snapResult.PointType != PickResultPointType.MousePoint;
       var accepted = false;
       MarkupEntity newPreviewGraphics = null;
 
@@ -224,9 +224,9 @@ namespace Tekla.Reviewer.ViewModel.Measurements
           // preview.
           if (!StartPoint.Equals(snapResult))
           {
-            if (snapResult.PointType == PickResultPointType.Center)
+            if (snapResult.PointType == PickResultPointType.MousePoint)
             {
-              // A center snap has no exact point, so it is moved onto the plane facing the camera
+              // A mouse point lies on no geometry, so it is moved onto the plane facing the camera
               // through the start before the preview is drawn.
               snapResult.Point = AdjustEndPoint(snapResult.Point.Value, Workspace.Camera);
               newPreviewGraphics = MeasurementGraphicsFactory.CreateGraphics(StartPoint, snapResult, MeasurementGraphicsState.Preview, Settings.LengthMeasurementUnit, Settings.LengthMeasurementUnitFormat.FormatString);
@@ -363,7 +363,7 @@ namespace Tekla.Reviewer.ViewModel.Measurements
       // Index 0 puts the measuring behavior ahead of those already present.
       Workspace.Behaviors.Insert(0, _behavior);
 
-      Workspace.Picker.Pick(MeasurementGraphicsFactory.SupportedStartPickTypes | PickTypes.PlaneIntersection, OnPicked, OnPreviewSnap);
+      Workspace.Picker.Pick(MeasurementGraphicsFactory.SupportedStartPickTypes | PickTypes.MousePoint, OnPicked, OnPreviewSnap);
     }
 
     public void Stop()

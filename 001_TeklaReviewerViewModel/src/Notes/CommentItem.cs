@@ -7,7 +7,7 @@ namespace Tekla.Reviewer.ViewModel.Notes
     /// <summary>
     /// One comment of a note in the note list.
     /// </summary>
-    public sealed class CommentItem : BindingSource, IViewItemStates
+    public sealed class CommentItem : BindingSource, IViewItemStates, INoteListItem
     {
         private readonly IProjectData projectData;
         private bool isSelected;

@@ -19,7 +19,7 @@ using Tekla.WPF.Data;
 
 namespace Tekla.Reviewer.ViewModel.Notes
 {
-	public sealed class NoteItem : BindingSource, IEnumerable<ReferenceObject>, IViewItemStates
+	public sealed class NoteItem : BindingSource, IEnumerable<ReferenceObject>, IViewItemStates, INoteListItem
 	{
         private readonly DateTimeToAgeConverter ageConverter = new DateTimeToAgeConverter();
 
@@ -29,6 +29,8 @@ namespace Tekla.Reviewer.ViewModel.Notes
 		private bool isExpanded;
 
 		internal Note Note { get; private set; }
+
+		Note INoteListItem.Note { get { return Note; } }
 
 		private readonly IItemsListViewModel noteList;
 		private readonly IProjectData projectData;

@@ -34,7 +34,7 @@ namespace Tekla.Reviewer.ViewModel.Notes
 
         public NoteList()
         {
-            NotesListSelectedItems = new ObservableSet<NoteItem>();
+            NotesListSelectedItems = new ObservableSet<INoteListItem>();
             Items = new CollectionBindingSource<object> { ItemsSource = GetItems() };
             GroupingOptions = new CollectionBindingSource<string> { ItemsSource = GroupKeySelectors.Keys };
         }
@@ -72,7 +72,10 @@ namespace Tekla.Reviewer.ViewModel.Notes
             get { return _items.Values.FirstOrDefault(i => i.Identifier == identifier); }
         }
 
-        public ObservableSet<NoteItem> NotesListSelectedItems { get; private set; }
+        /// <summary>
+        /// The selected notes and comments.
+        /// </summary>
+        public ObservableSet<INoteListItem> NotesListSelectedItems { get; private set; }
 
         public bool IsSelectionBusy { get; set; }
 

@@ -119,8 +119,8 @@ namespace Tekla.Reviewer.ViewModel.Measurements
 
     private void OnPicked(PickResult pickResult)
     {
-      // Mouse points (on no geometry) never fix a point; they only drive the preview.
-      var isValid = pickResult.Type != PickResultTypes.None && pickResult.PointType != PickResultPointType.MousePoint;
+      // Center-type picks never fix a point; they only drive the preview.
+      var isValid = pickResult.Type != PickResultTypes.None && pickResult.PointType != PickResultPointType.Center;
 
       switch (this.State)
       {
@@ -205,7 +205,7 @@ namespace Tekla.Reviewer.ViewModel.Measurements
     
     private bool OnPreviewSnap(PickResult snapResult)
     {
-      var isValid = snapResult.Type != PickResultTypes.None && snapResult.PointType != PickResultPointType.MousePoint;
+      var isValid = snapResult.Type != PickResultTypes.None && snapResult.PointType != PickResultPointType.Center;
       var accepted = false;
       MarkupEntity newPreviewGraphics = null;
 
@@ -224,9 +224,9 @@ namespace Tekla.Reviewer.ViewModel.Measurements
           // preview.
           if (!StartPoint.Equals(snapResult))
           {
-            if (snapResult.PointType == PickResultPointType.MousePoint)
+            if (snapResult.PointType == PickResultPointType.Center)
             {
-              // A mouse point lies on no geometry, so it is moved onto the plane facing the camera
+              // A center snap has no exact point, so it is moved onto the plane facing the camera
               // through the start before the preview is drawn.
               snapResult.Point = AdjustEndPoint(snapResult.Point.Value, Workspace.Camera);
               newPreviewGraphics = MeasurementGraphicsFactory.CreateGraphics(StartPoint, snapResult, MeasurementGraphicsState.Preview, Settings.LengthMeasurementUnit, Settings.LengthMeasurementUnitFormat.FormatString);

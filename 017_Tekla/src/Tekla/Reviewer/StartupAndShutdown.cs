@@ -7,7 +7,6 @@ namespace Tekla.Reviewer
 	using System.IO;
 	using System.Linq;
 	using System.Windows;
-	using Configuration;
 	using FileAssociations;
 	using Microsoft.Win32;
 	using Microsoft.Shell;
@@ -139,7 +138,7 @@ namespace Tekla.Reviewer
 
 
 		[Import]
-		public ProjectLibraryLoadErrors ProjectLibraryLoadErrors
+		public ProjectLoadImportErrors ProjectLoadImportErrors
 		{
 			private get;
 			set;
@@ -198,7 +197,7 @@ namespace Tekla.Reviewer
 
 				if (this.License.IsValid)
 				{
-					this.ProjectLibraryLoadErrors.ShowAllErrors();
+					this.ProjectLoadImportErrors.ShowAllProjectErrorsAndClear();
 				}
 			}
 
@@ -403,7 +402,7 @@ namespace Tekla.Reviewer
 							{
 								using (var noteStream = File.OpenRead(path))
 								{
-									Project noteImportProject = this.NotePackaging.TryImport(noteStream, path, null);
+									Project noteImportProject = this.NotePackaging.TryImport(noteStream, path, (Project)null);
 
 									if (noteImportProject != null)
 									{

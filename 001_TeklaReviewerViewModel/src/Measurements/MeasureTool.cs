@@ -134,14 +134,14 @@ namespace Tekla.Reviewer.ViewModel.Measurements
             this.StartPoint = pickResult;
             this.State = MeasureToolState.FirstPicked;
 
-            var supportedPicks = MeasurementGraphicsFactory.SupportedEndPickTypes | PickTypes.PlaneIntersection;
+            var supportedPicks = MeasurementGraphicsFactory.SupportedEndPickTypes | PickTypes.MousePoint;
             // After the start point, the end is picked with the factory's end pick types plus
-            // plane intersections.
+            // mouse points.
             Workspace.Picker.Pick(supportedPicks, OnPicked, OnPreviewSnap);
           }
           else
           {
-            var supportedPicks = MeasurementGraphicsFactory.SupportedStartPickTypes | PickTypes.PlaneIntersection;
+            var supportedPicks = MeasurementGraphicsFactory.SupportedStartPickTypes | PickTypes.MousePoint;
             Workspace.Picker.Pick(supportedPicks, OnPicked, OnPreviewSnap);
           }
           break;
@@ -179,7 +179,7 @@ namespace Tekla.Reviewer.ViewModel.Measurements
           }
           else
           {
-            var supportedPicks = MeasurementGraphicsFactory.SupportedEndPickTypes | PickTypes.PlaneIntersection;
+            var supportedPicks = MeasurementGraphicsFactory.SupportedEndPickTypes | PickTypes.MousePoint;
             // A rejected pick leaves the start point in place and asks again for an end.
             Workspace.Picker.Pick(supportedPicks, OnPicked, OnPreviewSnap);
           }
@@ -363,7 +363,7 @@ namespace Tekla.Reviewer.ViewModel.Measurements
       // Index 0 puts the measuring behavior ahead of those already present.
       Workspace.Behaviors.Insert(0, _behavior);
 
-      Workspace.Picker.Pick(MeasurementGraphicsFactory.SupportedStartPickTypes | PickTypes.PlaneIntersection, OnPicked, OnPreviewSnap);
+      Workspace.Picker.Pick(MeasurementGraphicsFactory.SupportedStartPickTypes | PickTypes.MousePoint, OnPicked, OnPreviewSnap);
     }
 
     public void Stop()

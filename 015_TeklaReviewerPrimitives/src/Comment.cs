@@ -11,6 +11,7 @@ namespace Tekla.Reviewer.Primitives
 
         private string text = string.Empty;
         private DateTime created = DateTime.UtcNow;
+        private string parentId;
 
         public Comment()
             : this(CreateIdentifier(LibraryName))
@@ -31,6 +32,22 @@ namespace Tekla.Reviewer.Primitives
                 {
                     text = value;
                     Raise(_ => Text);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Identifier of the note the comment answers; null when it has none.
+        /// </summary>
+        public string ParentId
+        {
+            get { return parentId; }
+            set
+            {
+                if (parentId != value)
+                {
+                    parentId = value;
+                    Raise(_ => ParentId);
                 }
             }
         }

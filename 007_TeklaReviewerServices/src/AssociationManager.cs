@@ -7,8 +7,6 @@ namespace Tekla.Reviewer.Services
     using System.Linq;
 
     using Primitives;
-
-    using Tekla.Reviewer.ViewModel.Issues;
     using Tekla.WPF;
 
     [Export(typeof(IAssociationManager))]
@@ -101,24 +99,24 @@ namespace Tekla.Reviewer.Services
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
-                    foreach (IIssueInfo issueInfo in e.NewItems.OfType<IIssueInfo>())
+                    foreach (Issue issue in e.NewItems.OfType<Issue>())
                     {
-                        foreach (string entity in issueInfo.Issue.Entities)
+                        foreach (string entity in issue.Entities)
                         {
-                            _indexPartToIssue.GetOrAdd(entity).Add(issueInfo.Issue.Identifier);
+                            _indexPartToIssue.GetOrAdd(entity).Add(issue.Identifier);
                         }
                     }
                     break;
                 // A key is removed once its last issue goes, so lookups for it return the shared
                 // empty sequence.
                 case NotifyCollectionChangedAction.Remove:
-                    foreach (IIssueInfo issueInfo in e.OldItems.OfType<IIssueInfo>())
+                    foreach (Issue issue in e.OldItems.OfType<Issue>())
                     {
-                        foreach (string entity in issueInfo.Issue.Entities)
+                        foreach (string entity in issue.Entities)
                         {
                             if (_indexPartToIssue.ContainsKey(entity))
                             {
-                                _indexPartToIssue[entity].Remove(issueInfo.Issue.Identifier);
+                                _indexPartToIssue[entity].Remove(issue.Identifier);
                                 if (_indexPartToIssue[entity].Count == 0)
                                 {
                                     _indexPartToIssue.Remove(entity);
@@ -129,11 +127,11 @@ namespace Tekla.Reviewer.Services
                     break;
                 default:
                     _indexPartToIssue.Clear();
-                    foreach (IIssueInfo issueInfo in Issues)
+                    foreach (Issue issue in Issues)
                     {
-                        foreach (string entity in issueInfo.Issue.Entities)
+                        foreach (string entity in issue.Entities)
                         {
-                            _indexPartToIssue.GetOrAdd(entity).Add(issueInfo.Issue.Identifier);
+                            _indexPartToIssue.GetOrAdd(entity).Add(issue.Identifier);
                         }
                     }
                     break;
@@ -449,9 +447,9 @@ namespace Tekla.Reviewer.Services
 
             // The type is dispatched at run time; issues come from the entity index, while
             // comments, notes and files come from explicit links only.
-            if (typeof(TResultType) == typeof(IIssueInfo))
+            if (typeof(TResultType) == typeof(Issue))
             {
-                return (IEnumerable<TResultType>)ConvertIdsToDataObjects<IIssueInfo>(GetIssuesAssociatedToEntity(identifier));
+                return (IEnumerable<TResultType>)ConvertIdsToDataObjects<Issue>(GetIssuesAssociatedToEntity(identifier));
             }
 
             if (typeof(TResultType) == typeof(Comment))
@@ -593,7 +591,7 @@ namespace Tekla.Reviewer.Services
             // The indexer is read twice: once to test for null, once to enumerate.
             if (Issues[identifier] != null)
             {
-                foreach (var entity in Issues[identifier].Issue.Entities)
+                foreach (var entity in Issues[identifier].Entities)
                 {
                     yield return entity;
                 }

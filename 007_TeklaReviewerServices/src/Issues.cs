@@ -15,8 +15,9 @@ namespace Tekla.Reviewer.Services
     /// collection.
     /// </summary>
     [Export(typeof(IIssues))]
+    [Export(typeof(IDataSource))]
     [System.Diagnostics.DebuggerDisplay("Count = {Count}")]
-    public sealed class Issues : IIssues, IEnumerable<Issue>, System.Collections.Specialized.INotifyCollectionChanged, IPartImportsSatisfiedNotification
+    public sealed class Issues : IIssues, IDataSource, IEnumerable<Issue>, System.Collections.Specialized.INotifyCollectionChanged, IPartImportsSatisfiedNotification
     {
         private readonly HashSet<Constraint> _trackedConstraints = new HashSet<Constraint>();
         private readonly Dictionary<string, Issue> _issues = new Dictionary<string, Issue>();
@@ -57,6 +58,11 @@ namespace Tekla.Reviewer.Services
 
                 return _issues.GetValueOrDefault(identifier);
             }
+        }
+
+        object IDataSource.this[string identifier]
+        {
+            get { return this[identifier]; }
         }
 
         public bool TryGet(string identifier, out object result)

@@ -31,7 +31,7 @@ namespace Tekla.Reviewer.Primitives.Tests
             var data = session.Data;
             data.ModelFiles.Add(new ModelFile(path) { Owner = Session.UserId });
             var note = new Note { Topic = "Beam too short", Owner = Session.UserId };
-            var comment = new Comment { Text = "Extend it by 200", Owner = Session.UserId };
+            var comment = new Comment { Text = "Extend it by 200", Owner = Session.UserId, ParentId = note.Identifier };
             data.Notes.Add(note);
             data.Comments.Add(comment);
             data.AddLink(LinkTypeNames.Comments, note.Identifier, comment.Identifier);
@@ -53,6 +53,7 @@ namespace Tekla.Reviewer.Primitives.Tests
             Assert.Equal("Beam too short", next.Data.Notes[note.Identifier].Topic);
             Assert.Equal(new[] { comment.Identifier }, next.Data.FindLinkTargets(LinkTypeNames.Comments, note.Identifier));
             Assert.Equal("Extend it by 200", next.Data.Comments[comment.Identifier].Text);
+            Assert.Equal(note.Identifier, next.Data.Comments[comment.Identifier].ParentId);
             var modelFile = next.Data.ModelFiles.Single();
             Assert.True(File.Exists(modelFile.Location));
             Assert.Equal("Ann O'Neil", modelFile.Author);

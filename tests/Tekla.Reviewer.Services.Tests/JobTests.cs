@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Xml.Linq;
 using Tekla.Bcf;
@@ -10,9 +11,11 @@ using Tekla.BIM.UI.Wpf.Simple3DWorkspace;
 using Tekla.Common.Geometry;
 using Tekla.Reviewer.Primitives;
 using Tekla.Reviewer.Services.ProjectPackaging;
+using Moq;
 using Xunit;
 using Camera = Tekla.BIM.UI.Wpf.Simple3DWorkspace.Camera;
 using Comment = Tekla.Reviewer.Primitives.Comment;
+using Point = Tekla.Bcf.Point;
 
 namespace Tekla.Reviewer.Services.Tests
 {
@@ -122,6 +125,59 @@ namespace Tekla.Reviewer.Services.Tests
       Assert.Null(importer.GetImportedType(path));
       var error = Assert.Throws<ImportException>(() => importer.Import(path, null, null, CancellationToken.None));
       Assert.Equal("A valid importer could not be found!", error.Message);
+    }
+
+    [Fact]
+    public void CommentUnderANoteAndDocumentLinkedToAnObjectAreFoundThroughTheirAssociations()
+    {
+      session.OpenNewProject("Linked");
+      var manager = session.Get<IAssociationManager>();
+      var note = new Note { Type = "Issue", Text = "Beam too short", Owner = Session.UserId };
+      var reply = new Comment { Text = "Agreed", Owner = Session.UserId, ParentId = note.Identifier };
+      var document = new DocumentFile(Session.Sample) { Owner = Session.UserId };
+      var beam = Mock.Of<ISelectableEntity>(e => e.Identifier == "project://modelreferences/m1/beam");
+      session.Data.Notes.Add(note);
+      session.Data.Comments.Add(reply);
+      session.Data.DocumentFiles.Add(document);
+
+      Assert.True(manager.CreateAssociation(document, new[] { beam }));
+      Assert.False(manager.CreateAssociation(document, new[] { beam }));
+
+      Assert.Same(reply, manager.GetAssociations<Comment>(note).Single());
+      Assert.Same(note, manager.GetAssociations<Note>(reply).Single());
+      Assert.Same(document, manager.GetAssociations<DocumentFile>(beam).Single());
+      Assert.Equal(new[] { document.Identifier, beam.Identifier }, session.Get<IAssociations>().Single().Items);
+    }
+
+    [Fact]
+    public void BcfTopicWithACameraButNoSnapshotImageGivesTheNoteAView()
+    {
+      var project = session.OpenNewProject("Viewed");
+      var note = new Note { Owner = Session.UserId };
+      session.Data.Notes.Add(note);
+      var camera = new PerspectiveCamera { CameraViewPoint = new Point { X = 2 }, CameraDirection = new Direction { X = 1 }, CameraUpVector = new Direction { Z = 1 }, FieldOfView = 60 };
+      var topic = new BcfTopic(new Markup { Topic = new Topic { Guid = note.ShortIdentifier } }, new VisualizationInfo { PerspectiveCamera = camera }, null);
+      var importer = session.Container.GetExportedValues<Importers.IFileImporter>().Single(i => i.GetType().Name == "BcfZipFileImporter");
+
+      // The import entry point also reads Application.Current, which Mono lacks; the topic's view is taken by this step.
+      importer.GetType().GetMethod("UpdateNote", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(importer, new object[] { note, topic, project });
+
+      Assert.Equal(2000, session.Data.GetSnapshots(note).Single().Camera.Location.X);
+    }
+
+    [Fact]
+    public void NotesAreExportedWhileTheProjectModelIsNotLoaded()
+    {
+      var project = session.OpenNewProject("Unloaded");
+      var note = new Note { Type = "Issue", Text = "Check the slab", Owner = Session.UserId };
+      session.Data.ModelFiles.Add(new ModelFile(Session.Sample) { Owner = Session.UserId });
+      session.Data.Notes.Add(note);
+      var path = Session.Temp(".bcfzip");
+
+      session.Get<IExporting>().GetSupportedExporters(new object[] { note }).Single().Export(new[] { note }, project, path);
+
+      using (var stream = File.OpenRead(path))
+        Assert.Empty(BcfFile.Read(stream, null, CancellationToken.None).Single().Markup.Header.Single().IfcProject ?? "");
     }
   }
 }

@@ -36,7 +36,7 @@ namespace Tekla.Reviewer.Services.Tests
     {
       var services = typeof(IFileImporter).Assembly;
       var parts = new[] { "Importers.Importer", "Importers.ProjectImporter", "Importers.ModelImporter", "Importers.BcfZipFileImporter",
-        "Exporters.ExporterProvider", "Exporters.NoteExporter", "ModelParts", "Issues", "ReferenceObjectCache", "WorkspaceViewport" };
+        "Exporters.ExporterProvider", "Exporters.NoteExporter", "ModelParts", "Issues", "ReferenceObjectCache", "WorkspaceViewport", "AssociationManager" };
       var catalog = new AggregateCatalog(new AssemblyCatalog(typeof(Library<>).Assembly),
         new TypeCatalog(parts.Select(name => services.GetType("Tekla.Reviewer.Services." + name, true))));
       var identity = Mock.Of<ITeklaIdentity>(i => i.Identifier == UserId && i.DisplayName == "Ann");

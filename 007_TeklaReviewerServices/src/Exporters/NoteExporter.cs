@@ -191,7 +191,7 @@ namespace Tekla.Reviewer.Services.Exporters
     {
       var modelPart = ProjectData.ModelParts.GetModel(modelFile);
 
-      if (modelPart.ReferenceObjects != null)
+      if (modelPart != null && modelPart.ReferenceObjects != null)
       {
         foreach (var referenceObject in modelPart.ReferenceObjects)
         {

@@ -304,7 +304,7 @@ namespace Tekla.Reviewer.Services.Importers
 					ClippingPlanes = GetClipPlanes( topic ).ToArray(),
 					PartModels = visibleParts.Keys.ToArray(),
 					VisibleParts = visibleParts.Values.ToArray(),
-					PreviewImage = topic.Snapshot.Clone() as Bitmap
+					PreviewImage = topic.Snapshot == null ? null : topic.Snapshot.Clone() as Bitmap
 				};
 
 				ProjectData.Snapshots.Add( snapshot );

@@ -79,7 +79,7 @@ namespace Tekla.Reviewer.UserInterface
 
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
-            ListViewItem item = Extensions.FindParent<ListViewItem>(e.OriginalSource);
+            ListViewItem item = Tekla.WPF.Extensions.FindParent<ListViewItem>(e.OriginalSource);
             if (item != null)
             {
                 bool isCtrl = (Keyboard.Modifiers & ModifierKeys.Control) > 0;
@@ -122,7 +122,7 @@ namespace Tekla.Reviewer.UserInterface
 
         protected override void OnMouseRightButtonUp(MouseButtonEventArgs e)
         {
-            ListViewItem item = Extensions.FindParent<ListViewItem>(e.OriginalSource);
+            ListViewItem item = Tekla.WPF.Extensions.FindParent<ListViewItem>(e.OriginalSource);
             if (item != null)
             {
                 bool control = (Keyboard.Modifiers & ModifierKeys.Control) > 0;
@@ -218,7 +218,7 @@ namespace Tekla.Reviewer.UserInterface
         protected override void OnMouseMove(MouseEventArgs e)
         {            
             base.OnMouseMove(e);
-            ListViewItem item = Extensions.FindParent<ListViewItem>(e.OriginalSource);
+            ListViewItem item = Tekla.WPF.Extensions.FindParent<ListViewItem>(e.OriginalSource);
             if (item != null)
             {
                 IViewModelItem selectable = item.DataContext as IViewModelItem;

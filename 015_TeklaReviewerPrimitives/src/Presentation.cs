@@ -28,5 +28,13 @@ namespace Tekla.Reviewer.Primitives
 				RaisePropertyChanged("Snapshots");
 			}
 		}
+
+		/// <summary>
+		/// Stamps UTC time after an edit, as Constraint.Modified does.
+		/// </summary>
+		public void Modified()
+		{
+			Timestamp = System.DateTime.UtcNow;
+		}
 	}
 }

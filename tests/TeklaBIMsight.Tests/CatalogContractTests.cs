@@ -8,6 +8,7 @@ namespace TeklaBIMsight.Tests
     using System.Reflection.Metadata;
     using System.Reflection.Metadata.Ecma335;
     using System.Reflection.PortableExecutable;
+    using System.Text.RegularExpressions;
     using Xunit;
 
     /// <summary>
@@ -41,18 +42,10 @@ namespace TeklaBIMsight.Tests
         /// </summary>
         internal static List<string> UnsatisfiedImports(IEnumerable<string> assemblyNames)
         {
-            var here = AppDomain.CurrentDomain.BaseDirectory;
-            var framework = typeof(CatalogContractTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "FrameworkReferencePath").Value;
-            var paths = Directory.GetFiles(framework, "*.dll").Concat(Directory.GetFiles(Path.Combine(framework, "Facades"), "*.dll"))
-                .GroupBy(Path.GetFileName).Select(g => g.First()).ToDictionary(Path.GetFileNameWithoutExtension, StringComparer.OrdinalIgnoreCase);
-            foreach (var file in Directory.GetFiles(here, "*.dll").Concat(Directory.GetFiles(here, "*.exe")))
-                paths[Path.GetFileNameWithoutExtension(file)] = file;
-
-            using (var context = new MetadataLoadContext(new PathAssemblyResolver(paths.Values), "mscorlib"))
+            return InCatalog(assemblyNames, (context, types) =>
             {
-                var app = context.LoadFromAssemblyPath(paths["TeklaBIMsight"]).GetType("Tekla.Reviewer.App", true);
-                var parts = assemblyNames.Select(n => context.LoadFromAssemblyPath(paths[n])).SelectMany(a => a.GetTypes()).Distinct()
-                    .Where(t => t.IsClass && !t.IsAbstract && Exports(t).Any()).ToList();
+                var app = context.LoadFromAssemblyPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TeklaBIMsight.exe")).GetType("Tekla.Reviewer.App", true);
+                var parts = types.Where(t => t.IsClass && !t.IsAbstract && Exports(t).Any()).ToList();
                 var exports = parts.SelectMany(Exports).ToLookup(c => c);
                 var imported = new HashSet<string>(new[] { app }.Concat(parts).SelectMany(p => Imports(p, true)).Select(i => i.Item1));
                 Assert.DoesNotContain(NeverCreated, imported.Contains);
@@ -61,7 +54,50 @@ namespace TeklaBIMsight.Tests
                     .Where(x => exports[x.Import.Item1].Count() != 1 && !(x.Import.Item2 && !exports[x.Import.Item1].Any()))
                     .Select(x => string.Format("{0} imports {1}: {2} exports", x.Part.FullName, x.Import.Item1, exports[x.Import.Item1].Count()))
                     .Distinct().OrderBy(s => s).ToList();
+            });
+        }
+
+        /// <summary>
+        /// Every "{comp:Command Name}" of the theme styles names a [CommandHandler] of the catalogs,
+        /// and one for the same parameter type where the binding names one: the router finds no other.
+        /// </summary>
+        [Fact]
+        public void EveryCommandTheThemesBindHasAHandler()
+        {
+            var names = CatalogAssemblyNames(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TeklaBIMsight.exe"));
+            var handlers = InCatalog(names, (context, types) => types.SelectMany(t => t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                .SelectMany(m => m.GetCustomAttributesData()).Where(a => a.Constructor.DeclaringType.FullName == "Tekla.WPF.Composition.CommandHandlerAttribute")
+                .Select(a => a.ConstructorArguments[0].Value + "(" + (a.ConstructorArguments.Count > 1 ? ((Type)a.ConstructorArguments[1].Value).FullName : "") + ")").ToList());
+            var themes = typeof(CatalogContractTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "ThemesPath").Value;
+            var unbound = new List<string>();
+            foreach (var file in Directory.GetFiles(themes, "*.xaml"))
+            {
+                var text = File.ReadAllText(file);
+                var namespaces = Regex.Matches(text, "xmlns:(\\w+)=\"clr-namespace:([\\w.]+)").Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value);
+                foreach (Match m in Regex.Matches(text, @"\{comp:Command (?<name>[\w.]+)(, ParameterType=\{x:Type (?<ns>\w+):(?<type>\w+)\})?"))
+                {
+                    var name = m.Groups["name"].Value + "(";
+                    if (m.Groups["type"].Success ? !handlers.Contains(name + namespaces[m.Groups["ns"].Value] + "." + m.Groups["type"].Value + ")") : !handlers.Any(h => h.StartsWith(name)))
+                        unbound.Add(Path.GetFileName(file) + ": " + m.Value);
+                }
             }
+            Assert.True(unbound.Count == 0, string.Join(Environment.NewLine, unbound));
+        }
+
+        /// <summary>
+        /// Runs the query over the types of the named assemblies, read without loading them.
+        /// </summary>
+        private static T InCatalog<T>(IEnumerable<string> assemblyNames, Func<MetadataLoadContext, List<Type>, T> query)
+        {
+            var here = AppDomain.CurrentDomain.BaseDirectory;
+            var framework = typeof(CatalogContractTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "FrameworkReferencePath").Value;
+            var paths = Directory.GetFiles(framework, "*.dll").Concat(Directory.GetFiles(Path.Combine(framework, "Facades"), "*.dll"))
+                .GroupBy(Path.GetFileName).Select(g => g.First()).ToDictionary(Path.GetFileNameWithoutExtension, StringComparer.OrdinalIgnoreCase);
+            foreach (var file in Directory.GetFiles(here, "*.dll").Concat(Directory.GetFiles(here, "*.exe")))
+                paths[Path.GetFileNameWithoutExtension(file)] = file;
+
+            using (var context = new MetadataLoadContext(new PathAssemblyResolver(paths.Values), "mscorlib"))
+                return query(context, assemblyNames.Select(n => context.LoadFromAssemblyPath(paths[n])).SelectMany(a => a.GetTypes()).Distinct().ToList());
         }
 
         /// <summary>

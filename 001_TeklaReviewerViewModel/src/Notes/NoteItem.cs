@@ -28,7 +28,7 @@ namespace Tekla.Reviewer.ViewModel.Notes
 		private bool isVisible;
 		private bool isExpanded;
 
-		internal Note Note { get; private set; }
+		public Note Note { get; private set; }
 
 		Note INoteListItem.Note { get { return Note; } }
 

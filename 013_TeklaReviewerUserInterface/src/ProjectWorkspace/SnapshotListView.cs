@@ -7,8 +7,8 @@ using Tekla.WPF.Controls;
 namespace Tekla.Reviewer.UserInterface.ProjectWorkspace
 {
     /// <summary>
-    /// List of snapshots that turns a click, Return/Space or a single-item selection into one call
-    /// of ItemActivatedCommand with the item's data.
+    /// List of snapshots that turns a click or Return/Space on a single selected item into one call
+    /// of ItemActivatedCommand with the item's container.
     /// </summary>
     internal class SnapshotListView : DragDropListView
     {
@@ -60,7 +60,7 @@ namespace Tekla.Reviewer.UserInterface.ProjectWorkspace
         {
             if (sender is ListViewItem item && SelectedItems.Count == 1)
             {
-                OnItemActivated(item.DataContext);
+                OnItemActivated(item);
                 // Marking the event handled keeps the mouse-up from bubbling to handlers further
                 // up the tree.
                 e.Handled = true;
@@ -78,7 +78,7 @@ namespace Tekla.Reviewer.UserInterface.ProjectWorkspace
                     // such as Space toggling selection.
                     if (SelectedItem != null)
                     {
-                        OnItemActivated(SelectedItem);
+                        OnItemActivated(ItemContainerGenerator.ContainerFromItem(SelectedItem));
                         e.Handled = true;
                     }
 
@@ -88,18 +88,6 @@ namespace Tekla.Reviewer.UserInterface.ProjectWorkspace
             // The base handler still runs even when the key was handled, so list navigation keeps
             // working.
             base.OnKeyDown(e);
-        }
-
-        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
-        {
-            base.OnSelectionChanged(e);
-
-            // Picking a single item by any means activates it, so a click can activate the same
-            // item twice: once here and once in OnItemMouseClick.
-            if (SelectedItems.Count == 1)
-            {
-                OnItemActivated(SelectedItem);
-            }
         }
 
         protected virtual void OnItemActivated(object item)

@@ -3,6 +3,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.WPF
     using System;
     using System.Windows;
     using System.Windows.Data;
+    using System.Windows.Input;
     using System.Windows.Markup;
     using System.Windows.Media;
 
@@ -34,6 +35,9 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.WPF
             };
             TransparentWindow.SetBinding(DataContextProperty, new Binding("DataContext") { Source = this });
 
+            // A click in the overlay activates its window, so the keys pressed then also go on through
+            // this element to the view and the main window, which handle them.
+            TransparentWindow.KeyDown += (s, e) => { if (!e.Handled && !Forward(e, Keyboard.PreviewKeyDownEvent)) Forward(e, Keyboard.KeyDownEvent); };
             Loaded += (s, e) => Attach();
             Unloaded += (s, e) => Detach();
             LayoutUpdated += (s, e) => Reposition();
@@ -49,6 +53,13 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.WPF
         {
             get { return GetValue(OverlayProperty); }
             set { SetValue(OverlayProperty, value); }
+        }
+
+        private bool Forward(KeyEventArgs e, RoutedEvent routedEvent)
+        {
+            var args = new KeyEventArgs(e.KeyboardDevice, e.InputSource, e.Timestamp, e.Key) { RoutedEvent = routedEvent };
+            RaiseEvent(args);
+            return args.Handled;
         }
 
         private void Attach()

@@ -153,7 +153,8 @@ namespace Tekla.Reviewer.UserInterface.ProjectWorkspace
 			{
 				// A collection is opened item by item, and then the collection itself is still
 				// looked up and may get its own tab.
-				OpenItem(enumerableItem);
+				foreach (object element in enumerableItem)
+					OpenItem(element);
 			}
 
 			// Matched by reference on DataContext, so the same object never opens twice; an equal

@@ -9,13 +9,11 @@ namespace Tekla.Reviewer.UserInterface.Converters {
     [Export(typeof(ConvertPositionAndUnitToElevationString))]
     internal class ConvertPositionAndUnitToElevationString : IMultiValueConverter {
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture) {
-            // A multi-binding here must supply exactly a position and a unit name; any other count
-            // shows an empty string.
-            if (values == null || values.Count() != 2)
+            // A multi-binding here must supply exactly a position and a unit name; anything else
+            // (no model selected, a group row) shows an empty string.
+            if (values == null || values.Count() != 2 || !(values[0] is Vector3))
                 return String.Empty;
 
-            // This is a hard cast, so a null or non-Vector3 first value throws instead of
-            // returning empty.
             Vector3 position = (Vector3)values[0];
             string unit = values[1] as string;
             UnitType unitType;

@@ -19,7 +19,7 @@ namespace Tekla.Reviewer.UserInterface.Converters
         /// </summary>
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            if (values != null && values.Count() == 2)
+            if (values != null && values.Count() == 2 && values[0] is Vector3)
             {
                 var position = (Vector3)values[0];
                 var unit = values[1] as string;

@@ -70,6 +70,10 @@ namespace Tekla.Reviewer.UserInterface.Entities
                 EntityList.ScrollIntoView += (s, e) => listView.ScrollIntoView(e.Value);
                 EntityList.ScrollGroupIntoView += (s, e) => listView.ScrollIntoView(e.Value);
 
+                // The list builds its rows only while it is shown (the Objects tab is selected).
+                IsVisibleChanged += (s, e) => EntityList.IsViewVisible = IsVisible;
+                EntityList.IsViewVisible = IsVisible;
+
                 HasInvokedPopup = false;
             }
         }        

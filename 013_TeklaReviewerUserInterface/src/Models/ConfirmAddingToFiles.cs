@@ -33,8 +33,8 @@ namespace Tekla.Reviewer.UserInterface.Models
 
         if (!ModelFile.IsSupportedExtension(e.PathToSourceFile))
         {
-          // Any answer other than Yes, including closing the box, cancels the add.
-          if (ShowConfirmUnsupportedExtensionDialog(e.PathToSourceFile) != WpfMessageBoxResult.Yes)
+          // Any answer other than OK, including closing the box, cancels the add.
+          if (ShowConfirmUnsupportedExtensionDialog(e.PathToSourceFile) != WpfMessageBoxResult.OK)
             e.Cancel = true;
         }
       };
@@ -46,7 +46,7 @@ namespace Tekla.Reviewer.UserInterface.Models
         // Asks only when the target path is already a model of the project and that file still
         // exists on disk; otherwise the add goes ahead without a question.
         var existingModel = ProjectData.ModelFiles.Where(p => p.Location == e.PathToTargetFile).FirstOrDefault();
-        if (existingModel != null && File.Exists(e.PathToTargetFile) && ShowConfirmReplaceDialog(existingModel) != WpfMessageBoxResult.Yes)
+        if (existingModel != null && File.Exists(e.PathToTargetFile) && ShowConfirmReplaceDialog(existingModel) != WpfMessageBoxResult.OK)
           e.Cancel = true;
       };
       ModelList.AddingToFiles += (s, e) =>
@@ -56,7 +56,7 @@ namespace Tekla.Reviewer.UserInterface.Models
 
         // Same check for documents; it runs only if the model question did not cancel.
         var existingDocument = ProjectData.DocumentFiles.Where(p => p.Location == e.PathToTargetFile).FirstOrDefault();
-        if (existingDocument != null && File.Exists(e.PathToTargetFile) && ShowConfirmReplaceDocumentDialog(existingDocument) != WpfMessageBoxResult.Yes)
+        if (existingDocument != null && File.Exists(e.PathToTargetFile) && ShowConfirmReplaceDocumentDialog(existingDocument) != WpfMessageBoxResult.OK)
           e.Cancel = true;
       };
     }

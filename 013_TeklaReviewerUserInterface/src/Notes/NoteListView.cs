@@ -108,10 +108,10 @@ namespace Tekla.Reviewer.UserInterface.Notes
             trackChanges = false;
             try
             {
-              NoteItem item = e.FindParentDataContext<ListViewItem, NoteItem>();
-              NoteGroup group = e.FindParentDataContext<ListViewItem, NoteGroup>();
+              NoteItem item = e.OriginalSource.FindParentDataContext<ListViewItem, NoteItem>();
+              NoteGroup group = e.OriginalSource.FindParentDataContext<ListViewItem, NoteGroup>();
 
-              CommentItem commentItem = e.FindParentDataContext<ListViewItem, CommentItem>();
+              CommentItem commentItem = e.OriginalSource.FindParentDataContext<ListViewItem, CommentItem>();
               if (commentItem != null)
               {
                 item = NoteList[commentItem.Note.Identifier];

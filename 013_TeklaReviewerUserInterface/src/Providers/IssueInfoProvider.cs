@@ -10,6 +10,9 @@ namespace Tekla.Reviewer.UserInterface.Providers {
     [Export(typeof(IPrimitiveInfoProvider))]
     public class IssueInfoProvider : IPrimitiveInfoProvider {
 
+        [Import(typeof(IIssues))]
+        public IIssues Issues { private get; set; }
+
         public bool CanProvideInfo(object item) {
             // The other getters cast without checks, so callers must test an item here first.
             return item is Tekla.Reviewer.Primitives.Issue;
@@ -28,8 +31,9 @@ namespace Tekla.Reviewer.UserInterface.Providers {
 
         public string GetName(object item) {
             var issue = (Tekla.Reviewer.Primitives.Issue)item;
-            // The issue is named after its rule, so issues under the same rule share a name.
-            return issue.Constrain.Name;
+            // The issue is named after its rule (found in the issue index), so issues under the same
+            // rule share a name.
+            return Issues.GetConstraint(issue).Name;
         }
     }
 }

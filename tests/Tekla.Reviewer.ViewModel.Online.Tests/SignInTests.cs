@@ -20,6 +20,7 @@ namespace Tekla.Reviewer.ViewModel.Online.Tests
 
                 activator.ShowLogin();
 
+                Assert.False(dialog.IsValid);
                 dialog.Email = "a@b.c";
                 dialog.IsAgreementAccepted = true;
                 Assert.False(dialog.IsValid);

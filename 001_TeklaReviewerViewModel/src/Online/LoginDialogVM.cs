@@ -34,6 +34,7 @@ namespace Tekla.Reviewer.ViewModel.Online
             // Unsubscribed in OnClose; a dialog that never closes stays referenced by the
             // authentication service.
             _authentication.AuthenticationCompleted += OnAuthenticationCompleted;
+            Validate();
         }
 
         #region Commands

@@ -70,6 +70,8 @@ namespace Tekla.Reviewer.ViewModel
                 var states = e as VisualStateChangedEventArgs<ReferenceObject>;
                 if (states != null && (states.Hidden.Any() || states.Visible.Any()))
                     UpdateIndicators();
+                else if (e is VisualStateChangedEventArgs<IMarkup>)
+                    Changed.Raise(this, e);
             };
         }
 

@@ -22,8 +22,8 @@ namespace Tekla.Reviewer.ViewModel.Notes
         private static readonly Dictionary<string, Func<NoteItem, string>> GroupKeySelectors = new Dictionary<string, Func<NoteItem, string>>
         {
             { "Type", n => n.Type },
-            { "ReadStatus", n => NoteItem.GetReadStatusName(n.IsRead.ToString()) },
-            { "PrivacyStatus", n => NoteItem.GetPrivacyStatusName(n.IsPrivate.ToString()) },
+            { "ReadStatus", n => NoteItem.GetReadStatusName(n.IsRead ? "1" : "0") },
+            { "PrivacyStatus", n => NoteItem.GetPrivacyStatusName(n.IsPrivate ? "1" : "0") },
             { "Created", n => NoteItem.GetAgeGroupName(n.CreatedAgeGroup) },
         };
 

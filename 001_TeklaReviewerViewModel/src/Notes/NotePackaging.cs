@@ -240,7 +240,7 @@ namespace Tekla.Reviewer.ViewModel.Notes
 		[CommandHandler("ImportNotesToProject", typeof(ProjectViewModel))]
 		public void Import(ProjectViewModel projectViewModel)
 		{
-			this.Import(projectViewModel.Project);
+			this.Import(projectViewModel != null ? projectViewModel.Project : null);
 		}
 
 		public void Import(Project project)

@@ -181,6 +181,7 @@ namespace Tekla.Reviewer.ViewModel.Notes
         private void AddSnapshot()
         {
             var snapshot = snapshotManager.Create();
+            projectData.Snapshots.Add(snapshot.Snapshot);
             Snapshots.Add(snapshot);
             projectData.SetSnapshots(note, Snapshots.Select(s => s.Snapshot).ToArray());
         }

@@ -369,19 +369,16 @@ namespace Tekla.Reviewer.Services.Importers
 			var location = ToVector3( orthogonal != null ? orthogonal.CameraViewPoint : perspective.CameraViewPoint );
 			var up = ToUnitVector( orthogonal != null ? orthogonal.CameraUpVector : perspective.CameraUpVector );
 			var direction = ToUnitVector( orthogonal != null ? orthogonal.CameraDirection : perspective.CameraDirection );
-			// ViewScale takes the orthogonal view-to-world scale or the perspective field of view,
-			// so its meaning depends on ProjectionType. The orthogonal camera wins when both are
-			// present.
-			var viewScale = orthogonal != null ? orthogonal.ViewToWorldScale : perspective.FieldOfView;
+			// The orthogonal view-to-world scale goes to ViewScale, the perspective field of view to
+			// ViewAngle (the exporter writes it from there). The orthogonal camera wins when both
+			// are present.
+			var camera = new Camera { ProjectionType = projectionType, Location = location, Up = up, Direction = direction };
+			if ( orthogonal != null )
+				camera.ViewScale = orthogonal.ViewToWorldScale;
+			else
+				camera.ViewAngle = perspective.FieldOfView;
 
-			return new Camera
-			{
-				ProjectionType = projectionType,
-				Location = location,
-				Up = up,
-				Direction = direction,
-				ViewScale = viewScale
-			};
+			return camera;
 		}
 
 		private static IEnumerable<Segment3> GetSegments( IEnumerable<Line> lines )

@@ -49,6 +49,9 @@ namespace Tekla.Reviewer.UserInterface.Notes
                     }
                 };
 
+            // A removed note's tab is closed, so its view can no longer save the note back.
+            NoteManagement.Removed += (s, e) => RightPanel.CloseItem(e.Value);
+
             // Only tabs whose DataContext is a note view model are checked; other tabs close
             // without questions.
             RightPanel.TabClosing += (s, e) =>

@@ -101,10 +101,10 @@ namespace Tekla.Reviewer.ViewModel.Notes
 				try
 				{ 
 					List<Note> notes = new List<Note>();
-					// Null entries are dropped before taking Note. An empty selection falls back
-					// to every note in the project, and with no notes at all the export is skipped
-					// without a message.
-					notes.AddRange(this.NoteList.NotesListSelectedItems.Where(item => item != null).Select(item => item.Note).Distinct());
+					// The notes selected in the list or through the 3D view. An empty selection falls
+					// back to every note in the project, and with no notes at all the export is
+					// skipped without a message.
+					notes.AddRange(this.NoteList.Notes.Where(item => item.IsSelected).Select(item => item.Note));
 
 					if (!notes.Any())
 					{
@@ -156,7 +156,7 @@ namespace Tekla.Reviewer.ViewModel.Notes
 				try
 				{
 					List<Note> notes = new List<Note>();
-					notes.AddRange(this.NoteList.NotesListSelectedItems.Where(item => item != null).Select(item => item.Note).Distinct());
+					notes.AddRange(this.NoteList.Notes.Where(item => item.IsSelected).Select(item => item.Note));
 					if (!notes.Any())
 					{
 						notes = this.ProjectData.Notes.ToList();

@@ -22,6 +22,9 @@ namespace Tekla.Reviewer.ViewModel.Measurements
     [Import(typeof(IMeasurements))] 
     internal IMeasurements Measurements { private get; set; }
 
+    [Import(typeof(ITools))]
+    internal ITools Tools { private get; set; }
+
     public void OnImportsSatisfied()
     {
       MeasureTool.MeasurementCompleted += OnMeasurementCompleted;
@@ -43,13 +46,16 @@ namespace Tekla.Reviewer.ViewModel.Measurements
     [CommandHandler("Measurement.ToggleActivate")]
     public void ToggleActivate()
     {
-      MeasureTool.IsActive = !MeasureTool.IsActive;
+      Tools.Toggle(MeasureTool);
     }
 
     [CommandHandler("Measurement.Activate", typeof(bool))]
     public void Activate(bool active = true)
     {
-      MeasureTool.IsActive = active;
+      if (active)
+        Tools.Activate(MeasureTool);
+      else if (Tools.ActiveTool == MeasureTool)
+        Tools.Deactivate();
     }
 
     [CommandHandler("Measurement.RemoveAll")]

@@ -34,8 +34,8 @@ namespace Tekla.Reviewer.ViewModel.Redlining
     /// next executed behavior, if any</returns>
     public override Response ToolDown(IWorkspace workspace, TouchPoint point)
     {
-      // Only a stylus tip starts erasing; other contacts pass on to later behaviors.
-      if (point.Type == ContactType.StylusTip)
+      // Only the eraser end of the pen starts erasing; other contacts pass on to later behaviors.
+      if (point.Type == ContactType.Eraser)
       {
         this.behavior = new ModalFreehandEraser(this.EraseMarkup, point.Identifier);
         return Response.Call(this.behavior);

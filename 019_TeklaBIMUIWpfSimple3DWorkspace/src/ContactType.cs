@@ -9,8 +9,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace
         Touch = 0,
         Pen = 1,
         Eraser = 2,
-        // Other names of the touch and pen contacts.
-        Finger = Touch,
-        StylusTip = Pen
+        // Another name of the touch contact.
+        Finger = Touch
     }
 }

@@ -124,20 +124,21 @@ namespace Tekla.Reviewer.ViewModel.ProjectWorkspace {
 
                     // Solid, wireframe and transparent modes are exclusive here; wireframe takes
                     // precedence if both flags are set. Wireframe transparency is raised to at
-                    // least 0.2, so a stored 0.05 loads as 0.2 while 0.6 loads unchanged.
+                    // least 0.2, so a stored 0.05 loads as 0.2 while 0.6 loads unchanged. The level
+                    // goes first, as setting it also switches the style.
                     if (!snapshot.Wireframe && !snapshot.Transparent) {
-                        ModelViewPresentation.IsSolid = true;
                         ModelViewPresentation.Transparency = 1f;
+                        ModelViewPresentation.IsSolid = true;
                     } else if (snapshot.Wireframe) {
-                        ModelViewPresentation.IsWireframe = true;
                         if (snapshot.TransparencyLevel < 0.2) {
                             ModelViewPresentation.Transparency = 0.2f;
                         } else {
                             ModelViewPresentation.Transparency = (float)snapshot.TransparencyLevel;
                         }
+                        ModelViewPresentation.IsWireframe = true;
                     } else if (snapshot.Transparent) {
-                        ModelViewPresentation.IsTransparent = true;
                         ModelViewPresentation.Transparency = 0.2f;
+                        ModelViewPresentation.IsTransparent = true;
                     }
                     SetVisibleGridsIntoView(Workspace, snapshot);
 
@@ -160,11 +161,12 @@ namespace Tekla.Reviewer.ViewModel.ProjectWorkspace {
                     var hidden = Workspace.Objects.ToHashSet();
                     var selected = new HashSet<ReferenceObject>();
                     foreach (Model model in ProjectData.ModelParts.LoadedModels) {
-                        // A loaded model is matched to a saved part model when any of its file
-                        // fingerprints appears among that part model's fingerprint link targets;
-                        // the first match wins, and -1 means the model was not in the snapshot.
-                        int index = -1;
-                        foreach (string fingerprint in model.ModelFile.Fingerprints) {
+                        // A loaded model is matched to a saved part model by its model file
+                        // identifier, else when any of its file fingerprints appears among that part
+                        // model's fingerprint link targets; the first match wins, and -1 means the
+                        // model was not in the snapshot.
+                        int index = Array.IndexOf(snapshot.PartModels, model.ModelFile.Identifier);
+                        foreach (string fingerprint in index > -1 ? new string[0] : model.ModelFile.Fingerprints) {
                             index = fingerprints.IndexOf(f => f.Contains(fingerprint));
                             if (index > -1) {
                                 break;
@@ -298,6 +300,7 @@ namespace Tekla.Reviewer.ViewModel.ProjectWorkspace {
             // A null argument creates a new snapshot; otherwise the given one is overwritten in
             // place.
             var vm = snapshot ?? new SnapshotVM(new Snapshot());
+            ProjectData.Snapshots.Add(vm.Snapshot);
 
             vm.PreviewImage = Workspace.RenderToBitmap(SnapshotSettings.LargeSize, null);
 

@@ -301,7 +301,7 @@ namespace Tekla.Reviewer.ViewModel.Snapshots
         // The group is unlinked and deleted only after its views are in the root list, so its
         // views stay in the root list.
         this.viewGroupItems.Remove(i.ViewGroup);
-        this.ProjectData.RemoveLinks(i.ViewGroup);
+        this.RemoveLinksKeepingViews(i.ViewGroup);
         this.ProjectData.ViewGroups.Remove(i.ViewGroup);
 
         this.Groups.Refresh();
@@ -403,7 +403,7 @@ namespace Tekla.Reviewer.ViewModel.Snapshots
         // list. Removing them earlier would leave GetChildViews with nothing to return.
         foreach (var item in items.OfType<ViewStripGroupItem>())
         {
-          this.ProjectData.RemoveLinks(item.ViewGroup);
+          this.RemoveLinksKeepingViews(item.ViewGroup);
           this.ProjectData.ViewGroups.Remove(item.ViewGroup);
           this.viewGroupItems.Remove(item.ViewGroup);
         }
@@ -592,8 +592,8 @@ namespace Tekla.Reviewer.ViewModel.Snapshots
           case DragDropAction.Combine:
           {
             // Two snapshots combine into a new group that takes the target's place in the root
-            // list. When copying, the dragged view is cloned but the original item's identifier is
-            // the one linked into the group, and the clone is only removed from the root list.
+            // list. When copying, the clone goes into the group and the original stays in the root
+            // list.
             if ((targetSnapshotItem != null) && (targetViewStripSnapshotItem != null))
             {
               var viewGroup = new ViewGroup { Name = this.newViewGroupDefaultName };
@@ -613,12 +613,18 @@ namespace Tekla.Reviewer.ViewModel.Snapshots
 
                   if (snapshotItem != null)
                   {
-                    list.Add(item.Identifier);
+                    list.Add(item == draggedViewStripItem ? view.Identifier : item.Identifier);
                   }
                   else if (groupItem != null)
                   {
                     list.AddRange(this.GetChildViews(groupItem.ViewGroup).Select(i => i.Identifier));
                   }
+                }
+
+                // A Ctrl-drop onto itself groups the view with its copy.
+                if (!list.Contains(targetViewStripSnapshotItem.View.Identifier))
+                {
+                  list.Add(targetViewStripSnapshotItem.View.Identifier);
                 }
               });
 
@@ -672,7 +678,7 @@ namespace Tekla.Reviewer.ViewModel.Snapshots
               var viewGroup = this.IsCopying ? this.CloneViewGroup(draggedViewGroupItem.ViewGroup) : draggedViewGroupItem.ViewGroup;
 
               this.ProjectData.UpdateLinks(LinkTypeNames.Views, targetViewGroupItem.ViewGroup.Identifier, list => list.AddRange(this.ProjectData.FindLinkTargets(LinkTypeNames.Views, viewGroup.Identifier)));
-              this.ProjectData.RemoveLinks(viewGroup);
+              this.RemoveLinksKeepingViews(viewGroup);
               this.ProjectData.ViewGroups.Remove(viewGroup);
               this.Groups.Refresh();
             }
@@ -856,6 +862,7 @@ namespace Tekla.Reviewer.ViewModel.Snapshots
             Application.Current.InvokeLater(() =>
             {
               this.RemoveViewGroup(viewGroupItem.ViewGroup);
+              this.Groups.Refresh();
               this.Items.Refresh();
             });
           }
@@ -885,7 +892,7 @@ namespace Tekla.Reviewer.ViewModel.Snapshots
         {
           this.StartSlideShow();
         }
-      });
+      }, a => this.IsSlideShowRunning || this.ActiveGroup != null);
 
       // Each timer tick advances the slide show by one view.
       this.slideShowTimer.Tick += (s, e) => this.ShowNextSlide();
@@ -1037,23 +1044,24 @@ namespace Tekla.Reviewer.ViewModel.Snapshots
       }
 
       // Solid when the view is neither wireframe nor transparent. Wireframe wins over transparent.
-      // Transparent mode always uses 0.2, not the stored level.
+      // Transparent mode always uses 0.2, not the stored level. The level goes first: setting it
+      // also switches the style.
       if (!view.Wireframe && !view.Transparent)
       {
-        this.ModelViewPresentation.IsSolid = true;
         this.ModelViewPresentation.Transparency = 1f;
+        this.ModelViewPresentation.IsSolid = true;
       }
       else
       {
         if (view.Wireframe)
         {
-          this.ModelViewPresentation.IsWireframe = true;
           this.ModelViewPresentation.Transparency = view.TransparencyLevel;
+          this.ModelViewPresentation.IsWireframe = true;
         }
         else if (view.Transparent)
         {
-          this.ModelViewPresentation.IsTransparent = true;
           this.ModelViewPresentation.Transparency = .2f;
+          this.ModelViewPresentation.IsTransparent = true;
         }
       }
 
@@ -1072,8 +1080,8 @@ namespace Tekla.Reviewer.ViewModel.Snapshots
       this.IssueIndicators.IsPendingEnabled = view.IsPendingEnabled;
       this.IssueIndicators.IsResolvedEnabled = view.IsResolvedEnabled;
 
-      // Each saved part-model entry is matched to a loaded model through its fingerprint links, so
-      // the stored arrays are indexed by position in PartModels.
+      // Each saved part-model entry is matched to a loaded model by its model file identifier, else
+      // through its fingerprint links, so the stored arrays are indexed by position in PartModels.
       var partModelLinks = view.PartModels.Select(partModel => this.ProjectData.FindLinkTargets(LinkTypeNames.ModelFingerprints, partModel)).ToArray();
       var colors = new Dictionary<ReferenceObject, Color>();
       // Everything starts hidden, and each matched model's visible mask un-hides its parts.
@@ -1086,7 +1094,8 @@ namespace Tekla.Reviewer.ViewModel.Snapshots
       {
         var fingerprint = model.ModelFile.ModelIdentifier;
 
-        int index = partModelLinks.IndexOf(f => f.Contains(fingerprint));
+        int index = Array.IndexOf(view.PartModels, model.ModelFile.Identifier);
+        index = index > -1 ? index : partModelLinks.IndexOf(f => f.Contains(fingerprint));
 
         // Colours are stored as 4 bytes per part in A, R, G, B order: bytes 8 to 11 are part index
         // 2. All four bytes at zero means no colour override (Color.Empty), not transparent black.
@@ -1479,6 +1488,20 @@ namespace Tekla.Reviewer.ViewModel.Snapshots
 
         this.Groups.Refresh();
       }
+    }
+
+    /// <summary>
+    /// Views links delete their targets with them; the group's views live on elsewhere, so they are
+    /// unlinked first.
+    /// </summary>
+    private void RemoveLinksKeepingViews(ViewGroup viewGroup)
+    {
+      foreach (var identifier in this.ProjectData.FindLinkTargets(LinkTypeNames.Views, viewGroup.Identifier).ToArray())
+      {
+        this.ProjectData.RemoveLink(LinkTypeNames.Views, viewGroup.Identifier, identifier);
+      }
+
+      this.ProjectData.RemoveLinks(viewGroup);
     }
 
     private static IEnumerable<ReferenceObject> GetReferenceObjects(Model model, System.Collections.BitArray mask)

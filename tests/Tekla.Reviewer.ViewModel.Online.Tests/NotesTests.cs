@@ -71,6 +71,9 @@ namespace Tekla.Reviewer.ViewModel.Online.Tests
             Assert.Equal(NoteEditState.NotModified, editor.State);
             Assert.Equal("user-1", data.Notes.Single().Owner);
             Assert.Equal(1, list.Notes.Single().CommentsCount);
+            list.NoteGroups.Single().IsExpanded = true;
+            list.Notes.Single().IsExpanded = true;
+            Assert.Equal("Moved the duct", list.Items.OfType<CommentItem>().Single().Comment.Text);
 
             var path = Path.Combine(DataHome, "notes.bcfzip");
             container.GetExportedValue<IExporting>().GetSupportedExporters(new object[] { note }).Single().Export(new[] { note }, project, path);

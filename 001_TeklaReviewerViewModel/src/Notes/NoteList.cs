@@ -165,7 +165,12 @@ namespace Tekla.Reviewer.ViewModel.Notes
                 yield return group;
                 if (group.IsExpanded)
                     foreach (var note in group.Notes)
+                    {
                         yield return note;
+                        if (note.IsExpanded)
+                            foreach (var comment in note.AssociatedCommentItems)
+                                yield return comment;
+                    }
             }
         }
     }

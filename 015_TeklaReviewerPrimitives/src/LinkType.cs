@@ -36,7 +36,7 @@ namespace Tekla.Reviewer.Primitives
                 new[] { "project://modelreferences/" }
                 ));
             allLinkTypes.Add(LinkTypeNames.Redlines, new LinkType(LinkTypeNames.Redlines, false, 1, int.MaxValue,
-                new[] { "project://snapshots/" },
+                new[] { "project://snapshots/", "project://views/" },
                 new[] { "project://redlines/" }
                 ));
             allLinkTypes.Add(LinkTypeNames.ModelGroups, new LinkType(LinkTypeNames.ModelGroups, true, 1, int.MaxValue,

@@ -1,6 +1,7 @@
 namespace Tekla.Reviewer.Primitives.Tests
 {
     using System;
+    using System.Linq;
     using System.Threading;
     using Xunit;
 
@@ -25,6 +26,7 @@ namespace Tekla.Reviewer.Primitives.Tests
             Assert.Throws<ArgumentException>(() => data.AddLink(LinkTypeNames.Comments, comment.Identifier, note.Identifier));
             Assert.Throws<ArgumentException>(() => data.AddLink(LinkTypeNames.Parts, note.Identifier, comment.Identifier));
             data.AddLink(LinkTypeNames.Image, "project://snapshots/a", "project://images/a.png");
+            data.AddLink(LinkTypeNames.Redlines, "project://views/a", "project://redlines/a");
             Assert.Throws<ArgumentException>(() => data.AddLink(LinkTypeNames.Image, "project://snapshots/a", "project://images/b.png"));
 
             data.AddLink(LinkTypeNames.Comments, note.Identifier, comment.Identifier);
@@ -36,7 +38,7 @@ namespace Tekla.Reviewer.Primitives.Tests
 
             Assert.Null(data.Comments[comment.Identifier]);
             Assert.Empty(data.FindLinkSources(LinkTypeNames.Parts, part));
-            Assert.Single(data.Links);
+            Assert.Equal(2, data.Links.Count());
             session.Projects.Delete(project, null, CancellationToken.None);
         }
 

@@ -23,7 +23,7 @@ namespace Tekla.Reviewer.Primitives
         private string owner;
         private DateTime timestamp = DateTime.UtcNow;
         private PrimitiveStatus status;
-        private string tags;
+        private string tags = string.Empty;
         private string userName;
 
         protected Primitive(string identifier)

@@ -74,6 +74,7 @@ namespace Tekla.Reviewer.ViewModel.Online.Tests
             list.NoteGroups.Single().IsExpanded = true;
             list.Notes.Single().IsExpanded = true;
             Assert.Equal("Moved the duct", list.Items.OfType<CommentItem>().Single().Comment.Text);
+            Assert.True(list.Notes.Single().MatchAll("duct") && !list.Notes.Single().MatchAll("pipe"));
 
             var path = Path.Combine(DataHome, "notes.bcfzip");
             container.GetExportedValue<IExporting>().GetSupportedExporters(new object[] { note }).Single().Export(new[] { note }, project, path);

@@ -48,8 +48,15 @@ namespace Tekla.Reviewer.Primitives.Logic
             OnCollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
+        /// <summary>
+        /// The current user, who owns what is added without an owner.
+        /// </summary>
+        internal Func<string> Owner { get; set; }
+
         public void Add(T primitive)
         {
+            if (primitive != null && primitive.Owner == null && Owner != null)
+                primitive.Owner = Owner();
             Library.Add(primitive);
         }
 

@@ -8,8 +8,9 @@ namespace Tekla.Reviewer.Primitives.Logic
 {
     /// <summary>
     /// The data of the active project. Its libraries are the same objects for the whole session
-    /// and follow the active project. Links belong to their owner: the link operations change
-    /// the links of the current user.
+    /// and follow the active project; what is added to them without an owner belongs to the
+    /// current user. Links belong to their owner: the link operations change the links of the
+    /// current user.
     /// </summary>
     [Export(typeof(IProjectData))]
     public sealed class ProjectData : IProjectData
@@ -34,6 +35,9 @@ namespace Tekla.Reviewer.Primitives.Logic
         public ProjectData()
         {
             userProperties = new UserProperties(() => CurrentOwner);
+            notes.Owner = comments.Owner = snapshots.Owner = redlines.Owner = views.Owner = viewGroups.Owner = persons.Owner =
+                documentFiles.Owner = modelGroups.Owner = modelFiles.Owner = links.Owner = constraints.Owner = constrains.Owner =
+                associations.Owner = () => CurrentOwner;
         }
 
         [Import(typeof(ITeklaPrincipal))]

@@ -80,6 +80,21 @@ namespace Tekla.Reviewer.Primitives.Tests
         }
 
         [Fact]
+        public void WhatIsAddedWithoutOwnerBelongsToTheCurrentUser()
+        {
+            var project = new Project { Name = "Owned" };
+            session.Projects.Create(project);
+            session.Projects.Open(project, null, CancellationToken.None);
+            var document = new DocumentFile(Path.Combine(project.DirectoryPath, "spec.pdf"));
+            var note = new Note { Topic = "Theirs", Owner = "user-2" };
+            session.Data.DocumentFiles.Add(document);
+            session.Data.Notes.Add(note);
+
+            Assert.Equal("Ann", session.Data.GetOwner(document).DisplayName);
+            Assert.Equal("user-2", note.Owner);
+        }
+
+        [Fact]
         public void ProjectFolderThatCannotBeReadReportsItsLoadError()
         {
             var good = new Project { Name = "Readable" };

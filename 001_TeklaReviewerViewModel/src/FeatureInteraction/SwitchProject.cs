@@ -113,6 +113,7 @@ namespace Tekla.Reviewer.ViewModel.FeatureInteraction
             ModelParts.Removing  += (s, e) =>
             {
                 Workspace.Objects.Remove(e.Value.ReferenceFile);
+                Workspace.Grids.GetAssociatedGrids(e.Value.ReferenceFile).ToList().ForEach(Workspace.Grids.Remove);
             };
 
             ModelParts.Ready += (s, e) =>

@@ -156,6 +156,7 @@ namespace Tekla.Reviewer.ViewModel.Projects
                         Projects.SetupProjectFolder(project, oldPath);
 
                         projectVM.Project.LastModelUpdateTimeUtc = DateTime.UtcNow;
+                        projectVM.RaiseCanBeRepublishedChanged();
                     }
                     else
                     {

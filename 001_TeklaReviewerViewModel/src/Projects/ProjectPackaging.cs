@@ -320,6 +320,10 @@ namespace Tekla.Reviewer.ViewModel.Projects
                 throw new ArgumentNullException("pathToFile");
             }
 
+            // The package is made from the project folder, so an open project is written there first.
+            if (Projects.IsOpen(project))
+                Projects.Save(project);
+
             // The path goes through Exporting, so a handler can change or clear it; an empty path
             // cancels the export.
             ProjectPathCancelEventArgs exporting = new ProjectPathCancelEventArgs(project) { Path = pathToFile };

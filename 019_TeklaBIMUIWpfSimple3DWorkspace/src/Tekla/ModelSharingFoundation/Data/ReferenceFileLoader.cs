@@ -130,7 +130,7 @@ namespace Tekla.ModelSharingFoundation.Data
       if (current == null)
       {
         if (pending.Count == 0)
-          return false;
+          return Continue();
 
         if (!busy)
         {

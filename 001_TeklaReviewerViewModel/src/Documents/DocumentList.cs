@@ -459,7 +459,7 @@ namespace Tekla.Reviewer.ViewModel.Documents
 						stream.CopyTo(destination);
 					}
 
-					var addedFile = new DocumentFile(addingToFiles.PathToTargetFile) { OriginalLocation = addingToFiles.PathToSourceFile };
+					var addedFile = new DocumentFile(addingToFiles.PathToTargetFile) { OriginalLocation = addingToFiles.PathToSourceFile, Owner = ProjectData.Principal.Identity.Identifier };
 					existingFile = addedFile;
 
 					ProjectData.DocumentFiles.Add(existingFile);
@@ -722,7 +722,7 @@ namespace Tekla.Reviewer.ViewModel.Documents
 							// SortProperty gets the display text for the current sort key, e.g. an
 							// age group name instead of its raw key, so the row shows what it is
 							// sorted by.
-							document.SortProperty = selectValue(document);
+							document.SortProperty = selectValue != null ? selectValue(document) : null;
 							yield return document;
 						}
 					}

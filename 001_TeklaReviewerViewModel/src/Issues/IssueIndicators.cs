@@ -33,6 +33,9 @@ namespace Tekla.Reviewer.ViewModel.Issues
         [Import(typeof(IWorkspace))]
         public IWorkspace Workspace { private get; set; }
 
+        [Import(typeof(IModelParts))]
+        public IModelParts ModelParts { private get; set; }
+
         public event EventHandler Changed;
 
         public event EventHandler<CollectionModifiedEventArgs<Issue>> HiddenCollectionChanged;
@@ -40,6 +43,8 @@ namespace Tekla.Reviewer.ViewModel.Issues
         public void OnImportsSatisfied()
         {
             ProjectData.Issues.CollectionChanged += (s, e) => UpdateIndicators();
+            // The 3D view of a newly opened project starts empty; its markers are drawn again once its models are in.
+            ModelParts.Ready += (s, e) => UpdateIndicators();
             Workspace.Changed += (s, e) =>
             {
                 if (e is VisualStateChangedEventArgs<IMarkup>)

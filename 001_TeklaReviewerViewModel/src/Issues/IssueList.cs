@@ -39,6 +39,8 @@ namespace Tekla.Reviewer.ViewModel.Issues
         public void OnImportsSatisfied()
         {
             ProjectData.Issues.CollectionChanged += (s, e) => Refresh();
+            IssueIndicators.HiddenCollectionChanged += (s, e) => Refresh();
+            ModelParts.Ready += (s, e) => Refresh();
             Refresh();
         }
 
@@ -90,6 +92,8 @@ namespace Tekla.Reviewer.ViewModel.Issues
                 _wrappers.Remove(gone);
             foreach (var issue in issues.Where(i => !_wrappers.ContainsKey(i)))
                 _wrappers.Add(issue, new IssueWrapper(ModelParts, issue, ProjectData.Issues.GetConstraint(issue)));
+            foreach (var wrapper in _wrappers.Values)
+                wrapper.IsVisible = !IssueIndicators.IsHidden(wrapper.WrappedIssue);
 
             var byRule = _wrappers.Values.GroupBy(w => w.Constraint).ToDictionary(g => g.Key, g => g.OrderBy(w => w.WrappedIssue.Id).ToArray());
             foreach (var gone in _groups.Keys.Except(byRule.Keys).ToArray())
@@ -101,6 +105,7 @@ namespace Tekla.Reviewer.ViewModel.Issues
                     _groups.Add(rule.Key, group = new IssueGroup(this) { Property = "Constraint", PropertyKey = rule.Key.Identifier });
                 group.PropertyValue = rule.Key.Name;
                 group.Issues = rule.Value;
+                group.IsVisible = rule.Value.All(w => w.IsVisible) ? true : rule.Value.Any(w => w.IsVisible) ? (bool?)null : false;
             }
 
             Items.Refresh();

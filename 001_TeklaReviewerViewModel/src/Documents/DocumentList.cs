@@ -459,7 +459,7 @@ namespace Tekla.Reviewer.ViewModel.Documents
 						stream.CopyTo(destination);
 					}
 
-					var addedFile = new DocumentFile(addingToFiles.PathToTargetFile) { OriginalLocation = addingToFiles.PathToSourceFile, Owner = ProjectData.Principal.Identity.Identifier };
+					var addedFile = new DocumentFile(addingToFiles.PathToTargetFile) { OriginalLocation = addingToFiles.PathToSourceFile };
 					existingFile = addedFile;
 
 					ProjectData.DocumentFiles.Add(existingFile);

@@ -34,7 +34,7 @@ namespace Tekla.Reviewer.ViewModel.Tests
         }
 
         [Fact]
-        public void RowsShowWhichMarkersAreHiddenAndAreReadAgainOnceTheModelsAreIn()
+        public void RowsFollowHiddenMarkersAndAClearedSelectionAndAreReadAgainOnceTheModelsAreIn()
         {
             var hidden = new HashSet<Issue>();
             var indicators = new Mock<IIssueIndicators>();
@@ -50,6 +50,11 @@ namespace Tekla.Reviewer.ViewModel.Tests
             Assert.False(list[first].IsVisible);
             Assert.True(list[second].IsVisible);
             Assert.Null(group.IsVisible);
+
+            list.SelectIssues(new[] { second });
+            Assert.True(list[second].IsSelected);
+            list.IssueListSelectedItems.Clear();
+            Assert.False(list[second].IsSelected);
 
             var refreshed = 0;
             list.Items.CollectionChanged += (s, e) => refreshed++;

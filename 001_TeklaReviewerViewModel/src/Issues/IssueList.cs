@@ -23,6 +23,13 @@ namespace Tekla.Reviewer.ViewModel.Issues
         public IssueList()
         {
             IssueListSelectedItems = new ObservableCollection<object>();
+            // The list's selection cleared from outside unselects its rows too.
+            IssueListSelectedItems.CollectionChanged += (s, e) =>
+            {
+                if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Reset)
+                    foreach (var wrapper in _wrappers.Values)
+                        wrapper.IsSelected = false;
+            };
             IssueListHighlightedItems = new ObservableCollection<object>();
             Items = new CollectionBindingSource<object> { ItemsSource = GetItems() };
         }

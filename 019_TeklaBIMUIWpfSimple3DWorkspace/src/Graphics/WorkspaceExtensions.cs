@@ -238,8 +238,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
                 Vector2 viewSize = workspace.Manipulator.ViewSize;
 
                 // Bits 0 to 2 of i choose the min or max for X, Y and Z, so the loop visits all 8
-                // box corners. Screen bounds come from the current workspace camera, not from the
-                // instance copy.
+                // box corners, projected by the camera being fitted.
                 for (int i = 0; i < 8; ++i)
                 {
                     Vector3 v = new Vector3(0, 0, 0);
@@ -247,7 +246,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
                     v.Y = ((i & 2) == 2) ? boundingBox.MinY : boundingBox.MaxY;
                     v.Z = ((i & 4) == 4) ? boundingBox.MinZ : boundingBox.MaxZ;
 
-                    Vector2 vv = workspace.Manipulator.WorldToView(v);
+                    Vector2 vv = alignedCamera.WorldToView(v, viewSize);
 
                     // The first corner seeds min and max, so the following Min/Max calls work on
                     // real values.

@@ -625,9 +625,8 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
     }
 
     /// <summary>
-    /// Ctrl and Shift only report a modifier change. Other keys reach observers only while the
-    /// picker is picking, and after the picker has acted. This is the opposite order to the
-    /// element's KeyDown.
+    /// Ctrl and Shift only report a modifier change. Other keys reach observers after the picker
+    /// has acted. This is the opposite order to the element's KeyDown.
     /// </summary>
     private void OnKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
     {
@@ -653,9 +652,9 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
               e.Handled = true;
               break;
           }
-
-          this.Invoke(i => i.KeyDown(this.workspace, e.Key, System.Windows.Input.Keyboard.Modifiers), true);
         }
+
+        this.Invoke(i => i.KeyDown(this.workspace, e.Key, System.Windows.Input.Keyboard.Modifiers), true);
       }
     }
 

@@ -193,7 +193,6 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Manipulation
     public static readonly BehaviorList Standard = new BehaviorList
       {
        new DragClipPlane(), 
-       new ModalAreaSelect(), 
        new Navigation(), 
        new Highlight(),
        new Select()

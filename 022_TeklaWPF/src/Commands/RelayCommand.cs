@@ -38,9 +38,13 @@ namespace Tekla.WPF.Commands
             remove { CommandManager.RequerySuggested -= value; }
         }
 
+        /// <summary>
+        /// A parameter of another type, such as the placeholder WPF puts in the data context of a
+        /// removed item container, cannot execute.
+        /// </summary>
         public bool CanExecute(object parameter)
         {
-            return this.canExecute == null || this.canExecute((T)parameter);
+            return this.canExecute == null || (parameter == null || parameter is T) && this.canExecute((T)parameter);
         }
 
         public void Execute(object parameter)

@@ -70,7 +70,9 @@ namespace Tekla.WPF.Controls
                 cfFormat = (short)DataFormats.GetDataFormat(FileContents).Id,
                 dwAspect = DVASPECT.DVASPECT_CONTENT,
                 lindex = index,
-                tymed = TYMED.TYMED_ISTREAM
+                // A mail message dragged from Outlook comes only as a storage; asking for a
+                // stream alone would make GetData throw.
+                tymed = TYMED.TYMED_ISTREAM | TYMED.TYMED_ISTORAGE
             };
 
             STGMEDIUM medium;

@@ -51,6 +51,7 @@ namespace Tekla.WPF.Controls
             this.SetIcon(icon);
             this.SetDefaultResult(defaultResult);
             this.SetCommands(messageBox, button);
+            this.Result = button == MessageBoxButton.OK ? WpfMessageBoxResult.Ok : WpfMessageBoxResult.Cancel;
         }
         #endregion
 
@@ -221,8 +222,8 @@ namespace Tekla.WPF.Controls
 
         #region Properties
         /// <summary>
-        /// Keeps its initial value if the window closes without running a command, for example from
-        /// the title bar.
+        /// Closing the window without running a command, for example from the title bar, gives Ok
+        /// for the OK box and Cancel otherwise.
         /// </summary>
         public WpfMessageBoxResult Result { get; private set; }
 

@@ -37,8 +37,6 @@ namespace Tekla.Reviewer.ViewModel.Settings
             // the European ones.
             if (CultureInfo.CurrentCulture.Equals(UnitedStatesCulture))
             {
-                // Length measurement is left out here and keeps its European default even under
-                // en-US.
                 var system = QuantityUnitSystem.UsImperialFractional;
 
                 length = system.Length;
@@ -49,6 +47,8 @@ namespace Tekla.Reviewer.ViewModel.Settings
                 volumeFormat = system.Volume.DefaultFormat;
                 mass = system.Mass;
                 massFormat = system.Mass.DefaultFormat;
+                lengthMeasurement = system.Length;
+                lengthMeasurementFormat = system.Length.DefaultFormat;
             }
         }
 

@@ -1,12 +1,15 @@
 namespace Tekla.Reviewer.UserInterface.Properties
 {
     using System.ComponentModel.Composition;
+    using System.Windows;
+    using Tekla.Reviewer.ViewModel.Projects;
     using Tekla.Reviewer.ViewModel.Settings;
     using Tekla.WPF.Composition;
 
     /// <summary>
     /// Carries the user's stored settings into the view model's settings when the parts are
-    /// composed (before any startup method reads them) and stores them back at shutdown.
+    /// composed (before any startup method reads them) and stores them back at shutdown. A project's
+    /// quantity units are read when it is activated and stored in it when it is deactivated.
     /// </summary>
     [SystemComponent]
     public sealed class SettingsSynchronization : IPartImportsSatisfiedNotification
@@ -20,6 +23,12 @@ namespace Tekla.Reviewer.UserInterface.Properties
         [Import(typeof(WorkspaceViewSettings))]
         public WorkspaceViewSettings WorkspaceViewSettings { get; set; }
 
+        [Import(typeof(QuantityUnitSettings))]
+        public QuantityUnitSettings QuantityUnitSettings { get; set; }
+
+        [Import(typeof(ProjectManagement))]
+        public ProjectManagement ProjectManagement { get; set; }
+
         public void OnImportsSatisfied()
         {
             var settings = Settings.Default;
@@ -29,6 +38,8 @@ namespace Tekla.Reviewer.UserInterface.Properties
             WorkspaceViewSettings.LeftPanelWidth = settings.LeftPanelWidth;
             WorkspaceViewSettings.RightPanelWidth = settings.RightPanelWidth;
             WorkspaceViewSettings.ViewStripHeight = settings.ViewStripHeight;
+            ProjectManagement.Activating += (s, e) => QuantityUnitSettings.LoadSettings(e.Project);
+            ProjectManagement.Deactivating += (s, e) => QuantityUnitSettings.SaveSettings(e.Project);
         }
 
         [ShutdownMethod]
@@ -37,7 +48,8 @@ namespace Tekla.Reviewer.UserInterface.Properties
             var settings = Settings.Default;
             settings.LanguageLocaleCode = ApplicationSettings.LanguageLocaleCode;
             settings.EnableHighlight = ApplicationSettings.EnableHighlight;
-            settings.WindowState = MainWindowSettings.WindowState;
+            // A window closed from the taskbar while minimized would otherwise start minimized.
+            settings.WindowState = MainWindowSettings.WindowState == WindowState.Minimized ? WindowState.Normal : MainWindowSettings.WindowState;
             settings.LeftPanelWidth = WorkspaceViewSettings.LeftPanelWidth;
             settings.RightPanelWidth = WorkspaceViewSettings.RightPanelWidth;
             settings.ViewStripHeight = WorkspaceViewSettings.ViewStripHeight;

@@ -28,8 +28,7 @@ namespace Tekla.Reviewer.ViewModel.Advertisement
             }
             else
             {
-                // A MIME type matching none of the names keeps the default value, yet the URIs are
-                // still set.
+                // A MIME type matching none of the names gives None, so nothing is shown.
                 if (advertisementData.MimeType.Contains("image"))
                 {
                     this.AdvertisementContentType = AdvertisementContentType.Image;
@@ -37,6 +36,10 @@ namespace Tekla.Reviewer.ViewModel.Advertisement
                 else if (advertisementData.MimeType.Contains("xaml"))
                 {
                     this.AdvertisementContentType = AdvertisementContentType.Xaml;
+                }
+                else
+                {
+                    this.AdvertisementContentType = AdvertisementContentType.None;
                 }
             }
 

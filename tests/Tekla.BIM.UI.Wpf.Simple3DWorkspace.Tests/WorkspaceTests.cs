@@ -95,6 +95,24 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Tests
         }
 
         [Fact]
+        public void AHiddenGridStillHasTheBoundingBoxOfItsAxes()
+        {
+            var owner = model.ReferenceObjectCollection.First();
+            var axes = new[]
+            {
+                new Ifc2X3GridAxis("1", Ifc2X3GridAxisType.U, new Segment3(new Vector3(0, 0, 0), new Vector3(0, 5000, 0))),
+                new Ifc2X3GridAxis("A", Ifc2X3GridAxisType.V, new Segment3(new Vector3(0, 0, 0), new Vector3(6000, 0, 0)))
+            };
+            var grid = new WorkspaceGrid(view, model, axes.Select(a => new ReferenceObjectAttributeEntry(owner, ReferenceObjectAttributeEntryType.Ifc2X3GridAxis, a)),
+                                         owner.ReferenceObjectGuid, new WorkspacePresentationStyle(), "grid.ifc", Enumerable.Empty<string>());
+
+            // Hidden, it has no plane in the view; zooming to it from the grid list reads the box.
+            Assert.Null(grid.GridPlane);
+            Assert.Equal(6000, grid.BoundingBox.MaxX, 6);
+            Assert.Equal(5000, grid.BoundingBox.MaxY, 6);
+        }
+
+        [Fact]
         public void TheNearestPointOfALineToARayStaysBeforeTheRayOrigin()
         {
             var line = new Line3(new Vector3(0, 0, 0), UnitVector3.UnitX);

@@ -210,49 +210,49 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
             ConflictAssigned = new MarkupEntityType(
                 new MarkupEntityPresentation(Resources.ConflictMarkBlue, MaterialConflictNormal,
                     MaterialConflictNormal, MaterialSelectorTextNormal),
-                new MarkupEntityPresentation(Resources.ConflictMarkBlueSelected, MaterialConflictHighlighted,
+                new MarkupEntityPresentation(Resources.ConflictMarkBlueHighlighted, MaterialConflictHighlighted,
                     MaterialConflictHighlighted, MaterialSelectorTextHighlighted),
-                new MarkupEntityPresentation(Resources.ConflictMarkBlueHighlighted, MaterialConflictSelected,
+                new MarkupEntityPresentation(Resources.ConflictMarkBlueSelected, MaterialConflictSelected,
                     MaterialConflictSelected, MaterialSelectorTextSelected));
 
             ConflictCritical = new MarkupEntityType(
                 new MarkupEntityPresentation(Resources.ConflictMarkRed, MaterialConflictNormal,
                     MaterialConflictNormal, MaterialSelectorTextNormal),
-                new MarkupEntityPresentation(Resources.ConflictMarkRedSelected, MaterialConflictHighlighted,
+                new MarkupEntityPresentation(Resources.ConflictMarkRedHighlighted, MaterialConflictHighlighted,
                     MaterialConflictHighlighted, MaterialSelectorTextHighlighted),
-                new MarkupEntityPresentation(Resources.ConflictMarkRedHighlighted, MaterialConflictSelected,
+                new MarkupEntityPresentation(Resources.ConflictMarkRedSelected, MaterialConflictSelected,
                     MaterialConflictSelected, MaterialSelectorTextSelected));
 
             ConflictIgnored = new MarkupEntityType(
                 new MarkupEntityPresentation(Resources.ConflictMarkGray, MaterialConflictNormal,
                     MaterialConflictNormal, MaterialSelectorTextNormal),
-                new MarkupEntityPresentation(Resources.ConflictMarkGraySelected, MaterialConflictHighlighted,
+                new MarkupEntityPresentation(Resources.ConflictMarkGrayHighlighted, MaterialConflictHighlighted,
                     MaterialConflictHighlighted, MaterialSelectorTextHighlighted),
-                new MarkupEntityPresentation(Resources.ConflictMarkGrayHighlighted, MaterialConflictSelected,
+                new MarkupEntityPresentation(Resources.ConflictMarkGraySelected, MaterialConflictSelected,
                     MaterialConflictSelected, MaterialSelectorTextSelected));
 
             ConflictNew = new MarkupEntityType(
                 new MarkupEntityPresentation(Resources.ConflictMarkYellow, MaterialConflictNormal,
                     MaterialConflictNormal, MaterialSelectorTextNormal),
-                new MarkupEntityPresentation(Resources.ConflictMarkYellowSelected, MaterialConflictHighlighted,
+                new MarkupEntityPresentation(Resources.ConflictMarkYellowHighlighted, MaterialConflictHighlighted,
                     MaterialConflictHighlighted, MaterialSelectorTextHighlighted),
-                new MarkupEntityPresentation(Resources.ConflictMarkYellowHighlighted, MaterialConflictSelected,
+                new MarkupEntityPresentation(Resources.ConflictMarkYellowSelected, MaterialConflictSelected,
                     MaterialConflictSelected, MaterialSelectorTextSelected));
 
             ConflictPending = new MarkupEntityType(
                 new MarkupEntityPresentation(Resources.ConflictMarkOrange, MaterialConflictNormal,
                     MaterialConflictNormal, MaterialSelectorTextNormal),
-                new MarkupEntityPresentation(Resources.ConflictMarkOrangeSelected, MaterialConflictHighlighted,
+                new MarkupEntityPresentation(Resources.ConflictMarkOrangeHighlighted, MaterialConflictHighlighted,
                     MaterialConflictHighlighted, MaterialSelectorTextHighlighted),
-                new MarkupEntityPresentation(Resources.ConflictMarkOrangeHighlighted, MaterialConflictSelected,
+                new MarkupEntityPresentation(Resources.ConflictMarkOrangeSelected, MaterialConflictSelected,
                     MaterialConflictSelected, MaterialSelectorTextSelected));
 
             ConflictResolved = new MarkupEntityType(
                 new MarkupEntityPresentation(Resources.ConflictMarkGreen, MaterialConflictNormal,
                     MaterialConflictNormal, MaterialSelectorTextNormal),
-                new MarkupEntityPresentation(Resources.ConflictMarkGreenSelected, MaterialConflictHighlighted,
+                new MarkupEntityPresentation(Resources.ConflictMarkGreenHighlighted, MaterialConflictHighlighted,
                     MaterialConflictHighlighted, MaterialSelectorTextHighlighted),
-                new MarkupEntityPresentation(Resources.ConflictMarkGreenHighlighted, MaterialConflictSelected,
+                new MarkupEntityPresentation(Resources.ConflictMarkGreenSelected, MaterialConflictSelected,
                     MaterialConflictSelected, MaterialSelectorTextSelected));
 
             // Measurement reuses the note mark images and materials. In the normal state it shows

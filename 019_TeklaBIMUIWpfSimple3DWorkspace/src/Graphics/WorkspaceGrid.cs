@@ -423,7 +423,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
         {
             get
             {
-                var lines = GridPlane.GridLines.Select(line => new { l = line, s = line as GridLineSegment }).Select(c => c.s.Segment);
+                var lines = gridLines.Keys.Select(s => s.Segment);
                 return lines.CalculateBoundingBox();
             }
         }

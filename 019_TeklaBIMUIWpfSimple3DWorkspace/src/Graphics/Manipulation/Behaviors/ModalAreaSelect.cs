@@ -200,7 +200,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Manipulation.Behaviors
 				workspace.Markups.UnhighlightAll();
 				// A squared distance of 5 is about 2.2 units, so shorter taps clear the highlight
 				// without changing the selection.
-				if ((startPoint.Value - touchPoint.Position.AsVector2(null)).SquaredLength > 5.0)
+				if ((startPoint.Value - touchPoint.Position.AsVector2(workspace.Manipulator.Visual)).SquaredLength > 5.0)
 				{
 					ReplaceSelection(workspace, touchPoint.Position.AsVector2(workspace.Manipulator.Visual));
 				}

@@ -144,7 +144,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Manipulation.Behaviors
 				{
 					this.InputMovedDrawFreeHandGraphics(
 						workspace,
-						points.Select(point => point.Position.AsVector2(null)),
+						points.Select(point => point.Position.AsVector2(workspace.Manipulator.Visual)),
 						device);
 				}
 			}

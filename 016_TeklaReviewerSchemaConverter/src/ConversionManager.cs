@@ -55,7 +55,8 @@ namespace Tekla.Reviewer.SchemaConverter
         public void ConvertProject(Project project)
         {
             string folder = project.DirectoryPath;
-            CopyDirectory(folder, Project.GetBackupPath(folder));
+            string backup = Project.GetBackupPath(folder);
+            CopyDirectory(folder, backup);
 
             Task task = null;
             task = new Task(() => Convert(folder, LatestVersion, e =>
@@ -67,9 +68,18 @@ namespace Tekla.Reviewer.SchemaConverter
                     }
                 }));
             // The caller opens the project right after this returns, so the conversion runs to its
-            // end here; a failure is rethrown by Wait.
+            // end here; a failure puts the backup back and is rethrown by Wait.
             task.RunSynchronously();
-            task.Wait();
+            try
+            {
+                task.Wait();
+            }
+            catch
+            {
+                Directory.Delete(folder, true);
+                CopyDirectory(backup, folder);
+                throw;
+            }
 
             project.SchemaVersion = LatestVersion;
             var completed = ConversionCompleted;

@@ -96,6 +96,60 @@ namespace SchemaConverter.Tests
             Assert.Equal(new[] { "5", "1" }, versions);
         }
 
+        [Fact]
+        public void NewMaskBitsFollowTheAppsOrderWhateverTheCulture()
+        {
+            // Under da-DK "aa" sorts after "z"; the app orders part ids the same on every machine.
+            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            var masks = new[] { "en_US.UTF-8", "da_DK.UTF-8" }.Select(culture =>
+            {
+                string folder = Path.Combine(root, culture, ProjectId);
+                Copy(Source, folder);
+                string ifc = Path.Combine(folder, "files", "sample.ifc");
+                File.WriteAllText(ifc, File.ReadAllText(ifc).Replace("1Column000000000000000", "1aaColumn0000000000000").Replace("3Beam00000000000000000", "1zBeam0000000000000000"));
+                Assert.Equal(0, RunIn(culture, folder).ExitCode);
+                return string.Join(" ", Read(folder, "snapshots/9e2b4d61-3a7c-4f18-b5e0-6d1c8a2f4b37", "VisibleParts", "SelectedParts", "HighlightedParts"));
+            }).ToArray();
+            Directory.Delete(root, true);
+
+            Assert.Equal(masks[0], masks[1]);
+        }
+
+        [Fact]
+        public void FailedAppConversionLeavesTheProjectAsItWas()
+        {
+            string dataHome = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string previous = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome);
+            AppDomain app = AppDomain.CreateDomain("app", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                app.DoCallBack(FailAsTheApp);
+                Assert.Equal("AggregateException 1", app.GetData("result"));
+            }
+            finally
+            {
+                AppDomain.Unload(app);
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", previous);
+            }
+
+            string snapshot = Path.Combine(dataHome, "Tekla", "BIMsight", "projects", ProjectId, "snapshots", "9e2b4d61-3a7c-4f18-b5e0-6d1c8a2f4b37");
+            string converted = File.ReadAllText(snapshot);
+            Directory.Delete(dataHome, true);
+            Assert.Equal(File.ReadAllText(Path.Combine(Source, "snapshots", "9e2b4d61-3a7c-4f18-b5e0-6d1c8a2f4b37")), converted);
+        }
+
+        private static void FailAsTheApp()
+        {
+            // Snapshots are rewritten before views, so a broken view fails the conversion half-way.
+            var project = new Project { Identifier = Primitive.FormatIdentifier(Project.LibraryName, ProjectId), SchemaVersion = 1 };
+            Copy(Source, project.DirectoryPath);
+            File.WriteAllText(Path.Combine(project.DirectoryPath, "views", "c3f7a902-5e1d-4b6a-8c24-7f9b0e3d5a18"), "<View>");
+            var error = Record.Exception(() => new ConversionManager().ConvertProject(project));
+
+            AppDomain.CurrentDomain.SetData("result", (error == null ? "none" : error.GetType().Name) + " " + project.SchemaVersion);
+        }
+
         private static void ConvertAsTheApp()
         {
             var project = new Project { Identifier = Primitive.FormatIdentifier(Project.LibraryName, ProjectId), SchemaVersion = 1 };
@@ -116,6 +170,11 @@ namespace SchemaConverter.Tests
 
         private static (int ExitCode, string Output, string Error) Run(params string[] args)
         {
+            return RunIn(null, args);
+        }
+
+        private static (int ExitCode, string Output, string Error) RunIn(string culture, params string[] args)
+        {
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SchemaConverter.exe");
             bool mono = Type.GetType("Mono.Runtime") != null;
             var info = new ProcessStartInfo(mono ? "mono" : exe, string.Join(" ", (mono ? new[] { exe } : new string[0]).Concat(args).Select(a => "\"" + a + "\"")))
@@ -125,6 +184,11 @@ namespace SchemaConverter.Tests
                 RedirectStandardError = true
             };
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            if (culture != null)
+            {
+                info.EnvironmentVariables["LC_ALL"] = culture;
+            }
+
             using (var process = Process.Start(info))
             {
                 var error = process.StandardError.ReadToEndAsync();

@@ -297,8 +297,8 @@ namespace Tekla.Reviewer.SchemaConverter.V1ToV2
             }
 
             // Sorting makes the bit order of new masks depend only on the identifier values and
-            // not on enumeration order.
-            version2orderedIdentifiers.Sort();
+            // not on enumeration order; the comparer is the app's (Model.Loaded), not the machine's culture.
+            version2orderedIdentifiers.Sort(StringComparer.Create(new System.Globalization.CultureInfo("en-US"), false));
 
             // Each model registers its tables only after all of its objects are processed. A
             // second load under the same model identifier would make Add throw.

@@ -73,9 +73,10 @@ namespace Tekla.Reviewer.Analysis
                 {
                     if (filterDescriptor.Operator == FilterOperator.Equal)
                     {
-                        // Every part must have a Model with a ModelGroup, or enumeration throws.
+                        // Nothing sets Model.ModelGroup; a group's model files are the project's links from it.
+                        var modelFiles = new HashSet<string>(ProjectData.FindLinkTargets(LinkTypeNames.ModelFiles, filterDescriptor.Value as string));
                         parts = from part in parts
-                                where object.Equals(part.Model.ModelGroup.Identifier, filterDescriptor.Value)
+                                where modelFiles.Contains(part.Model.ModelFile.Identifier)
                                 select part;
                     }
                     else
@@ -111,5 +112,8 @@ namespace Tekla.Reviewer.Analysis
         /// </summary>
         [Import(typeof(IModelParts))]
         public IModelParts ModelParts { private get; set; }
+
+        [Import(typeof(IProjectData))]
+        public IProjectData ProjectData { private get; set; }
     }
 }

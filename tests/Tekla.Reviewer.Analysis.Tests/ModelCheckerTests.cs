@@ -34,6 +34,7 @@ namespace Tekla.Reviewer.Analysis.Tests
             Mock.Get(parts).Setup(p => p.GetPart(It.IsAny<ReferenceObject>())).Returns((ReferenceObject o) => model.GetPart(o));
             var container = new CompositionContainer(new AssemblyCatalog(typeof(IModelChecker).Assembly));
             container.ComposeExportedValue(parts);
+            container.ComposeExportedValue(Mock.Of<IProjectData>(d => d.FindLinkTargets(LinkTypeNames.ModelFiles, Group) == new[] { model.ModelFile.Identifier }));
             checker = container.GetExportedValue<IModelChecker>();
         }
 
@@ -43,6 +44,7 @@ namespace Tekla.Reviewer.Analysis.Tests
         }
 
         private const string Wall = "1WALLA0000000000000000", C1 = "0COL100000000000000000", C2 = "0COL200000000000000000";
+        private const string Group = "project://modelgroups/g";
         private const string B1 = "0BEAM10000000000000000", R1 = "0BAR100000000000000000";
 
         private string Id(string globalId)
@@ -146,7 +148,7 @@ namespace Tekla.Reviewer.Analysis.Tests
         }
 
         [Fact]
-        public void PartsAreSelectedByIdentifierListOrValueOrByModelFile()
+        public void PartsAreSelectedByIdentifierListOrValueOrByModelFileOrGroup()
         {
             var wallAndC1 = new[] { Id(Wall), Id(C1) };
             Assert.Single(Run(Rule(ModelPartProperties.Identifier, FilterOperator.Contains, wallAndC1)).Result);
@@ -156,6 +158,10 @@ namespace Tekla.Reviewer.Analysis.Tests
             Assert.Empty(Run(Rule(ModelPartProperties.Identifier, FilterOperator.Equal, Id(Wall))).Result);
             // The whole model against itself: C1, B1 and R1 in the wall (the bar is left out unless the rule includes rebars).
             Assert.Equal(2, Run(Rule(ModelPartProperties.ModelFileIdentifier, FilterOperator.Equal, model.ModelFile.Identifier)).Result.Count());
+            // A model group holds the model files the project links to it; a removed model or group selects nothing.
+            Assert.Equal(2, Run(Rule(ModelPartProperties.ModelGroupIdentifier, FilterOperator.Equal, Group)).Result.Count());
+            Assert.Empty(Run(Rule(ModelPartProperties.ModelGroupIdentifier, FilterOperator.Equal, "project://modelgroups/other")).Result);
+            Assert.Empty(Run(Rule(ModelPartProperties.ModelFileIdentifier, FilterOperator.Equal, "project://modelfiles/removed")).Result);
 
             Assert.IsType<NotSupportedException>(Record.Exception(() => checker.StartNew(Rule(ModelPartProperties.Identifier, FilterOperator.StartsWith, "x"), null).Wait()));
             Assert.IsType<NotSupportedException>(Record.Exception(() => checker.StartNew(Rule("Name", FilterOperator.Equal, "C1"), null).Wait()));

@@ -27,7 +27,7 @@ namespace Tekla.Reviewer.ViewModel.Tests
         }
 
         [Fact]
-        public void ChoosingSelectedObjectsPutsTheirIdentifiersInTheRuleAndTheRulesOwnSetStaysAChoice()
+        public void ChoosingSelectedOrVisibleObjectsPutsTheirPartIdentifiersInTheRuleAndTheRulesOwnSetStaysAChoice()
         {
             var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "objects.ifc");
             var model = new Model(new ModelFile(path));
@@ -35,9 +35,11 @@ namespace Tekla.Reviewer.ViewModel.Tests
             ((IReferenceFileInfo)model).Loaded(manager.LoadReferenceFile(path), CancellationToken.None);
             var parts = model.Parts.ToList();
             var modelParts = new Mock<IModelParts>();
-            modelParts.Setup(p => p.GetPart(It.IsAny<ReferenceObject>())).Returns<ReferenceObject>(o => parts.Single(p => p.ReferenceObject == o));
+            // The third object stands for one shown in the view that is no part (a grid): the model parts do not know it.
+            modelParts.Setup(p => p.GetPart(It.IsAny<ReferenceObject>())).Returns<ReferenceObject>(o => parts.SingleOrDefault(p => p.ReferenceObject == o && p != parts[2]));
             var workspace = new Mock<IWorkspace> { DefaultValue = DefaultValue.Mock };
             Mock.Get(workspace.Object.Objects).Setup(o => o.Selected).Returns(parts.Take(2).Select(p => p.ReferenceObject).ToList());
+            Mock.Get(workspace.Object.Objects).Setup(o => o.Visible).Returns(parts.Take(3).Select(p => p.ReferenceObject).ToList());
             var ownSet = new[] { parts[3].Identifier };
             var side = new CompositeFilterDescriptor
             {
@@ -53,6 +55,10 @@ namespace Tekla.Reviewer.ViewModel.Tests
                 Assert.Equal(DefinedFrom.Selected, side.DefinedFrom);
                 Assert.Equal(parts.Take(2).Select(p => p.Identifier), (string[])side.FilterDescriptors.Single().Value);
                 Assert.Equal(FilterOperator.In, side.FilterDescriptors.Single().Operator);
+
+                selector.Choice = selector.Choices.Single(c => c.DefinedFrom == DefinedFrom.Visible);
+                Assert.Equal(DefinedFrom.Visible, side.DefinedFrom);
+                Assert.Equal(parts.Take(2).Select(p => p.Identifier), (string[])side.FilterDescriptors.Single().Value);
 
                 selector.Choice = own;
                 Assert.Same(own, selector.Choice);

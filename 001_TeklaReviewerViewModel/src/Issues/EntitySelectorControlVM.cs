@@ -58,7 +58,7 @@ namespace Tekla.Reviewer.ViewModel.Issues
         var objects = value.DefinedFrom == DefinedFrom.Visible ? _workspace.Objects.Visible
                     : value.DefinedFrom == DefinedFrom.Selected ? _workspace.Objects.Selected : null;
         var filter = objects != null && IsPartsFilter(value)
-          ? PartsFilter(value.DefinedFrom.Value, objects.Select(obj => _projectData.ModelParts.GetPart(obj).Identifier).ToArray())
+          ? PartsFilter(value.DefinedFrom.Value, objects.Select(_projectData.ModelParts.GetPart).Where(part => part != null).Select(part => part.Identifier).ToArray())
           : value.Clone();
         CompositeFilterDescriptor.DefinedFrom = filter.DefinedFrom;
         CompositeFilterDescriptor.FilterDescriptors = filter.FilterDescriptors;

@@ -28,6 +28,11 @@ namespace Tekla.Reviewer.ViewModel.Online.Tests
                 Assert.True(dialog.IsValid);
                 dialog.IsAgreementAccepted = false;
                 Assert.False(dialog.IsValid);
+
+                dialog = null;
+                activator.ShowChangePasswordDialog += (s, e) => Assert.Fail("no user is signed in");
+                activator.ShowChangePassword();
+                Assert.NotNull(dialog);
             }
         }
 

@@ -50,10 +50,16 @@ namespace Tekla.Reviewer.ViewModel.Online
             Show(ShowRequestNewPasswordDialog, new RequestNewPasswordDialogVM(UserProfileManagement));
         }
 
+        /// <summary>
+        /// A password is changed for the signed-in user; before signing in, the sign-in dialog is shown.
+        /// </summary>
         [CommandHandler("Online.ShowChangePasswordDialog")]
         public void ShowChangePassword()
         {
-            Show(ShowChangePasswordDialog, new PasswordChangeDialogVM(UserProfileManagement));
+            if (Principal.Identity.IsAuthenticated)
+                Show(ShowChangePasswordDialog, new PasswordChangeDialogVM(UserProfileManagement));
+            else
+                ShowLogin();
         }
 
         private void Show(EventHandler<ShowDialogEventArgs> showDialog, DialogViewModel viewModel)

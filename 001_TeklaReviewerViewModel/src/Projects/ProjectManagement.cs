@@ -109,10 +109,15 @@ namespace Tekla.Reviewer.ViewModel.Projects
             }
         }
 
+        [Import(typeof(Online.License))]
+        public Online.License License { private get; set; }
+
         [CommandHandler("CreateProject")]
         public void Create()
         {
-            Create(Application.Current.FindStringResource("ProjectManagement.NewProjectName"));
+            // As from the project list, a project is opened only while the licence is valid.
+            if (License.IsValid)
+                Create(Application.Current.FindStringResource("ProjectManagement.NewProjectName"));
         }
 
         /// <summary>

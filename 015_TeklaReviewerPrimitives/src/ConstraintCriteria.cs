@@ -35,7 +35,8 @@ namespace Tekla.Reviewer.Primitives
         private CompositeFilterDescriptor[] compositeFilterDescriptors = new CompositeFilterDescriptor[0];
         private DistanceParameter minimumDistance = new DistanceParameter();
         private DistanceParameter overlapTolerance = new DistanceParameter();
-        private bool includeRebars;
+        // A new rule checks the building elements; only reinforcing bars are left out, as fasteners are not included.
+        private bool includeRebars = true;
         private bool includeFasteners;
 
         public override void CopyTo(ConstraintCriteria criteria)

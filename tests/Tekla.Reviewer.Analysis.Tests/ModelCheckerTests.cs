@@ -16,7 +16,8 @@ namespace Tekla.Reviewer.Analysis.Tests
 {
     /// <summary>
     /// Clash rules run by the model checker as the application composes it, over a sample model loaded through the data
-    /// layer: a wall, columns C1 through it, C2 300 mm from it and C3 far off, a beam B1 within it and a bar R1 through it.
+    /// layer: a wall, columns C1 through it, C2 300 mm from it and C3 far off, a beam B1 within it, a bar R1 through it
+    /// and a slab S1 that C3 passes through.
     /// </summary>
     public sealed class ModelCheckerTests : IDisposable
     {
@@ -156,10 +157,11 @@ namespace Tekla.Reviewer.Analysis.Tests
             // The rule editor's first rule: the same parts as primary and secondary set; no part clashes with itself.
             Assert.Single(Run(Rule(wallAndC1, wallAndC1)).Result);
             Assert.Empty(Run(Rule(ModelPartProperties.Identifier, FilterOperator.Equal, Id(Wall))).Result);
-            // The whole model against itself: C1, B1 and R1 in the wall (the bar is left out unless the rule includes rebars).
-            Assert.Equal(2, Run(Rule(ModelPartProperties.ModelFileIdentifier, FilterOperator.Equal, model.ModelFile.Identifier)).Result.Count());
+            // The whole model against itself: C1, B1 and R1 in the wall, C3 through the slab; a new rule checks slabs and
+            // walls and leaves the bar out.
+            Assert.Equal(3, Run(Rule(ModelPartProperties.ModelFileIdentifier, FilterOperator.Equal, model.ModelFile.Identifier)).Result.Count());
             // A model group holds the model files the project links to it; a removed model or group selects nothing.
-            Assert.Equal(2, Run(Rule(ModelPartProperties.ModelGroupIdentifier, FilterOperator.Equal, Group)).Result.Count());
+            Assert.Equal(3, Run(Rule(ModelPartProperties.ModelGroupIdentifier, FilterOperator.Equal, Group)).Result.Count());
             Assert.Empty(Run(Rule(ModelPartProperties.ModelGroupIdentifier, FilterOperator.Equal, "project://modelgroups/other")).Result);
             Assert.Empty(Run(Rule(ModelPartProperties.ModelFileIdentifier, FilterOperator.Equal, "project://modelfiles/removed")).Result);
 

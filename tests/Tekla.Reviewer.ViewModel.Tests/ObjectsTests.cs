@@ -8,6 +8,7 @@ namespace Tekla.Reviewer.ViewModel.Tests
     using Moq;
     using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
     using Tekla.ModelSharingFoundation.Data;
+    using Tekla.ModelSharingFoundation.GeometricModel;
     using Tekla.Reviewer.Primitives;
     using Tekla.Reviewer.ViewModel.Entities;
     using Tekla.Reviewer.ViewModel.ModelView;
@@ -123,6 +124,18 @@ namespace Tekla.Reviewer.ViewModel.Tests
             list.GroupBy = EntityList.SelectedState;
             Assert.Equal(new object[] { false, true }, list.Items.OfType<EntityGroup>().Select(g => g.Name));
             Assert.Equal(new[] { slab }, list.Items.OfType<EntityGroup>().Last().Parts);
+        }
+
+        [Fact]
+        public void TheSolidStyleDrawsSelectedObjectsAsSelectedAndHighlightedAsHighlighted()
+        {
+            var style = new PresentationStyle();
+            workspace.Setup(w => w.PresentationStyle).Returns(style);
+
+            new ModelViewPresentation { Workspace = workspace.Object }.IsSolid = true;
+
+            Assert.Equal(ReferenceObjectState.SolidSelected, style.SelectedObjects);
+            Assert.Equal(ReferenceObjectState.SolidHighlighted, style.HighlightedObjects);
         }
     }
 }

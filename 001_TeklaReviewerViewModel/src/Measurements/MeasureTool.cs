@@ -249,7 +249,7 @@ namespace Tekla.Reviewer.ViewModel.Measurements
         {
           // Whenever the snap is accepted the preview is replaced, or cleared when no graphics
           // were made.
-          PreviewGraphics = newPreviewGraphics != null ? Workspace.Markups.Add(PresentationStyles.Measurement, newPreviewGraphics, VisualState.Selected) : null;
+          PreviewGraphics = newPreviewGraphics != null ? Workspace.Markups.Add(PresentationStyles.Measurement, newPreviewGraphics, VisualState.VisibleSelected) : null;
         });
       }
 

@@ -115,7 +115,7 @@ namespace Tekla.Reviewer.ViewModel.ModelView
                 if (value)
                 {
                     // NOTE: This is why we can't use binding to set camera view...
-                    Workspace.PresentationStyle.CopyFrom(new Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.PresentationStyle(Workspace.PresentationStyle) { NormalObjects = ReferenceObjectState.Solid, SelectedObjects = ReferenceObjectState.SolidHighlighted, HighlightedObjects = ReferenceObjectState.SolidSelected, HighlightedSelectedObjects = ReferenceObjectState.SelectedHighlighted });
+                    Workspace.PresentationStyle.CopyFrom(new Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.PresentationStyle(Workspace.PresentationStyle) { NormalObjects = ReferenceObjectState.Solid, SelectedObjects = ReferenceObjectState.SolidSelected, HighlightedObjects = ReferenceObjectState.SolidHighlighted, HighlightedSelectedObjects = ReferenceObjectState.SelectedHighlighted });
 
                     // All three flags are raised because turning one style on turns the other two
                     // off.

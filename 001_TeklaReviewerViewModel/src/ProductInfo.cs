@@ -1,6 +1,7 @@
 namespace Tekla.Reviewer.ViewModel
 {
     using System;
+    using System.Configuration;
     using System.IO;
     using System.Reflection;
 
@@ -12,7 +13,11 @@ namespace Tekla.Reviewer.ViewModel
     {
         public const string ProductName = "Tekla BIMsight";
 
-        public static readonly Uri BaseUri = new Uri("https://www.teklabimsight.com/");
+        /// <summary>
+        /// Address of the online service (help centre, links, feeds): the appSettings key
+        /// "BaseUri", else this machine.
+        /// </summary>
+        public static readonly Uri BaseUri = new Uri(ConfigurationManager.AppSettings["BaseUri"] ?? "http://localhost/");
 
         public const string UserAppDataRegistryKeyName = @"SOFTWARE\Tekla\Tekla BIMsight";
 

@@ -70,6 +70,7 @@ namespace Tekla.Reviewer.ViewModel.Online
 
             _authentication = authentication;
             _principal = principal;
+            Validate();
         }
 
         protected override void OnClose()
@@ -157,6 +158,14 @@ namespace Tekla.Reviewer.ViewModel.Online
         }
 
         /// <summary>
+        /// OK needs an e-mail, a valid password typed twice and the accepted terms.
+        /// </summary>
+        private void Validate()
+        {
+            IsValid = Email.Length > 0 && IsPasswordValid && IsAgreementAccepted;
+        }
+
+        /// <summary>
         /// Returns English string for desired key
         /// </summary>
         /// <param name="key">Resource key</param>
@@ -232,6 +241,7 @@ namespace Tekla.Reviewer.ViewModel.Online
                 {                    
                     _email = value;
                     RaisePropertyChanged("Email");
+                    Validate();
                 }
             }
         }
@@ -250,6 +260,7 @@ namespace Tekla.Reviewer.ViewModel.Online
                     _password = value;
                     RaisePropertyChanged("Password");
                     RaisePropertyChanged("IsPasswordValid");
+                    Validate();
                 }
             }
         }
@@ -268,6 +279,7 @@ namespace Tekla.Reviewer.ViewModel.Online
                     _repeatPassword = value;
                     RaisePropertyChanged("RepeatPassword");
                     RaisePropertyChanged("IsPasswordValid");
+                    Validate();
                 }
             }
         }
@@ -380,6 +392,7 @@ namespace Tekla.Reviewer.ViewModel.Online
                 {
                     _agreementAccepted = value;
                     RaisePropertyChanged("IsAgreementAccepted");
+                    Validate();
                 }
             }
         }

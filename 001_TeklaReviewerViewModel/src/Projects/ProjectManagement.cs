@@ -210,7 +210,11 @@ namespace Tekla.Reviewer.ViewModel.Projects
             }
         }
 
+        /// <summary>
+        /// Saves and closes the active project, from the Close button and when the program shuts down.
+        /// </summary>
         [CommandHandler("CloseProject")]
+        [ShutdownMethod]
         public void SaveAndClose()
         {
             Close(Projects.ActiveProject);

@@ -191,14 +191,19 @@ namespace Tekla.Reviewer.Primitives.Logic
 
         /// <summary>
         /// Moves the library to another shared folder (null: into the project folder) and writes
-        /// all its items there.
+        /// all its items there. Moved out of the project folder, it leaves no copy of them there.
         /// </summary>
         public void MoveTo(string sharedProjectFolder)
         {
+            var projectFolderPath = string.IsNullOrEmpty(SharedProjectFolder) ? DirectoryPath : null;
             SharedProjectFolder = sharedProjectFolder;
             Directory.CreateDirectory(DirectoryPath);
             foreach (var item in this)
+            {
                 Write(item, Path.Combine(DirectoryPath, item.ShortIdentifier));
+                if (projectFolderPath != null)
+                    File.Delete(Path.Combine(projectFolderPath, item.ShortIdentifier));
+            }
         }
     }
 }

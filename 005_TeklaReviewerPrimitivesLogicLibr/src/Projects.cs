@@ -193,8 +193,8 @@ namespace Tekla.Reviewer.Primitives.Logic
         }
 
         /// <summary>
-        /// Saves the project and makes the folders of its shared data; an open project moves
-        /// its shared libraries to the (new) shared folder.
+        /// Saves the project and makes the folders of its shared data; the project moves its
+        /// shared libraries to the (new) shared folder, a closed one reading them from the old.
         /// </summary>
         public void SetupProjectFolder(Project project, string oldSharedProjectFolder)
         {
@@ -205,9 +205,18 @@ namespace Tekla.Reviewer.Primitives.Logic
                     Directory.CreateDirectory(Path.Combine(project.SharedProjectFolder, project.DataFolderName, name));
             }
 
+            if (project.SharedProjectFolder == oldSharedProjectFolder)
+                return;
+
             ProjectContent content;
-            if (open.TryGetValue(project, out content) && project.SharedProjectFolder != oldSharedProjectFolder)
-                content.MoveShared(project.SharedProjectFolder);
+            if (!open.TryGetValue(project, out content))
+            {
+                content = new ProjectContent(project);
+                content.Notes.SharedProjectFolder = content.Snapshots.SharedProjectFolder = content.Redlines.SharedProjectFolder = oldSharedProjectFolder;
+                content.Load();
+            }
+
+            content.MoveShared(project.SharedProjectFolder);
         }
 
         public string GetModelFilesUpdatesFolderPath(Project project)

@@ -197,6 +197,8 @@ namespace Tekla.Reviewer.Primitives.Logic
         {
             var projectFolderPath = string.IsNullOrEmpty(SharedProjectFolder) ? DirectoryPath : null;
             SharedProjectFolder = sharedProjectFolder;
+            if (projectFolderPath == DirectoryPath)
+                projectFolderPath = null;
             Directory.CreateDirectory(DirectoryPath);
             foreach (var item in this)
             {

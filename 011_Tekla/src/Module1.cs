@@ -117,9 +117,8 @@ internal partial class Module1
         ImportSDK.AttributeCursor* p0);
 
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    internal static extern unsafe ImportCommon.IFC2X3_GridAxis_s* GetGridAxis(
-        ImportSDK.AttributeCursor* p0);
+    internal static unsafe ImportCommon.IFC2X3_GridAxis_s* GetGridAxis(
+        ImportSDK.AttributeCursor* p0) => ImportSDK.ImportEngine.GetGridAxis(p0);
 
     [SuppressUnmanagedCodeSecurity]
     internal static unsafe ImportCommon.IFC2X3_Product_s* GetProduct(

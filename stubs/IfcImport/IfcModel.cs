@@ -37,6 +37,17 @@ namespace Tekla.IfcImport
         /// <summary>World box in metres: of the extruded rectangles where present, else the placement origin; null without placement.</summary>
         public IfcBox Box { get; internal set; }
         public bool HasSolid { get; internal set; }
+        /// <summary>Of an IfcGrid: its U, V and W axes, in that order.</summary>
+        public List<IfcGridAxis> GridAxes { get; } = new List<IfcGridAxis>();
+    }
+
+    public sealed class IfcGridAxis
+    {
+        public string Tag { get; internal set; }
+        public Ifc2X3GridAxisType Type { get; internal set; }
+        /// <summary>World points in metres: the first and last point of the axis polyline.</summary>
+        public double[] Start { get; internal set; }
+        public double[] End { get; internal set; }
     }
 
     public sealed class IfcOwnerHistory

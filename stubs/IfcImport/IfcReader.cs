@@ -250,6 +250,7 @@ namespace Tekla.IfcImport
                     }
                 }
                 if (e[5] != null && frame != null && p.Box == null) p.Box = new IfcBox(Scaled(Apply(frame, 0, 0, 0)));
+                if (e.Type == "IFCGRID" && frame != null) Grid(p, e, frame);
                 if (other && !p.HasSolid)
                     Log("#" + e.Id, ImportLogEntryLevel.Info, ImportLogEntryType.UnsupportedIfcType, "no extruded rectangle read; box from placement");
             }
@@ -278,6 +279,31 @@ namespace Tekla.IfcImport
                             p.HasSolid = true;
                         }
                 return true;
+            }
+
+            // IfcGrid: UAxes, VAxes and WAxes (8th to 10th attributes), each IfcGridAxis (AxisTag, AxisCurve, SameSense)
+            // over an IfcPolyline in the grid's placement; an axis over another curve is logged and left out.
+            private void Grid(IfcProduct p, StepEntity grid, double[] frame)
+            {
+                var types = new[] { Ifc2X3GridAxisType.U, Ifc2X3GridAxisType.V, Ifc2X3GridAxisType.W };
+                for (int i = 0; i < types.Length; i++)
+                    foreach (var axis in GetAll(grid[7 + i]))
+                    {
+                        var curve = Get(axis[1]);
+                        var points = curve != null && curve.Type == "IFCPOLYLINE" ? GetAll(curve[0]).ToList() : new List<StepEntity>();
+                        if (points.Count < 2)
+                        {
+                            Log("#" + axis.Id, ImportLogEntryLevel.Warning, ImportLogEntryType.UnsupportedIfcType, "grid axis not read: no polyline");
+                            continue;
+                        }
+                        var start = Vector(points[0], 0, 0, 0);
+                        var end = Vector(points[points.Count - 1], 0, 0, 0);
+                        p.GridAxes.Add(new IfcGridAxis
+                        {
+                            Tag = axis[0] as string, Type = types[i],
+                            Start = Scaled(Apply(frame, start[0], start[1], start[2])), End = Scaled(Apply(frame, end[0], end[1], end[2])),
+                        });
+                    }
             }
 
             private double[] Scaled(double[] v) { return new[] { v[0] * m.LengthUnit, v[1] * m.LengthUnit, v[2] * m.LengthUnit }; }

@@ -41,13 +41,16 @@ namespace ImportSDK
     }
 
     /// <summary>
-    /// A product or a property set of an object.
+    /// A product, a property set or a grid axis of an object (a grid axis has its tag as Name).
     /// </summary>
     public sealed class ImportedAttribute
     {
         public int ObjectId;
         public AttributeType_t Type;
         public string Name, Description, ObjectType;
+        public IFC2X3_GridAxisType_e AxisType;
+        /// <summary>Of a grid axis: start x, y, z then end x, y, z in millimetres.</summary>
+        public double[] Axis;
         public Guid Guid;
         public List<ImportedProperty> Properties = new List<ImportedProperty>();
         /// <summary>Of a product; null when it has none.</summary>
@@ -353,6 +356,13 @@ namespace ImportSDK
             Cursor c = Cursor(p0);
             ImportedAttribute a = Item<ImportedAttribute>(p0);
             return c.Keep(new IFC2X3_PSet_Custom_s { Guid = a.Guid, Name = c.Wide(a.Name), Description = c.Wide(a.Description), Properties = (IFC2X3PropertySet*)c.Block(a.Properties) });
+        }
+
+        public static IFC2X3_GridAxis_s* GetGridAxis(AttributeCursor* p0)
+        {
+            Cursor c = Cursor(p0);
+            ImportedAttribute a = Item<ImportedAttribute>(p0);
+            return c.Keep(new IFC2X3_GridAxis_s { AxisTag = c.Wide(a.Name), AxisType = a.AxisType, Start = c.Keep(a.Axis.Take(3).ToArray()), End = c.Keep(a.Axis.Skip(3).ToArray()) });
         }
 
         public static uint GetPropertyCount(IFC2X3PropertySet* p0) { return (uint)PartOf<List<ImportedProperty>>(p0).Count; }

@@ -55,6 +55,13 @@ namespace ImportSDK
                         Properties = set.Properties.Select(x => new ImportedProperty { Name = x.Name, Description = x.Description,
                             Value = x.Value is bool ? ((bool)x.Value ? IFC2X3PropertySingleValue.Logical_s.eLOGICAL_TRUE : IFC2X3PropertySingleValue.Logical_s.eLOGICAL_FALSE) : x.Value }).ToList(),
                     });
+                foreach (IfcGridAxis axis in p.GridAxes)
+                    db.Attributes.Add(new ImportedAttribute
+                    {
+                        ObjectId = o.Id, Type = AttributeType_t.eAT_GRID_AXIS, Name = axis.Tag,
+                        AxisType = axis.Type == Ifc2X3GridAxisType.U ? IFC2X3_GridAxisType_e.eAXIS_CURVE_IN : axis.Type == Ifc2X3GridAxisType.V ? IFC2X3_GridAxisType_e.eAXIS_CURVE_OUT : IFC2X3_GridAxisType_e.eAXIS_CURVE_SECONDARY,
+                        Axis = axis.Start.Concat(axis.End).Select(v => v * 1000).ToArray(),
+                    });
             }
             foreach (IfcRelationship r in model.Relationships)
                 db.Hierarchy.Add(new ImportedRelation { ParentId = ids[r.Parent], ObjectId = ids[r.Child], Type = ToNative(r.Type) });

@@ -65,6 +65,10 @@ namespace Tekla.ModelSharingFoundation.Data.Interop
                         _attributeEntry = new ReferenceObjectAttributeEntry(referenceObject, ReferenceObjectAttributeEntryType.Ifc2X3PropertySet,
                             PropertySetConverter.FromNative(Module1.GetCustomPropertySet(m_pAttributeCursor)));
                         return true;
+                    case ImportCommon.AttributeType_t.eAT_GRID_AXIS:
+                        _attributeEntry = new ReferenceObjectAttributeEntry(referenceObject, ReferenceObjectAttributeEntryType.Ifc2X3GridAxis,
+                            GridAxisConverter.FromNative(Module1.GetGridAxis(m_pAttributeCursor)));
+                        return true;
                 }
             }
             return false;

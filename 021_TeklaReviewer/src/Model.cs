@@ -528,6 +528,8 @@ namespace Tekla.Reviewer
         void IReferenceFileInfo.Failed(string errorText)
         {
             this.Reset();
+            // The reason stays as the status, for the model's row.
+            this.Status = errorText;
         }
 
         void IReferenceFileInfo.Removed()

@@ -47,6 +47,14 @@ namespace ImportSDK
                     o.Bounds = new[] { p.Box.MinX, p.Box.MinY, p.Box.MinZ, p.Box.MaxX, p.Box.MaxY, p.Box.MaxZ }.Select(v => v * 1000).ToArray();
                 db.Objects.Add(o);
                 ids[p] = o.Id;
+                // A grid's axes come before its product: a grid takes the name of its last attribute.
+                foreach (IfcGridAxis axis in p.GridAxes)
+                    db.Attributes.Add(new ImportedAttribute
+                    {
+                        ObjectId = o.Id, Type = AttributeType_t.eAT_GRID_AXIS, Name = axis.Tag,
+                        AxisType = axis.Type == Ifc2X3GridAxisType.U ? IFC2X3_GridAxisType_e.eAXIS_CURVE_IN : axis.Type == Ifc2X3GridAxisType.V ? IFC2X3_GridAxisType_e.eAXIS_CURVE_OUT : IFC2X3_GridAxisType_e.eAXIS_CURVE_SECONDARY,
+                        Axis = axis.Start.Concat(axis.End).Select(v => v * 1000).ToArray(),
+                    });
                 db.Attributes.Add(new ImportedAttribute { ObjectId = o.Id, Type = AttributeType_t.eAT_PRODUCT, Name = p.Name, Description = p.Description, ObjectType = p.ObjectType, OwnerHistory = ToNative(p.OwnerHistory) });
                 foreach (IfcPropertySet set in p.PropertySets)
                     db.Attributes.Add(new ImportedAttribute
@@ -54,13 +62,6 @@ namespace ImportSDK
                         ObjectId = o.Id, Type = AttributeType_t.eAT_PSET_CUSTOM, Guid = IfcGuid.ToGuid(set.GlobalId), Name = set.Name, Description = set.Description,
                         Properties = set.Properties.Select(x => new ImportedProperty { Name = x.Name, Description = x.Description,
                             Value = x.Value is bool ? ((bool)x.Value ? IFC2X3PropertySingleValue.Logical_s.eLOGICAL_TRUE : IFC2X3PropertySingleValue.Logical_s.eLOGICAL_FALSE) : x.Value }).ToList(),
-                    });
-                foreach (IfcGridAxis axis in p.GridAxes)
-                    db.Attributes.Add(new ImportedAttribute
-                    {
-                        ObjectId = o.Id, Type = AttributeType_t.eAT_GRID_AXIS, Name = axis.Tag,
-                        AxisType = axis.Type == Ifc2X3GridAxisType.U ? IFC2X3_GridAxisType_e.eAXIS_CURVE_IN : axis.Type == Ifc2X3GridAxisType.V ? IFC2X3_GridAxisType_e.eAXIS_CURVE_OUT : IFC2X3_GridAxisType_e.eAXIS_CURVE_SECONDARY,
-                        Axis = axis.Start.Concat(axis.End).Select(v => v * 1000).ToArray(),
                     });
             }
             foreach (IfcRelationship r in model.Relationships)

@@ -2,17 +2,20 @@ namespace Tekla.Reviewer.ViewModel.Models
 {
     using System;
     using System.Collections.Generic;
+    using System.Collections.ObjectModel;
     using System.ComponentModel;
     using System.ComponentModel.Composition;
     using System.IO;
     using System.Linq;
     using System.Windows;
     using Tekla.BIM.Toolkit;
+    using Tekla.BIM.UI.Wpf.Simple3DWorkspace;
     using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
     using Tekla.Diagnostics;
     using Tekla.ModelSharingFoundation.Data;
     using Tekla.Reviewer.Primitives;
     using Tekla.Reviewer.Resources;
+    using Tekla.Reviewer.ViewModel.Grids;
     using Tekla.Reviewer.ViewModel.Settings;
     using Tekla.WPF.Composition;
 
@@ -22,7 +25,8 @@ namespace Tekla.Reviewer.ViewModel.Models
     /// The models of the active project as the model list shows them: each group row followed by
     /// the rows of its models while it is expanded. Adding copies the file into the project's
     /// files folder; loading and unloading go through the model parts, and the rows follow the
-    /// loads, the visibility and the selection in the 3D view.
+    /// loads, the visibility and the selection in the 3D view. Beside them, the grid sets of the
+    /// loaded models.
     /// </summary>
     [Export(typeof(ModelList))]
     public sealed class ModelList : IPartImportsSatisfiedNotification
@@ -30,6 +34,7 @@ namespace Tekla.Reviewer.ViewModel.Models
         private readonly Dictionary<ModelFile, ModelListItem> items = new Dictionary<ModelFile, ModelListItem>();
         private readonly Dictionary<ModelGroup, ModelListItemGroup> groups = new Dictionary<ModelGroup, ModelListItemGroup>();
         private readonly CollectionBindingSource<object> rows = new CollectionBindingSource<object>();
+        private readonly ObservableCollection<GridsetVM> gridsets = new ObservableCollection<GridsetVM>();
 
         [Import(typeof(IProjectData))]
         public IProjectData ProjectData { private get; set; }
@@ -57,6 +62,14 @@ namespace Tekla.Reviewer.ViewModel.Models
         public CollectionBindingSource<object> Items
         {
             get { return rows; }
+        }
+
+        /// <summary>
+        /// One set per grid name and tags of each model in the 3D view, its grids from the highest.
+        /// </summary>
+        public ObservableCollection<GridsetVM> Gridsets
+        {
+            get { return gridsets; }
         }
 
         internal IEnumerable<ModelListItem> AllItems
@@ -88,6 +101,8 @@ namespace Tekla.Reviewer.ViewModel.Models
             ModelParts.Ready += (s, e) => AllLoaded.Raise(this);
             ModelRelocation.Relocated += (s, e) => { var item = GetItem(e.ModelFile); if (item != null) item.ModelRelocated(); };
             Settings.PropertyChanged += (s, e) => items.Values.ToList().ForEach(i => i.SettingsChanged());
+            Settings.PropertyChanged += (s, e) => gridsets.ToList().ForEach(g => g.Update(Settings));
+            Workspace.Changed += OnWorkspaceChanged;
         }
 
         public ModelListItemGroup GetGroup(ModelGroup modelGroup)
@@ -268,6 +283,12 @@ namespace Tekla.Reviewer.ViewModel.Models
             });
         }
 
+        [CommandHandler("ToggleGridsetIsVisible", typeof(GridsetVM))]
+        public void ToggleVisible(GridsetVM gridset)
+        {
+            SetVisible(Workspace.Grids, gridset.Grids.Select(g => g.Grid), !gridset.IsVisible);
+        }
+
         public void CancelRemoving()
         {
             foreach (var item in items.Values.Where(i => i.IsRemoving))
@@ -392,7 +413,7 @@ namespace Tekla.Reviewer.ViewModel.Models
 
             if (e.PropertyName == "IsVisible" && item.IsVisible.HasValue)
                 SetVisible(item.Model.ReferenceObjects, item.IsVisible.Value);
-            else if (e.PropertyName == "IsGridsVisible")
+            else if (e.PropertyName == "IsGridsVisible" || e.PropertyName == "IsGridsEnabled")
                 SetVisible(Workspace.Grids, Workspace.Grids.Where(g => g.ReferenceFile == item.Model.ReferenceFile), item.IsGridsVisible);
         }
 
@@ -401,6 +422,24 @@ namespace Tekla.Reviewer.ViewModel.Models
             var group = (ModelListItemGroup)sender;
             if (!IsSynchronizing && e.PropertyName == "IsVisible" && group.IsVisible.HasValue)
                 SetVisible(GetItems(group.ModelGroup).Where(i => i.Model.IsLoaded()).SelectMany(i => i.Model.ReferenceObjects), group.IsVisible.Value);
+        }
+
+        /// <summary>
+        /// Builds the grid sets again when grids come, go or change, and reads their visibility
+        /// again when grids are hidden or shown.
+        /// </summary>
+        private void OnWorkspaceChanged(object sender, ChangedEventArgs e)
+        {
+            if (e is VisualObjectsChangedEventArgs<IGrid>)
+            {
+                gridsets.Clear();
+                foreach (var set in Workspace.Grids.GroupBy(g => Tuple.Create(g.ReferenceFile, g.ProductName, g.Tags)))
+                    gridsets.Add(new GridsetVM(set.Key.Item2, set.Key.Item3, set, Settings));
+            }
+            else if (e is VisualStateChangedEventArgs<IGrid>)
+            {
+                gridsets.ToList().ForEach(g => g.Update(Settings));
+            }
         }
 
         private void SetVisible(IEnumerable<ReferenceObject> objects, bool visible)

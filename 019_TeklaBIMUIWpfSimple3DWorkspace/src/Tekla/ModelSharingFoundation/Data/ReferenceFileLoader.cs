@@ -174,7 +174,9 @@ namespace Tekla.ModelSharingFoundation.Data
 
         case ProgressStatus.Failed:
         case ProgressStatus.Canceled:
-          Fail(referenceFile.ProgressTitle);
+          // A failed load gives its reason in the import log; the progress title is empty then.
+          var error = referenceFile.ImportLogEntryCollection.LastOrDefault(e => e.Level == ImportLogEntryLevel.Error || e.Level == ImportLogEntryLevel.Unsupported);
+          Fail(error != null ? error.DetailedInformation : referenceFile.ProgressTitle);
           break;
 
         default:

@@ -1,0 +1,118 @@
+namespace Tekla.Reviewer.ViewModel.Tests
+{
+    using System;
+    using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using System.Runtime.Serialization;
+    using Moq;
+    using Tekla.BIM.UI.Wpf.Simple3DWorkspace;
+    using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
+    using Tekla.ModelSharingFoundation.Data;
+    using Tekla.Reviewer.Primitives;
+    using Tekla.Reviewer.ViewModel.Projects;
+    using Tekla.Reviewer.ViewModel.Settings;
+    using Xunit;
+    using View = Tekla.ModelSharingFoundation.GeometricModel.View;
+
+    /// <summary>
+    /// The model list's rows and grid sets as models load through the reference file loader,
+    /// wired to the list the way the model parts and the project-switch part wire them.
+    /// </summary>
+    public sealed class ModelListTests : IDisposable
+    {
+        private readonly Session session = new Session();
+        private readonly ReferenceFileLoader<Model> loader = new ReferenceFileLoader<Model>();
+        private readonly ModelGroup group = new ModelGroup { Name = "Models" };
+
+        public ModelListTests()
+        {
+            session.Management.Create("Models");
+            session.Data.ModelGroups.Add(group);
+            session.Data.SetRootModelGroups(new[] { group }.ToList());
+            // The unit settings read the application's resources when built, which need WPF; the list only hands them on.
+            session.Models.Settings = (QuantityUnitSettings)FormatterServices.GetUninitializedObject(typeof(QuantityUnitSettings));
+            loader.Loaded += (s, e) => session.ModelParts.Raise(p => p.Loaded += null, new EventArgs<Model>(e.ReferenceFileInfo));
+            loader.Failed += (s, e) => session.ModelParts.Raise(p => p.Failed += null, new EventArgs<Model>(e.ReferenceFileInfo));
+        }
+
+        public void Dispose()
+        {
+            loader.Dispose();
+        }
+
+        private Model Load(ModelFile modelFile)
+        {
+            var model = new Model(modelFile);
+            session.ModelParts.Setup(p => p.GetModel(modelFile)).Returns(model);
+            loader.Add(model);
+            while (loader.Load())
+            {
+            }
+
+            return model;
+        }
+
+        [Fact]
+        public void ATruncatedAndAMissingModelFileShowFailedWithTheReasonOnTheirRows()
+        {
+            session.Models.OnImportsSatisfied();
+            var truncated = session.Models.Add(Session.WriteFile("truncated.ifc", "ISO-10303-21;\nHEADER;\nFILE_SCHEMA(('IFC2X3'));\nENDSEC;\nDATA;\n#1=IFCPROJECT('0PROJ0"), null);
+            var missing = session.Models.Add(Session.WriteFile("missing.ifc", ""), null);
+            File.Delete(missing.Location);
+
+            Load(truncated);
+            Load(missing);
+
+            var rows = session.Models.GetItems(group).ToList();
+            Assert.All(rows, row => Assert.True(row.HasError));
+            Assert.Equal(new[] { "line 6: unexpected end of file", "File not found" }, rows.Select(row => row.Status));
+        }
+
+        [Fact]
+        public void AGridOfALoadedModelIsOneShownGridSetThatTheListHidesAndShows()
+        {
+            var grids = CreateGrids();
+            session.Workspace.Setup(w => w.Grids).Returns(grids);
+            CreateSwitchProject();
+            session.Models.OnImportsSatisfied();
+            var modelFile = session.Models.Add(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "grid.ifc"), null);
+
+            Load(modelFile);
+
+            var gridset = Assert.Single(session.Models.Gridsets);
+            Assert.Equal("Grid A1-B3", gridset.Name);
+            Assert.Equal("XY +3000", Assert.Single(gridset.Grids).Name);
+            var grid = grids.Single();
+            Assert.True(gridset.IsVisible);
+            Assert.NotNull(grid.GridPlane);
+
+            session.Models.ToggleVisible(gridset);
+            Assert.False(gridset.IsVisible);
+            Assert.Null(grid.GridPlane);
+            session.Models.ToggleVisible(gridset);
+            Assert.True(grid.IsVisible);
+        }
+
+        private IWorkspaceGrids CreateGrids()
+        {
+            var assembly = typeof(IWorkspace).Assembly;
+            var style = Activator.CreateInstance(assembly.GetType("Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.WorkspacePresentationStyle", true), true);
+            var grids = (IWorkspaceGrids)Activator.CreateInstance(assembly.GetType("Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.WorkspaceGrids", true),
+                BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { new View(), style }, null);
+            // The workspace passes on the changes of its grids as its own.
+            grids.GetType().GetEvent("Changed").AddEventHandler(grids, new EventHandler<ChangedEventArgs>((s, e) => session.Workspace.Raise(w => w.Changed += null, e)));
+            return grids;
+        }
+
+        private void CreateSwitchProject()
+        {
+            var type = typeof(ProjectManagement).Assembly.GetType("Tekla.Reviewer.ViewModel.FeatureInteraction.SwitchProject", true);
+            var part = Activator.CreateInstance(type, true);
+            type.GetProperty("ProjectManagement").SetValue(part, session.Management);
+            type.GetProperty("ModelParts").SetValue(part, session.ModelParts.Object);
+            type.GetProperty("Workspace").SetValue(part, session.Workspace.Object);
+            ((System.ComponentModel.Composition.IPartImportsSatisfiedNotification)part).OnImportsSatisfied();
+        }
+    }
+}

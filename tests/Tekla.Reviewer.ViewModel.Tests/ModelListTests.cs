@@ -74,7 +74,7 @@ namespace Tekla.Reviewer.ViewModel.Tests
         {
             var grids = CreateGrids();
             session.Workspace.Setup(w => w.Grids).Returns(grids);
-            CreateSwitchProject();
+            session.CreateSwitchProject();
             session.Models.OnImportsSatisfied();
             var modelFile = session.Models.Add(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "grid.ifc"), null);
 
@@ -103,16 +103,6 @@ namespace Tekla.Reviewer.ViewModel.Tests
             // The workspace passes on the changes of its grids as its own.
             grids.GetType().GetEvent("Changed").AddEventHandler(grids, new EventHandler<ChangedEventArgs>((s, e) => session.Workspace.Raise(w => w.Changed += null, e)));
             return grids;
-        }
-
-        private void CreateSwitchProject()
-        {
-            var type = typeof(ProjectManagement).Assembly.GetType("Tekla.Reviewer.ViewModel.FeatureInteraction.SwitchProject", true);
-            var part = Activator.CreateInstance(type, true);
-            type.GetProperty("ProjectManagement").SetValue(part, session.Management);
-            type.GetProperty("ModelParts").SetValue(part, session.ModelParts.Object);
-            type.GetProperty("Workspace").SetValue(part, session.Workspace.Object);
-            ((System.ComponentModel.Composition.IPartImportsSatisfiedNotification)part).OnImportsSatisfied();
         }
     }
 }

@@ -14,21 +14,10 @@ namespace Tekla.Reviewer.ViewModel.Tests
     {
         private readonly Session session = new Session();
 
-        private object CreateSwitchProject()
-        {
-            var type = typeof(ProjectManagement).Assembly.GetType("Tekla.Reviewer.ViewModel.FeatureInteraction.SwitchProject", true);
-            var part = Activator.CreateInstance(type, true);
-            type.GetProperty("ProjectManagement").SetValue(part, session.Management);
-            type.GetProperty("ModelParts").SetValue(part, session.ModelParts.Object);
-            type.GetProperty("Workspace").SetValue(part, session.Workspace.Object);
-            ((System.ComponentModel.Composition.IPartImportsSatisfiedNotification)part).OnImportsSatisfied();
-            return part;
-        }
-
         [Fact]
         public void RemovedModelTakesItsGridsOutOfTheView()
         {
-            CreateSwitchProject();
+            session.CreateSwitchProject();
             var model = new Model(new ModelFile(Session.WriteFile("grid.ifc", "")));
             var grid = Mock.Of<IGrid>();
             session.Workspace.Setup(w => w.Grids.GetAssociatedGrids(model.ReferenceFile)).Returns(new[] { grid });

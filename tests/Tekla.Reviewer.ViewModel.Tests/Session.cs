@@ -59,6 +59,20 @@ namespace Tekla.Reviewer.ViewModel.Tests
 
         public ModelList Models { get; private set; }
 
+        /// <summary>
+        /// The project-switch part over this session, as the application composes it.
+        /// </summary>
+        public object CreateSwitchProject()
+        {
+            var type = typeof(ProjectManagement).Assembly.GetType("Tekla.Reviewer.ViewModel.FeatureInteraction.SwitchProject", true);
+            var part = Activator.CreateInstance(type, true);
+            type.GetProperty("ProjectManagement").SetValue(part, Management);
+            type.GetProperty("ModelParts").SetValue(part, ModelParts.Object);
+            type.GetProperty("Workspace").SetValue(part, Workspace.Object);
+            ((System.ComponentModel.Composition.IPartImportsSatisfiedNotification)part).OnImportsSatisfied();
+            return part;
+        }
+
         public static string WriteFile(string name, string text)
         {
             var folder = Path.Combine(DataHome, "sources");

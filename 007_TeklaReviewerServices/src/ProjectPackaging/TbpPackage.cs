@@ -726,7 +726,7 @@ namespace Tekla.Reviewer.Services.ProjectPackaging
                 // version.
                 if ( projectPrimitive == null || !projectPrimitive.IsCompatibleWithCurrentSchemaVersion() )
                 {
-                    throw new NotCompatibleVersionException( Application.Current.FindStringResource( "TbpPackage.NewerVersion" ) );
+                    throw new NotCompatibleVersionException( FindStringResource( "TbpPackage.NewerVersion" ) );
                 }
 
                 // The manifest entry is renamed here so the extraction loop writes it under the
@@ -739,7 +739,7 @@ namespace Tekla.Reviewer.Services.ProjectPackaging
             var enclosingFolder = zipFile.Entries.FirstOrDefault();
             if ( null == enclosingFolder )
             {
-                throw new FileFormatException( Application.Current.FindStringResource( "TbpPackage.EmptyPackage" ) );
+                throw new FileFormatException( FindStringResource( "TbpPackage.EmptyPackage" ) );
             }
 
             // Legacy layout: the first segment of the first entry's path is taken as the enclosing
@@ -747,7 +747,7 @@ namespace Tekla.Reviewer.Services.ProjectPackaging
             var destinationPath = enclosingFolder.FileName.Split( new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries ).FirstOrDefault();
             if ( string.IsNullOrEmpty( destinationPath ) )
             {
-                throw new FileFormatException( Application.Current.FindStringResource( "TbpPackage.UnknownPackage" ) );
+                throw new FileFormatException( FindStringResource( "TbpPackage.UnknownPackage" ) );
             }
 
             // Remove the demarcated project name from the entries to be extracted
@@ -774,7 +774,16 @@ namespace Tekla.Reviewer.Services.ProjectPackaging
                 return projectPrimitive.Identifier;
             }
 
-            throw new FileFormatException( Application.Current.FindStringResource( "TbpPackage.UnknownPackage" ) );
+            throw new FileFormatException( FindStringResource( "TbpPackage.UnknownPackage" ) );
+        }
+
+        /// <summary>
+        /// The application's text of the key; kept apart so that reading a package needs the WPF
+        /// assembly only when an error message is shown.
+        /// </summary>
+        private static string FindStringResource( string key )
+        {
+            return Application.Current.FindStringResource( key );
         }
 
         /// <summary>

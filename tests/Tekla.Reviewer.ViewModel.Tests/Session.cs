@@ -28,6 +28,15 @@ namespace Tekla.Reviewer.ViewModel.Tests
             Environment.SetEnvironmentVariable("LOCALAPPDATA", DataHome);
         }
 
+        /// <summary>
+        /// Sets the data folder when the tests load, before any test reads the primitives' root folder.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void SetDataFolder()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Session).TypeHandle);
+        }
+
         public Session()
         {
             var identity = Mock.Of<ITeklaIdentity>(i => i.Identifier == UserId && i.DisplayName == "Ann");
@@ -81,5 +90,16 @@ namespace Tekla.Reviewer.ViewModel.Tests
             File.WriteAllText(path, text);
             return path;
         }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>
+    /// Marks a method the runtime calls when the module loads; .NET Framework does not declare it.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
     }
 }

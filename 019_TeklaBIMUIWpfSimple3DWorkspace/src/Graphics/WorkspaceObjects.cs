@@ -69,7 +69,9 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
                 return;
             }
 
-            var added = referenceFile.ReferenceObjectCollection.ToList();
+            // Grid objects are left out as the model leaves them out; WorkspaceGrids draws the grid lines.
+            var added = referenceFile.ReferenceObjectCollection.Where(o =>
+                o.ReferenceObjectClass == null || o.ReferenceObjectClass.TypeInFormat.ToString() != "Grid").ToList();
             view.AddReferenceObjects(referenceFile, transform, added, DisabledLayers, null);
             foreach (var referenceObject in added)
             {

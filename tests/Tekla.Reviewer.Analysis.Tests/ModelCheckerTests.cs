@@ -4,25 +4,29 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 using Moq;
+using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
 using Tekla.ModelSharingFoundation.Data;
 using Tekla.Reviewer.Primitives;
 using Xunit;
+using View = Tekla.ModelSharingFoundation.GeometricModel.View;
 
 namespace Tekla.Reviewer.Analysis.Tests
 {
     /// <summary>
     /// Clash rules run by the model checker as the application composes it, over a sample model loaded through the data
-    /// layer: a wall, columns C1 through it, C2 300 mm from it and C3 far off, a beam B1 within it, a bar R1 through it
-    /// and a slab S1 that C3 passes through.
+    /// layer: a wall, columns C1 through it, C2 300 mm from it and C3 far off, a beam B1 within it, a bar R1 through it,
+    /// a slab S1 that C3 passes through and a grid G1.
     /// </summary>
     public sealed class ModelCheckerTests : IDisposable
     {
         private readonly ReferenceFileManager manager = new ReferenceFileManager();
         private readonly Model model;
+        private readonly IModelParts parts;
         private readonly IModelChecker checker;
 
         public ModelCheckerTests()
@@ -31,7 +35,7 @@ namespace Tekla.Reviewer.Analysis.Tests
             model = new Model(new ModelFile(path));
             manager.AddPlugInsFromRegistry();
             ((IReferenceFileInfo)model).Loaded(manager.LoadReferenceFile(path), CancellationToken.None);
-            var parts = Mock.Of<IModelParts>(p => p.Parts == model.Parts && p.Models == new[] { model });
+            parts = Mock.Of<IModelParts>(p => p.Parts == model.Parts && p.Models == new[] { model });
             Mock.Get(parts).Setup(p => p.GetPart(It.IsAny<ReferenceObject>())).Returns((ReferenceObject o) => model.GetPart(o));
             var container = new CompositionContainer(new AssemblyCatalog(typeof(IModelChecker).Assembly));
             container.ComposeExportedValue(parts);
@@ -106,6 +110,14 @@ namespace Tekla.Reviewer.Analysis.Tests
             return task.Result.Cast<Clash>().OrderBy(c => c.ClashType).ToArray();
         }
 
+        private static IWorkspaceObjects CreateObjects()
+        {
+            var assembly = typeof(IWorkspaceObjects).Assembly;
+            var style = Activator.CreateInstance(assembly.GetType("Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.WorkspacePresentationStyle", true), true);
+            return (IWorkspaceObjects)Activator.CreateInstance(assembly.GetType("Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.WorkspaceObjects", true),
+                BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { new View(), style }, null);
+        }
+
         [Fact]
         public void WallsAgainstColumnsGiveTheClashAndWithAClearanceRuleTheColumnTooNear()
         {
@@ -160,6 +172,13 @@ namespace Tekla.Reviewer.Analysis.Tests
             // The whole model against itself: C1, B1 and R1 in the wall, C3 through the slab; a new rule checks slabs and
             // walls and leaves the bar out.
             Assert.Equal(3, Run(Rule(ModelPartProperties.ModelFileIdentifier, FilterOperator.Equal, model.ModelFile.Identifier)).Result.Count());
+            // A new rule as the rule list makes it from the model's visible objects in the 3D view; the grid has none there.
+            var objects = CreateObjects();
+            objects.Add(model);
+            var visible = objects.Visible.Select(obj => parts.GetPart(obj)).Select(part => part.Identifier).ToArray();
+            Assert.Equal(3, Run(Rule(visible, visible)).Result.Count());
+            objects.Hide(model.ReferenceObjects);
+            Assert.Empty(objects.Visible);
             // A model group holds the model files the project links to it; a removed model or group selects nothing.
             Assert.Equal(3, Run(Rule(ModelPartProperties.ModelGroupIdentifier, FilterOperator.Equal, Group)).Result.Count());
             Assert.Empty(Run(Rule(ModelPartProperties.ModelGroupIdentifier, FilterOperator.Equal, "project://modelgroups/other")).Result);

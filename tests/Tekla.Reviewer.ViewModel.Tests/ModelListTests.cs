@@ -34,6 +34,9 @@ namespace Tekla.Reviewer.ViewModel.Tests
             session.Models.Settings = (QuantityUnitSettings)FormatterServices.GetUninitializedObject(typeof(QuantityUnitSettings));
             loader.Loaded += (s, e) => session.ModelParts.Raise(p => p.Loaded += null, new EventArgs<Model>(e.ReferenceFileInfo));
             loader.Failed += (s, e) => session.ModelParts.Raise(p => p.Failed += null, new EventArgs<Model>(e.ReferenceFileInfo));
+            loader.Removing += (s, e) => session.ModelParts.Raise(p => p.Removing += null, new EventArgs<Model>(e.ReferenceFileInfo));
+            loader.Removed += (s, e) => session.ModelParts.Raise(p => p.Removed += null, new EventArgs<Model>(e.ReferenceFileInfo));
+            session.ModelParts.Setup(p => p.Clear()).Callback(loader.Clear);
         }
 
         public void Dispose()
@@ -73,7 +76,9 @@ namespace Tekla.Reviewer.ViewModel.Tests
         public void AGridOfALoadedModelIsOneShownGridSetThatTheListHidesAndShows()
         {
             var grids = CreateGrids();
+            var objects = (IWorkspaceObjects)Create("WorkspaceObjects");
             session.Workspace.Setup(w => w.Grids).Returns(grids);
+            session.Workspace.Setup(w => w.Objects).Returns(objects);
             session.CreateSwitchProject();
             session.Models.OnImportsSatisfied();
             var modelFile = session.Models.Add(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "grid.ifc"), null);
@@ -92,14 +97,31 @@ namespace Tekla.Reviewer.ViewModel.Tests
             Assert.Null(grid.GridPlane);
             session.Models.ToggleVisible(gridset);
             Assert.True(grid.IsVisible);
+
+            // Hiding the row hides all the model shows: the grid's own object is not among the objects.
+            var row = Assert.Single(session.Models.GetItems(group));
+            row.IsVisible = false;
+            Assert.Empty(objects.Visible);
+
+            // Loaded again, the grids follow the row.
+            session.Models.UnloadAll();
+            Assert.Empty(grids);
+            Load(modelFile);
+            Assert.True(row.IsGridsVisible);
+            Assert.True(grids.Single().IsVisible);
+        }
+
+        private static object Create(string name)
+        {
+            var assembly = typeof(IWorkspace).Assembly;
+            var style = Activator.CreateInstance(assembly.GetType("Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.WorkspacePresentationStyle", true), true);
+            return Activator.CreateInstance(assembly.GetType("Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics." + name, true),
+                BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { new View(), style }, null);
         }
 
         private IWorkspaceGrids CreateGrids()
         {
-            var assembly = typeof(IWorkspace).Assembly;
-            var style = Activator.CreateInstance(assembly.GetType("Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.WorkspacePresentationStyle", true), true);
-            var grids = (IWorkspaceGrids)Activator.CreateInstance(assembly.GetType("Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.WorkspaceGrids", true),
-                BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { new View(), style }, null);
+            var grids = (IWorkspaceGrids)Create("WorkspaceGrids");
             // The workspace passes on the changes of its grids as its own.
             grids.GetType().GetEvent("Changed").AddEventHandler(grids, new EventHandler<ChangedEventArgs>((s, e) => session.Workspace.Raise(w => w.Changed += null, e)));
             return grids;

@@ -401,6 +401,8 @@ namespace Tekla.Reviewer.ViewModel.Models
             item.IsEnabled = model.IsLoaded();
             item.HasError = !loading && !model.IsLoaded();
             item.ReferenceObjectCount = model.IsLoaded() ? model.ReferenceObjects.Count : 0;
+            if (!model.IsLoaded())
+                item.IsGridsEnabled = false;
             if (model.IsLoaded() && item.IsVisible == null)
                 item.IsVisible = true;
         }

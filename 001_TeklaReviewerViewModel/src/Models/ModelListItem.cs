@@ -68,8 +68,9 @@ namespace Tekla.Reviewer.ViewModel.Models
             Settings = settings;
 
             // The Loaded event fires for every model in modelParts, so the handler ignores it
-            // unless the loaded model is the one for this file. Once grids are enabled it skips
-            // all later loads, so the grid check runs at most once per item.
+            // unless the loaded model is the one for this file. The list disables the grids again
+            // while the model is not loaded, so the grid check runs on each load, and enabling the
+            // grids makes the list show or hide them as IsGridsVisible says.
             modelParts.Loaded += (s, e) =>
             {
                 var model = modelParts.GetModel(modelFile);

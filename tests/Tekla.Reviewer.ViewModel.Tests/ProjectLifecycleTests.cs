@@ -3,7 +3,11 @@ namespace Tekla.Reviewer.ViewModel.Tests
     using System.ComponentModel.Composition;
     using System.ComponentModel.Composition.Primitives;
     using System.Linq;
+    using System.Runtime.Serialization;
     using Tekla.Reviewer.Primitives;
+    using Tekla.Reviewer.ViewModel.Models;
+    using Tekla.Reviewer.ViewModel.Notes;
+    using Tekla.Reviewer.ViewModel.Settings;
     using Tekla.WPF.Composition;
     using Xunit;
 
@@ -30,10 +34,16 @@ namespace Tekla.Reviewer.ViewModel.Tests
                 ((ShutdownMethod)((ExportedDelegate)part.GetExportedValue(export)).CreateDelegate(typeof(ShutdownMethod)))();
 
             var next = new Session();
+            next.Models.Settings = (QuantityUnitSettings)FormatterServices.GetUninitializedObject(typeof(QuantityUnitSettings));
+            next.Models.OnImportsSatisfied();
+            var notes = new NoteList { ProjectData = next.Data, Principal = next.Data.Principal };
+            notes.OnImportsSatisfied();
             next.Management.LoadProjectLibrary();
             next.Management.Open(next.Projects[project.Identifier]);
             Assert.Equal("slab.ifc", next.Data.ModelFiles.Single().Name);
             Assert.Equal("Slab edge", next.Data.Notes.Single().Topic);
+            Assert.Equal("slab.ifc", next.Models.Items.OfType<ModelListItem>().Single().ModelFile.Name);
+            Assert.Equal("Slab edge", notes.Notes.Single().Note.Topic);
         }
     }
 }

@@ -3,9 +3,13 @@ namespace Tekla.Reviewer.ViewModel.Tests
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
+    using System.Runtime.Serialization;
     using Moq;
     using Tekla.Reviewer.Primitives;
+    using Tekla.Reviewer.ViewModel.Models;
+    using Tekla.Reviewer.ViewModel.Notes;
     using Tekla.Reviewer.ViewModel.Projects;
+    using Tekla.Reviewer.ViewModel.Settings;
     using Xunit;
 
     public class ProjectsAndModelsTests
@@ -34,12 +38,19 @@ namespace Tekla.Reviewer.ViewModel.Tests
             session.Management.Deactivated += (s, e) => events.Add("deactivated " + e.Project.Name);
             ModelFile added = null;
             session.Models.Added += (s, e) => added = e.ModelFile;
+            // The unit settings read the application's resources when built, which need WPF; the list only hands them on.
+            session.Models.Settings = (QuantityUnitSettings)FormatterServices.GetUninitializedObject(typeof(QuantityUnitSettings));
+            session.Models.OnImportsSatisfied();
+            var notes = new NoteList { ProjectData = session.Data, Principal = session.Data.Principal };
+            notes.OnImportsSatisfied();
 
             var site = session.Management.Create("Site");
             Assert.Same(site, session.Data.ActiveProject);
             var group = AddGroup("Models");
             var source = Session.WriteFile("beam.ifc", Ifc);
             var modelFile = session.Models.Add(source, null);
+            session.Data.Notes.Add(new Note { Topic = "Edge" });
+            session.Data.Notes.Add(new Note { Topic = "Hole" });
 
             Assert.Same(modelFile, added);
             Assert.Equal(Path.Combine(site.FilesDirectoryPath, "beam.ifc"), modelFile.Location);
@@ -50,12 +61,18 @@ namespace Tekla.Reviewer.ViewModel.Tests
             var other = session.Management.Create("Site");
             Assert.Equal("Site 1", other.Name);
             Assert.Empty(session.Data.ModelFiles);
+            Assert.Empty(session.Models.Items);
+            Assert.Null(session.Models.GetGroup(group));
+            Assert.Empty(notes.Notes);
             session.Management.Open(site);
 
             Assert.Equal(new[] { "added Site", "activated Site", "added Site 1", "deactivated Site", "activated Site 1", "deactivated Site 1", "activated Site" }, events);
             var reopened = session.Data.ModelFiles.Single();
             Assert.Equal("beam.ifc", reopened.Name);
             Assert.Equal(new[] { reopened }, session.Data.GetChildModelFiles(session.Data.GetRootModelGroups().Single()));
+            Assert.Equal(new object[] { session.Data.GetRootModelGroups().Single(), reopened },
+                session.Models.Items.Select(r => r is ModelListItem ? (object)((ModelListItem)r).ModelFile : ((ModelListItemGroup)r).ModelGroup));
+            Assert.Equal(new[] { "Edge", "Hole" }, notes.Notes.Select(n => n.Note.Topic).OrderBy(t => t));
         }
 
         [Fact]

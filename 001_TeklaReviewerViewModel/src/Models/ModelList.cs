@@ -94,6 +94,8 @@ namespace Tekla.Reviewer.ViewModel.Models
             ProjectData.ModelFiles.Changed += (s, e) => Refresh();
             ProjectData.ModelGroups.Changed += (s, e) => Refresh();
             ProjectData.Links.Changed += (s, e) => Refresh();
+            // Opening another project resets the libraries, the links last, and raises no Changed.
+            Tekla.WPF.Extensions.OnReset(ProjectData.Links, Refresh);
             ModelParts.Loading += (s, e) => Update(e.Value, true);
             ModelParts.Loaded += (s, e) => Update(e.Value, false);
             ModelParts.Failed += (s, e) => Update(e.Value, false);

@@ -50,6 +50,8 @@ namespace Tekla.Reviewer.ViewModel.Notes
             ProjectData.Notes.Changed += (s, e) => Refresh();
             ProjectData.Comments.Changed += (s, e) => Refresh();
             ProjectData.Links.Changed += (s, e) => Refresh();
+            // Opening another project resets the libraries, the links last, and raises no Changed.
+            ProjectData.Links.OnReset(Refresh);
             Refresh();
         }
 

@@ -14,8 +14,8 @@ using NativeRuntime;
 namespace ImportSDK
 {
     /// <summary>
-    /// What the engine read from one file. Object ids start at 1; 0 is no object. Object bounds are in
-    /// millimetres, mesh vertices in metres.
+    /// What the engine read from one file. Object ids are unique among the files read; 0 is no object.
+    /// Object bounds are in millimetres, mesh vertices in metres.
     /// </summary>
     public sealed class ImportDatabase
     {

@@ -18,6 +18,9 @@ namespace ImportSDK
         /// </summary>
         public static readonly string[] Extensions = { ".ifc", ".ifczip" };
 
+        // Object ids go on from the files read before, so no two loaded files share one; a file's ids are consecutive.
+        private static int lastId;
+
         /// <summary>
         /// Reads the file and sets its status to loaded, or fails it with the reason in the import log.
         /// </summary>
@@ -36,13 +39,14 @@ namespace ImportSDK
             }
             IfcModel model = IfcReader.Read(file.Path, p => file.Percentage = p, () => file.Status == ProgressStatus_e.ePS_CANCELED);
             ImportDatabase db = file.Database;
+            int firstId = System.Threading.Interlocked.Add(ref lastId, model.Products.Count) - model.Products.Count;
             var ids = new Dictionary<IfcProduct, int>();
             foreach (IfcProduct p in model.Products)
             {
                 AttributeClassIFC_e type;
                 if (!Enum.TryParse(p.IfcClass, true, out type) && !Enum.TryParse("IFC" + p.Type, true, out type))
                     type = AttributeClassIFC_e.IFCUNKNOWN;
-                var o = new ImportedObject { Id = db.Objects.Count + 1, Format = (int)ReferenceObjectFormat.Ifc, Class = (int)type, GuidType = ExternalGUID.Type_t.eGUID_TS, Guid = p.Guid };
+                var o = new ImportedObject { Id = firstId + db.Objects.Count + 1, Format = (int)ReferenceObjectFormat.Ifc, Class = (int)type, GuidType = ExternalGUID.Type_t.eGUID_TS, Guid = p.Guid };
                 if (p.Box != null)
                     o.Bounds = new[] { p.Box.MinX, p.Box.MinY, p.Box.MinZ, p.Box.MaxX, p.Box.MaxY, p.Box.MaxZ }.Select(v => v * 1000).ToArray();
                 db.Objects.Add(o);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics;
 using Tekla.Common.Geometry;
 using Tekla.ModelSharingFoundation.Data;
@@ -15,6 +16,19 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Tests
         private readonly View view = new View();
         private readonly TestWorkspace workspace;
         private readonly ReferenceFile model;
+
+        private sealed class Item : IReferenceFileInfo
+        {
+            public Item(string name) { Location = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", name); }
+            public string Location { get; private set; }
+            public ReferenceFile ReferenceFile { get; private set; }
+            public void Added() { }
+            public void Waiting() { }
+            public void Loading(string statusText, double progressPercentage) { }
+            public void Loaded(ReferenceFile referenceFile, CancellationToken cancellationToken) { ReferenceFile = referenceFile; }
+            public void Failed(string errorText) { }
+            public void Removed() { }
+        }
 
         public WorkspaceTests()
         {
@@ -62,6 +76,38 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Tests
             Assert.Equal(new[] { beams[0] }, workspace.Objects.Selected.ToArray());
             Assert.Equal(ReferenceObjectState.Hidden, view.GetReferenceObjectState(beams[1]));
             Assert.Equal(1000, view.DynamicClippingPlanes.Single().Position.Z, 6);
+
+            // Two models of different object counts, loaded in either order as the model parts load them:
+            // each object keeps its own id in the view while the other model is unloaded, loaded again or moved.
+            workspace.Objects.Remove(model);
+            foreach (var names in new[] { new[] { "two-beams.ifc", "one-beam.ifc" }, new[] { "one-beam.ifc", "two-beams.ifc" } })
+                using (var loader = new ReferenceFileLoader<Item>())
+                {
+                    loader.Loaded += (s, e) => workspace.Objects.Add(e.ReferenceFileInfo.ReferenceFile, Matrix4.Identity.AsAffineTransform3());
+                    loader.Removing += (s, e) => workspace.Objects.Remove(e.ReferenceFileInfo.ReferenceFile);
+                    var items = names.Select(name => new Item(name)).ToArray();
+                    Action<Item[]> load = added => { foreach (var item in added) loader.Add(item); while (loader.Load()) { } };
+                    Action<Item[]> inView = shown => Assert.Equal(shown.SelectMany(i => i.ReferenceFile.ReferenceObjectCollection).OrderBy(o => o.GetHashCode()), view.ReferenceObjects.OrderBy(o => o.GetHashCode()));
+                    load(items);
+                    Assert.NotEqual(items[0].ReferenceFile.ReferenceObjectCollection.Count(), items[1].ReferenceFile.ReferenceObjectCollection.Count());
+                    inView(items);
+
+                    // Unload all, then load all.
+                    loader.Clear();
+                    Assert.Empty(view.ReferenceObjects);
+                    Assert.Equal(0, workspace.Objects.Count);
+                    load(items);
+                    inView(items);
+
+                    // The second model added again in place of itself, as a model loaded anew: the first keeps
+                    // all its objects and can be moved (up by 10000, above the other).
+                    var again = new Item(names[1]);
+                    load(new[] { again });
+                    loader.Remove(items[1]);
+                    inView(new[] { items[0], again });
+                    workspace.Objects.Update(items[0].ReferenceFile, new AffineTransform3(UnitVector3.UnitX, UnitVector3.UnitY, UnitVector3.UnitZ, new Vector3(0, 0, 10000), 1));
+                    Assert.Equal(items[0].ReferenceFile.BoundingBox.MaxZ + 10000, view.CalculateWorldBoundingBox().MaxZ, 6);
+                }
         }
 
         [Fact]

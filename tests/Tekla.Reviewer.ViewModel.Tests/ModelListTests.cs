@@ -63,13 +63,22 @@ namespace Tekla.Reviewer.ViewModel.Tests
             var truncated = session.Models.Add(Session.WriteFile("truncated.ifc", "ISO-10303-21;\nHEADER;\nFILE_SCHEMA(('IFC2X3'));\nENDSEC;\nDATA;\n#1=IFCPROJECT('0PROJ0"), null);
             var missing = session.Models.Add(Session.WriteFile("missing.ifc", ""), null);
             File.Delete(missing.Location);
+            var loaded = session.Models.Add(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "objects.ifc"), null);
 
             Load(truncated);
             Load(missing);
+            Load(loaded);
 
             var rows = session.Models.GetItems(group).ToList();
-            Assert.All(rows, row => Assert.True(row.HasError));
-            Assert.Equal(new[] { "line 6: unexpected end of file", "File not found" }, rows.Select(row => row.Status));
+            Assert.Equal(new[] { true, true, false }, rows.Select(row => row.HasError));
+            Assert.Equal(new[] { "line 6: unexpected end of file", "File not found", null }, rows.Select(row => row.Status));
+
+            // Unloaded, no row has failed; loaded again, the truncated file fails again with its reason.
+            session.Models.UnloadAll();
+            Assert.All(rows, row => Assert.False(row.HasError));
+            Load(truncated);
+            Assert.True(rows[0].HasError);
+            Assert.Equal("line 6: unexpected end of file", rows[0].Status);
         }
 
         [Fact]

@@ -96,7 +96,7 @@ namespace Tekla.Reviewer.ViewModel.Models
             ProjectData.Links.Changed += (s, e) => Refresh();
             ModelParts.Loading += (s, e) => Update(e.Value, true);
             ModelParts.Loaded += (s, e) => Update(e.Value, false);
-            ModelParts.Failed += (s, e) => Update(e.Value, false);
+            ModelParts.Failed += (s, e) => Update(e.Value, false, true);
             ModelParts.Removed += (s, e) => { Update(e.Value, false); Unloaded.Raise(this); };
             ModelParts.Ready += (s, e) => AllLoaded.Raise(this);
             ModelRelocation.Relocated += (s, e) => { var item = GetItem(e.ModelFile); if (item != null) item.ModelRelocated(); };
@@ -388,7 +388,7 @@ namespace Tekla.Reviewer.ViewModel.Models
             rows.Refresh();
         }
 
-        private void Update(Model model, bool loading)
+        private void Update(Model model, bool loading, bool failed = false)
         {
             var item = GetItem(model.ModelFile);
             if (item == null)
@@ -399,7 +399,7 @@ namespace Tekla.Reviewer.ViewModel.Models
             item.ProgressPercentage = model.ProgressPercentage;
             item.Status = model.Status;
             item.IsEnabled = model.IsLoaded();
-            item.HasError = !loading && !model.IsLoaded();
+            item.HasError = failed;
             item.ReferenceObjectCount = model.IsLoaded() ? model.ReferenceObjects.Count : 0;
             if (!model.IsLoaded())
                 item.IsGridsEnabled = false;

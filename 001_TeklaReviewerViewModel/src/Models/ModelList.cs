@@ -17,6 +17,7 @@ namespace Tekla.Reviewer.ViewModel.Models
     using Tekla.Reviewer.Resources;
     using Tekla.Reviewer.ViewModel.Grids;
     using Tekla.Reviewer.ViewModel.Settings;
+    using Tekla.WPF;
     using Tekla.WPF.Composition;
 
     using MessageBox = Tekla.Reviewer.ViewModel.Shell.MessageBox;
@@ -95,7 +96,7 @@ namespace Tekla.Reviewer.ViewModel.Models
             ProjectData.ModelGroups.Changed += (s, e) => Refresh();
             ProjectData.Links.Changed += (s, e) => Refresh();
             // Opening another project resets the libraries, the links last, and raises no Changed.
-            Tekla.WPF.Extensions.OnReset(ProjectData.Links, Refresh);
+            ProjectData.Links.OnReset(Refresh);
             ModelParts.Loading += (s, e) => Update(e.Value, true);
             ModelParts.Loaded += (s, e) => Update(e.Value, false);
             ModelParts.Failed += (s, e) => Update(e.Value, false, true);

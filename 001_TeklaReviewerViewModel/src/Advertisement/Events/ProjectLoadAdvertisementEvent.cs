@@ -42,7 +42,11 @@ namespace Tekla.Reviewer.ViewModel.Advertisement.Events
 
         private void ViewPort3dDetectorTimerTick(object sender, EventArgs e)
         {
-            this.viewPort3d = this.Workspace.Manipulator.Visual as Window;
+            var visual = this.Workspace.Manipulator.Visual as DependencyObject;
+            if (visual == null)
+                return;
+
+            this.viewPort3d = Window.GetWindow(visual);
 
             if (this.viewPort3d == null)
                 return;

@@ -33,6 +33,7 @@ namespace Tekla.Reviewer.ViewModel
     public BindingItemsSource( IEnumerable<T> itemsSource )
     {
       this.itemsSource = itemsSource;
+      this.itemsSource.AddCollectionChangedHandler( ItemsSourceChanged );
     }
 
     /// <summary>

@@ -437,7 +437,7 @@ namespace Tekla.Reviewer.ViewModel.Documents
 					if ( File.Exists(addingToFiles.PathToTargetFile) )
 						File.SetAttributes(addingToFiles.PathToTargetFile, FileAttributes.Normal);
 
-					using (var destination = File.OpenWrite(addingToFiles.PathToTargetFile))
+					using (var destination = File.Create(addingToFiles.PathToTargetFile))
 					{
 						stream.CopyTo(destination);
 					}

@@ -313,6 +313,7 @@ namespace Tekla.Reviewer.ViewModel.Entities.Entity
             this._issueIndicators.HiddenCollectionChanged -= this.OnIssueIndicatorsVisibilityChanged;
             this._issueIndicators.Changed -= this.OnIssueIndicatorsChanged;
             this._projectData.Issues.CollectionChanged -= this.OnIssuesCollectionChanged;
+            this._projectData.Links.RemoveCollectionChangedHandler(this.OnLinksChanged);
         }
 
         #region Private Methods

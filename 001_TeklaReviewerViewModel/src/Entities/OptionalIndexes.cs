@@ -136,6 +136,7 @@ namespace Tekla.Reviewer.ViewModel.Entities {
 
         private Dictionary<string, List <string>> CreateAttributeValuesByNamesIndex(Progress progress) {
             var namesByValues = new Dictionary<string, List<string>>();
+            var token = _cancellationTokenSource.Token;
 
             var sets = ReferenceObjects.ReferenceObjectAttributeSets.ToList();
             // Progress is reported about every 5% (count / 20). With 1000 sets, reports go out
@@ -148,9 +149,9 @@ namespace Tekla.Reviewer.ViewModel.Entities {
                     counter += 1;
                 }
                 i++;
-                // Reads the current source, so a Clear from another thread stops this loop at the
-                // next set.
-                _cancellationTokenSource.Token.ThrowIfCancellationRequested();
+                // Checks the token taken when this build started, so a Clear from another thread
+                // stops this loop at the next set.
+                token.ThrowIfCancellationRequested();
                 CreateAttributeValuesByNamesIndex(attributeSet, namesByValues);
             }
 

@@ -70,6 +70,7 @@ namespace Tekla.Reviewer.ViewModel.Issues
         private readonly HashSet<Issue> _trackedIssues = new HashSet<Issue>();
         private readonly ObservableSet<IIssueInfo> _hiddenItems = new ObservableSet<IIssueInfo>();
         private HashSet<Issue> _changedIssues = new HashSet<Issue>();
+        private HashSet<ISelectableEntity> _countedEntities = new HashSet<ISelectableEntity>();
         #endregion
 
         public IssueMarkups()
@@ -183,9 +184,12 @@ namespace Tekla.Reviewer.ViewModel.Issues
                 if (GetIssueStateEnabled(info.Issue.State) && AllAssociatedEntitiesVisible(info) && !_hiddenItems.Contains(info))
                 {
                     var newMarkup = AddMarkup(info);
-                    removables.Add(newMarkup);
-                    if (wasSelected)
-                        selectables.Add(newMarkup);
+                    if (newMarkup != null)
+                    {
+                        removables.Add(newMarkup);
+                        if (wasSelected)
+                            selectables.Add(newMarkup);
+                    }
                 }
             }
 
@@ -228,7 +232,8 @@ namespace Tekla.Reviewer.ViewModel.Issues
                             markup = AddMarkup(issueInfo);
                         }
 
-                        validMarkups.Add(markup);
+                        if (markup != null)
+                            validMarkups.Add(markup);
                         visibleIssues.Add(issueInfo.Issue);
                     }
                     // Every issue is tracked whether or not it is shown, so a later State change
@@ -236,6 +241,15 @@ namespace Tekla.Reviewer.ViewModel.Issues
                     AddTrackedIssue(issueInfo.Issue);
                     availableIssues.Add(issueInfo.Issue);
                 }
+
+                // Entities counted in the previous rebuild but no longer linked to any issue are reset.
+                foreach (var staleEntity in _countedEntities.Where(entity => !counterBySelectableEntity.ContainsKey(entity)))
+                {
+                    var staleSelectable = SelectableItemIndex.GetSelectableEntity(staleEntity.ReferenceObject);
+                    if (staleSelectable != null)
+                        staleSelectable.IssueCounter = 0;
+                }
+                _countedEntities = new HashSet<ISelectableEntity>(counterBySelectableEntity.Keys);
 
                 // Update visible issue counters.
                 foreach (var keyValue in counterBySelectableEntity)

@@ -30,7 +30,16 @@ namespace Tekla.Reviewer.ViewModel.Projects
 
       // The handler is kept in a field so the same delegate instance can be removed in the
       // finalizer. Activation changes alter which project is active, and so CanBeRepublished.
-      this.notifyCanBeRepublishedChanged = (sender, args) => this.RaiseCanBeRepublishedChanged();
+      // The handler holds this view model only weakly, so the event source does not keep it alive.
+      var weakThis = new WeakReference<ProjectViewModel>(this);
+      this.notifyCanBeRepublishedChanged = (sender, args) =>
+      {
+        ProjectViewModel target;
+        if (weakThis.TryGetTarget(out target))
+        {
+          target.RaiseCanBeRepublishedChanged();
+        }
+      };
       this.ProjectManagement = projectManagement;
       this.ProjectManagement.Activated += this.notifyCanBeRepublishedChanged;
       this.ProjectManagement.Deactivated += this.notifyCanBeRepublishedChanged;

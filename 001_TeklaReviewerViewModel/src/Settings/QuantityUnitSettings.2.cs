@@ -131,7 +131,7 @@ namespace Tekla.Reviewer.ViewModel.Settings
         /// <summary>
         /// With no format key, the choice depends on the unit. For millimeters it returns the
         /// current format only when the current measurement unit is also millimeters; otherwise it
-        /// falls through to the lookup below. For any other unit it returns that unit's default
+        /// returns the millimeter default format. For any other unit it returns that unit's default
         /// format, or the meter default when the unit is not listed.
         /// </summary>
         public QuantityUnitFormat GetLenghtMeasurementUnitFormat(string formatKey, LengthUnit unit)
@@ -143,6 +143,13 @@ namespace Tekla.Reviewer.ViewModel.Settings
                     if (lengthMeasurement.Unit == LengthUnit.Millimeter)
                     {
                         return lengthMeasurementFormat;
+                    }
+
+                    var millimeterUnit = LengthUnits.All.FirstOrDefault(p => p.Unit == unit);
+
+                    if (millimeterUnit != null)
+                    {
+                        return millimeterUnit.DefaultFormat;
                     }
                 }
                 else

@@ -445,7 +445,7 @@ namespace Tekla.Network.Services
         /// <param name="startsWith">Text which the company names must begin with, <see cref="string.Empty"/> or <c>null</c> for all companies.</param>
         public void GetCompanies(bool onlyNames = true, string startsWith = null)
         {
-            // When onlyNames is true, startsWith is ignored and all names are fetched; a filtered
+            // When onlyNames is true, all names are fetched and startsWith is applied locally; a filtered
             // query happens only for full information with a non-empty prefix.
             var response = onlyNames ? Call(Company.QueryAllCompanyNames) :
                            !string.IsNullOrEmpty(startsWith) ? Call(() => Company.QueryCompanies(startsWith)) : Call(Company.QueryAllCompanies);
@@ -458,7 +458,7 @@ namespace Tekla.Network.Services
             // Entries with no name are dropped and the rest are appended in name order. When
             // called through GetCompaniesAsync this runs off the UI thread, so observers bound to
             // the collection get change notifications on that thread.
-            foreach (var company in allCompanies.Where(c => c != null && !string.IsNullOrEmpty(c.CompanyName)).OrderBy(c => c.CompanyName))
+            foreach (var company in allCompanies.Where(c => c != null && !string.IsNullOrEmpty(c.CompanyName) && (!onlyNames || string.IsNullOrEmpty(startsWith) || c.CompanyName.StartsWith(startsWith))).OrderBy(c => c.CompanyName))
                 this.allCompanies.Add(company);
         }
 

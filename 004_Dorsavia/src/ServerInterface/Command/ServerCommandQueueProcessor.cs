@@ -168,8 +168,8 @@ namespace Dorsavia.ServerInterface.Command
                                 if (_queue.Queue.Count == 0)
                                 {
                                     // Clearing the reference under lock(this) lets the next
-                                    // Process() call start a new thread. This is the only place
-                                    // the thread gives up ownership.
+                                    // Process() call start a new thread. The only other place
+                                    // the thread gives up ownership is the catch block below.
                                     _processorThread = null;
                                     keepRunning = false;
                                 }
@@ -179,10 +179,15 @@ namespace Dorsavia.ServerInterface.Command
                 }
                 catch (Exception e)
                 {
-                    // An exception here does not end the thread; the loop runs again. The
+                    // An exception here ends the thread; the next Process() call starts a new one. The
                     // timestamp makes the next pass skip sending until the retry interval has
                     // passed, so those passes write to disk instead of calling the server.
                     _latestUnsuccessfulAttempt = DateTime.UtcNow;
+                    lock (this)
+                    {
+                        _processorThread = null;
+                        keepRunning = false;
+                    }
 
                     Logger.Instance.AddEntry(new LogEntry(
                         EventType.Error,

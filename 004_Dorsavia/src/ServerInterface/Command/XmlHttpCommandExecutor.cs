@@ -83,7 +83,7 @@ namespace Dorsavia.ServerInterface.Command
             Logger.Instance.AddEntry(new LogEntry(
                 EventType.Info,
                 5,
-                "Executing: " + command + ", sending XML to server: " + xmlContent
+                "Executing: " + command + ", sending XML to server, length: " + xmlContent.Length
             ));
 
             XmlHttpRequest xmlHttpRequest = new XmlHttpRequest();

@@ -63,6 +63,7 @@ namespace Dorsavia.UserManagement
         /// <param name="copy">From which the values of the properties of this instance are copied.</param>
         public SwitchUserResult(SwitchUserResult copy): base(copy)
         {
+            _loginResultCode = copy._loginResultCode;
         }
 
         /// <summary>

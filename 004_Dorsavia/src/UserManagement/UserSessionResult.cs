@@ -68,9 +68,9 @@ namespace Dorsavia.UserManagement
         public UserSessionResult(UserSessionResult copy)
             : base(copy)
         {
-            // This assigns the list reference itself, so the copy and the source share one profile
+            // This copies the list contents, so the copy and the source each keep their own profile
             // list.
-            _sessionProfile = copy._sessionProfile;
+            _sessionProfile = new List<Profile>(copy._sessionProfile);
             _hasSession = copy._hasSession;
         }
 

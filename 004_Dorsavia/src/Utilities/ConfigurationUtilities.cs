@@ -47,16 +47,18 @@ namespace Dorsavia.Utilities
                 ConfigurationSectionGroup sectionGroup = config.SectionGroups["applicationSettings"];
                 if (sectionGroup != null)
                 {
-                    // Only the first ClientSettingsSection in the group is searched. The loop
-                    // breaks after that section even when the key is not in it, so keys in later
-                    // sections are never found.
+                    // Each ClientSettingsSection in the group is searched in order, and the loop
+                    // stops at the first section that contains the key.
                     foreach (ConfigurationSection section in sectionGroup.Sections)
                     {
                         ClientSettingsSection clientSettingsSection = section as ClientSettingsSection;
                         if (clientSettingsSection != null)
                         {
                             ret = clientSettingsSection.Settings.Get(key);
-                            break;
+                            if (ret != null)
+                            {
+                                break;
+                            }
                         }
                     }
                 }

@@ -25,7 +25,7 @@ namespace Dorsavia.Utilities
             // "%" must be replaced first. Otherwise the "%" characters introduced by the later
             // replacements would be encoded again, e.g. "&" would become "%2526". A null argument
             // throws.
-            return argument.Replace( "%", "%25").Replace ("&", "%26").Replace(":", "%3A").Replace("\r", "%0D").Replace ("\n", "%0A").Replace("?", "%3F").Replace( "\"", "%22").Replace (" ", "%20");
+            return argument.Replace( "%", "%25").Replace ("&", "%26").Replace(":", "%3A").Replace("\r", "%0D").Replace ("\n", "%0A").Replace("?", "%3F").Replace( "\"", "%22").Replace (" ", "%20").Replace("#", "%23");
         }
     }
 

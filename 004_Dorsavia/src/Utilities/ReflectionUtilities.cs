@@ -57,7 +57,7 @@ namespace Dorsavia.Utilities
                     {
                         System.Collections.IList objectFieldValueClone = null;
                         // A generic list is rebuilt as a new instance of its own closed type. A
-                        // non-generic list becomes an ArrayList whatever its original type was.
+                        // non-generic list becomes an ArrayList, and an array a new array of its element type.
                         if (fieldAsList.GetType().IsGenericType)
                         {
                             objectFieldValueClone = CreateInstanceOfGenericClass(fieldAsList.GetType(), objectFieldValue.GetType().GetGenericArguments()) as System.Collections.IList;
@@ -81,9 +81,13 @@ namespace Dorsavia.Utilities
                                 itemListContentClone = CloneSerializableObject<IDukeSerializableObject>(itemListContentAsSerializableObject, shallowCopy);
                                 itemListContentClone.Id = itemListContentAsSerializableObject.Id;
                             }
-                            objectFieldValueClone.Add(itemListContentClone);
+                            objectFieldValueClone.Add(itemListContentAsSerializableObject != null ? (Object)itemListContentClone : itemListContent);
                         }
                         objectFieldClone = objectFieldValueClone;
+                        if (fieldAsList is Array)
+                        {
+                            objectFieldClone = ((System.Collections.ArrayList)objectFieldValueClone).ToArray(fieldAsList.GetType().GetElementType());
+                        }
                     }
                     else
                     {

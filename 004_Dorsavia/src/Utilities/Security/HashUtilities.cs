@@ -175,10 +175,10 @@ namespace Dorsavia.Utilities.Security
             if (data != null && code != null)
             {
                 long? numCode = CreateNumericCode(data, maxValue);
-                // Leading zeros parse away, so "042" matches 42. Non-numeric text throws instead
-                // of returning false.
-                long codeAsLongValue = Int64.Parse(code, CultureInfo.InvariantCulture);
-                if (numCode != null
+                // Leading zeros parse away, so "042" matches 42. Non-numeric text returns false.
+                long codeAsLongValue;
+                bool parsed = Int64.TryParse(code, NumberStyles.Integer, CultureInfo.InvariantCulture, out codeAsLongValue);
+                if (parsed && numCode != null
                     && numCode == codeAsLongValue
                     )
                 {

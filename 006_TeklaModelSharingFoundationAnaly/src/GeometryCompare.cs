@@ -121,10 +121,14 @@ namespace Tekla.ModelSharingFoundation.Analysis
             List<Tuple<ReferenceObject, ReferenceObject>> matchingObjects = new List<Tuple<ReferenceObject, ReferenceObject>>();
             foreach (var referenceObjectA in referenceObjectsA)
             {
-                // Greedy first-fit: each A object takes the first B above the threshold, and a B
-                // object can be claimed by more than one A.
+                // Greedy first-fit: each A object takes the first unclaimed B above the threshold,
+                // and each B object is claimed by at most one A.
                 foreach (ReferenceObject t in referenceObjectsB)
                 {
+                    if (matchingObjects.Exists(m => ReferenceEquals(m.Item2, t)))
+                    {
+                        continue;
+                    }
                     var classA = referenceObjectA.GeometryClassification;
                     var classB = t.GeometryClassification;
 

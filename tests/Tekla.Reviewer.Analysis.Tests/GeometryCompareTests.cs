@@ -29,5 +29,17 @@ namespace Tekla.Reviewer.Analysis.Tests
             Assert.Same(added, Assert.Single(compare.SecondOnly));
             Assert.Empty(compare.ChangedSets);
         }
+
+        [Fact]
+        public void AnObjectPairsWithOneObjectOnly()
+        {
+            Guid guid = Guid.NewGuid();
+            ReferenceObject first = Part(guid, 100), copy = Part(guid, 100), after = Part(guid, 100);
+
+            var compare = new GeometryCompare(new[] { first, copy }, new[] { after });
+
+            Assert.Equal(Tuple.Create(first, after), Assert.Single(compare.Matching));
+            Assert.Same(copy, Assert.Single(compare.FirstOnly));
+        }
     }
 }

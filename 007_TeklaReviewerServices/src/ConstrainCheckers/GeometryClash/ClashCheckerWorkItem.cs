@@ -195,8 +195,14 @@ namespace Tekla.Reviewer.Services.ConstrainCheckers.GeometryClash
 				{
 					// Cancel is wrapped because it throws on an already completed task; disposal
 					// still releases the engine and marks the item disposed.
-					Cancel();
-					_engine.Dispose();
+					try
+					{
+						Cancel();
+					}
+					finally
+					{
+						_engine.Dispose();
+					}
 				}
 				catch (Exception)
 				{

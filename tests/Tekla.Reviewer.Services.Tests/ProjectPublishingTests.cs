@@ -44,5 +44,19 @@ namespace Tekla.Reviewer.Services.Tests
       using (var zip = ZipFile.OpenRead(path))
         Assert.Single(zip.Entries, e => e.FullName == Note.LibraryName + "/" + note.ShortIdentifier);
     }
+
+    [Fact]
+    public void ExportedFileNamesOutsideAsciiReadBack()
+    {
+      var project = session.OpenNewProject("Named");
+      session.Projects.SaveAndClose(project, null, CancellationToken.None);
+      File.WriteAllText(Path.Combine(project.DirectoryPath, "\u6881.txt"), "beam");
+      var path = Session.Temp(TbpPackage.PackageExtension);
+
+      TbpPackage.Export(project.DirectoryPath, path, null, CancellationToken.None);
+
+      using (var zip = ZipFile.OpenRead(path))
+        Assert.Single(zip.Entries, e => e.FullName == "\u6881.txt");
+    }
   }
 }

@@ -524,7 +524,7 @@ namespace Tekla.Reviewer.Services.ProjectPackaging
                         var fSecurity = modelFile.GetAccessControl();
                         // Full control is granted first so Delete succeeds even on a file that is
                         // read-only or locked down by its ACL.
-                        fSecurity.AddAccessRule( new FileSystemAccessRule( @"everyone", FileSystemRights.FullControl, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow ) );
+                        fSecurity.AddAccessRule( new FileSystemAccessRule( @"everyone", FileSystemRights.FullControl, InheritanceFlags.None, PropagationFlags.None, AccessControlType.Allow ) );
                         modelFile.SetAccessControl( fSecurity );
 
                         modelFile.Delete();
@@ -576,7 +576,7 @@ namespace Tekla.Reviewer.Services.ProjectPackaging
                                  {
                                      UseZip64WhenSaving = Zip64Option.AsNecessary,
                                      AlternateEncodingUsage = ZipOption.AsNecessary,
-                                     AlternateEncoding = System.Text.Encoding.Unicode,
+                                     AlternateEncoding = System.Text.Encoding.UTF8,
                                  } )
             {
                 target.SaveProgress += ( s, e ) =>

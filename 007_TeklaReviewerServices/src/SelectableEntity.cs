@@ -197,25 +197,39 @@ namespace Tekla.Reviewer.Services
     {
       var bbBox = referenceObject.BoundingBox;
       var matrix = new Matrix3(modelFile.AxisX, modelFile.AxisY, modelFile.AxisZ);
-      // The max corner is rotated before any of its fields are overwritten, so the rotation uses
-      // the untouched local values.
-      var maxBox = matrix * new Vector3(bbBox.MaxX, bbBox.MaxY, bbBox.MaxZ);
-      Vector3 minBox;
+      // All eight corners are rotated before any field is overwritten, so the rotation uses
+      // the untouched local values, and the new min and max enclose every rotated corner.
+      var first = matrix * new Vector3(bbBox.MinX, bbBox.MinY, bbBox.MinZ);
+      var minX = first.X;
+      var minY = first.Y;
+      var minZ = first.Z;
+      var maxX = first.X;
+      var maxY = first.Y;
+      var maxZ = first.Z;
+      for (var i = 1; i < 8; i++)
+      {
+        var corner = matrix * new Vector3(
+          (i & 1) == 0 ? bbBox.MinX : bbBox.MaxX,
+          (i & 2) == 0 ? bbBox.MinY : bbBox.MaxY,
+          (i & 4) == 0 ? bbBox.MinZ : bbBox.MaxZ);
+        minX = Math.Min(minX, corner.X);
+        minY = Math.Min(minY, corner.Y);
+        minZ = Math.Min(minZ, corner.Z);
+        maxX = Math.Max(maxX, corner.X);
+        maxY = Math.Max(maxY, corner.Y);
+        maxZ = Math.Max(maxZ, corner.Z);
+      }
 
       // A component takes the rotated value only when that axis's own component differs from 1 by
       // at least double.Epsilon. An exact unit axis, such as AxisX = (1,0,0), keeps the local
       // value unchanged.
-      bbBox.MaxX = Math.Abs(modelFile.AxisX.X - 1) < double.Epsilon ? bbBox.MaxX : maxBox.X;
-      bbBox.MaxY = Math.Abs(modelFile.AxisY.Y - 1) < double.Epsilon ? bbBox.MaxY : maxBox.Y;
-      bbBox.MaxZ = Math.Abs(modelFile.AxisZ.Z - 1) < double.Epsilon ? bbBox.MaxZ : maxBox.Z;
+      bbBox.MaxX = Math.Abs(modelFile.AxisX.X - 1) < double.Epsilon ? bbBox.MaxX : maxX;
+      bbBox.MaxY = Math.Abs(modelFile.AxisY.Y - 1) < double.Epsilon ? bbBox.MaxY : maxY;
+      bbBox.MaxZ = Math.Abs(modelFile.AxisZ.Z - 1) < double.Epsilon ? bbBox.MaxZ : maxZ;
 
-      // The min corner is rotated only after the max fields change. This uses only Min fields,
-      // which have not been modified yet.
-      minBox = matrix * new Vector3(bbBox.MinX, bbBox.MinY, bbBox.MinZ);
-
-      bbBox.MinX = Math.Abs(modelFile.AxisX.X - 1) < double.Epsilon ? bbBox.MinX : minBox.X;
-      bbBox.MinY = Math.Abs(modelFile.AxisY.Y - 1) < double.Epsilon ? bbBox.MinY : minBox.Y;
-      bbBox.MinZ = Math.Abs(modelFile.AxisZ.Z - 1) < double.Epsilon ? bbBox.MinZ : minBox.Z;
+      bbBox.MinX = Math.Abs(modelFile.AxisX.X - 1) < double.Epsilon ? bbBox.MinX : minX;
+      bbBox.MinY = Math.Abs(modelFile.AxisY.Y - 1) < double.Epsilon ? bbBox.MinY : minY;
+      bbBox.MinZ = Math.Abs(modelFile.AxisZ.Z - 1) < double.Epsilon ? bbBox.MinZ : minZ;
 
       // Translation is applied after rotation. For example, a local MaxX of 5 with AxisX (1,0,0)
       // and Position.X of 10 gives 15.

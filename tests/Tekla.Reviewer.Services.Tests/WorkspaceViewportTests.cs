@@ -70,5 +70,18 @@ namespace Tekla.Reviewer.Services.Tests
         Assert.Empty(workspace.Object.Markups);
       }
     }
+
+    [Fact]
+    public void EntityBoxOfARotatedModelEnclosesTheRotatedObject()
+    {
+      var box = new AxisAlignedBox3(0, 10, 0, 20, 0, 5);
+      var part = new ReferenceObject(0, new ReferenceObjectClassIfc(ReferenceObjectTypeIfc.Beam), box, null, new ReferenceObjectGuid(Guid.NewGuid()), new GeometryClassification(box.Max - box.Min));
+      var modelFile = new ModelFile();
+      modelFile.SetTransform(new AffineTransform3(-UnitVector3.UnitX, -UnitVector3.UnitY, UnitVector3.UnitZ, new Vector3(100, 0, 0), 1));
+
+      var entity = new SelectableEntity(part, Mock.Of<IModelInfo>(m => m.ModelFile == modelFile));
+
+      Assert.Equal(new AxisAlignedBox3(90, 100, -20, 0, 0, 5), entity.BoundingBox);
+    }
   }
 }

@@ -12,7 +12,7 @@ namespace Tekla.Reviewer.Services
     {
         public Viewport(ViewportContext context)
         {
-            this.Viewport3D = new Viewport3D(context.Content.Model.ViewBinding);
+            this.Viewport3D = new Viewport3D(context != null ? context.Content.Model.ViewBinding : null);
             this.ViewportContext = context;
             // The observer is built on the view created above, so the view must exist before it.
             _cameraObserver = new CameraObserver(this.Viewport3D);

@@ -201,7 +201,7 @@ namespace Tekla.Reviewer.Services
 
 						SelectableClippingPlane selectableClippingPlane = new SelectableClippingPlane(this.DynamicClippingPlaneUnderMouse, Context.Content.Model.CalculateWorldBoundingBox());
 						SelectableItemEventArgs secondarySelectionArgs = new SelectableItemEventArgs(mousePosition, viewSize, selectableClippingPlane);
-						this.SelectableItemRightClicked.Invoke(this, secondarySelectionArgs);
+						this.SelectableItemRightClicked.Raise(this, secondarySelectionArgs);
 					}
 					else
 					{
@@ -231,7 +231,7 @@ namespace Tekla.Reviewer.Services
 								if (this.SelectableItemUnderMouse != null)
 								{
 									SelectableItemEventArgs secondarySelectionArgs = new SelectableItemEventArgs(mousePosition, viewSize, this.SelectableItemUnderMouse);
-									this.SelectableItemRightClicked.Invoke(this, secondarySelectionArgs);
+									this.SelectableItemRightClicked.Raise(this, secondarySelectionArgs);
 								}
 								break;
 						}

@@ -96,7 +96,9 @@ namespace Tekla
 
 		public int GetHashCode(object obj)
 		{
-			return obj.GetHashCode();
+			// Equality is case-insensitive, numeric-text aware and approximate, so only a constant
+			// hash keeps equal values in the same bucket.
+			return 0;
 		}
 
 		public bool Equals(double x, double y)
@@ -106,7 +108,8 @@ namespace Tekla
 
 		public int GetHashCode(double obj)
 		{
-			return obj.GetHashCode();
+			// Equality is approximate, so only a constant hash keeps near values in one bucket.
+			return 0;
 		}
 
 		#endregion Methods

@@ -79,6 +79,7 @@ namespace Tekla.FileAssociations
                     try
                     {
                         this.contentTypeKey = Registry.CurrentUser.CreateSubKey(System.IO.Path.Combine(ContentTypePath, this.Description), RegistryKeyPermissionCheck.ReadWriteSubTree);
+                        IsReadOnly = this.contentTypeKey == null;
                     }
                     catch (Exception ex)
                     {

@@ -113,6 +113,7 @@ namespace Tekla.FileAssociations
                     try
                     {
                         this.extensionKey = Registry.CurrentUser.CreateSubKey(System.IO.Path.Combine(ClassesPath, this.Extension), RegistryKeyPermissionCheck.ReadWriteSubTree);
+                        IsReadOnly = this.extensionKey == null;
                     }
                     catch (Exception ex)
                     {

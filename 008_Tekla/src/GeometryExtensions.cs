@@ -207,14 +207,15 @@ namespace Tekla
         /// <returns><see langword="true"/> when the vector is perpendicular with this vector.</returns>
         public static bool IsPerpendicular(this Vector3 vector, Vector3 other, double tolerance)
         {
-            // Only the first vector is normalized, so the cosine is exact only when other has unit
-            // length. A dot product slightly outside [-1, 1] makes Acos return NaN, and the result
+            // The dot product is divided by the length of other, so the cosine does not depend on
+            // its length. A cosine slightly outside [-1, 1] makes Acos return NaN, and the result
             // is then false.
             UnitVector3 normalized = vector.GetNormalized();
+            double cosine = normalized.Dot(other) / other.Length;
             // The test passes when the angle lies strictly inside pi/2 ± tolerance; for example, a
             // tolerance of 0.01 accepts angles between 1.5608 and 1.5808 radians.
-            if (Math.Acos(normalized.Dot(other)) < (Math.PI / 2) + tolerance
-                && Math.Acos(normalized.Dot(other)) > (Math.PI / 2) - tolerance)
+            if (Math.Acos(cosine) < (Math.PI / 2) + tolerance
+                && Math.Acos(cosine) > (Math.PI / 2) - tolerance)
             {
                 return true;
             }
@@ -503,15 +504,14 @@ namespace Tekla
                 return up.X > 0 ? 0 : Math.PI;
             }
 
-            // In the quadrant with x < 0 and y > 0, this returns atan + pi/2 rather than pi −
-            // atan; for example, (-1, 1) gives 3pi/4 either way, but (-1, 2) gives about 2.68 here
-            // against 2.03 from Atan2.
+            // In the quadrants with x < 0 and y > 0 or x > 0 and y < 0, this returns pi − atan or
+            // 2pi − atan; for example, (-1, 2) gives about 2.03, as Atan2 does.
             if (up.X < 0)
             {
-                return up.Y < 0 ? atan + Math.PI : atan + Math.PI / 2;
+                return up.Y < 0 ? atan + Math.PI : Math.PI - atan;
             }
 
-            return up.Y < 0 ? atan + 3 * Math.PI / 2 : atan;
+            return up.Y < 0 ? 2 * Math.PI - atan : atan;
         }
         #endregion
         #endregion

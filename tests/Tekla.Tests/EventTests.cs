@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Tekla.BIM.Toolkit;
+using Tekla.Common.Geometry;
 using Xunit;
 
 namespace Tekla.Tests
@@ -61,6 +62,19 @@ namespace Tekla.Tests
         {
             Assert.Equal(Math.PI, 180.0.ToRadians(), 12);
             Assert.Equal(90.0, (Math.PI / 2).ToDegrees(), 12);
+        }
+
+        [Fact]
+        public void ViewStraightDownKeepsItsUpVectorThroughSphericalAngles()
+        {
+            foreach (var up in new[] { new UnitVector3(-1, 2, 0), new UnitVector3(2, -1, 0) })
+            {
+                var spherical = new UnitVector3(0, 0, -1).DirectionToSpherical(up);
+                var back = new Vector2(spherical.X - Math.PI / 2, spherical.Y).SphericalToDirection();
+
+                Assert.Equal(up.X, back.X, 9);
+                Assert.Equal(up.Y, back.Y, 9);
+            }
         }
     }
 }

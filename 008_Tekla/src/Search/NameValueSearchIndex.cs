@@ -67,10 +67,20 @@ namespace Tekla.Search
                 // value keep theirs.
                 foreach (var nameValue in nameToValue)
                 {
-                    // The indexers do not guard against missing entries. This relies on Add having
-                    // stored the key under this value and this name in the other two maps.
-                    valueToKeyToNames[nameValue.Value].Remove(key);
-                    nameToValueToKeys[nameValue.Key][nameValue.Value].Remove(key);
+                    // The name map indexers do not guard against missing entries. This relies on Add
+                    // having stored the key under this name in that map. Inner maps left empty are dropped.
+                    Dictionary<TKey, List<string>> keyToNames;
+                    if (valueToKeyToNames.TryGetValue(nameValue.Value, out keyToNames) && keyToNames.Remove(key) && keyToNames.Count == 0)
+                        valueToKeyToNames.Remove(nameValue.Value);
+                    var valueToKeys = nameToValueToKeys[nameValue.Key];
+                    var keys = valueToKeys[nameValue.Value];
+                    keys.Remove(key);
+                    if (keys.Count == 0)
+                    {
+                        valueToKeys.Remove(nameValue.Value);
+                        if (valueToKeys.Count == 0)
+                            nameToValueToKeys.Remove(nameValue.Key);
+                    }
                 }
                 // This is always true here, since the key was just found in this map.
                 return keyToNameToValue.Remove(key);

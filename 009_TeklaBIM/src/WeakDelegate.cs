@@ -121,6 +121,7 @@ namespace Tekla
                 if (targetItem != null)
                 {
                     TDelegate newWeakDelegate = targetItem.next as TDelegate;
+                    TDelegate head = null, tail = null;
                     foreach (WeakDelegate source in weakDelegate)
                     {
                         if (source != targetItem)
@@ -130,9 +131,10 @@ namespace Tekla
                             newItem.Method = source.Method;
                             newItem.next = newWeakDelegate;
 
-                            newWeakDelegate = newItem;
+                            if (tail == null) head = newItem; else tail.next = newItem;
+                            tail = newItem;
                         }
-                        else return newWeakDelegate;
+                        else return head ?? newWeakDelegate;
                     }
                 }
             }

@@ -32,21 +32,39 @@ namespace Tekla.BIM.Attachments
                 int length = this.entries.Length - 1;
                 int bucketIndex = attachment.GetHashCode() & length;
 
+                int firstFree = -1;
                 int count;
                 for (count = 0; count != this.entries.Length; count++)
                 {
                     Attachment entryAttachment = this.entries[bucketIndex].Attachment;
 
-                    // Reuses the first free or tombstoned slot; an existing key found later in the
-                    // chain would stay there too, and Get returns whichever comes first.
-                    if (entryAttachment == null || entryAttachment == Removed || entryAttachment == attachment)
+                    // Overwrites an existing key found in the chain; otherwise reuses the first
+                    // tombstoned slot seen before the first free slot, or that free slot.
+                    if (entryAttachment == attachment || (entryAttachment == null && firstFree < 0))
                     {
                         this.entries[bucketIndex].Attachment = attachment;
                         this.entries[bucketIndex].Value = value;
                         return;
                     }
 
+                    if (entryAttachment == null)
+                    {
+                        break;
+                    }
+
+                    if (entryAttachment == Removed && firstFree < 0)
+                    {
+                        firstFree = bucketIndex;
+                    }
+
                     bucketIndex = (bucketIndex + 1) & length;
+                }
+
+                if (firstFree >= 0)
+                {
+                    this.entries[firstFree].Attachment = attachment;
+                    this.entries[firstFree].Value = value;
+                    return;
                 }
 
                 // Reached only when every slot holds a live key or tombstone; the table doubles,

@@ -135,10 +135,12 @@ namespace Tekla.BIM.Formatting
 		/// <returns>True if text is converted successfully, false otherwise.</returns>
 		public override bool TryParse(string text, out DateTime value)
 		{
-			// Parsing uses no exact pattern, so text that FormatString produced is parsed
-			// leniently through FormatProvider and DateTimeStyle, not matched against
-			// FormatString.
-			return DateTime.TryParse( text ?? string.Empty, FormatProvider, DateTimeStyle, out value );
+			// Text is first matched against FormatString when one is set, and otherwise parsed
+			// leniently through FormatProvider and DateTimeStyle.
+			var input = text ?? string.Empty;
+			if ( !string.IsNullOrEmpty( FormatString ) && DateTime.TryParseExact( input, FormatString, FormatProvider, DateTimeStyle, out value ) )
+				return true;
+			return DateTime.TryParse( input, FormatProvider, DateTimeStyle, out value );
 		}
 
 		internal static DateTimeStyles ReadDateTimeStyle(string name, IDictionary<string, string> settings, DateTimeStyles defaultValue)

@@ -143,8 +143,13 @@ namespace Tekla.BIM.Formatting
         public override bool TryParse( string text, out TimeSpan value )
         {
             // Null text is treated as empty, so it fails and leaves value as TimeSpan.Zero.
-            // FormatString is not used here; parsing accepts what TimeSpan.TryParse accepts under
-            // FormatProvider.
+            // Text is first matched against FormatString when one is set, and otherwise parsed
+            // as TimeSpan.TryParse accepts it under FormatProvider.
+            if( !string.IsNullOrEmpty( FormatString ) && TimeSpan.TryParseExact( text ?? string.Empty, FormatString, FormatProvider, out value ) )
+            {
+                return true ;
+            }
+
             return TimeSpan.TryParse( text ?? string.Empty, FormatProvider, out value ) ;
         }
     }

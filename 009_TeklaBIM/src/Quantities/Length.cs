@@ -235,11 +235,13 @@ namespace Tekla.BIM.Quantities
                 for (int formatIndex = 0; formatIndex < FractionalFormat.Length; ++formatIndex)
                 {
                     Match match = FractionalFormat[formatIndex].Match(unsignedText);
-                    // Once a pattern matches, the Parse calls below throw on bad numbers instead
-                    // of trying later patterns. Digits beyond int range give OverflowException,
-                    // and a decimal comma the provider does not use gives FormatException.
+                    // Once a pattern matches, bad numbers make TryParse fail instead of trying
+                    // later patterns, such as digits beyond int range or a decimal comma the
+                    // provider does not use.
                     if (match.Success)
                     {
+                        try
+                        {
                         // Parse fractional string
                         double feetValue = 0.0;
                         double inchesValue = 0.0;
@@ -295,6 +297,17 @@ namespace Tekla.BIM.Quantities
                         // Done
                         result = Length.From(totalInches, LengthUnit.Inch);
                         return true;
+                        }
+                        catch (FormatException)
+                        {
+                            result = new Length();
+                            return false;
+                        }
+                        catch (OverflowException)
+                        {
+                            result = new Length();
+                            return false;
+                        }
                     }
                 }
 
@@ -573,6 +586,10 @@ namespace Tekla.BIM.Quantities
 
                 reader.ReadEndElement();
             }
+            else
+            {
+                reader.Read();
+            }
         }
 
         void IXmlSerializable.WriteXml(XmlWriter writer)
@@ -711,6 +728,11 @@ namespace Tekla.BIM.Quantities
                 
                 double feet = Math.Truncate(inches / InchesInFoot);
                 inches -= feet * InchesInFoot;
+                if (inches.ToString(inchesFormatString, formatProvider) == InchesInFoot.ToString(inchesFormatString, formatProvider))
+                {
+                    feet += 1.0;
+                    inches = 0.0;
+                }
 
                 // Zero prints without a sign, as feet for the foot unit and as inches otherwise.
                 if (feet == 0.0 && inches == 0.0)

@@ -153,7 +153,11 @@ namespace Tekla.BIM.Toolkit
             {
                 // Create the path
 
-                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                var directory = Path.GetDirectoryName(path);
+                if (!string.IsNullOrEmpty(directory))
+                {
+                    Directory.CreateDirectory(directory);
+                }
 
                 // Write the XML
 

@@ -251,6 +251,8 @@ namespace Tekla.BIM.Toolkit {
 				// ReadString stops at the end tag, and this call consumes it so the caller's
 				// reader moves on.
 				reader.ReadEndElement();
+			} else {
+				reader.Read();
 			}
 		}
 

@@ -48,7 +48,7 @@ namespace Tekla.Reviewer.Analysis
 
             // XOR does not depend on order, so it matches the order-free comparison in Equals.
             // Null entities add 0, and an empty entity list gives 0.
-            return obj.Entities.Aggregate(0, (current, entity) => current ^ (entity == null ? 0 : entity.GetHashCode()));
+            return obj.Entities.Distinct().Aggregate(0, (current, entity) => current ^ (entity == null ? 0 : entity.GetHashCode()));
         }
     }
 }

@@ -128,6 +128,7 @@ namespace Tekla.ModelSharingFoundation.Data.Interop
                 ImportSDK.HierarchyCursor* ptr2 = pHierarchyCursor;
                 Module1.AdvanceHierarchy(ptr2);
                 Module1.delete(ptr2);
+                m_pHierarchyCursor = null;
             }
             ImportSDK.HierarchyCursor* pNewCursor = (ImportSDK.HierarchyCursor*)Module1.@new(8ul);
             bool created = false;

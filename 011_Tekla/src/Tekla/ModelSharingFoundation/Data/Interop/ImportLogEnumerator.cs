@@ -120,6 +120,7 @@ namespace Tekla.ModelSharingFoundation.Data.Interop
                 ImportSDK.LogCursor2* ptr2 = pLogCursor;
                 Module1.AdvanceLog(ptr2);
                 Module1.delete(ptr2);
+                m_pLogCursor = null;
             }
             ImportSDK.LogCursor2* pNewCursor = (ImportSDK.LogCursor2*)Module1.@new(8ul);
             bool created = false;

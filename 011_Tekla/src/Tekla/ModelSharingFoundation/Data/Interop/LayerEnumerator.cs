@@ -173,6 +173,7 @@ namespace Tekla.ModelSharingFoundation.Data.Interop
                 var layerCursor = m_pLayerCursor;
                 Module1.AdvanceLayer(layerCursor);
                 Module1.delete((void*)layerCursor);
+                m_pLayerCursor = null;
             }
 
             // The allocation follows the same rules as in the constructor: 8 bytes, and a null
@@ -184,8 +185,8 @@ namespace Tekla.ModelSharingFoundation.Data.Interop
             }
             catch
             {
-                // On failure the new block is freed. At this point the field still points to the
-                // old cursor, which has already been deleted above.
+                // On failure the new block is freed. At this point the field is already null, since
+                // the old cursor was deleted above.
                 Module1.delete((void*)newLayerCursor);
                 throw;
             }

@@ -46,7 +46,10 @@ namespace Tekla.Reviewer.UserInterface.AttachedBehaviour
             // Copies the list's current selection into the set first, so both start out equal.
             ListViewSelectionChanged(listView);
             IObservableSet<object> boundObservableSet = GetSelectedItemsSynchronized(listView);
-            boundObservableSet.CollectionChanged += (sender, eventArgs) => BoundCollectionChanged(listView);
+            if (boundObservableSet != null)
+            {
+                boundObservableSet.CollectionChanged += (sender, eventArgs) => BoundCollectionChanged(listView);
+            }
             listView.SelectionChanged += (sender, eventArgs) => ListViewSelectionChanged(listView);
 
             // A mouse press that lands outside any ListViewItem, such as on empty space, clears
@@ -89,7 +92,7 @@ namespace Tekla.Reviewer.UserInterface.AttachedBehaviour
 
                 IObservableSet<object> boundObservableSet = GetSelectedItemsSynchronized(listView);
 
-                if (listView.SelectedItems != null)
+                if (listView.SelectedItems != null && boundObservableSet != null)
                 {
                     var selItems = new System.Collections.Generic.List<object>();
                     foreach (var item in listView.SelectedItems)

@@ -29,7 +29,11 @@ namespace Tekla.Reviewer.UserInterface.AttachedBehaviour
 			var listView = (ListView)dependencyObject;
 		    IScrollIntoView value = GetScrollIntoView(listView);
 
-			// Each change adds a handler to the newly set value, so that value must not be null.
+			// Each change adds a handler to the newly set value, when there is one.
+			if (value == null)
+			{
+				return;
+			}
 			value.ScrollIntoView += (sender, eventArgs) => listView.ScrollIntoView(eventArgs.Value);
 		}
 	}

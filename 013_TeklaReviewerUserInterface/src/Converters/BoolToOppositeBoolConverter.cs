@@ -10,9 +10,9 @@ namespace Tekla.Reviewer.UserInterface.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Only a bool? target passes, so even a plain bool target throws. A null or non-bool
+            // Only a bool or bool? target passes; any other target throws. A null or non-bool
             // value fails the cast.
-            if (targetType != typeof(bool?))
+            if (targetType != typeof(bool) && targetType != typeof(bool?))
             {
                 throw new InvalidOperationException("The target must be a boolean");
             }

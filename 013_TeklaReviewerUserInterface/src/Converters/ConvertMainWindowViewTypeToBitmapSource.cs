@@ -72,8 +72,10 @@ namespace Tekla.Reviewer.UserInterface.Converters
 
             Size size = element.RenderSize;
 
-            // Uses the current RenderSize, so a control that has never been laid out gives a
-            // zero-sized bitmap.
+            // Uses the current RenderSize, so a control that has never been laid out gives no
+            // bitmap.
+            if ((int)size.Width < 1 || (int)size.Height < 1)
+                return null;
             RenderTargetBitmap renderTarget = new RenderTargetBitmap((int)size.Width, (int)element.RenderSize.Height, dpiX, dpiY, PixelFormats.Pbgra32);
 
             DrawingVisual drawingVisual = new DrawingVisual();

@@ -47,15 +47,15 @@ namespace Tekla.Reviewer.UserInterface.Converters {
             // The split is capped at three parts, so "1 2 3 4" leaves "3 4" as the last part,
             // which then fails to parse and the whole result is null.
             string[] split = s.Split(new char[] { ' ' }, 3);
-            // Parsing uses the current thread culture, not the culture argument, so text formatted
-            // by Convert under another culture may not round-trip.
-            if (split.Length == 3 && Double.TryParse(split[0], out temp))
+            // Parsing uses the culture argument, the same culture Convert formats with,
+            // so text formatted by Convert round-trips.
+            if (split.Length == 3 && Double.TryParse(split[0], NumberStyles.Float | NumberStyles.AllowThousands, culture, out temp))
             {
                 v.X = temp;
-                if (Double.TryParse(split[1], out temp))
+                if (Double.TryParse(split[1], NumberStyles.Float | NumberStyles.AllowThousands, culture, out temp))
                 {
                     v.Y = temp;
-                    if (Double.TryParse(split[2], out temp))
+                    if (Double.TryParse(split[2], NumberStyles.Float | NumberStyles.AllowThousands, culture, out temp))
                     {
                         v.Z = temp;
                         return v;

@@ -28,10 +28,13 @@ namespace Tekla.Reviewer.ViewModel.Notes
 
         public string Convert(DateTime value, object parameter, CultureInfo culture)
         {
-            // Past and future times are measured alike; the limits are inclusive only for the first.
-            var minutes = Math.Abs((DateTime.UtcNow - value.ToUniversalTime()).TotalMinutes);
+            // Past and future times fall into the same buckets; the limits are inclusive only for the first.
+            // A future time takes the bucket's "From" text (the one month key is spelled "OneMonthForm").
+            var signedMinutes = (DateTime.UtcNow - value.ToUniversalTime()).TotalMinutes;
+            var minutes = Math.Abs(signedMinutes);
             var bucket = Buckets.First(b => b.Item1 == 1.0 ? minutes <= 1.0 : minutes < b.Item1);
-            var text = Application.Current.FindStringResource("DateTimeToAgeConverter." + bucket.Item2);
+            var key = signedMinutes >= 0 ? bucket.Item2 : bucket.Item2 == "OneMonthAgo" ? "OneMonthForm" : bucket.Item2.Replace("Ago", "From");
+            var text = Application.Current.FindStringResource("DateTimeToAgeConverter." + key);
             return bucket.Item3 == 0 ? text : string.Format(culture, text, (int)(minutes / bucket.Item3));
         }
     }

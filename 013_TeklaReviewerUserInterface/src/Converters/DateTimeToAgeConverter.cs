@@ -17,28 +17,29 @@ namespace Tekla.Reviewer.UserInterface.Converters
             string output = "unknown time";
 
             // The span is made positive, so past and future times fall into the same size buckets.
-            if (span.TotalMinutes < 0)
+            bool isFuture = span.TotalMinutes < 0;
+            if (isFuture)
                 span = -span;
 
             // The buckets run from less than a minute, to minutes under 45, one hour under 90,
             // then hours, days, months and years.
             if (span.TotalMinutes <= 1)
             {
-                if (span.TotalMinutes < 0)
+                if (isFuture)
                     output = (string)Application.Current.FindStringResource("DateTimeToAgeConverter.LessThanMinuteFrom");
                 else
                     output = (string)Application.Current.FindStringResource("DateTimeToAgeConverter.LessThanMinuteAgo");
             }
             else if (span.TotalMinutes < 45)
             {
-                if (span.TotalMinutes < 0)
+                if (isFuture)
                     output = string.Format((string)Application.Current.FindStringResource("DateTimeToAgeConverter.MinutesFrom"), (int)span.TotalMinutes);
                 else
                     output = string.Format((string)Application.Current.FindStringResource("DateTimeToAgeConverter.MinutesAgo"), (int)span.TotalMinutes);
             }
             else if (span.TotalMinutes < 90)
             {
-                if (span.TotalMinutes < 0)
+                if (isFuture)
                     output = (string)Application.Current.FindStringResource("DateTimeToAgeConverter.OneHourFrom");
                 else
                     output = (string)Application.Current.FindStringResource("DateTimeToAgeConverter.OneHourAgo");
@@ -46,28 +47,28 @@ namespace Tekla.Reviewer.UserInterface.Converters
             else if (span.TotalMinutes < 60 * 24)
             {
                 // Hours are truncated, so 150 minutes shows as 2 hours.
-                if (span.TotalMinutes < 0)
+                if (isFuture)
                     output = string.Format((string)Application.Current.FindStringResource("DateTimeToAgeConverter.HoursFrom"), (int)span.TotalHours);
                 else
                     output = string.Format((string)Application.Current.FindStringResource("DateTimeToAgeConverter.HoursAgo"), (int)span.TotalHours);
             }
             else if (span.TotalMinutes < 60 * 24 * 2)
             {
-                if (span.TotalMinutes < 0)
+                if (isFuture)
                     output = (string)Application.Current.FindStringResource("DateTimeToAgeConverter.OneDayFrom");
                 else
                     output = (string)Application.Current.FindStringResource("DateTimeToAgeConverter.OneDayAgo");
             }
             else if (span.TotalMinutes < 60 * 24 * 30)
             {
-                if (span.TotalMinutes < 0)
+                if (isFuture)
                     output = string.Format((string)Application.Current.FindStringResource("DateTimeToAgeConverter.DaysFrom"), (int)span.TotalDays);
                 else
                     output = string.Format((string)Application.Current.FindStringResource("DateTimeToAgeConverter.DaysAgo"), (int)span.TotalDays);
             }
             else if (span.TotalMinutes < 60 * 24 * 30 * 2)
             {
-                if (span.TotalMinutes < 0)
+                if (isFuture)
                     output = (string)Application.Current.FindStringResource("DateTimeToAgeConverter.OneMonthForm");
                 else
                     output = (string)Application.Current.FindStringResource("DateTimeToAgeConverter.OneMonthAgo");
@@ -75,14 +76,14 @@ namespace Tekla.Reviewer.UserInterface.Converters
             else if (span.TotalMinutes < 60 * 24 * 365)
             {
                 // A month counts as 30 days here, so 100 days gives (int)(100/30) = 3 months.
-                if (span.TotalMinutes < 0)
+                if (isFuture)
                     output = string.Format((string)Application.Current.FindStringResource("DateTimeToAgeConverter.MonthsFrom"), (int)(span.TotalMinutes / 60 / 24 / 30));
                 else
                     output = string.Format((string)Application.Current.FindStringResource("DateTimeToAgeConverter.MonthsAgo"), (int)(span.TotalMinutes / 60 / 24 / 30));
             }
             else if (span.TotalMinutes < 60 * 24 * 365 * 2)
             {
-                if (span.TotalMinutes < 0)
+                if (isFuture)
                     output = (string)Application.Current.FindStringResource("DateTimeToAgeConverter.OneYearFrom");
                 else
                     output = (string)Application.Current.FindStringResource("DateTimeToAgeConverter.OneYearAgo");
@@ -90,7 +91,7 @@ namespace Tekla.Reviewer.UserInterface.Converters
             else
             {
                 // A year counts as 365 days, leap days ignored, so 800 days gives 2 years.
-                if (span.TotalMinutes < 0)
+                if (isFuture)
                     output = string.Format((string)Application.Current.FindStringResource("DateTimeToAgeConverter.YearsFrom"), (int)(span.TotalMinutes / 60 / 24 / 365));
                 else
                     output = string.Format((string)Application.Current.FindStringResource("DateTimeToAgeConverter.YearsAgo"), (int)(span.TotalMinutes / 60 / 24 / 365));

@@ -40,11 +40,8 @@ namespace Tekla.Reviewer.UserInterface.Issues
 
             DataContextChanged += OnDataContextChanged;
             AddHandler(EntitySelectorControl.DeleteEntitySelectorEvent, new RoutedEventHandler(OnDeleteEntitySelector));
-            // This is registered as a class handler for the type, so it runs for every instance.
-            // The constructor repeats the registration each time a view is created.
-            EventManager.RegisterClassHandler(typeof(InterObjectsConstrainView),
-                 TransactionalTextBox.EditAcceptedEvent,
-                 new RoutedEventHandler(OnDistanceChanged));
+            // This is registered on this instance, so it runs only for edits inside this view.
+            AddHandler(TransactionalTextBox.EditAcceptedEvent, new RoutedEventHandler(OnDistanceChanged));
             // On unload the selectors are disposed and the list is cleared. A later DataContext
             // change rebuilds them from the constraint.
             Unloaded += (s, e) =>

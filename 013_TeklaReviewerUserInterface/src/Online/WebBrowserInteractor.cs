@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Security;
 using System.Security.Permissions;
 using System.Security.Principal;
-using System.Web;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
@@ -100,7 +99,7 @@ namespace Tekla.Reviewer.UserInterface.Online
             password = password.Replace(@"\", @"\\");
             password = password.Replace("'", @"\'");
 
-            string javascriptAction = $"javascript:dorsavia._page.setUserLoggedIn('{HttpUtility.UrlEncode(userName)}', '{HttpUtility.UrlEncode(password)}')";
+            string javascriptAction = $"javascript:dorsavia._page.setUserLoggedIn('{Uri.EscapeDataString(userName)}', '{Uri.EscapeDataString(password)}')";
             _webBrowser.Navigate(javascriptAction);
             _authenticationPending = false;
         }

@@ -209,6 +209,10 @@ namespace Tekla.Reviewer.UserInterface
                 {
                     // Without Ctrl the range replaces the old selection: anything outside the
                     // range is dropped before the range is added.
+                    foreach (IViewModelItem i in SelectedItemsSet.Except(tempItems).ToList())
+                    {
+                        i.IsSelected = false;
+                    }
                     SelectedItemsSet.IntersectWith(tempItems);
                 }
                 SelectedItemsSet.AddRange(tempItems);

@@ -66,9 +66,9 @@ namespace Tekla.Reviewer.UserInterface.PrimitiveViews
                     if (value)
                     {
                         Parent.ItemIsHighlighted = true;
-                        // Raised even when the parent was already highlighted.
-                        PropertyChanged.Raise(this, "ItemIsHighlighted");
                     }
+                    // Raised for both values, so a view bound here follows the parent's flag.
+                    PropertyChanged.Raise(this, "ItemIsHighlighted");
                 }
             }
         }
@@ -90,8 +90,8 @@ namespace Tekla.Reviewer.UserInterface.PrimitiveViews
                     if (value)
                     {
                         Parent.ItemIsSelected = true;
-                        PropertyChanged.Raise(this, "ItemIsSelected");
                     }
+                    PropertyChanged.Raise(this, "ItemIsSelected");
                 }
             }
         }

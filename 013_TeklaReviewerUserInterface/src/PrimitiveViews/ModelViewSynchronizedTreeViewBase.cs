@@ -137,8 +137,11 @@ namespace Tekla.Reviewer.UserInterface.PrimitiveViews
         {
             // The model-view handler is detached while the model view is updated, so the change
             // does not come back into the tree as a second update.
-            Extensions.RemoveCollectionChangedHandler(
-                this.ModelView.SelectedItems, this.OnModelViewSelectedChanged);
+            if (this._modelView != null)
+            {
+                Extensions.RemoveCollectionChangedHandler(
+                    this.ModelView.SelectedItems, this.OnModelViewSelectedChanged);
+            }
 
             var selected = (from item in this.GetFlattenedTreeNodes().Intersect(this.SelectedItems)
                            select item.BindedItem).SelectMany(GetSelectableItemsFromTreeItemForModelViewUpdate).ToList();
@@ -157,15 +160,17 @@ namespace Tekla.Reviewer.UserInterface.PrimitiveViews
                 // or the next model-view event would see these items as newly added or removed.
                 this._oldModelViewSelection.IntersectWith(this.ModelView.SelectedItems);
                 this._oldModelViewSelection.UnionWith(this.ModelView.SelectedItems);
+                // The handler is attached again only when a model view is present.
+                Extensions.AddCollectionChangedHandler(this._modelView.SelectedItems, this.OnModelViewSelectedChanged);
             }
-            // This runs even when ModelView is null, and it dereferences the backing field
-            // directly.
-            Extensions.AddCollectionChangedHandler(this._modelView.SelectedItems, this.OnModelViewSelectedChanged);
         }
 
         private void OnHighlightedItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            Extensions.RemoveCollectionChangedHandler(this._modelView.HighlightedItems, this.OnModelViewHighLightedChanged);
+            if (this._modelView != null)
+            {
+                Extensions.RemoveCollectionChangedHandler(this._modelView.HighlightedItems, this.OnModelViewHighLightedChanged);
+            }
 
             var selected = (from item in this.GetFlattenedTreeNodes().Intersect(this.SelectedItems)
 						               select item.BindedItem).SelectMany(GetSelectableItemsFromTreeItemForModelViewUpdate).ToList();
@@ -177,9 +182,8 @@ namespace Tekla.Reviewer.UserInterface.PrimitiveViews
             {
                 this.ModelView.HighlightedItems.IntersectWith(highlighted);
                 this.ModelView.HighlightedItems.UnionWith(highlighted);
+                Extensions.AddCollectionChangedHandler(this._modelView.HighlightedItems, this.OnModelViewHighLightedChanged);
             }
-
-            Extensions.AddCollectionChangedHandler(this._modelView.HighlightedItems, this.OnModelViewHighLightedChanged);
         }
 
         private void OnModelViewHighLightedChanged(object sender, NotifyCollectionChangedEventArgs e)

@@ -395,6 +395,7 @@ namespace Tekla.Reviewer.UserInterface.ProjectWorkspace
 					((_oldPosition - position).Length > 2) && e.LeftButton == MouseButtonState.Pressed)
 				{
 					_oldPosition = position;
+					_lastCheckpoint = Stopwatch.GetTimestamp();
 					StartJoyButtonAction();
 				}
 				else if (!_isJoyButtonDown)

@@ -23,7 +23,7 @@ namespace Tekla.Reviewer.UserInterface.ProjectWorkspace {
         public PresentationView() {
             // Accumulate modifications of TextBoxes and other source-mutating editors.
             // Mark the presentation modified after the editing ends.
-            EventManager.RegisterClassHandler(typeof(PresentationView), TransactionalTextBox.EditAcceptedEvent, new RoutedEventHandler(EditAccepted));
+            AddHandler(TransactionalTextBox.EditAcceptedEvent, new RoutedEventHandler(EditAccepted));
         }
 
         /// <summary>

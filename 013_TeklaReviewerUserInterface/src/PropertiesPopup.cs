@@ -33,6 +33,7 @@ namespace Tekla.Reviewer.UserInterface
             {
                 this.IsOpen = true;
                 this.showTimer.Stop();
+                this.autoCloseTimer.Start();
 
                 Tekla.WPF.Shell.Shell.SetFocusToPopup(this);
             };
@@ -47,6 +48,8 @@ namespace Tekla.Reviewer.UserInterface
                 }
             };
             this.autoCloseTimer.Start();
+
+            this.Closed += (s, e) => this.autoCloseTimer.Stop();
         }
 
         #endregion

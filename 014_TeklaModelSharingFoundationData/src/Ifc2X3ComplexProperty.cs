@@ -30,12 +30,16 @@ namespace Tekla.ModelSharingFoundation.Data
 
 		public bool Equals(Ifc2X3ComplexProperty other)
 		{
-			return Name.Equals(other.Name) && Description.Equals(other.Description) && this.propertyCollection.Equals(other.propertyCollection);
+			if (ReferenceEquals(other, null))
+			{
+				return false;
+			}
+			return string.Equals(Name, other.Name) && string.Equals(Description, other.Description) && this.propertyCollection.Equals(other.propertyCollection);
 		}
 
 		public override int GetHashCode()
 		{
-			return Name.GetHashCode() ^ Description.GetHashCode() ^ this.propertyCollection.GetHashCode();
+			return (Name == null ? 0 : Name.GetHashCode()) ^ (Description == null ? 0 : Description.GetHashCode()) ^ this.propertyCollection.GetHashCode();
 		}
 
 		public override bool Equals(object obj)

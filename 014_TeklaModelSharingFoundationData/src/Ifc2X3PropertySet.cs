@@ -31,13 +31,17 @@ namespace Tekla.ModelSharingFoundation.Data
 
 		public bool Equals(Ifc2X3PropertySet other)
 		{
-			return PropertySetGuid.Equals(other.PropertySetGuid) && Name.Equals(other.Name) && Description.Equals(other.Description) &&
+			if (ReferenceEquals(other, null))
+			{
+				return false;
+			}
+			return PropertySetGuid.Equals(other.PropertySetGuid) && string.Equals(Name, other.Name) && string.Equals(Description, other.Description) &&
 				this.propertyCollection.Equals(other.propertyCollection);
 		}
 
 		public override int GetHashCode()
 		{
-			return PropertySetGuid.GetHashCode() ^ Name.GetHashCode() ^ Description.GetHashCode() ^ this.propertyCollection.GetHashCode();
+			return PropertySetGuid.GetHashCode() ^ (Name == null ? 0 : Name.GetHashCode()) ^ (Description == null ? 0 : Description.GetHashCode()) ^ this.propertyCollection.GetHashCode();
 		}
 
 		public override bool Equals(object obj)

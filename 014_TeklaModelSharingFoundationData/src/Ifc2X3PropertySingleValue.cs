@@ -21,12 +21,16 @@ namespace Tekla.ModelSharingFoundation.Data
 
 		public bool Equals(Ifc2X3PropertySingleValue other)
 		{
-			return Name.Equals(other.Name) && Description.Equals(other.Description) && Value.Equals(other.Value);
+			if (ReferenceEquals(other, null))
+			{
+				return false;
+			}
+			return string.Equals(Name, other.Name) && string.Equals(Description, other.Description) && object.Equals(Value, other.Value);
 		}
 
 		public override int GetHashCode()
 		{
-			return Name.GetHashCode() ^ Description.GetHashCode() ^ Value.GetHashCode();
+			return (Name == null ? 0 : Name.GetHashCode()) ^ (Description == null ? 0 : Description.GetHashCode()) ^ (Value == null ? 0 : Value.GetHashCode());
 		}
 
 		public override bool Equals(object obj)

@@ -39,6 +39,16 @@ namespace Tekla.ModelSharingFoundation.Data.Tests
         }
 
         [Fact]
+        public void PropertiesWithoutDescriptionFindTheSameKey()
+        {
+            Func<Ifc2X3ComplexProperty> property = () => new Ifc2X3ComplexProperty("Pset", null, "usage", new object[] { new Ifc2X3PropertySingleValue("Width", null, null) });
+            var properties = new HashSet<Ifc2X3ComplexProperty> { property() };
+
+            Assert.Contains(property(), properties);
+            Assert.False(property().Equals(null));
+        }
+
+        [Fact]
         public void MinimumDistanceTellsTheWholeLength()
         {
             var distance = new MinimumDistance("a", "b", new Segment3(new Vector3(0, 0, 0), new Vector3(10, 0, 0)));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Tekla.ModelSharingFoundation.Data
 {
@@ -38,14 +39,14 @@ namespace Tekla.ModelSharingFoundation.Data
         {
             if (LayerSetName.Equals(other.LayerSetName) && Direction.Equals(other.Direction) && 
                 Sense.Equals(other.Sense) && OffsetFromReferenceLine.Equals(other.OffsetFromReferenceLine))
-                return MaterialLayers.Equals(other.MaterialLayers);
+                return MaterialLayers.SequenceEqual(other.MaterialLayers);
             return false;
         }
 
         public override int GetHashCode()
         {
             return LayerSetName.GetHashCode() ^ Direction.GetHashCode() ^ Sense.GetHashCode() ^ 
-                OffsetFromReferenceLine.GetHashCode() ^ MaterialLayers.GetHashCode();
+                OffsetFromReferenceLine.GetHashCode() ^ MaterialLayers.Aggregate(0, (h, l) => unchecked(h * 31 + l.GetHashCode()));
         }
 
         public override bool Equals(object obj)

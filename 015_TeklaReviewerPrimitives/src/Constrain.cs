@@ -52,7 +52,8 @@ namespace Tekla.Reviewer.Primitives
 		{
 			var returns = (Constrain)base.Clone();
 
-			returns.Criteria = Criteria.Clone();
+			if (Criteria != null)
+				returns.Criteria = Criteria.Clone();
 
 			return returns;
 		}

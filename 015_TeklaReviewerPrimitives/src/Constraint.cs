@@ -26,12 +26,13 @@ namespace Tekla.Reviewer.Primitives
 
         /// <summary>
         /// Criteria is cloned so the copy can change its criteria without affecting this one;
-        /// Issues stay shared arrays. A null Criteria throws here.
+        /// Issues stay shared arrays.
         /// </summary>
         public override object Clone()
         {
             var clone = (Constraint)base.Clone();
-            clone.Criteria = Criteria.Clone();
+            if (Criteria != null)
+                clone.Criteria = Criteria.Clone();
             
             return clone;
         }

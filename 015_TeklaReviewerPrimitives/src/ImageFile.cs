@@ -48,7 +48,7 @@ namespace Tekla.Reviewer.Primitives
 		{
 			var returns = base.Clone() as ImageFile;
 
-			returns.Image = Image.Clone() as Bitmap;
+			returns.Image = Image != null ? Image.Clone() as Bitmap : null;
 
 			return returns;
 		}

@@ -24,7 +24,10 @@ namespace Tekla.Reviewer.Primitives
             return new Measurement
                    {
                        Start = Start.Clone(),
-                       End = End.Clone()
+                       End = End.Clone(),
+                       UnitType = UnitType,
+                       QuantityUnit = QuantityUnit,
+                       QuantityUnitFormat = QuantityUnitFormat
                    };
         }
 

@@ -28,7 +28,7 @@ namespace Tekla.Reviewer.Primitives
 
             // The test is strict, so a tolerance of 0 or 1 only matches identical bit patterns,
             // and 2 allows a one-step difference.
-            return Math.Abs(bits1 - bits2) < allowedErrorInUnitsInLastPlace;
+            return bits1 == bits2 || Math.Abs(bits1 - bits2) < allowedErrorInUnitsInLastPlace;
         }
 
         /// <summary>

@@ -1963,8 +1963,8 @@ namespace Tekla.BIM.Toolkit
             // Math.Abs(int.MinValue) throws OverflowException, so that one difference is excluded
             // before taking the absolute value. The comparison is strict, so the distance in units
             // in the last place must be below the allowance. With the default of 10, values up to
-            // 9 representable floats apart are near.
-            return difference > int.MinValue && Math.Abs(difference) < allowedErrorInUnitsInLastPlace;
+            // 9 representable floats apart are near; identical values are near whatever the allowance.
+            return difference == 0 || (difference > int.MinValue && Math.Abs(difference) < allowedErrorInUnitsInLastPlace);
         }
 
         /// <summary>
@@ -2009,8 +2009,8 @@ namespace Tekla.BIM.Toolkit
             var difference = firstValue - secondValue;
 
             // Math.Abs(long.MinValue) would throw, so that difference is ruled out first. The
-            // distance must be strictly less than the allowance.
-            return difference > long.MinValue && Math.Abs(difference) < allowedErrorInUnitsInLastPlace;
+            // distance must be strictly less than the allowance, unless the values are identical.
+            return difference == 0 || (difference > long.MinValue && Math.Abs(difference) < allowedErrorInUnitsInLastPlace);
         }
 
         #region Methods

@@ -60,7 +60,7 @@ namespace Tekla.Reviewer.Primitives
             Require.ArgumentNotNullOrEmpty(location, "location");
 
             Uri uri;
-            if (Uri.TryCreate(location, UriKind.RelativeOrAbsolute, out uri))
+            if (Uri.TryCreate(location, UriKind.Absolute, out uri))
             {
                 return Path.GetFileName(uri.GetComponents(UriComponents.Path, UriFormat.Unescaped).Replace('/', '\\'));
             }
@@ -74,7 +74,7 @@ namespace Tekla.Reviewer.Primitives
             Require.ArgumentNotNullOrEmpty(location, "location");
 
             Uri uri;
-            if (Uri.TryCreate(location, UriKind.RelativeOrAbsolute, out uri))
+            if (Uri.TryCreate(location, UriKind.Absolute, out uri))
             {
                 return Path.GetExtension(uri.GetComponents(UriComponents.Path, UriFormat.Unescaped).Replace('/', '\\'));
             }

@@ -95,6 +95,18 @@ namespace Tekla.Reviewer.Primitives.Tests
         }
 
         [Fact]
+        public void RelativeFileAndEmptyRulesAreBuiltAndCloned()
+        {
+            var image = new ImageFile(Path.Combine("images", "a.png"));
+
+            Assert.Equal("a.png", image.Name);
+            Assert.Equal(".png", image.Extension);
+            Assert.Null(((ImageFile)image.Clone()).Image);
+            Assert.Null(((Constrain)new Constrain().Clone()).Criteria);
+            Assert.Null(((Constraint)new Constraint().Clone()).Criteria);
+        }
+
+        [Fact]
         public void ProjectFolderThatCannotBeReadReportsItsLoadError()
         {
             var good = new Project { Name = "Readable" };

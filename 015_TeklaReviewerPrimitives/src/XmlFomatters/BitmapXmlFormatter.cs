@@ -80,6 +80,10 @@ namespace Tekla.Reviewer.Primitives.XmlFomatters
 
                 reader.ReadEndElement();
             }
+            else
+            {
+                reader.Read();
+            }
         }
 
         public void WriteXml(XmlWriter writer)

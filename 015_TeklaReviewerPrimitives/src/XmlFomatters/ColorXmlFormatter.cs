@@ -39,6 +39,10 @@ namespace Tekla.Reviewer.Primitives.XmlFomatters
                 htmlValue = reader.ReadContentAsString();
                 reader.ReadEndElement();
             }
+            else
+            {
+                reader.Read();
+            }
 
             // FromHtml throws on text it cannot parse.
             item = ColorTranslator.FromHtml(htmlValue);

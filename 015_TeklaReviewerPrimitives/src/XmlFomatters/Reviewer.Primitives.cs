@@ -96,6 +96,8 @@ namespace Tekla.Reviewer.Primitives.XmlFomatters
 			else
 			{
 				_unitVector3 = null;
+
+				reader.Skip();
 			}
 		}
 

@@ -96,6 +96,7 @@ namespace Tekla.Reviewer.Primitives.XmlFomatters
 			else
 			{
 				_vector3 = null;
+				reader.Skip();
 			}
 		}
 

@@ -35,7 +35,7 @@ namespace Tekla.Reviewer
             {
                 string menuOptionsTesting = ConfigurationManager.AppSettings[LocalizationTestConfigEntry];
                 // Matching ignores case, so "true" or "TRUE" also enables testing.
-                if (menuOptionsTesting.Equals(TestingIsOn, StringComparison.InvariantCultureIgnoreCase))
+                if (string.Equals(menuOptionsTesting, TestingIsOn, StringComparison.InvariantCultureIgnoreCase))
                 {
                     // Testing locales are registered before the localized resources are added
                     // below.

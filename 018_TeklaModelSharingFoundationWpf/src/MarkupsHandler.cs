@@ -237,7 +237,7 @@ namespace Tekla.ModelSharingFoundation.Wpf
                 }
 
                 // The list is not cleared per id, so each later id inserts a new graphic holding
-                // all segments so far. Only the last id is kept in Line2D.
+                // all segments so far; the previous one is removed and only the last id is kept in Line2D.
                 var segment2List = new List<Segment2>();
                 foreach (var id in markup.Segments2IdCollection)
                 {
@@ -246,6 +246,10 @@ namespace Tekla.ModelSharingFoundation.Wpf
 
                     if (segment2List.Any())
                     {
+                        if (markupCollector.Line2D != 0)
+                        {
+                            this.view.RemoveGraphics(new List<int> { markupCollector.Line2D });
+                        }
                         markupCollector.Line2D = this.currentID++;
                         view.InsertGraphics(markupCollector.Line2D, typeID.Line2D, segment2List, screenReferencePoint);
                     }

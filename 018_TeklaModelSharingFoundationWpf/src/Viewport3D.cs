@@ -292,7 +292,7 @@ namespace Tekla.ModelSharingFoundation.Wpf
                 case BitmapCursor.SizeNorthWestSouthEast:
                     return zkitViewport3D.CreateCursor(Data.Interop.BitmapCursor.SizeNorthWestSouthEast);
                 case BitmapCursor.SizeWestEast:
-                    return zkitViewport3D.CreateCursor(Data.Interop.BitmapCursor.SizeNorthWestSouthEast);
+                    return zkitViewport3D.CreateCursor(Data.Interop.BitmapCursor.SizeWestEast);
                 case BitmapCursor.Wait:
                     return zkitViewport3D.CreateCursor(Data.Interop.BitmapCursor.Wait);
                 case BitmapCursor.ZKitHand:
@@ -629,7 +629,7 @@ namespace Tekla.ModelSharingFoundation.Wpf
                 // The extra info belongs to the message currently being processed, so this is
                 // meaningful only while WndProc handles that message.
                 uint extraInfoMask = zkitViewport3D.GetMessageExtraInfo();
-                if ((extraInfoMask & MOUSEEVENTF_FROMTOUCH) != 0)
+                if ((extraInfoMask & 0xFFFFFF80) == (MOUSEEVENTF_FROMTOUCH | 0x80))
                 {
                     isTouch = true;
                 }

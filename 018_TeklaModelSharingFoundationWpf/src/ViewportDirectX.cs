@@ -64,26 +64,29 @@ namespace Tekla.ModelSharingFoundation.Wpf
         /// <returns>The captured image</returns>
         public System.Drawing.Image Capture(System.Drawing.Size size, Camera camera = null)
         {
-            // Drawing engine is not thread safe, so rendering must be frozen when access to other thread
-            freezRendering = true;
+            lock (renderLock)
+            {
+                // Drawing engine is not thread safe, so rendering must be frozen when access to other thread
+                freezRendering = true;
    
-            // A null camera changes nothing, so the capture is taken with the camera the view
-            // already has.
-            this.ChangeCamera(camera);
+                // A null camera changes nothing, so the capture is taken with the camera the view
+                // already has.
+                this.ChangeCamera(camera);
 
-            // The image is captured while the temporary camera is applied. Swapping this line with
-            // the restore below would capture from the normal view instead.
-            var image = ViewDX.Capture(size.Width, size.Height);
+                // The image is captured while the temporary camera is applied. Swapping this line with
+                // the restore below would capture from the normal view instead.
+                var image = ViewDX.Capture(size.Width, size.Height);
 
-            // The stored currentCamera is reapplied only when a different camera was used for the
-            // capture. With a null camera the view was never changed, so there is nothing to
-            // restore.
-            this.ChangeCamera(camera != null ? currentCamera : null);
+                // The stored currentCamera is reapplied only when a different camera was used for the
+                // capture. With a null camera the view was never changed, so there is nothing to
+                // restore.
+                this.ChangeCamera(camera != null ? currentCamera : null);
 
-            // Rendering resumes here, and the next Render tick can draw again.
-            freezRendering = false;
+                // Rendering resumes here, and the next Render tick can draw again.
+                freezRendering = false;
 
-            return image;
+                return image;
+            }
         }
         #endregion
 
@@ -357,6 +360,8 @@ namespace Tekla.ModelSharingFoundation.Wpf
 
         private bool freezRendering;
 
+        private readonly object renderLock = new object();
+
         public ViewportDirectX(View view)
         {
             this.ViewSize = default(Vector2);
@@ -478,10 +483,11 @@ namespace Tekla.ModelSharingFoundation.Wpf
 
         protected override void Dispose(bool disposing)
         {
-            // Both handlers are detached on every path, including finalization. This stops static
+            // The handlers are detached on every path, including finalization. This stops static
             // WPF events from holding this instance or calling into released DirectX objects.
             ComponentDispatcher.ThreadFilterMessage -= HandleMessages;
             CompositionTarget.Rendering -= Render;
+            view.OnModelGeometryChanged -= OnModelGeometryChanged;
 
             if (disposing)
             {
@@ -649,27 +655,30 @@ namespace Tekla.ModelSharingFoundation.Wpf
         /// </summary>
         private void Render(object sender, EventArgs e)
         {
-            // Capture sets freezRendering while it swaps cameras. Nothing is drawn before
-            // BuildWindowCore has created the view and the transaction handler.
-            if (freezRendering || viewDx == null || transactionHandler == null)
-                return;
-            
-            // Read updated values and update them storage
-            if (transactionHandler.Update())
-                refresh = true;
-
-            if (refresh)
+            lock (renderLock)
             {
-                // Rendering is throttled so that at most one frame is drawn every 15 ms, which is
-                // roughly 66 frames per second; CompositionTarget.Rendering can fire more often
-                // than that.
-                if ((DateTime.Now - lastRender).TotalMilliseconds > 15)
+                // Capture sets freezRendering while it swaps cameras. Nothing is drawn before
+                // BuildWindowCore has created the view and the transaction handler.
+                if (freezRendering || viewDx == null || transactionHandler == null)
+                    return;
+            
+                // Read updated values and update them storage
+                if (transactionHandler.Update())
+                    refresh = true;
+
+                if (refresh)
                 {
-                    lastRender = DateTime.Now;
-                    // The refresh flag is cleared only when ViewDX.Render reports success. A frame
-                    // that fails, or is skipped by the throttle, keeps the flag set, so drawing is
-                    // retried on the next Rendering tick.
-                    refresh =! ViewDX.Render();
+                    // Rendering is throttled so that at most one frame is drawn every 15 ms, which is
+                    // roughly 66 frames per second; CompositionTarget.Rendering can fire more often
+                    // than that.
+                    if ((DateTime.Now - lastRender).TotalMilliseconds > 15)
+                    {
+                        lastRender = DateTime.Now;
+                        // The refresh flag is cleared only when ViewDX.Render reports success. A frame
+                        // that fails, or is skipped by the throttle, keeps the flag set, so drawing is
+                        // retried on the next Rendering tick.
+                        refresh =! ViewDX.Render();
+                    }
                 }
             }
         }

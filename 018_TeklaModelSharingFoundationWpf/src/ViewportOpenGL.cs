@@ -220,9 +220,9 @@ namespace Tekla.ModelSharingFoundation.Wpf
         case BitmapCursor.SizeNorthWestSouthEast:
           return zkitViewport3D.CreateCursor(Data.Interop.BitmapCursor.SizeNorthWestSouthEast);
 
-        // SizeWestEast is passed to the native side as SizeNorthWestSouthEast.
+        // SizeWestEast is passed to the native side as SizeWestEast.
         case BitmapCursor.SizeWestEast:
-          return zkitViewport3D.CreateCursor(Data.Interop.BitmapCursor.SizeNorthWestSouthEast);
+          return zkitViewport3D.CreateCursor(Data.Interop.BitmapCursor.SizeWestEast);
 
         case BitmapCursor.Wait:
           return zkitViewport3D.CreateCursor(Data.Interop.BitmapCursor.Wait);
@@ -541,9 +541,9 @@ namespace Tekla.ModelSharingFoundation.Wpf
       if (zkitViewport3D != null)
       {
         var extraInfo = zkitViewport3D.GetMessageExtraInfo();
-        // Info from MSDN: Windows uses the lower 24 bits. In the Windows 7 operating system and Windows Server 2008 R2, if the message was synthesized by the pen, bit 7 is set. If the message has been synthesized, bit 31 will be set.
+        // Info from MSDN: Windows uses the lower 24 bits. In the Windows 7 operating system and Windows Server 2008 R2, if the message was synthesized by touch, bit 7 is set; it is clear for the pen. If the message has been synthesized, bit 31 will be set.
         // https://msdn.microsoft.com/en-gb/library/windows/desktop/dd940436(v=vs.85).aspx    
-        if ((extraInfo & Win32API.MOUSEEVENTF_FROMTOUCH) != 0) isTouch = true;
+        if ((extraInfo & 0xFFFFFF80) == (Win32API.MOUSEEVENTF_FROMTOUCH | 0x80)) isTouch = true;
       }
 
       return isTouch;

@@ -217,8 +217,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Manipulation.Navigation3D.
         }
 
         /// <summary>
-        /// CloseIpcServer does not clear the colour callback, so after one attach it is never
-        /// replaced by a later one.
+        /// CloseIpcServer clears the colour callback, so a later attach can register again.
         /// </summary>
         public static void RegisterColorChange(ColorChangeCallback callback)
         {
@@ -312,6 +311,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics.Manipulation.Navigation3D.
             _registeredPointDownCallback = null;
             _registeredPointMoveCallback = null;
             _registeredPointUpCallback = null;
+            _registeredColorChangeCallback = null;
             ServerAvailable = false;
         }
 

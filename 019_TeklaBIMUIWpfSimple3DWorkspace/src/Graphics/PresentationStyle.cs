@@ -452,8 +452,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
         }
 
         /// <summary>
-        /// The markup setters are also ignored. Clip plane and grid states are not overridden here,
-        /// so those setters still write to this shared instance.
+        /// The markup, clip plane and grid setters are also ignored.
         /// </summary>
         public override MarkupEntityState NormalMarkups
         {
@@ -476,6 +475,54 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
         public override MarkupEntityState HighlightedSelectedMarkups
         {
             get { return base.HighlightedSelectedMarkups; }
+            set { }
+        }
+
+        public override DynamicClippingPlaneState NormalClipPlanes
+        {
+            get { return base.NormalClipPlanes; }
+            set { }
+        }
+
+        public override DynamicClippingPlaneState SelectedClipPlanes
+        {
+            get { return base.SelectedClipPlanes; }
+            set { }
+        }
+
+        public override DynamicClippingPlaneState HighlightedClipPlanes
+        {
+            get { return base.HighlightedClipPlanes; }
+            set { }
+        }
+
+        public override DynamicClippingPlaneState HighlightedSelectedClipPlanes
+        {
+            get { return base.HighlightedSelectedClipPlanes; }
+            set { }
+        }
+
+        public override GridLineState NormalGrids
+        {
+            get { return base.NormalGrids; }
+            set { }
+        }
+
+        public override GridLineState SelectedGrids
+        {
+            get { return base.SelectedGrids; }
+            set { }
+        }
+
+        public override GridLineState HighlightedGrids
+        {
+            get { return base.HighlightedGrids; }
+            set { }
+        }
+
+        public override GridLineState HighlightedSelectedGrids
+        {
+            get { return base.HighlightedSelectedGrids; }
             set { }
         }
     }

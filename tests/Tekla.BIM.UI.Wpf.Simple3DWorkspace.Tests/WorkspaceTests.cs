@@ -159,6 +159,26 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Tests
         }
 
         [Fact]
+        public void AGridIsTaggedByItsNumberValuesAndKeepsItsProductName()
+        {
+            var owner = model.ReferenceObjectCollection.First();
+            var axes = new[]
+            {
+                new Ifc2X3GridAxis("9", Ifc2X3GridAxisType.U, new Segment3(new Vector3(0, 0, 0), new Vector3(0, 5000, 0))),
+                new Ifc2X3GridAxis("10", Ifc2X3GridAxisType.U, new Segment3(new Vector3(6000, 0, 0), new Vector3(6000, 5000, 0))),
+                new Ifc2X3GridAxis("A", Ifc2X3GridAxisType.V, new Segment3(new Vector3(0, 0, 0), new Vector3(6000, 0, 0))),
+                new Ifc2X3GridAxis("B", Ifc2X3GridAxisType.V, new Segment3(new Vector3(0, 5000, 0), new Vector3(6000, 5000, 0)))
+            };
+            // The product entry comes before the axis entries of the same grid.
+            var entries = new[] { new ReferenceObjectAttributeEntry(owner, ReferenceObjectAttributeEntryType.Ifc2X3Product, new Ifc2X3Product(null, "Grid 1", null, null)) }
+                .Concat(axes.Select(a => new ReferenceObjectAttributeEntry(owner, ReferenceObjectAttributeEntryType.Ifc2X3GridAxis, a)));
+            var grid = new WorkspaceGrid(view, model, entries, owner.ReferenceObjectGuid, new WorkspacePresentationStyle(), "grid.ifc", Enumerable.Empty<string>());
+
+            Assert.Equal("A9-B10", grid.Tags);
+            Assert.Equal("Grid 1", grid.ProductName);
+        }
+
+        [Fact]
         public void TheNearestPointOfALineToARayStaysBeforeTheRayOrigin()
         {
             var line = new Line3(new Vector3(0, 0, 0), UnitVector3.UnitX);

@@ -59,8 +59,8 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
             this.presentationStyle = presentationStyle;
             ModelFileName = modelFileName;
 
-            // Seeds for ordinal min/max searches over the tags. Being strings, "10" sorts before
-            // "9". If no tag of a kind is found, its seeds stay in NumberLetterFound.
+            // Seeds for the min/max searches over the tags. Number tags are compared by value,
+            // letter tags ordinally. If no tag of a kind is found, its seeds stay in NumberLetterFound.
             var firstGridNumberFound = "999";
             var lastGridNumberFound = "0";
             var firstGridLetterFound = "ZZZ";
@@ -83,8 +83,8 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
 
                     if (numberMatch.Success)
                     {
-                        firstGridNumberFound = string.CompareOrdinal(firstGridNumberFound, numberMatch.Value) > 0 ? numberMatch.Value : firstGridNumberFound;
-                        lastGridNumberFound = string.CompareOrdinal(lastGridNumberFound, numberMatch.Value) < 0 ? numberMatch.Value : lastGridNumberFound;
+                        firstGridNumberFound = !hasGridNumber || ParseGridNumber(numberMatch.Value) < ParseGridNumber(firstGridNumberFound) ? numberMatch.Value : firstGridNumberFound;
+                        lastGridNumberFound = !hasGridNumber || ParseGridNumber(numberMatch.Value) > ParseGridNumber(lastGridNumberFound) ? numberMatch.Value : lastGridNumberFound;
                         hasGridNumber = true;
                     }
                     else if (letterMatch.Success)
@@ -96,9 +96,9 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
                         
                     }
                 }
-                // Set for every matching attribute, so the last one decides the name. A
-                // non-product entry resets it to empty.
-                ProductName = product != null ? product.Name : string.Empty;
+                // Set from product entries only, so the last product decides the name; it is
+                // empty when there is no product entry.
+                ProductName = product != null ? product.Name : ProductName ?? string.Empty;
             }
             // Key for this grid's tag range, e.g. "15AC" for numbers 1 to 5 and letters A to C. It
             // is used to tell whether this grid is already among the irregular labels.
@@ -409,6 +409,13 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
                 };
                 gridLines.Add(new GridLineSegment(newGridLine, mark, mark), GridLineState.Normal);
             }
+        }
+
+        private static double ParseGridNumber(string tag)
+        {
+            double value;
+            double.TryParse(tag.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+            return value;
         }
 
         public bool IsRegular { get; set; }

@@ -542,6 +542,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
       this.inputProvider.TouchDown -= this.OnTouchDown;
       this.inputProvider.TouchMove -= this.OnTouchMove;
       this.inputProvider.TouchUp -= this.OnTouchUp;
+      this.inputProvider = null;
     }
 
     private void OnMouseEnter(object sender, System.Windows.Input.MouseEventArgs e)

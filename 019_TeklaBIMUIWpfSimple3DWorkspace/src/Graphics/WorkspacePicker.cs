@@ -494,6 +494,7 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
       previewPickResult = null;
 
       hitTestResults = null;
+      isPreviewing = false;
       // Drawing null only removes the markers that are shown.
       Draw(null);
     }

@@ -179,6 +179,20 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Tests
         }
 
         [Fact]
+        public void ARotatedBoxIsEnclosedAndAScaledTransformKeepsAnAffineMatrix()
+        {
+            var r = Math.Sqrt(0.5);
+            var transform = new AffineTransform3(new UnitVector3(1, 1, 0), new UnitVector3(-1, 1, 0), UnitVector3.UnitZ, new Vector3(0, 0, 0), 2);
+
+            // The unit cube turned 45 degrees about Z and doubled.
+            var box = new AxisAlignedBox3(new Vector3(0, 0, 0), new Vector3(1, 1, 1)).Transform(transform);
+            Assert.Equal(-2 * r, box.MinX, 6);
+            Assert.Equal(2 * r, box.MaxX, 6);
+            Assert.Equal(4 * r, box.MaxY, 6);
+            Assert.Equal(1, transform.AsMatrix4()[3, 3], 6);
+        }
+
+        [Fact]
         public void TheNearestPointOfALineToARayStaysBeforeTheRayOrigin()
         {
             var line = new Line3(new Vector3(0, 0, 0), UnitVector3.UnitX);

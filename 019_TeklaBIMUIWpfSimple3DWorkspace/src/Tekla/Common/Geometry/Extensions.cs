@@ -70,16 +70,25 @@ namespace Tekla.Common.Geometry
         }
 
         /// <summary>
-        /// Only the two corner points are transformed, then each coordinate is reordered into min
-        /// and max. Under a rotation the other six corners are not considered, so the result need
-        /// not enclose the rotated box.
+        /// All eight corner points are transformed, then the smallest and largest of each
+        /// coordinate form the result, so it encloses the rotated box.
         /// </summary>
         public static AxisAlignedBox3 Transform( this AxisAlignedBox3 boundingBox, AffineTransform3 transform )
         {
             var rotation = new Matrix3( ( Vector3 )transform.AxisX, ( Vector3 )transform.AxisY, ( Vector3 )transform.AxisZ );
-            var min = ( rotation * boundingBox.Min * transform.Scale ) + transform.Origin;
-            var max = ( rotation * boundingBox.Max * transform.Scale ) + transform.Origin;
-            return new AxisAlignedBox3( Math.Min( min.X, max.X ), Math.Max( min.X, max.X ), Math.Min( min.Y, max.Y ), Math.Max( min.Y, max.Y ), Math.Min( min.Z, max.Z ), Math.Max( min.Z, max.Z ) );
+            double minX = Double.MaxValue, maxX = Double.MinValue, minY = Double.MaxValue, maxY = Double.MinValue, minZ = Double.MaxValue, maxZ = Double.MinValue;
+            for( var i = 0; i < 8; i++ )
+            {
+                var corner = new Vector3( ( i & 1 ) == 0 ? boundingBox.Min.X : boundingBox.Max.X, ( i & 2 ) == 0 ? boundingBox.Min.Y : boundingBox.Max.Y, ( i & 4 ) == 0 ? boundingBox.Min.Z : boundingBox.Max.Z );
+                var point = ( rotation * corner * transform.Scale ) + transform.Origin;
+                minX = Math.Min( minX, point.X );
+                maxX = Math.Max( maxX, point.X );
+                minY = Math.Min( minY, point.Y );
+                maxY = Math.Max( maxY, point.Y );
+                minZ = Math.Min( minZ, point.Z );
+                maxZ = Math.Max( maxZ, point.Z );
+            }
+            return new AxisAlignedBox3( minX, maxX, minY, maxY, minZ, maxZ );
         }
 
         public static Matrix4 AsMatrix4( this AffineTransform3 affine )
@@ -95,8 +104,9 @@ namespace Tekla.Common.Geometry
             matrix[ 1, 2 ] = affine.AxisZ.Y;
             matrix[ 2, 2 ] = affine.AxisZ.Z;
             // Scale is applied before the origin is written, so the translation column stays
-            // unscaled. The multiply also scales the identity's bottom-right 1 by Scale.
+            // unscaled. The bottom-right entry is restored to 1 after the multiply.
             matrix *= affine.Scale;
+            matrix[ 3, 3 ] = 1.0;
             matrix[ 0, 3 ] = affine.Origin.X;
             matrix[ 1, 3 ] = affine.Origin.Y;
             matrix[ 2, 3 ] = affine.Origin.Z;

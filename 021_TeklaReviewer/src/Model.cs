@@ -553,6 +553,7 @@ namespace Tekla.Reviewer
             this.ReferenceObjectToAttributeSets = null;
             this.AttributeSetToReferenceObjects = null;
             this.identifierToParts = null;
+            this.indexToParts = null;
             this.referenceObjectToPart = null;
             this.Status = null;
             this.ProgressPercentage = 0.0;

@@ -52,6 +52,9 @@ namespace Tekla.Reviewer.Primitives.Tests
             search.Terms.Add(new IdentifierSearchTerm { Identifiers = new[] { wallA.Identifier }, Include = false });
             Assert.False(search.Match(wallA));
             Assert.True(search.Match(wallB));
+
+            ((IReferenceFileInfo)model).Removed();
+            Assert.Empty(model.GetParts(wallA.Index));
         }
     }
 }

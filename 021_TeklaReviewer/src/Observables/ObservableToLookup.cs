@@ -113,6 +113,8 @@ namespace Tekla.Reviewer.Observables
                     Add(element);
                 }
             }
+
+            base.OnSourceElementPropertyChanged(sourceElement, e);
         }
 
         protected override void OnDependencyPropertyChanged(object dependency, PropertyChangedEventArgs e)

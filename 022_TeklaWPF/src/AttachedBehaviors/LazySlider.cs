@@ -28,9 +28,16 @@ namespace Tekla.WPF.AttachedBehaviors
                         return;
                     }
 
-                    // This is the only place this class writes SliderValue, and the double is
-                    // narrowed to float here.
+                    // SliderValue is written when a drag ends or when the value changes without
+                    // a drag, and the double is narrowed to float here.
                     thumb.DragCompleted += (s, e) => SetSliderValue(slider, (float)slider.Value);
+                    slider.ValueChanged += (s, e) =>
+                    {
+                        if (!thumb.IsDragging)
+                        {
+                            SetSliderValue(slider, (float)slider.Value);
+                        }
+                    };
                 };
             });
 

@@ -175,7 +175,8 @@ namespace Tekla.WPF.AttachedBehaviors
         public static readonly DependencyProperty PreviewDragEnterCommandProperty =
             AttachedProperty.Register<UIElement, ICommand>("PreviewDragEnterCommand", typeof(DragDropEventCommands), null, action: (element, command) =>
             {
-                element.PreviewDragEnter += (sender, args) => command.Execute(new Event<DragEventArgs>(element, args));
+                element.PreviewDragEnter -= OnPreviewDragEnter;
+                element.PreviewDragEnter += OnPreviewDragEnter;
             });
 
         public static ICommand GetPreviewDragEnterCommand(DependencyObject source)
@@ -191,7 +192,8 @@ namespace Tekla.WPF.AttachedBehaviors
         public static readonly DependencyProperty PreviewDragOverCommandProperty =
             AttachedProperty.Register<UIElement, ICommand>("PreviewDragOverCommand", typeof(DragDropEventCommands), null, action: (element, command) =>
             {
-                element.PreviewDragOver += (sender, args) => command.Execute(new Event<DragEventArgs>(element, args));
+                element.PreviewDragOver -= OnPreviewDragOver;
+                element.PreviewDragOver += OnPreviewDragOver;
             });
 
         public static ICommand GetPreviewDragOverCommand(DependencyObject source)
@@ -207,7 +209,8 @@ namespace Tekla.WPF.AttachedBehaviors
         public static readonly DependencyProperty PreviewDragLeaveCommandProperty =
             AttachedProperty.Register<UIElement, ICommand>("PreviewDragLeaveCommand", typeof(DragDropEventCommands), null, action: (element, command) =>
             {
-                element.PreviewDragLeave += (sender, args) => command.Execute(new Event<DragEventArgs>(element, args));
+                element.PreviewDragLeave -= OnPreviewDragLeave;
+                element.PreviewDragLeave += OnPreviewDragLeave;
             });
 
         public static ICommand GetPreviewDragLeaveCommand(DependencyObject source)
@@ -224,7 +227,8 @@ namespace Tekla.WPF.AttachedBehaviors
         public static readonly DependencyProperty PreviewDropCommandProperty =
             AttachedProperty.Register<UIElement, ICommand>("PreviewDropCommand", typeof(DragDropEventCommands), null, action: (element, command) =>
             {
-                element.PreviewDrop += (sender, args) => command.Execute(new Event<DragEventArgs>(element, args));
+                element.PreviewDrop -= OnPreviewDrop;
+                element.PreviewDrop += OnPreviewDrop;
             });
 
         public static ICommand GetPreviewDropCommand(DependencyObject source)
@@ -240,7 +244,8 @@ namespace Tekla.WPF.AttachedBehaviors
         public static readonly DependencyProperty DragEnterCommandProperty =
             AttachedProperty.Register<UIElement, ICommand>("DragEnterCommand", typeof(DragDropEventCommands), null, action: (element, command) =>
             {
-                element.DragEnter += (sender, args) => command.Execute(new Event<DragEventArgs>(element, args));
+                element.DragEnter -= OnDragEnter;
+                element.DragEnter += OnDragEnter;
             });
 
         public static ICommand GetDragEnterCommand(DependencyObject source)
@@ -256,7 +261,8 @@ namespace Tekla.WPF.AttachedBehaviors
         public static readonly DependencyProperty DragOverCommandProperty =
             AttachedProperty.Register<UIElement, ICommand>("DragOverCommand", typeof(DragDropEventCommands), null, action: (element, command) =>
             {
-                element.DragOver += (sender, args) => command.Execute(new Event<DragEventArgs>(element, args));
+                element.DragOver -= OnDragOver;
+                element.DragOver += OnDragOver;
             });
 
         public static ICommand GetDragOverCommand(DependencyObject source)
@@ -272,7 +278,8 @@ namespace Tekla.WPF.AttachedBehaviors
         public static readonly DependencyProperty DragLeaveCommandProperty =
             AttachedProperty.Register<UIElement, ICommand>("DragLeaveCommand", typeof(DragDropEventCommands), null, action: (element, command) =>
             {
-                element.DragLeave += (sender, args) => command.Execute(new Event<DragEventArgs>(element, args));
+                element.DragLeave -= OnDragLeave;
+                element.DragLeave += OnDragLeave;
             });
 
         public static ICommand GetDragLeaveCommand(DependencyObject source)
@@ -288,7 +295,8 @@ namespace Tekla.WPF.AttachedBehaviors
         public static readonly DependencyProperty DropCommandProperty =
             AttachedProperty.Register<UIElement, ICommand>("DropCommand", typeof(DragDropEventCommands), null, action: (element, command) =>
             {
-                element.Drop += (sender, args) => command.Execute(new Event<DragEventArgs>(element, args));
+                element.Drop -= OnDrop;
+                element.Drop += OnDrop;
             });
 
         public static ICommand GetDropCommand(DependencyObject source)
@@ -390,6 +398,21 @@ namespace Tekla.WPF.AttachedBehaviors
                     draggedAdorner = null;
                 }
             }
+        }
+
+        // Each handler is attached once and runs the command set at the time of the event.
+        private static void OnPreviewDragEnter(object sender, DragEventArgs args) => Execute(PreviewDragEnterCommandProperty, sender, args);
+        private static void OnPreviewDragOver(object sender, DragEventArgs args) => Execute(PreviewDragOverCommandProperty, sender, args);
+        private static void OnPreviewDragLeave(object sender, DragEventArgs args) => Execute(PreviewDragLeaveCommandProperty, sender, args);
+        private static void OnPreviewDrop(object sender, DragEventArgs args) => Execute(PreviewDropCommandProperty, sender, args);
+        private static void OnDragEnter(object sender, DragEventArgs args) => Execute(DragEnterCommandProperty, sender, args);
+        private static void OnDragOver(object sender, DragEventArgs args) => Execute(DragOverCommandProperty, sender, args);
+        private static void OnDragLeave(object sender, DragEventArgs args) => Execute(DragLeaveCommandProperty, sender, args);
+        private static void OnDrop(object sender, DragEventArgs args) => Execute(DropCommandProperty, sender, args);
+
+        private static void Execute(DependencyProperty property, object sender, DragEventArgs args)
+        {
+            ((ICommand)((UIElement)sender).GetValue(property))?.Execute(new Event<DragEventArgs>(sender, args));
         }
     }
 }

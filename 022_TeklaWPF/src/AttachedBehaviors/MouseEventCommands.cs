@@ -22,7 +22,8 @@ namespace Tekla.WPF.AttachedBehaviors
                     {
                         // The command parameter wraps the element and the raw event args, so
                         // handlers can read position and button state relative to the element.
-                        element.PreviewMouseDown += (sender, args) => command.Execute(new Event<MouseButtonEventArgs>(element, args));
+                        element.PreviewMouseDown -= OnPreviewMouseDown;
+                        element.PreviewMouseDown += OnPreviewMouseDown;
                     })));
 
         /// <summary>
@@ -35,7 +36,8 @@ namespace Tekla.WPF.AttachedBehaviors
                 new PropertyMetadata(null, (d, e) => AddHandler<ICommand>(
                     d, e.NewValue, (element, command) =>
                     {
-                        element.PreviewMouseMove += (sender, args) => command.Execute(new Event<MouseEventArgs>(element, args));
+                        element.PreviewMouseMove -= OnPreviewMouseMove;
+                        element.PreviewMouseMove += OnPreviewMouseMove;
                     })));
 
         /// <summary>
@@ -50,7 +52,8 @@ namespace Tekla.WPF.AttachedBehaviors
                     {
                         // Despite the property name, this hooks the bubbling MouseUp event, not
                         // PreviewMouseUp.
-                        element.MouseUp += (sender, args) => command.Execute(new Event<MouseButtonEventArgs>(element, args));
+                        element.MouseUp -= OnMouseUp;
+                        element.MouseUp += OnMouseUp;
                     })));
 
         /// <summary>
@@ -68,25 +71,12 @@ namespace Tekla.WPF.AttachedBehaviors
                         // setting this property has no effect.
                         var selector = d as Selector;
 
-                        // The handler is attached on every non-null assignment and never removed,
-                        // so assigning a second command adds a second handler.
+                        // The handler is attached once and runs the command set at the time of
+                        // the click.
                         if (command is object && selector is object)
                         {
-                            selector.MouseDoubleClick += (sender, args) =>
-                            {
-                                // Double clicks outside any item are dropped at the checks below,
-                                // so the command fires only for a real item.
-                                var items = (sender as ItemsControl);
-                                var sourceDepObj = args.OriginalSource as DependencyObject;
-
-                                if (items is null || sourceDepObj is null) return;
-                                var container = ItemsControl.ContainerFromElement(sender as ItemsControl, args.OriginalSource as DependencyObject);
-                                if (container is null || container == DependencyProperty.UnsetValue) return;
-                                // Unlike the other mouse commands, this one passes the data item,
-                                // not the element, as the event's first argument.
-                                var dataItem = items.ItemContainerGenerator.ItemFromContainer(container);
-                                if (dataItem is object) command.Execute(new Event<MouseButtonEventArgs>(dataItem, args));
-                            };
+                            selector.MouseDoubleClick -= OnMouseDoubleClick;
+                            selector.MouseDoubleClick += OnMouseDoubleClick;
                         }
                     })));
 
@@ -138,6 +128,40 @@ namespace Tekla.WPF.AttachedBehaviors
         {
             if (dependencyObject is UIElement element && value is TValue newValue)
                 bind(element, newValue);
+        }
+
+        private static void OnPreviewMouseDown(object sender, MouseButtonEventArgs args)
+        {
+            var element = (UIElement)sender;
+            GetPreviewMouseDownCommand(element)?.Execute(new Event<MouseButtonEventArgs>(element, args));
+        }
+
+        private static void OnPreviewMouseMove(object sender, MouseEventArgs args)
+        {
+            var element = (UIElement)sender;
+            GetPreviewMouseMoveCommand(element)?.Execute(new Event<MouseEventArgs>(element, args));
+        }
+
+        private static void OnMouseUp(object sender, MouseButtonEventArgs args)
+        {
+            var element = (UIElement)sender;
+            GetPreviewMouseUpCommand(element)?.Execute(new Event<MouseButtonEventArgs>(element, args));
+        }
+
+        private static void OnMouseDoubleClick(object sender, MouseButtonEventArgs args)
+        {
+            // Double clicks outside any item are dropped at the checks below,
+            // so the command fires only for a real item.
+            var items = (sender as ItemsControl);
+            var sourceDepObj = args.OriginalSource as DependencyObject;
+
+            if (items is null || sourceDepObj is null) return;
+            var container = ItemsControl.ContainerFromElement(sender as ItemsControl, args.OriginalSource as DependencyObject);
+            if (container is null || container == DependencyProperty.UnsetValue) return;
+            // Unlike the other mouse commands, this one passes the data item,
+            // not the element, as the event's first argument.
+            var dataItem = items.ItemContainerGenerator.ItemFromContainer(container);
+            if (dataItem is object) GetMouseDoubleClickCommand(items)?.Execute(new Event<MouseButtonEventArgs>(dataItem, args));
         }
     }
 }

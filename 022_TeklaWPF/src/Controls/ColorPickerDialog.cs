@@ -211,8 +211,8 @@ namespace Tekla.WPF.Controls
             
             TouchDown += (s, e) => { IsEnabled = true; };
 
-            // ColorChanged is reset each time the template is applied. It becomes true only from a
-            // saturation drag. Hue drags, alpha drags and typed alpha leave it unchanged.
+            // ColorChanged is reset each time the template is applied. It becomes true when the
+            // user drags a slider or types an alpha value.
             ColorChanged = false;
             if (hueSlider != null)
             {
@@ -342,6 +342,7 @@ namespace Tekla.WPF.Controls
                     // "7".
                     AlphaChanged();
                     SelectedColorChanged();
+                    ColorChanged = true;
                 };
             }
 
@@ -430,6 +431,7 @@ namespace Tekla.WPF.Controls
 
                 HueChanged();
                 SelectedColorChanged();
+                ColorChanged = true;
                 return;
             }
 
@@ -452,6 +454,7 @@ namespace Tekla.WPF.Controls
 
                 AlphaChanged();
                 SelectedColorChanged();
+                ColorChanged = true;
                 return;
             }
         }

@@ -60,7 +60,7 @@ namespace Tekla.Reviewer.ViewModel.ModelView
                 Media.Color c = colorPickerDialog.SelectedColor;
                 // The alpha of the chosen colour is kept.
                 var color = Drawing.Color.FromArgb(c.A, colorPickerDialog.SelectedColor.R, colorPickerDialog.SelectedColor.G, colorPickerDialog.SelectedColor.B);
-                // The dialog reports a change only after a drag in its colour field: a palette
+                // The dialog reports a change after a slider drag or a typed alpha value: a palette
                 // colour accepted as it is still applies, the empty default colour takes it away.
                 Workspace.Objects.SetColor(color, colorAndParts.ReferenceObjects, colorPickerDialog.ColorChanged || !colorAndParts.Color.IsEmpty);
             }

@@ -24,7 +24,7 @@ namespace Tekla.WPF.Controls
         private Window _window;
         /// <summary>
         /// Starts as Cancel, so closing the window before any button is clicked yields Cancel. The
-        /// handlers overwrite it and ShowDialog does not reset it.
+        /// handlers overwrite it and ShowDialog resets it on every call.
         /// </summary>
         private ConfirmationDialogResults _result = ConfirmationDialogResults.Cancel;
         /// <summary>
@@ -146,6 +146,7 @@ namespace Tekla.WPF.Controls
         public ConfirmationDialogResults ShowDialog( string headerText, string messageText, ConfirmationDialogButtons buttons )
         {
             MessageText = messageText;
+            _result = ConfirmationDialogResults.Cancel;
 
             if ( Style == null )
             {

@@ -49,19 +49,21 @@ namespace Tekla.WPF.Controls
             if ( scrollViewer != null )
             {
                 // Vertical scrolling wins when both bars may show. Horizontal scrolling is used
-                // only when the vertical bar is hidden or disabled. Delta is added as is, so one
+                // only when the vertical bar is hidden or disabled. Delta is subtracted as is, so one
                 // wheel notch of 120 changes the offset by 120.
                 PreviewMouseWheel += ( s, e ) =>
                 {
                     if ( scrollViewer.VerticalScrollBarVisibility == ScrollBarVisibility.Visible ||
                        scrollViewer.VerticalScrollBarVisibility == ScrollBarVisibility.Auto )
                     {
-                        scrollViewer.ScrollToVerticalOffset( scrollViewer.VerticalOffset + e.Delta );
+                        scrollViewer.ScrollToVerticalOffset( scrollViewer.VerticalOffset - e.Delta );
+                        e.Handled = true;
                     }
                     else if ( scrollViewer.HorizontalScrollBarVisibility == ScrollBarVisibility.Visible ||
                         scrollViewer.HorizontalScrollBarVisibility == ScrollBarVisibility.Auto )
                     {
-                        scrollViewer.ScrollToHorizontalOffset( scrollViewer.HorizontalOffset + e.Delta );
+                        scrollViewer.ScrollToHorizontalOffset( scrollViewer.HorizontalOffset - e.Delta );
+                        e.Handled = true;
                     }
                 };
             }
@@ -70,12 +72,13 @@ namespace Tekla.WPF.Controls
         protected override void OnPreviewMouseDown( MouseButtonEventArgs e )
         {
             // A drag can start inside an item but not from a TextBox within it. It only starts
-            // when ItemsSource is null or an IList, because other sources cannot be reordered
-            // here.
+            // when ItemsSource is null, an IList, or a collection view over an IList, because
+            // other sources cannot be reordered here.
             if ( IsSourceElementDraggable( e.OriginalSource ) )
             {
                 var itemsSource = ItemsSource;
-                if( itemsSource == null || itemsSource is IList )
+                if( itemsSource == null || itemsSource is IList ||
+                    ( itemsSource is ICollectionView && ( ( ICollectionView )itemsSource ).SourceCollection is IList ) )
                 { 
                     pickedItem = ( e.OriginalSource as DependencyObject ).FindParent<ListViewItem>();
                     // Window coordinates, so that PreviewMouseMove can compare against a point in
@@ -178,6 +181,12 @@ namespace Tekla.WPF.Controls
                 }
                 object item = GetValue( dragSource );
                 object target = GetValue( dropTarget );
+                // A list whose size cannot change, such as an array, is left as it is.
+                if ( list.IsFixedSize )
+                {
+                    RemoveAdorners();
+                    return;
+                }
                 // The item is removed before the target is looked up, so the index fits the
                 // shortened list. For example, dropping A after C in [A,B,C,D] gives [B,C,D],
                 // where C is at 1, so A is inserted at 2, giving [B,C,A,D].

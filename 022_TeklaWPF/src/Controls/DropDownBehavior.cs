@@ -52,20 +52,23 @@ namespace Tekla.WPF.Controls
             {
                 throw new ArgumentNullException("dropDown");
             }
-            // StaysOpen = false closes the popup on a click outside it. DataContext is copied once
-            // here, so later changes to the button's DataContext do not reach the popup.
+            // StaysOpen = false closes the popup on a click outside it. DataContext is bound to
+            // the button's DataContext, so later changes to it reach the popup.
             _popup = new Popup
             {
                 Placement = PlacementMode.Bottom,
                 PlacementTarget = element,
                 AllowsTransparency = true,
-                DataContext = element.DataContext,
                 Child = new ContentPresenter
                 {
                     Content = dropDown
                 },
                 StaysOpen = false
             };
+            _popup.SetBinding(FrameworkElement.DataContextProperty, new Binding("DataContext")
+            {
+                Source = element
+            });
             Binding popupBinding = new Binding("IsOpen")
             {
                 Source = _popup

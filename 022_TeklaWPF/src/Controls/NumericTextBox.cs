@@ -159,8 +159,13 @@ namespace Tekla.WPF.Controls
                 return false;
             }
 
-            // An out-of-range entry is rejected, but the text is set to the nearest bound. With
+            // A non-negative entry below Min is accepted so further digits can follow. Any other
+            // out-of-range entry is rejected, but the text is set to the nearest bound. With
             // Max 100, typing "0" after "50" shows "100".
+            if (number >= 0 && number < textBox.Min)
+            {
+                return true;
+            }
             if (!Limit(textBox, ref number))
             {
                 SetText(textBox, number);

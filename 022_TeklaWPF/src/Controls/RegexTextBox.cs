@@ -89,7 +89,7 @@ namespace Tekla.WPF.Controls
             get { return (string)GetValue(RegExProperty); }
             set { SetValue(RegExProperty, value); }
         }
-        public static readonly DependencyProperty RegExProperty = DependencyProperty.Register("RegEx", typeof(string), typeof(NumericTextBox), new UIPropertyMetadata(string.Empty));
+        public static readonly DependencyProperty RegExProperty = DependencyProperty.Register("RegEx", typeof(string), typeof(RegexTextBox), new UIPropertyMetadata(string.Empty));
 
 
     }

@@ -353,7 +353,7 @@ namespace Tekla.WPF.Controls
         protected virtual void CancelEdit()
         {
             // The text is restored from the snapshot before the binding is written.
-            Text = previousValue;
+            Text = previousValue ?? Text;
             previousValue = null;
 
             BindingExpression be = GetBindingExpression(TextBox.TextProperty);

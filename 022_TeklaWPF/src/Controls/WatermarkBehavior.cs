@@ -20,9 +20,11 @@ namespace Tekla.WPF.Controls
         public static readonly DependencyProperty WatermarkProperty = DependencyProperty.RegisterAttached("Watermark", typeof(Object), typeof(WatermarkBehavior), new FrameworkPropertyMetadata(null, OnWatermarkChanged));
         private static readonly DependencyPropertyKey HasTextPropertyKey = DependencyProperty.RegisterAttachedReadOnly("HasText", typeof(bool), typeof(WatermarkBehavior), new UIPropertyMetadata(false));
         public static readonly DependencyProperty HasTextProperty = HasTextPropertyKey.DependencyProperty;
+        private static readonly DependencyProperty BehaviorProperty = DependencyProperty.RegisterAttached("Behavior", typeof(WatermarkBehavior), typeof(WatermarkBehavior));
 
         private readonly Control _control;
         private WatermarkAdorner _watermarkAdorner;
+        private readonly EventHandler _updateHandler;
         /// <summary>
         /// Keyed by ItemContainerGenerator, because ItemsChanged reports the generator as its
         /// sender. The map leads back to the owning control.
@@ -45,9 +47,11 @@ namespace Tekla.WPF.Controls
         {
             var control = d as Control;
             if (control == null) { return; }
-            // A control that is already loaded is set up at once. Otherwise setup waits for
+            // A control that is already loaded is set up at once. Setup also runs on every
             // Loaded.
-            if (control.IsLoaded) { OnControlLoaded(control, new RoutedEventArgs()); } else { control.Loaded += OnControlLoaded; }
+            control.Loaded -= OnControlLoaded;
+            control.Loaded += OnControlLoaded;
+            if (control.IsLoaded) { OnControlLoaded(control, new RoutedEventArgs()); }
         }
 
         public static Boolean GetHasText(Control obj)
@@ -66,6 +70,7 @@ namespace Tekla.WPF.Controls
         {
             if (control == null) { throw new ArgumentNullException("control"); }
             _control = control;
+            _updateHandler = (sender, args) => UpdateAdorner();
         }
         #endregion
 
@@ -80,32 +85,33 @@ namespace Tekla.WPF.Controls
             var hasFocusBinding = DependencyPropertyDescriptor.FromProperty(UIElement.IsFocusedProperty, typeof(FrameworkElement));
             // All three focus forms are watched, because ShouldShowWatermark hides the hint while
             // any one of them is true.
-            if (hasFocusBinding != null) { hasFocusBinding.AddValueChanged(_control, (sender, args) => UpdateAdorner()); }
+            if (hasFocusBinding != null) { hasFocusBinding.AddValueChanged(_control, _updateHandler); }
 
             var hasKeyboardFocusBinding = DependencyPropertyDescriptor.FromProperty(UIElement.IsKeyboardFocusedProperty, typeof(FrameworkElement));
-            if (hasKeyboardFocusBinding != null) { hasKeyboardFocusBinding.AddValueChanged(_control, (sender, args) => UpdateAdorner()); }
+            if (hasKeyboardFocusBinding != null) { hasKeyboardFocusBinding.AddValueChanged(_control, _updateHandler); }
 
             var hasKeyboardFocusWithinBinding = DependencyPropertyDescriptor.FromProperty(UIElement.IsKeyboardFocusWithinProperty, typeof(FrameworkElement));
-            if (hasKeyboardFocusWithinBinding != null) { hasKeyboardFocusWithinBinding.AddValueChanged(_control, (sender, args) => UpdateAdorner()); }
+            if (hasKeyboardFocusWithinBinding != null) { hasKeyboardFocusWithinBinding.AddValueChanged(_control, _updateHandler); }
 
             var comboBoxTextBinding = DependencyPropertyDescriptor.FromProperty(ComboBox.TextProperty, typeof(ComboBox));
-            if (comboBoxTextBinding != null) { comboBoxTextBinding.AddValueChanged(_control, (sender, args) => UpdateAdorner()); }
+            if (comboBoxTextBinding != null) { comboBoxTextBinding.AddValueChanged(_control, _updateHandler); }
 
             var comboBoxSelectedIndexBinding = DependencyPropertyDescriptor.FromProperty(Selector.SelectedIndexProperty, typeof(ComboBox));
-            if (comboBoxSelectedIndexBinding != null) { comboBoxSelectedIndexBinding.AddValueChanged(_control, (sender, args) => UpdateAdorner()); }
+            if (comboBoxSelectedIndexBinding != null) { comboBoxSelectedIndexBinding.AddValueChanged(_control, _updateHandler); }
 
             var comboBoxSelectedItemBinding = DependencyPropertyDescriptor.FromProperty(Selector.SelectedItemProperty, typeof(ComboBox));
-            if (comboBoxSelectedItemBinding != null) { comboBoxSelectedItemBinding.AddValueChanged(_control, (sender, args) => UpdateAdorner()); }
+            if (comboBoxSelectedItemBinding != null) { comboBoxSelectedItemBinding.AddValueChanged(_control, _updateHandler); }
 
             var hasTextBinding = DependencyPropertyDescriptor.FromProperty(HasTextProperty, typeof(TextBoxBase));
             // HasText is set from TextChanged below. Watching it re-evaluates the hint when the
             // text switches between empty and non-empty.
-            if (hasTextBinding != null) { hasTextBinding.AddValueChanged(_control, (sender, args) => UpdateAdorner()); }
+            if (hasTextBinding != null) { hasTextBinding.AddValueChanged(_control, _updateHandler); }
 
             // The watermark is removed while something is dragged over the control and
             // re-evaluated when the drag leaves.
             _control.DragEnter += OnTextBoxDragEnter;
             _control.DragLeave += OnTextBoxDragLeave;
+            _control.Unloaded += OnControlUnloaded;
 
             if (_control is TextBoxBase) { ((TextBoxBase)_control).TextChanged += OnTextBoxTextChanged; }
 
@@ -115,7 +121,7 @@ namespace Tekla.WPF.Controls
             {
                 var itemsControlControl = ((ItemsControl)_control);
                 itemsControlControl.ItemContainerGenerator.ItemsChanged += ItemsChanged;
-                ItemsControls.Add(itemsControlControl.ItemContainerGenerator, itemsControlControl);
+                ItemsControls[itemsControlControl.ItemContainerGenerator] = itemsControlControl;
 
                 // Bind to the ItemsSource property of the ItemsControl.
                 var dpd = DependencyPropertyDescriptor.FromProperty(ItemsControl.ItemsSourceProperty, itemsControlControl.GetType());
@@ -139,7 +145,7 @@ namespace Tekla.WPF.Controls
             var baseBox = c as TextBoxBase;
             // For text boxes, only the Text decides. Null and the empty string both count as
             // empty.
-            if (baseBox != null) { return (String.IsNullOrEmpty(((TextBox)c).Text)); }
+            if (baseBox != null) { return (baseBox is TextBox && String.IsNullOrEmpty(((TextBox)c).Text)); }
 
             // empty items controls should have a watermark...but NOT combo boxen
             var itemsControl = c as ItemsControl;
@@ -158,7 +164,11 @@ namespace Tekla.WPF.Controls
         private static void OnControlLoaded(object sender, RoutedEventArgs e)
         {
             var control = (Control)sender;
+            // A behavior already set up on the control, e.g. before the watermark changed, is
+            // taken down first so its handlers and adorner do not stay beside the new ones.
+            (control.GetValue(BehaviorProperty) as WatermarkBehavior)?.OnControlUnloaded(control, e);
             var watermarkBehavior = new WatermarkBehavior(control);
+            control.SetValue(BehaviorProperty, watermarkBehavior);
             watermarkBehavior.Init();
         }
 
@@ -195,6 +205,35 @@ namespace Tekla.WPF.Controls
             ItemsControl itemsControl;
             // Only generators registered in Init trigger a re-evaluation.
             if (ItemsControls.TryGetValue(sender, out itemsControl)) { UpdateAdorner(); }
+        }
+
+        private void OnControlUnloaded(object sender, RoutedEventArgs e)
+        {
+            _control.Unloaded -= OnControlUnloaded;
+            RemoveValueChanged(UIElement.IsFocusedProperty, typeof(FrameworkElement), _updateHandler);
+            RemoveValueChanged(UIElement.IsKeyboardFocusedProperty, typeof(FrameworkElement), _updateHandler);
+            RemoveValueChanged(UIElement.IsKeyboardFocusWithinProperty, typeof(FrameworkElement), _updateHandler);
+            RemoveValueChanged(ComboBox.TextProperty, typeof(ComboBox), _updateHandler);
+            RemoveValueChanged(Selector.SelectedIndexProperty, typeof(ComboBox), _updateHandler);
+            RemoveValueChanged(Selector.SelectedItemProperty, typeof(ComboBox), _updateHandler);
+            RemoveValueChanged(HasTextProperty, typeof(TextBoxBase), _updateHandler);
+            _control.DragEnter -= OnTextBoxDragEnter;
+            _control.DragLeave -= OnTextBoxDragLeave;
+            if (_control is TextBoxBase) { ((TextBoxBase)_control).TextChanged -= OnTextBoxTextChanged; }
+            var itemsControlControl = _control as ItemsControl;
+            if (itemsControlControl != null && !(_control is ComboBox))
+            {
+                itemsControlControl.ItemContainerGenerator.ItemsChanged -= ItemsChanged;
+                ItemsControls.Remove(itemsControlControl.ItemContainerGenerator);
+                RemoveValueChanged(ItemsControl.ItemsSourceProperty, itemsControlControl.GetType(), ItemsSourceChanged);
+            }
+            AdornerExtensions.TryRemoveAdorners<WatermarkAdorner>(_control);
+        }
+
+        private void RemoveValueChanged(DependencyProperty property, Type targetType, EventHandler handler)
+        {
+            var descriptor = DependencyPropertyDescriptor.FromProperty(property, targetType);
+            if (descriptor != null) { descriptor.RemoveValueChanged(_control, handler); }
         }
         #endregion
     }

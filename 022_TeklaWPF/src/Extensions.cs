@@ -277,8 +277,8 @@ namespace Tekla.WPF
 
                 Rectangle imageRectangle = new Rectangle
                 {
-                    X = (int)startX,
-                    Y = (int)startY,
+                    X = (int)(positionPoint.X + (startX - positionPoint.X) * dpiMultiplicatorOfScreen.Width / 96),
+                    Y = (int)(positionPoint.Y + (startY - positionPoint.Y) * dpiMultiplicatorOfScreen.Height / 96),
                     Width = (int)(width * dpiMultiplicatorOfScreen.Width / 96),
                     Height = (int)(height * dpiMultiplicatorOfScreen.Height / 96)
                 };

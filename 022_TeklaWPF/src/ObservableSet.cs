@@ -28,11 +28,8 @@ namespace Tekla.WPF
 
         public void AddRange(IEnumerable<TItem> items)
         {
-            // items is enumerated twice, by UnionWith and by Count(), so it must be a repeatable
-            // sequence.
-            set.UnionWith(items);
-            CollectionChanged.Raise(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, items, items.Count()));
-            PropertyChanged.Raise(() => Count);
+            // Reported like UnionWith: a single Reset plus a Count change, only when items were added.
+            Modify(() => set.UnionWith(items));
         }
 
         public bool Add(TItem element)
@@ -185,14 +182,17 @@ namespace Tekla.WPF
         private void Modify(Action action)
         {
             int originalCount = set.Count;
+            var original = new HashSet<TItem>(set, set.Comparer);
             action();
 
-            // if original set is the same size as the set after its operation is performed
-            // it probably has the same set of elements
-            if (originalCount != set.Count)
+            // a Reset is raised only when the set's elements differ after the operation
+            if (!set.SetEquals(original))
             {
                 CollectionChanged.RaiseReset(this);
-                PropertyChanged.Raise(() => Count);
+                if (originalCount != set.Count)
+                {
+                    PropertyChanged.Raise(() => Count);
+                }
             }
         }
 

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
@@ -94,7 +95,7 @@ namespace Tekla.WPF.Shell {
                 0,
                 ref shellFileInfo,
                 NativeMethods.ShellFileInfo.Size,
-                NativeMethods.FileInfoFlags.TypeName
+                NativeMethods.FileInfoFlags.TypeName | NativeMethods.FileInfoFlags.UseFileAttributes
             ) != IntPtr.Zero
                 ? (shellFileInfo.TypeName ?? string.Empty).Trim()
                 : string.Empty;
@@ -212,7 +213,7 @@ namespace Tekla.WPF.Shell {
                     NativeMethods.ShellFileInfo.Size,
                     flags
                 ) != IntPtr.Zero
-                    ? Icon.FromHandle(shellFileInfo.IconHandle)
+                    ? OwnIcon(shellFileInfo.IconHandle)
                     : Icon.ExtractAssociatedIcon(path);
         }
 
@@ -323,9 +324,21 @@ namespace Tekla.WPF.Shell {
                     NativeMethods.ShellFileInfo.Size,
                     NativeMethods.FileInfoFlags.SysIconIndex | NativeMethods.FileInfoFlags.UseFileAttributes) != IntPtr.Zero &&
                     imageList.GetIcon(shellFileInfo.IconIndex, 1, out icon) == 0
-                ? Icon.FromHandle(icon)
+                ? OwnIcon(icon)
                 : Icon.ExtractAssociatedIcon(path);
         }
+
+        static Icon OwnIcon(IntPtr handle) {
+            try {
+                using(var icon = Icon.FromHandle(handle))
+                    return (Icon)icon.Clone();
+            } finally {
+                DestroyIcon(handle);
+            }
+        }
+
+        [DllImport("user32.dll", SetLastError = true)]
+        static extern bool DestroyIcon(IntPtr handle);
 
         public static void SetFocusToPopup(Popup popup) {
             // A popup lives in its own HWND, so focus is given to that window. PresentationSource

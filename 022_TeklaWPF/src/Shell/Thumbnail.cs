@@ -256,10 +256,13 @@ namespace Tekla.WPF.Shell
              cacheToken.rgbKey[15] != 0)
          {
             IntPtr bitmapIntPtr;
-            // The handle returned here belongs to the shared bitmap; the caller deletes it after
-            // copying.
+            // The handle returned here belongs to the shared bitmap, so a separate copy is handed
+            // to the caller, which deletes it after copying.
             sharedBitmap.GetSharedBitmap(out bitmapIntPtr);
-            return bitmapIntPtr;
+            using (Bitmap ownedCopy = Image.FromHbitmap(bitmapIntPtr))
+            {
+               return ownedCopy.GetHbitmap();
+            }
          }
 
          throw new ExternalException("Failed to extract thumbnail, returned thumbnailId is 0");

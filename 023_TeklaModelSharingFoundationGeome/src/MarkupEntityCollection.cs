@@ -205,8 +205,11 @@ namespace Tekla.ModelSharingFoundation.GeometricModel
             markupEntities.Add(markupEntity);
             markupEntitysByState[MarkupEntityState.Normal].Add(markupEntity);
 
-            AxisAlignedBox3? boundingBoxMarkup = CalculateMarkupBoundingBox(markupEntity);
-            boundingBox = boundingBox.MergeWith(boundingBoxMarkup);
+            if (boundingBox.HasValue)
+            {
+                AxisAlignedBox3? boundingBoxMarkup = CalculateMarkupBoundingBox(markupEntity);
+                boundingBox = boundingBox.MergeWith(boundingBoxMarkup);
+            }
 
             BoundingSphere markupBoundingSphere = CalculateMarkupBoundingSphere(markupEntity);
             if (markupBoundingSphere != null)

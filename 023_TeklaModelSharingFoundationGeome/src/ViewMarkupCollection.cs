@@ -165,15 +165,21 @@ namespace Tekla.ModelSharingFoundation.GeometricModel
 
             // The input is enumerated twice, here and again by the record, so a lazy sequence must
             // yield the same markups both times.
+            List<MarkupEntity> mappedMarkupEntities = new List<MarkupEntity>();
             foreach (var markupEntity in markupEntities)
             {
                 if (markupEntityTypesByMarkup.ContainsKey(markupEntity))
                 {
-                    // A duplicate throws after the markups before it have already been mapped, and
+                    // A duplicate throws after the markups mapped before it are unmapped again, and
                     // no record is written for any of them.
+                    foreach (var mappedMarkupEntity in mappedMarkupEntities)
+                    {
+                        markupEntityTypesByMarkup.Remove(mappedMarkupEntity);
+                    }
                     throw new ArgumentException("MarkupEntity already attached.");
                 }
                 markupEntityTypesByMarkup[markupEntity] = markupEntityType;
+                mappedMarkupEntities.Add(markupEntity);
             }
 
             MarkupEntityChange change = new MarkupEntityChange(markupEntityType, markupEntities, MarkupEntityModifier.Attach);

@@ -87,14 +87,14 @@ namespace Tekla.Reviewer.Services
       }
 
       // Angle, scale and projection are compared exactly; the vectors use their own Equals.
-      var maccc = (ProjectionType == other.ProjectionType) &&
+      var projectionequal = (ProjectionType == other.ProjectionType) &&
         (ViewAngle == other.ViewAngle) &&
         (ViewScale == other.ViewScale);
 
       var locequal = Location.Equals(other.Location);
       var direqual = Direction.Equals(other.Direction);
       var vupequal = VectorUp.Equals(other.VectorUp);
-      if (maccc && locequal && direqual && vupequal)
+      if (projectionequal && locequal && direqual && vupequal)
       {
         return true;
       }
@@ -111,7 +111,7 @@ namespace Tekla.Reviewer.Services
 
       // Only the three vectors get the tolerance; projection, angle and scale must still match
       // exactly. Locations 0.000005 apart count as equal, 0.00002 apart do not.
-      var morescc = (ProjectionType == other.ProjectionType) &&
+      var projectionequal = (ProjectionType == other.ProjectionType) &&
         (ViewAngle == other.ViewAngle) &&
         (ViewScale == other.ViewScale);
 
@@ -122,7 +122,7 @@ namespace Tekla.Reviewer.Services
       var vup = (Vector3)VectorUp - (Vector3)other.VectorUp;
       var vupequal = Math.Abs(vup.Length) < Tolerance;
 
-      if (morescc && locequal && direqual && vupequal)
+      if (projectionequal && locequal && direqual && vupequal)
       {
         return true;
       }

@@ -74,14 +74,13 @@ namespace Tekla.Reviewer.Services
             var jii = cameraUpVector;
             // Only the right and up axes are used, since in a parallel projection the depth along
             // the camera direction does not shift the screen position.
-            var iii = kii;
 
             // Calculate middle point of view
             var halfViewWidth = viewSize.X / 2;
             var halfViewHeight = viewSize.Y / 2;
 
             // Calculate direction
-            var iDirection = iii * ((mousePos.X - halfViewWidth) * viewScale);
+            var iDirection = kii * ((mousePos.X - halfViewWidth) * viewScale);
             var jDirection = jii * ((mousePos.Y - halfViewHeight) * viewScale);
             // Subtracting the vertical part flips screen Y, which grows downward, into world up.
             var direction = iDirection - jDirection;

@@ -89,10 +89,9 @@ namespace Tekla.ModelSharingFoundation.Data.Interop
             // Classifications start at 1 and rise by one per call, so 0 never identifies a created
             // classification.
             var classificationIndex = m_clashCheckClassificationCounter + 1;
-            var classification = classificationIndex;
             // Without this write-back every call would return the same classification.
             m_clashCheckClassificationCounter = classificationIndex; // write back to class
-            return (ClashCheckClassification)classification;
+            return (ClashCheckClassification)classificationIndex;
         }
 
         public unsafe void IgnoreCheckByClass( ClashCheckClassification classificationA, ClashCheckClassification classificationB )

@@ -251,8 +251,8 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
             // them.
             var attachMarkups = from markup in markupUpdates where markup.newMarkup != null select markup;
 
-            var typges = from markup in attachMarkups select markup.markup.Type;
-            foreach (var type in typges.Distinct())
+            var types = from markup in attachMarkups select markup.markup.Type;
+            foreach (var type in types.Distinct())
             {
                 // The loop variable is copied so the Where closure captures this iteration's type.
                 // Under C# 4 compilers a foreach variable is shared across iterations.

@@ -256,7 +256,7 @@ namespace Tekla.Reviewer.UserInterface.ProjectWorkspace
 		/// </summary>
 		public void ActivateObjectsView()
 		{
-			if (this._tabControl != null && this._permanentViewsCount > 0)
+			if (this._tabControl != null && this._permanentViewsCount > PermanentTabs.ObjectsTab)
 			{
 				// Each fixed tab is selected only when the template holds enough fixed tabs for
 				// its index to exist.
@@ -269,7 +269,7 @@ namespace Tekla.Reviewer.UserInterface.ProjectWorkspace
 		/// </summary>
 		public void ActivateNotesView()
 		{
-			if (this._tabControl != null && this._permanentViewsCount > 1)
+			if (this._tabControl != null && this._permanentViewsCount > PermanentTabs.NotesTab)
 			{
 				this._tabControl.SelectedItem = this._tabControl.Items[PermanentTabs.NotesTab];
 			}
@@ -280,7 +280,7 @@ namespace Tekla.Reviewer.UserInterface.ProjectWorkspace
 		/// </summary>
 		public void ActivateConflictsView()
 		{
-			if (this._tabControl != null && this._permanentViewsCount > 2)
+			if (this._tabControl != null && this._permanentViewsCount > PermanentTabs.IssuesTab)
 			{
 				this._tabControl.SelectedItem = this._tabControl.Items[PermanentTabs.IssuesTab];
 			}
@@ -291,7 +291,7 @@ namespace Tekla.Reviewer.UserInterface.ProjectWorkspace
 		/// </summary>
 		public void ActivateDocumentsView()
 		{
-			if (this._tabControl != null && this._permanentViewsCount > 3)
+			if (this._tabControl != null && this._permanentViewsCount > PermanentTabs.DocumentsTab)
 			{
 				this._tabControl.SelectedItem = this._tabControl.Items[PermanentTabs.DocumentsTab];
 			}

@@ -699,14 +699,14 @@ namespace Tekla.WPF.Controls
                     var i = (int)Math.Floor(h);
 
                     // Вычисляем составляющие цвета
-                    var r = (byte)Math.Round(255 * v * (1 - s));
+                    var r = (byte)Math.Round(Max * v * (1 - s));
                     // r holds the lowest channel v(1-s), g a channel falling across the sector and
                     // b a channel rising across it. Each case places these three values in the R,
                     // G and B slots for its sector. Example: h 60, s 0.5, v 0.8 gives i 1 and
                     // fraction 0, so the colour is R 204, G 204, B 102.
-                    var g = (byte)Math.Round(255 * v * (1 - s * (h - i)));
-                    var b = (byte)Math.Round(255 * v * (1 - s * (1 - (h - i))));
-                    var max = (byte)Math.Round(255 * v);
+                    var g = (byte)Math.Round(Max * v * (1 - s * (h - i)));
+                    var b = (byte)Math.Round(Max * v * (1 - s * (1 - (h - i))));
+                    var max = (byte)Math.Round(Max * v);
 
                     switch (i)
                     {
@@ -736,7 +736,7 @@ namespace Tekla.WPF.Controls
                 {
                     // This branch truncates where the other branch rounds. For example, v 0.5
                     // gives 127.
-                    var g = (byte)(v * 255);
+                    var g = (byte)(v * Max);
                     return Color.FromArgb(Max, g, g, g);
                 }
             }

@@ -12,7 +12,7 @@ internal partial class Module1
     /// breaks any pointer already handed out.
     /// </summary>
     [FixedAddressValueType]
-    internal static b.Progress.State ProgressState;
+    internal static CrtImplementationDetails.Progress.State ProgressState;
 
     /// <summary>
     /// This is pinned like the other progress statics so it can be read or written through a native
@@ -22,15 +22,15 @@ internal partial class Module1
     internal static bool IsProgressActive;
 
     /// <summary>
-    /// Same fixed-address rule as the other progress states. It shares the b.Progress.State layout
-    /// with ProgressState, FinalProgressState and LastProgressState, so changing that type changes
-    /// all four.
+    /// Same fixed-address rule as the other progress states. It shares the
+    /// CrtImplementationDetails.Progress.State layout with ProgressState, FinalProgressState and
+    /// LastProgressState, so changing that type changes all four.
     /// </summary>
     [FixedAddressValueType]
-    internal static b.Progress.State PendingProgressState;
+    internal static CrtImplementationDetails.Progress.State PendingProgressState;
 
     [FixedAddressValueType]
-    internal static b.Progress.State FinalProgressState;
+    internal static CrtImplementationDetails.Progress.State FinalProgressState;
 
     /// <summary>
     /// This is a plain int at a fixed address with no synchronization. Code that updates it from
@@ -43,7 +43,7 @@ internal partial class Module1
     internal static int ProgressIndex;
 
     [FixedAddressValueType]
-    internal static b.Progress.State LastProgressState;
+    internal static CrtImplementationDetails.Progress.State LastProgressState;
 
     /// <summary>
     /// Together with the two pointer fields below, this describes a block of parameterless function

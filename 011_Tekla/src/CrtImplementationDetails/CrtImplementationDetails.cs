@@ -7,7 +7,7 @@ using System.Runtime.Serialization;
 using System.Security;
 using System.Threading;
 
-namespace b
+namespace CrtImplementationDetails
 {
     /// <summary>
     /// Stack of handlers run when the application domain unloads or the process exits. A single

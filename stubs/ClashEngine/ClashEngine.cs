@@ -1,4 +1,4 @@
-// Stands in for the comparison done by the native clash engine that 011 ClashCheckInputContainer hands its
+// Stands in for the comparison done by the native clash engine that Tekla.ModelSharingFoundation.Data.Interop ClashCheckInputContainer hands its
 // input to (clash input boxes by mapping id and classification, class pairs not to check, start, progress,
 // cancel, result entities). It compares axis-aligned boxes only.
 using System;

@@ -19,7 +19,7 @@ namespace Tekla.Reviewer.ViewModel.Online.Tests
     public class IssueManagementTests
     {
         /// <summary>
-        /// The model checker as 010 answers: the issues of the rule, after progress reports; it
+        /// The model checker as Tekla.Reviewer.Analysis answers: the issues of the rule, after progress reports; it
         /// waits for the test's go when asked to.
         /// </summary>
         private sealed class Checker : IModelChecker

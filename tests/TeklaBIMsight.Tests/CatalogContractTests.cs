@@ -20,7 +20,7 @@ namespace TeklaBIMsight.Tests
         private const string Mef = "System.ComponentModel.Composition.";
 
         /// <summary>
-        /// Parts that nothing imports, so MEF never creates them: the touch-table start-up of 013,
+        /// Parts that nothing imports, so MEF never creates them: the touch-table start-up of Tekla.Reviewer.UserInterface,
         /// whose platform (IDirectManipulation) no assembly of the application implements.
         /// </summary>
         private static readonly string[] NeverCreated = { "Tekla.Reviewer.UserInterface.DirectManipulation" };

@@ -35,7 +35,7 @@ namespace Dorsavia.Security
         /// </summary>
         /// <param name="data">The bytes to encrypt.</param>
         /// <param name="key">The key to use for encrypting the string.</param>
-        /// <returns>The encrypted bytes.</returns>
+        /// <returns>The encrypted bytes, preceded by the random initialization vector they were encrypted with.</returns>
         public static Byte[] EncryptAes(Byte[] data, Byte[] key)
         {
             Byte[] encrypted = null;
@@ -48,11 +48,12 @@ namespace Dorsavia.Security
                 aes.Padding = PaddingMode.PKCS7;
                 aes.KeySize = key.Length * 8;
                 aes.Key = key;
-                aes.IV = SymmetricEncryption.GetInitializationVector(key, aes.BlockSize);
+                aes.GenerateIV();
 
                 ICryptoTransform encryptor = aes.CreateEncryptor();
 
                 ms = new MemoryStream();
+                ms.Write(aes.IV, 0, aes.IV.Length);
                 cs = new CryptoStream(ms, encryptor, CryptoStreamMode.Write);
                 cs.Write(data, 0, data.Length);
             }
@@ -96,7 +97,7 @@ namespace Dorsavia.Security
         /// <summary>
         /// Decrypt bytes that have been encrypted using a symmetric algorithm.
         /// </summary>
-        /// <param name="encrypted">The bytes to decrypt.</param>
+        /// <param name="encrypted">The bytes to decrypt, preceded by their initialization vector.</param>
         /// <param name="key">The key used to encrypt the bytes.</param>
         /// <returns>The decrypted bytes.</returns>
         public static Byte[] DecryptAes(Byte[] encrypted, Byte[] key)
@@ -111,13 +112,15 @@ namespace Dorsavia.Security
                 aes.Padding = PaddingMode.PKCS7;
                 aes.KeySize = key.Length * 8;
                 aes.Key = key;
-                aes.IV = SymmetricEncryption.GetInitializationVector(key, aes.BlockSize);
+                Byte[] iv = new Byte[aes.BlockSize / 8];
+                Array.Copy(encrypted, iv, iv.Length);
+                aes.IV = iv;
 
                 ICryptoTransform decryptor = aes.CreateDecryptor();
 
                 ms = new MemoryStream();
                 cs = new CryptoStream(ms, decryptor, CryptoStreamMode.Write);
-                cs.Write(encrypted, 0, encrypted.Length);
+                cs.Write(encrypted, iv.Length, encrypted.Length - iv.Length);
             }
             finally
             {

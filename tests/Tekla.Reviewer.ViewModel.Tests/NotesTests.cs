@@ -68,5 +68,21 @@ namespace Tekla.Reviewer.ViewModel.Tests
 
             Assert.Same(picked, changes.Single());
         }
+
+        [Fact]
+        public void ADetachedNoteItemNoLongerFollowsReadMarks()
+        {
+            session.Management.Create("Read");
+            var note = new Note { Text = "Check the duct", Owner = Session.UserId };
+            session.Data.Notes.Add(note);
+            var item = new NoteItem(note, Mock.Of<IItemsListViewModel>(), session.Data, Mock.Of<ITeklaPrincipal>());
+            var changes = new List<string>();
+            item.PropertyChanged += (s, e) => changes.Add(e.PropertyName);
+
+            item.DetachEventHandlers();
+            session.Data.UserProperties.SetRead(note);
+
+            Assert.Empty(changes);
+        }
     }
 }

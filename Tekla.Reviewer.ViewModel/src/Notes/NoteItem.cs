@@ -40,6 +40,7 @@ namespace Tekla.Reviewer.ViewModel.Notes
 		private Lazy<string> modifiedAgeGroup;
 
 		private readonly IDictionary<Comment, CommentItem> commentItems = new Dictionary<Comment, CommentItem>();
+		private readonly EventHandler<EventArgs<Primitive>> primitiveReadHandler;
 
 		public NoteItem(Note note, IItemsListViewModel noteList, IProjectData projectData, Tekla.Principal.ITeklaPrincipal principal)
         {
@@ -59,9 +60,9 @@ namespace Tekla.Reviewer.ViewModel.Notes
 			Note = note;
 
             Note.PropertyChanged += OnNotePropertyChanged;
-			// Raises IsRead when the note or any of its comments is marked read. This handler is
-			// not removed by DetachEventHandlers.
-			this.projectData.UserProperties.PrimitiveRead += (s, e) =>
+			// Raises IsRead when the note or any of its comments is marked read. DetachEventHandlers
+			// removes this handler as well.
+			primitiveReadHandler = (s, e) =>
 														{
 															var primitive = e.Value;
 															if (ReferenceEquals(primitive, Note))
@@ -73,6 +74,7 @@ namespace Tekla.Reviewer.ViewModel.Notes
 																RaisePropertyChanged("IsRead");
 															}
 														};
+			this.projectData.UserProperties.PrimitiveRead += primitiveReadHandler;
 
 			// The creation date does not change, so its group is computed once on first read and
 			// kept for the life of the item.
@@ -127,6 +129,7 @@ namespace Tekla.Reviewer.ViewModel.Notes
 			{
 				Note.PropertyChanged -= OnNotePropertyChanged;
 			}
+			projectData.UserProperties.PrimitiveRead -= primitiveReadHandler;
 		}
 
 		/// <summary>

@@ -150,6 +150,7 @@ namespace Tekla.Reviewer.Services
                         foreach (var constraint in removed)
                         {
                             RemoveTrackedConstraint(constraint);
+                            RemoveIssues(constraint.Issues);
                         }
 
                         var added = Constraints.Except(_trackedConstraints).ToArray();
@@ -169,7 +170,6 @@ namespace Tekla.Reviewer.Services
                         {
                             if (issuesToRemove.Any())
                             {
-                                RemoveIssues(issuesToRemove);
                                 // Events fire after the maps are updated, so handlers see the new
                                 // state.
                                 CollectionChanged.RaiseItemsRemoved(this, issuesToRemove);

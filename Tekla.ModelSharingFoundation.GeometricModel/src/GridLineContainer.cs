@@ -98,6 +98,10 @@ namespace Tekla.ModelSharingFoundation.GeometricModel
                 // The indexer throws KeyNotFoundException for a line that was never added; lines
                 // removed earlier in the same batch stay removed.
                 int instanceId = gridLineIds[gridLine];
+                if (geometricModelInteOp != null)
+                {
+                    geometricModelInteOp.DeleteGridLine(gridLineContainerId, instanceId);
+                }
                 gridLineInstances.Remove(instanceId);
                 gridLineIds.Remove(gridLine);
             }

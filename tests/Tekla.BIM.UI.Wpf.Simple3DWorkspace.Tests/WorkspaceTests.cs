@@ -179,6 +179,21 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Tests
         }
 
         [Fact]
+        public void AGridBelowZeroIsNamedWithOneMinusSign()
+        {
+            var owner = model.ReferenceObjectCollection.First();
+            var axes = new[]
+            {
+                new Ifc2X3GridAxis("1", Ifc2X3GridAxisType.U, new Segment3(new Vector3(0, 0, -3000), new Vector3(0, 5000, -3000))),
+                new Ifc2X3GridAxis("A", Ifc2X3GridAxisType.V, new Segment3(new Vector3(0, 0, -3000), new Vector3(6000, 0, -3000)))
+            };
+            var grid = new WorkspaceGrid(view, model, axes.Select(a => new ReferenceObjectAttributeEntry(owner, ReferenceObjectAttributeEntryType.Ifc2X3GridAxis, a)),
+                                         owner.ReferenceObjectGuid, new WorkspacePresentationStyle(), "grid.ifc", Enumerable.Empty<string>());
+
+            Assert.Equal("XY -3000", grid.ElevationName);
+        }
+
+        [Fact]
         public void ARotatedBoxIsEnclosedAndAScaledTransformKeepsAnAffineMatrix()
         {
             var r = Math.Sqrt(0.5);

@@ -181,17 +181,17 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
                     if (Normal.X.Near(0, 10) && Normal.Y.Near(0, 10))
                     {
                         Elevation = new Length(firstSegment.Segment.NegativeEnd.Z);
-                        ElevationName = string.Format("XY {0}{1}", Elevation.Millimeters < 0 ? "-" : "+", Elevation.Millimeters);
+                        ElevationName = string.Format("XY {0}{1}", Elevation.Millimeters < 0 ? "-" : "+", Math.Abs(Elevation.Millimeters));
                     }
                     else if (Normal.Y.Near(0, 10) && Normal.Z.Near(0, 10))
                     {
                         Elevation = new Length(firstSegment.Segment.NegativeEnd.X);
-                        ElevationName = string.Format("YZ {0}{1}", Elevation.Millimeters < 0 ? "-" : "+", Elevation.Millimeters);
+                        ElevationName = string.Format("YZ {0}{1}", Elevation.Millimeters < 0 ? "-" : "+", Math.Abs(Elevation.Millimeters));
                     }
                     else if (Normal.X.Near(0, 10) && Normal.Z.Near(0, 10))
                     {
                         Elevation = new Length(firstSegment.Segment.NegativeEnd.Y);
-                        ElevationName = string.Format("XZ {0}{1}", Elevation.Millimeters < 0 ? "-" : "+", Elevation.Millimeters);
+                        ElevationName = string.Format("XZ {0}{1}", Elevation.Millimeters < 0 ? "-" : "+", Math.Abs(Elevation.Millimeters));
                     }
                     else
                     {

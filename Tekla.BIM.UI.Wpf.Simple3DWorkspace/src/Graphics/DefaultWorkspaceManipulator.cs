@@ -151,6 +151,11 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
             return null;
         }
 
+        public GeometryPoint GetGridGeometryUnderTouch(int manipulatorId)
+        {
+            return null;
+        }
+
         /// <summary>
         /// Returns a default Vector2 rather than a projected point, so the result does not mean the
         /// point is visible.

@@ -203,6 +203,13 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics {
         GeometryPoint GetGeometryUnderTouch(int manipulatorId);
 
         /// <summary>
+        /// Gets the grid geometry currently under the touch manipulator identified by the argument id.
+        /// </summary>
+        /// <param name="manipulatorId">Id of the touch manipulator.</param>
+        /// <returns>The point on the grid and the grid's normal, or null when no grid is under it.</returns>
+        GeometryPoint GetGridGeometryUnderTouch(int manipulatorId);
+
+        /// <summary>
         /// Transforms a 3D point in 3D-world into a 2D point in viewport-world.
         /// </summary>
         /// <param name="point">3D point</param>

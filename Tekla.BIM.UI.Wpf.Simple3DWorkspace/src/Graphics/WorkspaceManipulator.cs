@@ -1283,6 +1283,17 @@ namespace Tekla.BIM.UI.Wpf.Simple3DWorkspace.Graphics
     {
       return this.geometryUnderManipulator.GetOrAdd(manipulatorId, finger => this.touchPoints.TryGetValue(finger, out var touchPoint) ? this.PickGeometry(touchPoint.Position.AsVector2(this.workspace.FrameworkElement)) : null);
     }
+    public GeometryPoint GetGridGeometryUnderTouch(int manipulatorId)
+    {
+      var gridContext = this.touchPoints.TryGetValue(manipulatorId, out var touchPoint) ? this.PickGrid(touchPoint.Position.AsVector2(this.workspace.FrameworkElement)) : null;
+      if (gridContext == null)
+      {
+        return null;
+      }
+
+      var grid = this.workspace.Grids.First(g => g.GridPlane == gridContext.GridPlane);
+      return new GeometryPoint(gridContext.Position, grid.Normal);
+    }
 
     /// <summary>Gets the projection point of a 3D point.</summary>
     /// <param name="point">Point to project.</param>

@@ -283,7 +283,7 @@ namespace Tekla.Reviewer.UserInterface.ProjectWorkspace
             if (grid != null)
             {
                 workspace.Grids.ReplaceHighlighted(new[] { grid });
-                grid.LastPopupOpenPosition = workspace.Manipulator.GridGeometryUnderMouse.Point;
+                grid.LastPopupOpenPosition = (startTouchPoint == null ? workspace.Manipulator.GridGeometryUnderMouse : workspace.Manipulator.GetGridGeometryUnderTouch(startTouchPoint.Identifier)).Point;
 
                 return grid;
             }

@@ -193,7 +193,7 @@ namespace Tekla.Reviewer.UserInterface.Projects
                 // The content is written to a file in the temp folder under its original name,
                 // imported from that path, then deleted.
                 string path = Path.Combine(Path.GetTempPath(), Path.GetFileName(item.Item2));
-                using (FileStream SourceStream = File.OpenWrite(path))
+                using (FileStream SourceStream = File.Create(path))
                 {
                   item.Item1.CopyTo(SourceStream);
                 }

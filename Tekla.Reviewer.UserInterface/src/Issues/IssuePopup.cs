@@ -88,13 +88,13 @@ namespace Tekla.Reviewer.UserInterface.Issues
                 if (textBox != null && values.Count == 1)
                 {
                     textBox.Text = values.First();
-                    State = state.First();
+                    if (state.Count == 1)
+                        State = state.First();
                 }
 
                 ItemsControl stateItems = Template.FindName(ElementStateItems, this) as ItemsControl;
-                // The check also relies on a single assignee, not a single state, so mixed states
-                // with one assignee show the first state found.
-                if (stateItems != null && values.Count == 1)
+                // Mixed states leave the check marks as they were.
+                if (stateItems != null && state.Count == 1)
                 {
                     IssueState currentState = state.First();
                     foreach (IssueState item in stateItems.Items.OfType<IssueState>())

@@ -106,11 +106,11 @@ namespace Tekla
         /// </remarks>
         public static bool IsParallel(this Vector3 given, Vector3 other)
         {
-            // The vectors are parallel or anti-parallel exactly when |a·b| equals |a||b|. Because
-            // the tolerance is double.Epsilon, this is in effect an exact comparison, and most
-            // rounded results fail it. A zero vector gives 0 on both sides and counts as parallel
-            // with anything.
-            return Math.Abs(Math.Abs(given.Dot(other)) - (given.Length * other.Length)) < double.Epsilon;
+            // The vectors are parallel or anti-parallel exactly when |a·b| equals |a||b|. The
+            // tolerance is relative: the two may differ by 1e-8 of |a||b|, the cosine tolerance
+            // that measurements use for parallel edges, so rounded results pass. A zero vector
+            // gives 0 on both sides and counts as parallel with anything.
+            return Math.Abs(Math.Abs(given.Dot(other)) - (given.Length * other.Length)) <= 1.0e-8 * given.Length * other.Length;
         }
 
         /// <summary>

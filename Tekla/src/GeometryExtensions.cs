@@ -134,9 +134,9 @@ namespace Tekla
         /// </remarks>
         public static bool IsParallel(this UnitVector3 given, UnitVector3 other)
         {
-            // The check uses exact equality against the vector and its inverse, so it applies no
-            // tolerance at all.
-            return given.Equals(other) || given.Equals(Inverted(other));
+            // Parallel or anti-parallel unit vectors have |a·b| = 1; the same tolerance as for
+            // plain vectors lets directions that differ only by rounding pass.
+            return Math.Abs(Math.Abs(given.Dot(other)) - 1.0) <= 1.0e-8;
         }
 
         /// <summary>

@@ -15,6 +15,23 @@ namespace Tekla.Tests
             Assert.True(given.IsParallel(-1.0 * other));
             Assert.True(given.IsParallel(Vector3.Zero));
             Assert.False(given.IsParallel(new Vector3(0.1, 0.2, 0.31)));
+
+            // The difference of two points leaves rounding in the direction.
+            var unit = (new Vector3(0.3, 0.6, 0.9) - new Vector3(0.2, 0.4, 0.6)).GetNormalized();
+            Assert.True(given.GetNormalized().IsParallel(unit));
+            Assert.True(given.GetNormalized().IsParallel(-unit));
+            Assert.False(given.GetNormalized().IsParallel(UnitVector3.UnitX));
+        }
+
+        [Fact]
+        public void CollinearSegmentsAreParallelAndInLine()
+        {
+            var given = new Segment3(new Vector3(0, 0, 0), new Vector3(0.3, 0.6, 0.9));
+            var other = new Segment3(new Vector3(0.4, 0.8, 1.2), new Vector3(0.1, 0.2, 0.3));
+
+            Assert.True(given.IsParallel(other));
+            Assert.True(given.IsInLine(other));
+            Assert.False(given.IsInLine(new Segment3(new Vector3(0, 0, 1), new Vector3(0.3, 0.6, 1.9))));
         }
     }
 }

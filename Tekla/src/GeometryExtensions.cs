@@ -259,7 +259,7 @@ namespace Tekla
             // their origins is also parallel to the line. If the origins coincide, that vector is
             // zero, and the Vector3 overload accepts a zero vector.
             return given.Equals(other)
-                || (IsParallel(given, other) && IsParallel(given.Direction, given.Origin - other.Origin));
+                || (IsParallel(given, other) && IsParallel((Vector3)given.Direction, given.Origin - other.Origin));
         }
         #endregion
 

@@ -31,6 +31,8 @@ namespace Tekla.Tests
 
             Assert.True(given.IsParallel(other));
             Assert.True(given.IsInLine(other));
+            // Reversed, the segment has the same middle point: the offset between the origins is zero.
+            Assert.True(given.IsInLine(new Segment3(given.PositiveEnd, given.NegativeEnd)));
             Assert.False(given.IsInLine(new Segment3(new Vector3(0, 0, 1), new Vector3(0.3, 0.6, 1.9))));
         }
     }

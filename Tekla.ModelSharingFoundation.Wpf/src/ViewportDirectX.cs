@@ -413,6 +413,10 @@ namespace Tekla.ModelSharingFoundation.Wpf
         }
         protected override HandleRef BuildWindowCore(HandleRef hwndParent)
         {
+            // A window destroyed after an earlier build (e.g. when reparented) released its engine,
+            // so the rebuilt window gets a new one; the content is loaded into it below.
+            if (engineDx == null && transactionHandler != null)
+                Initialize();
             if (EngineDX == null || !EngineDX.IsInitialized)
                 throw new Exception("DirectX engine not initialized");
 
@@ -462,6 +466,10 @@ namespace Tekla.ModelSharingFoundation.Wpf
 
         protected override void DestroyWindowCore(HandleRef hwnd)
         {
+            // BuildWindowCore attaches these again for a rebuilt window.
+            ComponentDispatcher.ThreadFilterMessage -= HandleMessages;
+            CompositionTarget.Rendering -= Render;
+            view.OnModelGeometryChanged -= OnModelGeometryChanged;
             if (viewDx != null)
             {
                 // The view is released before the engine that created it, and the window is
